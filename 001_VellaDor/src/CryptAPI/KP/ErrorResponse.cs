@@ -1,0 +1,7 @@
+namespace VellaDor.CryptAPI.KP
+{
+  public sealed class ErrorResponse
+  {
+    public int error { get; set; }
+  }
+}

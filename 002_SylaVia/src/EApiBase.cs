@@ -1,0 +1,15 @@
+using EdModels.OrderSQL;
+
+namespace SylaVia
+{
+    public abstract class EApiBase
+    {
+        protected EApiBase() { }
+        protected EApiBase(dynamic isn)
+        {
+            Isn = isn; // Сгенерируется RuntimeBinderException, если не число.
+        }
+
+        public int Isn { get; protected set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+
+namespace SylaVia
+{
+
+    public static class ProtocolOperationTypeExtensions
+    {
+        private static readonly Dictionary<ProtocolOperationType, String> _operationTypes;
+
+        static ProtocolOperationTypeExtensions() {
+            _operationTypes = new Dictionary<ProtocolOperationType, string>(3);
+            _operationTypes.Add( ProtocolOperationType.Operations, "BAS" );
+            _operationTypes.Add( ProtocolOperationType.GrifAction, "COF" );
+            _operationTypes.Add( ProtocolOperationType.ActionAdd, "COD" );
+        }
+
+        /// <summary>
+        /// Преобразует <seealso cref="ProtocolOperationType"/> в значение поля ACTIONS.CODE
+        /// </summary>
+        public static string GetOperationType( this ProtocolOperationType source ) => _operationTypes[ source ];
+    }
+}

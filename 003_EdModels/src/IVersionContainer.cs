@@ -1,0 +1,8 @@
+namespace EdModels
+{
+    public interface IVersionContainer
+    {
+        int Major { get; set; }
+        int Minor { get; set; }
+    }
+}

@@ -1,0 +1,76 @@
+using GarbeVio;
+using Newtonsoft.Json;
+using System;
+using System.Net;
+using System.Threading.Tasks;
+
+namespace EdUpdater
+{
+	public static class UpdateManagerV2
+	{
+		public static async Task<string> GetUpdateVersionAsync(AppForUpdate appForUpdate, Version curVersion, string localPath)
+		{
+			decimal curVerDec = decimal.Parse($"{curVersion.Major},{curVersion.Minor}");
+
+			string url;
+
+			if (string.IsNullOrEmpty(localPath))
+				url = $"ftp://update-server.example:2112{appForUpdate.GetUpdateUrl()}/update.json";
+			else
+			{
+				if (!System.IO.Directory.Exists(localPath))
+					throw new Exception("Папка локального обновления не существует");
+
+				url = $"{localPath}\\update.json";
+			}
+
+			string response = null;
+
+			int popytka = 1;
+			int skolko_raz_probovat = 3;
+
+			while (popytka <= skolko_raz_probovat)
+			{
+				try
+				{
+					using (WebClient wc = new WebClient())
+					{
+						wc.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+						response = await wc.DownloadStringTaskAsync(url);
+						break;
+					}
+				}
+				catch (Exception ex)
+				{
+					if (popytka == skolko_raz_probovat)
+					{
+						EdMessa.ShowError(ex.Message, "Проверка обновления");
+					}
+				}
+
+				popytka++;
+			}
+
+			decimal getVerDec = 0.00m;
+
+			try
+			{
+				// встречаются данные вида "1.064" - такие он не принимает
+				if (!string.IsNullOrEmpty(response))
+				{
+					Version getVersion = JsonConvert.DeserializeObject<Version>(response);
+					getVerDec = decimal.Parse($"{getVersion.Major},{getVersion.Minor}");
+				}
+			}
+			catch
+			{ }
+
+			string updateCommentForUser = null;
+
+			if (getVerDec > curVerDec)
+				updateCommentForUser = $"Доступно обновление до версии {getVerDec.ToString("N2").Replace(',', '.')}. Закройте приложение и запустите ярлык \"Обновление\" или скачайте файлы для обновления с сайта www.update-server.example.";
+
+			return updateCommentForUser;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GarbeVio
+{
+    public sealed class AppKillRequestException : Exception
+    {
+        public AppKillRequestException()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace SELLEVEX
+{
+    /// <summary>Представляет поддержку фильтрации записей получателей.</summary>
+    public interface IAddresseeFilteringSupport
+    {
+        /// <summary>Применяет фильтер к записям получателей.</summary>
+        void ApplyFilterToAddressees();
+    }
+}

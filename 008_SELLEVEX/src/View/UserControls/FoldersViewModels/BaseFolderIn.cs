@@ -1,0 +1,4 @@
+namespace SELLEVEX.View.UserControls.FoldersViewModels;
+internal abstract class BaseFolderIn : BaseLogicFolder
+{
+}

@@ -1,0 +1,40 @@
+using SylaVia.GraphQL;
+using System.Windows;
+using GarbeVio;
+
+namespace SELLEVEX.View.Windows
+{
+	/// <summary>
+	/// Логика взаимодействия для GrafConnectionSettingsDialog.xaml
+	/// </summary>
+	public partial class GrafConnectionSettingsDialog : Window
+	{
+		public GrafConnectionSettingsDialog()
+		{
+			InitializeComponent();
+		}
+
+		private async void acceptButton_Click(object sender, RoutedEventArgs e)
+		{
+			if (string.IsNullOrEmpty(srvTB.Text) || string.IsNullOrEmpty(usrTB.Text) || string.IsNullOrEmpty(pwdTB.Password))
+			{
+				EdMessa.ShowStop("Заполните все поля", "Стоп");
+				return;
+			}
+			try
+			{
+				using (var ch = new CoreHostV2(srvTB.Text))
+				{
+					await ch.LoginAsync(usrTB.Text, pwdTB.Password);
+					EdMessa.ShowInfo("Проверка подключения успешно завершена, приложение будет закрыто.", "Информация");					
+					DialogResult = true;
+					Close();
+				}
+			}
+			catch (System.Exception es)
+			{
+				EdMessa.ShowError(es.GetRootMessage(), "Ошибка");
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace SelleVex.Delo
+{
+    public static partial class SqlQueriesCustom
+    {
+    }
+}

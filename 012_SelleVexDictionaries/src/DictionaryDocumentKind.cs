@@ -1,0 +1,31 @@
+/*
+ * Exposes the shared document-type list as the DictionaryDocumentKind singleton and starts a
+ * service download of that directory into its DocumentKind subfolder.
+ */
+using System.Collections.Generic;
+
+using SelleVex.jalneLio;
+namespace SelleVex.Dictionaries
+{
+    /// <summary>
+    /// Справочник видов документов
+    /// </summary>
+    public sealed class DictionaryDocumentKind : AbstractDictionary<DictionaryDocumentKind, DocumentType>
+    {
+        /// <summary>
+        /// Returns the DictionaryLogic list; ElementList keeps the list object returned when the
+        /// singleton was created.
+        /// </summary>
+        protected override IEnumerable<DocumentType> GetElementList()
+        {
+            return DictionaryLogic.NcesDocKindList;
+        }
+
+        #region Загрузка словаря
+        public void DownloadDictionary()
+        {
+            this.DownloadDictionary("b774521b-c2db-44ea-8118-244cbc07ab00", "DocumentKind");
+        }
+        #endregion
+    }
+}

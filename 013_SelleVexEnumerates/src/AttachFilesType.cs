@@ -1,0 +1,6 @@
+namespace SelleVex.Enumerates {
+    public enum AttachFilesType {
+        DontAttach,
+        Attach
+    }
+}

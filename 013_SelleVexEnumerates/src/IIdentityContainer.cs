@@ -1,0 +1,7 @@
+namespace SelleVex.Enumerates {
+    using System;
+
+    public interface IIdentityContainer {
+        Int32 Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleVex.FormatSmdo
+{
+    public sealed class InAuthor30
+    {
+        public InOrganizationWithSign30 OrganizationWithSign { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleVex.FormatSmdo
+{
+    public sealed class InIntegrity30
+    {
+        public string Value { get; set; }
+    }
+}

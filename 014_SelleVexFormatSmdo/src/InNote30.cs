@@ -1,0 +1,7 @@
+namespace SelleVex.FormatSmdo
+{
+    public sealed class InNote30
+    {
+        public string Value { get; set; }
+    }
+}

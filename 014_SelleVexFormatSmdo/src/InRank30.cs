@@ -1,0 +1,7 @@
+namespace SelleVex.FormatSmdo
+{
+    public sealed class InRank30
+    {
+        public string value { get; set; }
+    }
+}

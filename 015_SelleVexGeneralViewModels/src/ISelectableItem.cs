@@ -1,0 +1,8 @@
+namespace SelleVex.GeneralViewModels
+{
+    public interface ISelectableItem
+    {
+        bool IsSelected { get; }
+
+    }
+}

@@ -1,0 +1,7 @@
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace SelleVex.MelviliaDatabase.Poco
+{
+    [NotMapped]
+    public class In_Message_ForQueries : In_Message { }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace SelleVex.Loggers
+{
+    internal static class Extensions
+    {
+        public static Exception GetRootException(this Exception ex)
+        {
+            return ex.InnerException == null ? ex : ex.InnerException.GetRootException();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelleVex.Loggers
+{
+    public sealed class MelviliaSqlLogger : LoggerBase<MelviliaSqlLogger>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelleVex.Loggers
+{
+    public sealed class OutOaisLogger : LoggerBase<OutOaisLogger>
+    {
+    }
+}

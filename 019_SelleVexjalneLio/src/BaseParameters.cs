@@ -1,0 +1,6 @@
+namespace SelleVex.jalneLio {
+	public class BaseParameters : IRequestParameters {
+
+		public string Token { get; set; }
+	}
+}

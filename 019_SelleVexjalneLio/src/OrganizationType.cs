@@ -1,0 +1,6 @@
+namespace SelleVex.jalneLio {
+	public class OrganizationType {
+		public int code { get; set; }
+		public string name { get; set; }
+	}
+}

@@ -1,0 +1,17 @@
+namespace SelleVex.jalneLio
+{
+    public enum RequestBuilderParameterType
+    {
+        Token,
+        FilterName,
+        FilterValue,
+        Page,
+        Size,
+        OnlyNew,
+        DateExec,
+        RegistrationTokenContent,
+        PacketId,
+        FileId,
+        Eds
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleVex.UI.MessageBox
+{
+	public enum MelviliaMsgBoxButtonsState
+	{
+		EnableAll, DisableLeft, DisableRight
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelleVex.UI.MessageBox
+{
+	public enum MelviliaMsgBoxImage
+	{
+		Information, Warning, Error
+	}
+}

@@ -1,0 +1,10 @@
+namespace SelleVex.UI.MessageBox
+{
+	public enum NotificationType
+	{
+		Info,
+		Success,
+		Warning,
+		Error
+	}
+}
