@@ -112,10 +112,11 @@ namespace SelleVex.Office.PDF {
         private static string ConvertPDF(string fileToConvert, string directoryToUnload = "") {
             var newFilePath = Path.Combine(directoryToUnload, Path.GetRandomFileName());
             Document document = new Document();
-            PdfAWriter writer = PdfAWriter.GetInstance(document, new FileStream(newFilePath, FileMode.OpenOrCreate), PdfAConformanceLevel.PDF_A_1B);
+            PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(newFilePath, FileMode.OpenOrCreate));
+            writer.PdfxConformance = PdfWriter.PDFA1B;
             document.AddAuthor("Author");
             document.AddSubject("Subject");
-            document.AddLanguage("nl-nl");
+            writer.ExtraCatalog.Put(PdfName.Lang, new PdfString("nl-nl"));
             document.AddCreationDate();
             writer.SetTagged();
             writer.CreateXmpMetadata();
@@ -133,7 +134,7 @@ namespace SelleVex.Office.PDF {
             int pages = sourcePDF.NumberOfPages;
             for (int currentPageNum = 0; currentPageNum < pages; currentPageNum++) {
                 importedPage = writer.GetImportedPage(sourcePDF, currentPageNum + 1);
-                if (importedPage.Rotation == 0) {
+                if (sourcePDF.GetPageRotation(currentPageNum + 1) == 0) {
 
 
                     if (importedPage.Height > importedPage.Width) {
@@ -181,23 +182,23 @@ namespace SelleVex.Office.PDF {
                         try {
                             var missingValues = Missing.Value;
                             var launchedProcessPids = Process.GetProcessesByName("WINWORD").Select(p => p.Id).ToList();
-                            Microsoft.Office.Interop.Word.Application wordApplication = new Microsoft.Office.Interop.Word.Application();
+                            dynamic wordApplication = Activator.CreateInstance(Type.GetTypeFromProgID("Word.Application", true));
                             var finalProcessPids = Process.GetProcessesByName("WINWORD").Select(p => p.Id).ToList();
                             newPids = finalProcessPids.Except(launchedProcessPids).ToList();
 
                             wordApplication.Visible = false;
                             var currentDirectory = Directory.GetCurrentDirectory();
-                            var word = wordApplication.Documents
+                            dynamic word = wordApplication.Documents
                                 .Open(filePath);
                             word
-                                .ExportAsFixedFormat(resultFilePath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF,
+                                .ExportAsFixedFormat(resultFilePath, 17 /*WdExportFormat.wdExportFormatPDF*/,
                                     false,
-                                    Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint,
-                                    Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1,
-                                    Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent,
+                                    0 /*WdExportOptimizeFor.wdExportOptimizeForPrint*/,
+                                    0 /*WdExportRange.wdExportAllDocument*/, 1, 1,
+                                    0 /*WdExportItem.wdExportDocumentContent*/,
                                     false,
                                     true,
-                                    Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateNoBookmarks,
+                                    0 /*WdExportCreateBookmarks.wdExportCreateNoBookmarks*/,
                                     true,
                                     true,
                                     true,
@@ -226,32 +227,32 @@ namespace SelleVex.Office.PDF {
             }
             return resultFilePath;
         }
-        private static void SaveWordDocument(Microsoft.Office.Interop.Word.Document document, bool saveAsPdfA, string resultFilePath) {
+        private static void SaveWordDocument(dynamic document, bool saveAsPdfA, string resultFilePath) {
             var missingValues = Type.Missing;
             if (saveAsPdfA) {
                 document
-                    .ExportAsFixedFormat(resultFilePath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF,
+                    .ExportAsFixedFormat(resultFilePath, 17 /*WdExportFormat.wdExportFormatPDF*/,
                         false,
-                        Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint,
-                        Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1,
-                        Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent,
+                        0 /*WdExportOptimizeFor.wdExportOptimizeForPrint*/,
+                        0 /*WdExportRange.wdExportAllDocument*/, 1, 1,
+                        0 /*WdExportItem.wdExportDocumentContent*/,
                         false,
                         true,
-                        Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateNoBookmarks,
+                        0 /*WdExportCreateBookmarks.wdExportCreateNoBookmarks*/,
                         true,
                         true,
                         true,
                         missingValues);
             } else {
                 document
-                    .ExportAsFixedFormat(resultFilePath, Microsoft.Office.Interop.Word.WdExportFormat.wdExportFormatPDF,
+                    .ExportAsFixedFormat(resultFilePath, 17 /*WdExportFormat.wdExportFormatPDF*/,
                         false,
-                        Microsoft.Office.Interop.Word.WdExportOptimizeFor.wdExportOptimizeForPrint,
-                        Microsoft.Office.Interop.Word.WdExportRange.wdExportAllDocument, 1, 1,
-                        Microsoft.Office.Interop.Word.WdExportItem.wdExportDocumentContent,
+                        0 /*WdExportOptimizeFor.wdExportOptimizeForPrint*/,
+                        0 /*WdExportRange.wdExportAllDocument*/, 1, 1,
+                        0 /*WdExportItem.wdExportDocumentContent*/,
                         false,
                         true,
-                        Microsoft.Office.Interop.Word.WdExportCreateBookmarks.wdExportCreateNoBookmarks,
+                        0 /*WdExportCreateBookmarks.wdExportCreateNoBookmarks*/,
                         true,
                         true,
                         false,

@@ -5,9 +5,9 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
+// Интерфейсы вызываются через IDispatch по DispId: таблицы vtable здесь описаны не полностью.
 namespace Microsoft.Office.Interop.Excel
 {
-	[TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSaveAsAccessMode")]
 	public enum XlSaveAsAccessMode
 	{
 		xlExclusive = 3,
@@ -17,7 +17,6 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport]
 	[Guid("00020846-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	[TypeIdentifier]
 	public interface Range : IEnumerable
 	{
 		[IndexerName("_Default")]
@@ -39,7 +38,7 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport]
 	[DefaultMember("_Default")]
 	[Guid("000208DB-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Workbooks : IEnumerable
 	{
 		[DispId(181)]
@@ -54,10 +53,65 @@ namespace Microsoft.Office.Interop.Excel
 		void Close();
 	}
 	[ComImport]
+	[Guid("000208DA-0000-0000-C000-000000000046")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	public interface Workbook
+	{
+		[DispId(485)]
+		Sheets Sheets
+		{
+			[return: MarshalAs(UnmanagedType.Interface)]
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(485)]
+			get;
+		}
+		[DispId(442)]
+		Names Names
+		{
+			[return: MarshalAs(UnmanagedType.Interface)]
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(442)]
+			get;
+		}
+		[DispId(1925)]
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		void SaveAs([Optional][In][MarshalAs(UnmanagedType.Struct)] object Filename, [Optional][In][MarshalAs(UnmanagedType.Struct)] object FileFormat, [Optional][In][MarshalAs(UnmanagedType.Struct)] object Password, [Optional][In][MarshalAs(UnmanagedType.Struct)] object WriteResPassword, [Optional][In][MarshalAs(UnmanagedType.Struct)] object ReadOnlyRecommended, [Optional][In][MarshalAs(UnmanagedType.Struct)] object CreateBackup, [Optional][In][DefaultParameterValue(XlSaveAsAccessMode.xlNoChange)] XlSaveAsAccessMode AccessMode, [Optional][In][MarshalAs(UnmanagedType.Struct)] object ConflictResolution, [Optional][In][MarshalAs(UnmanagedType.Struct)] object AddToMru, [Optional][In][MarshalAs(UnmanagedType.Struct)] object TextCodepage, [Optional][In][MarshalAs(UnmanagedType.Struct)] object TextVisualLayout, [Optional][In][MarshalAs(UnmanagedType.Struct)] object Local);
+
+		[DispId(277)]
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		void Close([Optional][In][MarshalAs(UnmanagedType.Struct)] object SaveChanges, [Optional][In][MarshalAs(UnmanagedType.Struct)] object Filename, [Optional][In][MarshalAs(UnmanagedType.Struct)] object RouteWorkbook);
+	}
+	[ComImport]
+	[Guid("000208D8-0000-0000-C000-000000000046")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	public interface Worksheet
+	{
+		[DispId(110)]
+		string Name
+		{
+			[return: MarshalAs(UnmanagedType.BStr)]
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(110)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(110)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+		[DispId(238)]
+		Range Cells
+		{
+			[return: MarshalAs(UnmanagedType.Interface)]
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(238)]
+			get;
+		}
+	}
+	[ComImport]
 	[DefaultMember("_Default")]
 	[Guid("000208B8-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	[TypeIdentifier]
 	public interface Names : IEnumerable
 	{
 		[DispId(181)]
@@ -74,7 +128,6 @@ namespace Microsoft.Office.Interop.Excel
 		[DefaultMember("_Default")]
 		[Guid("000208B9-0000-0000-C000-000000000046")]
 		[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-		[TypeIdentifier]
 		public interface Name
 		{
 			[DispId(0)]
@@ -90,7 +143,7 @@ namespace Microsoft.Office.Interop.Excel
 	[ComImport]
 	[DefaultMember("_Default")]
 	[Guid("000208D5-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface _Application
 	{
 		[DispId(572)]
@@ -155,7 +208,7 @@ namespace Microsoft.Office.Interop.Excel
 	}
 	[ComImport]
 	[Guid("000208D7-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface Sheets : IEnumerable
 	{
 		[IndexerName("_Default")]
