@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using SelleVex.Office.PDF;
+using Xunit;
+
+namespace SELLEVEX.Tests.Office
+{
+    /// <summary>Конвертация входящих файлов в PDF/A (PdfAHelper, часть 020).</summary>
+    public class PdfAHelperTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "pdfa_" + Guid.NewGuid().ToString("N"));
+
+        public PdfAHelperTests() { Directory.CreateDirectory(dir); }
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        /// <summary>Обычный PDF: книжная, альбомная и повёрнутая (альбомная с /Rotate 90) страницы.</summary>
+        private string MakePdf()
+        {
+            var path = Path.Combine(dir, "in.pdf");
+            var document = new Document(PageSize.A5);
+            PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+            document.Open();
+            document.Add(new Paragraph("portrait"));
+            document.SetPageSize(new Rectangle(595, 420));
+            document.NewPage();
+            document.Add(new Paragraph("landscape"));
+            document.SetPageSize(new Rectangle(595, 420).Rotate());
+            document.NewPage();
+            document.Add(new Paragraph("rotated"));
+            document.Close();
+            return path;
+        }
+
+        [Fact]
+        public void Convert_Pdf_GivesPdfA1bInSameFolder()
+        {
+            var source = MakePdf();
+            Assert.False(PdfAHelper.IsPdfA1A2(source));
+
+            var result = PdfAHelper.Convert(source, ".pdf");
+
+            Assert.Equal(dir, Path.GetDirectoryName(result));
+            Assert.True(PdfAHelper.IsPdfA1A2(result));
+            var reader = new PdfReader(result);
+            try
+            {
+                Assert.Equal(3, reader.NumberOfPages);
+                // A4: книжная остаётся книжной, альбомная — альбомной, повёрнутая выводится книжной
+                Assert.Equal(PageSize.A4.Height, reader.GetPageSizeWithRotation(1).Height, 0);
+                Assert.Equal(PageSize.A4.Height, reader.GetPageSizeWithRotation(2).Width, 0);
+                Assert.Equal(PageSize.A4.Height, reader.GetPageSizeWithRotation(3).Height, 0);
+            }
+            finally { reader.Close(); }
+        }
+
+        [Fact]
+        public void Convert_RefusesUnsuitableExtension()
+        {
+            Assert.True(PdfAHelper.IsExtensionSuitable(".DOCX"));
+            Assert.False(PdfAHelper.IsExtensionSuitable(".xls"));
+            Assert.Throws<Exception>(() => PdfAHelper.Convert(Path.Combine(dir, "a.xls"), ".xls"));
+        }
+
+        [Fact]
+        public void IsPdfA1A2_BadPathOrNotPdf()
+        {
+            Assert.Throws<ArgumentNullException>(() => PdfAHelper.IsPdfA1A2(" "));
+            Assert.Throws<ArgumentNullException>(() => PdfAHelper.IsPdfA1A2(Path.Combine(dir, "none.pdf")));
+            var text = Path.Combine(dir, "a.txt");
+            File.WriteAllText(text, "not a pdf");
+            Assert.False(PdfAHelper.IsPdfA1A2(text));
+        }
+    }
+}
