@@ -6,15 +6,13 @@ namespace EdModels
     {
         public static bool IsNewerThan(this IVersionContainer source, IVersionContainer vi)
         {
-            int n1, n2;
-            FixNumberLeveling(source.Major, vi.Major, out n1, out n2);
             int n3, n4;
             FixNumberLeveling(source.Minor, vi.Minor, out n3, out n4);
             if (source.Major > vi.Major)
             {
                 return true;
             }
-            if (n1 < n2)
+            if (source.Major < vi.Major)
             {
                 return false;
             }
@@ -27,8 +25,6 @@ namespace EdModels
 
         public static bool IsNewerThanOrEqual(this IVersionContainer source, IVersionContainer vi)
         {
-            int n1, n2;
-            FixNumberLeveling(source.Major, vi.Major, out n1, out n2);
             int n3, n4;
             FixNumberLeveling(source.Minor, vi.Minor, out n3, out n4);
             if (source.Major == vi.Major && source.Minor == vi.Minor)
@@ -39,7 +35,7 @@ namespace EdModels
             {
                 return true;
             }
-            if (n1 < n2)
+            if (source.Major < vi.Major)
             {
                 return false;
             }

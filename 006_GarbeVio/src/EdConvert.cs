@@ -58,7 +58,7 @@ namespace GarbeVio
             return cs;
         }
 
-        public static int? ToInt_N(object source)
+        public static int? ToInt_N(this object source)
         {
             if (source == DBNull.Value) return null;
 

@@ -7,7 +7,7 @@ namespace GarbeVio
         /// <summary>
         /// если сюда передать что-то что может быть привезено к типу DateTime, он вернет. Иначе обнулит его." + \r\n + "Использовать с осторожностью, SQL всегда возвращает DateTime
         /// </summary>
-        public static DateTime TryGetDateTime(object source)
+        public static DateTime TryGetDateTime(this object source)
         {
             DateTime noResultDate = default;
 

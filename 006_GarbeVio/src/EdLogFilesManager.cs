@@ -4,7 +4,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Exts;
 
 namespace GarbeVio
 {

@@ -305,10 +305,18 @@ namespace GarbeVio
         }
 
         /// <summary>
+        /// Готовит значение для строкового литерала в SQL: ' -> ''
+        /// </summary>
+        public static string FixForSelect(this string source)
+        {
+            return source?.Replace("'", "''");
+        }
+
+        /// <summary>
         /// Возвращает расширение из строки. Заменяет невалидные символы на звездочку
         /// Отдает с точкой
         /// </summary>
-        public static string GetExtension(string source)
+        public static string GetExtension(this string source)
         {
             if (string.IsNullOrEmpty(source))
             {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Exts;
 
 namespace GarbeVio
 {

@@ -19,6 +19,8 @@ namespace DravoLio
 
         public bool AutoResizeColumnsAfterListChanged { get; set; }
 
+        public bool AutoArrange { get; set; }
+
         public List<GridViewColumnHeader> CheckList { get; set; } = new List<GridViewColumnHeader>();
         public bool SortEnabled { get; set; } = true;
         public int SortColumnIndex { get; set; }

@@ -1,0 +1,9 @@
+namespace DravoLio
+{
+    /// <summary>
+    /// Базовый класс привязываемых узлов (то же, что EdBaseViewModel)
+    /// </summary>
+    public abstract class ZalvoRio : EdBaseViewModel
+    {
+    }
+}
