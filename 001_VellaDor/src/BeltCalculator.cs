@@ -214,7 +214,7 @@ namespace VellaDor
                     return null;
                 StringBuilder errorMsg = new StringBuilder(256);
                 Kernel32_dll.FormatMessage(
-                    FormatMessageFlag.allocatebuffer | FormatMessageFlag.ignore | FormatMessageFlag.fromsystem,
+                    FormatMessageFlag.ALLOCATE_BUFFER | FormatMessageFlag.IGNORE_INSERTS | FormatMessageFlag.FROM_SYSTEM,
                      IntPtr.Zero,
                      hLastError,
                      0,

@@ -69,7 +69,10 @@ namespace VellaDor
         AVCMF_DENY_TOKEN_CONTROL = 0x00020000,
         AVCMF_IGNORE_CRL_ABSENCE = 0x00000001,
         AVCMF_RELOGIN = 0x00000100,
-        AVCMF_SILENT = 0x00000040
+        AVCMF_SILENT = 0x00000040,
+        // Без диалогов выбора носителя: провайдера и менеджера (значения заданы здесь, в заголовках Avest не сверены)
+        AVCMF_NO_SMCDLG_UI_PROVIDER = 0x00000400,
+        AVCMF_NO_SMCDLG_UI_MANAGER = 0x00000800
     }
 
     public enum AvCmOpenCertEnumFlags

@@ -31,7 +31,7 @@ namespace VellaDor
             {
                 KpChecker.CheckKP();
 
-                Sign_Kta_Cms_Response resp = await KpClient.sign_kta_cms_async("test data string", isIdCard: false);
+                Sign_Kta_Cms_Response resp = await KpClient.sign_kta_cms_async("test data string", isDetached: false);
 
                 if (resp.error == 0 && string.IsNullOrEmpty(resp.cok))
                     return;

@@ -92,7 +92,7 @@ namespace SELLEVEX
 
             // For KP certificates the environment is checked before any file is downloaded. If the
             // check fails, its message is shown and the whole operation stops.
-            if (certTS.Kind == StdCertKind.Kp)
+            if (certTS.Kind == StdCertKind.Network)
             {
                 try
                 {
@@ -126,7 +126,7 @@ namespace SELLEVEX
                     {
                         // A user cancel ends the current document without a message. The break
                         // skips that document's remaining files and moves on to the next document.
-                        if (ae.ResultCode != AvResult.CanceledByUser)
+                        if (ae.ResultCode != AvCmResult.AVCMR_USER_CANCEL)
                             ae.ResultCode.GetDescriptionV2().ShowError("Ошибка");
                         break;
                     }
@@ -149,7 +149,7 @@ namespace SELLEVEX
             GetCertsToSign(out certTS, out acsTS);
             if (certTS == null) return;
 
-            if (certTS.Kind == StdCertKind.Kp)
+            if (certTS.Kind == StdCertKind.Network)
             {
                 try
                 {
@@ -172,7 +172,7 @@ namespace SELLEVEX
                 }
                 catch (AvException ae)
                 {
-                    if (ae.ResultCode != AvResult.CanceledByUser)
+                    if (ae.ResultCode != AvCmResult.AVCMR_USER_CANCEL)
                         ae.ResultCode.GetDescriptionV2().ShowError("Ошибка");
                     return;
                 }
@@ -201,13 +201,13 @@ namespace SELLEVEX
             var datFilePath = filesInDir[0];
             var sigFilePath = Path.Combine(folder, "data.sig");
 
-            if (certTS.Kind == StdCertKind.Av)
+            if (certTS.Kind == StdCertKind.Private)
             {
                 var SIGN_OUT_RESULT = AvSigner.CreateSign4(datFilePath, sigFilePath, certTS, acsTS); ;
 
                 // A cancel in the Av dialog removes the temporary folder and is rethrown as
                 // AvException, so the callers' CanceledByUser checks stay silent.
-                if (SIGN_OUT_RESULT.Code == AvResult.CanceledByUser)
+                if (SIGN_OUT_RESULT.Code == AvCmResult.AVCMR_USER_CANCEL)
                 {
                     Directory.Delete(folder, true);
                     throw new AvException(SIGN_OUT_RESULT.Code.Value);

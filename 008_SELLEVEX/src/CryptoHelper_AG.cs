@@ -67,7 +67,7 @@ namespace SELLEVEX {
 			await Hatiko.CurrentProvider.UnloadFileClassicAsync(doc.Isn, file.IsnRefFile, p);
 			var fp=Directory.GetFiles(p);
 			var datFilePath=fp[0]; var sigFilePath=Path.Combine(p, "data.sig");
-			var SIGN_OUT_RESULT=await EdAgentHelper.CreateSignAsync(cert87.Kind==StdCert.SIGNATURE, datFilePath, sigFilePath, cert87.SerialNumber, cert87.AcSerials.Select(x => x).ToArray());
+			var SIGN_OUT_RESULT=await EdAgentHelper.CreateSignAsync(cert87.Kind==StdCert.Private, datFilePath, sigFilePath, cert87.SerialNumber, cert87.AcSerials.Select(x => x).ToArray());
 			if(SIGN_OUT_RESULT.Code.HasValue && (int)SIGN_OUT_RESULT.Code.Value == NonbindDeviceCode) { Directory.Delete(p,true); throw new AvException(SIGN_OUT_RESULT.Code.Value); }
 			if(!File.Exists(sigFilePath)) return false;
 			var sigBytes=File.ReadAllBytes(sigFilePath); var sigInBase=Convert.ToBase64String(sigBytes);

@@ -37,8 +37,8 @@ namespace SELLEVEX
                     {
                         TraceLogger.Instance.Write($@"Проверка ЭЦП исх. файла '{datFilePath}'...");
 
-                        AvCmResultModel verifyResult = CryptAPI.Avest.AvVerifier.AvVerifyEdsAsBase64(datFilePath, signature.Value, AvCmVerifySignFlag.CM_VERIFY_NO_FLAGS);
-                        if (verifyResult.Code != AvCmResult.CM_OK) throw new Exception(verifyResult.Text);
+                        AvCmResultModel verifyResult = CryptAPI.Avest.AvVerifier.AvVerifyEdsAsBase64(datFilePath, signature.Value, AvCmVerifySignFlag.DEFAULT);
+                        if (verifyResult.Code != AvCmResult.AVCMR_SUCCESS) throw new Exception(verifyResult.Text);
                     }
                     catch (Exception ex)
                     {

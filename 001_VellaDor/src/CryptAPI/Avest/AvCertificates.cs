@@ -20,8 +20,8 @@ namespace VellaDor.CryptAPI.Avest {
 
 			foreach(var item in allCerts) {
 				item.Kind=personalSers.Contains(item.SerialNumber)
-					? StdCertKind.Personal
-					: StdCertKind.RootAuthority;
+					? StdCertKind.Private
+					: StdCertKind.Network;
 			}
 
 			return allCerts;
@@ -53,12 +53,12 @@ namespace VellaDor.CryptAPI.Avest {
 			switch(certKind) {
 			case CertKind._1_Выбор_личных:
 				int par1=270;
-				search_params=new[] { new AvCmEnumGetParam(AvCmParam.AVCMPID_EXTENDED_KEY_USAGE_STR,0l,&par1) };
+				search_params=new[] { new AvCmEnumGetParam((int)Flax.AVCM_TYPE,0,&par1) };
 				break;
 
 			case CertKind._2_Выбор_доверенных_УЦ:
 				int par2=271;
-				search_params=new[] { new AvCmEnumGetParam(AvCmParam.AVCMPID_EXTENDED_KEY_USAGE_STR,0l,&par2) };
+				search_params=new[] { new AvCmEnumGetParam((int)Flax.AVCM_TYPE,0,&par2) };
 				break;
 
 			default:
@@ -74,7 +74,7 @@ namespace VellaDor.CryptAPI.Avest {
 			result=EdCrypto.AvCmEnumGet(handleEnum,ref handleCert,AvCmEnumGetFlags.AVCMF_START);
 			result.ThrowExceptionIfNotSuccess(AvCmResult.AVCMR_NOT_FOUND);
 
-			while(result==AvCmResult.AVCMR_OK) {
+			while(result==AvCmResult.AVCMR_SUCCESS) {
 				var certBlob=GetCertValueAsBlob(handleCert,AvAttrKind.AVCM_BLOB,AvFlags.AVCMF_ALLOC);
 				X509Certificate2 x509=new X509Certificate2(certBlob);
 
@@ -113,16 +113,16 @@ namespace VellaDor.CryptAPI.Avest {
 			IntPtr cert_hnd=IntPtr.Zero;
 
 			if(atrSource==AtrCertSourceKind.AvestStore) {
-				EdCrypto.AvCmOpenAtrCertEnum_ED(AvConnector.HC,ref cert_hnd,stdCertVM.Handle).ThrowExceptionIfNotSuccess();
+				EdCrypto.AvCmOpenAtrCertEnum_ED(AvConnector.HC,ref cert_hnd,stdCertVM.Handle,AvCmOpenCertEnumFlags.AVCMF_ALL_CERT).ThrowExceptionIfNotSuccess();
 			} else {
-				EdCrypto.AvCmOpenSigAtrCertEnum_ED(AvConnector.HC,ref cert_hnd,h_sig).ThrowExceptionIfNotSuccess();
+				EdCrypto.AvCmOpenSigAtrCertEnum_ED(AvConnector.HC,ref cert_hnd,h_sig,AvCmOpenCertEnumFlags.AVCMF_ALL_CERT).ThrowExceptionIfNotSuccess();
 			}
 
 			IntPtr objectHnd=IntPtr.Zero;
 			var result=EdCrypto.AvCmEnumGet(cert_hnd,ref objectHnd,AvCmEnumGetFlags.AVCMF_START);
 			result.ThrowExceptionIfNotSuccess(AvCmResult.AVCMR_NOT_FOUND);
 
-			while(result==AvCmResult.AVCMR_OK) {
+			while(result==AvCmResult.AVCMR_SUCCESS) {
 				var certBlob=GetCertValueAsBlob(objectHnd,AvAttrKind.AVCM_BLOB,AvFlags.AVCMF_ALLOC);
 				string sern=GetCertValueAsStr(objectHnd,AvAttrKind.AVCM_SERIAL_AS_STRING,null,AvFlags.AVCMF_ALLOC);
 				string serHex=GetCertValueAsStr(objectHnd,AvAttrKind.AVCM_BASE_SERIAL_AS_STRING,null,AvFlags.AVCMF_ALLOC);
@@ -133,7 +133,7 @@ namespace VellaDor.CryptAPI.Avest {
 
 				byte[] atributesCount=new byte[0];
 				long okr=0;
-				result=EdCrypto.AvCmGetCertAttr3(objectHnd,AvAttrKind.AVCM_ATTR_COUNT,0,ref atributesCount,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_APPEND_TO_DEFAULT);
+				result=EdCrypto.AvCmGetCertAttr3(objectHnd,AvAttrKind.AVCM_ATTR_COUNT,0,ref atributesCount,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_BY_NUM);
 				result.ThrowExceptionIfNotSuccess();
 
 				var i=atributesCount[0];
@@ -141,11 +141,11 @@ namespace VellaDor.CryptAPI.Avest {
 
 					int iN=n;
 					string oid=null;
-					result=EdCrypto.AvCmGetCertAttr4(objectHnd,AvAttrKind.AVCM_ATTR_OID_NAME,ref iN,ref oid,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_APPEND_TO_DEFAULT);
+					result=EdCrypto.AvCmGetCertAttr4(objectHnd,AvAttrKind.AVCM_ATTR_OID_NAME,ref iN,ref oid,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_BY_NUM);
 					result.ThrowExceptionIfNotSuccess();
 
 					string val=null;
-					result=EdCrypto.AvCmGetCertAttr4(objectHnd,AvAttrKind.AVCM_ATTR_AS_STRING,ref iN,ref val,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_APPEND_TO_DEFAULT);
+					result=EdCrypto.AvCmGetCertAttr4(objectHnd,AvAttrKind.AVCM_ATTR_AS_STRING,ref iN,ref val,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_BY_NUM);
 					result.ThrowExceptionIfNotSuccess();
 
 					if(!string.IsNullOrEmpty(val)) {
@@ -172,7 +172,7 @@ namespace VellaDor.CryptAPI.Avest {
 			long okr=0;
 			var acr=EdCrypto.AvCmGetCertAttr5(certHandle,atrKind,paramOid,ref val,ref okr,flags);
 			switch(acr) {
-			case AvCmResult.AVCMR_OK: return val;
+			case AvCmResult.AVCMR_SUCCESS: return val;
 			case AvCmResult.AVCMR_NOT_FOUND: return string.Empty;
 			default: throw new Exception(acr.ToString());
 			}
@@ -256,7 +256,7 @@ namespace VellaDor.CryptAPI.Avest {
 		internal static void FillCertVerifyData<T>(T cert) where T : _BaseCert {
 			int isVer=0; // boolean 
 			var result=EdCrypto.AvCmVerifyAcCertStatus_ED(cert.Handle,ref isVer);
-			if(result!=AvCmResult.AVCMR_OK) {
+			if(result!=AvCmResult.AVCMR_SUCCESS) {
 				cert.AvValidError="AvCmVerifyAcCertStatus: "+result.GetDescriptionV2();
 			}
 
@@ -282,7 +282,7 @@ namespace VellaDor.CryptAPI.Avest {
 				IntPtr validMessagePtr;
 				var vmResult=EdCrypto.CheckCertValidation(AvConnector.HC,badResult,out validMessagePtr);
 
-				if(vmResult!=AvCmResult.AVCMR_OK) {
+				if(vmResult!=AvCmResult.AVCMR_SUCCESS) {
 					result="CheckCertValidationvalidACR: "+vmResult.GetDescriptionV2();
 				} else {
 					result=validMessagePtr==IntPtr.Zero

@@ -9,7 +9,7 @@ namespace VellaDor.CryptAPI.Avest
         return $"Ошибка: {avestResult.Text}";
       }
 
-      if (avestResult.Code.Value == AvCmResult.AVCMR_OK)
+      if (avestResult.Code.Value == AvCmResult.AVCMR_SUCCESS)
       {
         return "Подпись действительна. Сертификат действителен.";
       }

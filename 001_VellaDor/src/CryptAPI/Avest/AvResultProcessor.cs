@@ -14,7 +14,7 @@ namespace VellaDor.CryptAPI.Avest
 		/// </summary>
 		/// <param name="code">Код завершения из Avest CSP</param>
 		/// <param name="excludes">Исключения, которые не считаются ошибкой</param>
-		public static void ThrowExceptionIfNotSuccess(AvCmResult code, params AvCmResult[] excludes)
+		public static void ThrowExceptionIfNotSuccess(this AvCmResult code, params AvCmResult[] excludes)
 		{
 			if (excludes != null && excludes.Contains(code))
 			{

@@ -58,8 +58,8 @@ namespace VellaDor.CryptAPI.Avest {
 
 		private void certKindComboBox_SelectionChanged(object sender,SelectionChangedEventArgs e) {
 			var kind=certKindComboBox.SelectedIndex==0
-				? StdCertKind.Personal
-				: StdCertKind.RootAuthority;
+				? StdCertKind.Private
+				: StdCertKind.Network;
 			_vm.ShowCerts(kind);
 		}
 
@@ -157,7 +157,7 @@ namespace VellaDor.CryptAPI.Avest {
 
 			var predicate=PredicateBuilder.New<StdCert>(x => x.Kind==kind);
 
-			if(kind!=StdCertKind.Personal) {
+			if(kind!=StdCertKind.Private) {
 				predicate=predicate.And(x => x.LifeRange>=1);
 			}
 

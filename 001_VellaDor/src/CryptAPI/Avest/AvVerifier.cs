@@ -1,4 +1,3 @@
-using AxWrapper.AvInterop;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;

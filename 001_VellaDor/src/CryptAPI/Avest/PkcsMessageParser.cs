@@ -1,4 +1,3 @@
-using AxWrapper.AvInterop;
 using GarbeVio;
 using System;
 using System.IO;

@@ -19,5 +19,8 @@ namespace VellaDor.CryptAPI.Avest
 		
 		[EdAppConfigDataComment("Фильтр сертификатов")]
 		public string CertFilter { get; set; }
+
+		[EdAppConfigDataComment("Адрес службы NT Client Software (не задан - http://127.0.0.1:8084)")]
+		public string KpUrl { get; set; }
 	}
 }

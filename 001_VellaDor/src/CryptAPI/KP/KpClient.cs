@@ -5,6 +5,8 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using BraroRa;
+using VellaDor.CryptAPI.Avest;
 
 namespace VellaDor.CryptAPI.KP
 {
@@ -13,6 +15,15 @@ namespace VellaDor.CryptAPI.KP
     const string appjs = @"application/json";
     const string CONST_KP_URL = @"http://127.0.0.1";
     const string CONST_KP_PORT = @"8084";
+
+    /// <summary>
+    /// Адрес службы из настроек выбора сертификата (CertSelectionSettings.json), по умолчанию локальный
+    /// </summary>
+    static string GetKpUrl()
+    {
+      BaseAppStorage<SelectCertsSettingsStorage>.Init(AppDomain.CurrentDomain.BaseDirectory, "CertSelectionSettings.json");
+      return BaseAppStorage<SelectCertsSettingsStorage>.GetCopy().KpUrl ?? $"{CONST_KP_URL}:{CONST_KP_PORT}";
+    }
 
     static Encoding GetEncoding()
     {
@@ -27,7 +38,7 @@ namespace VellaDor.CryptAPI.KP
 
       using (var client = new HttpClient())
       {
-        var requestMessage = new HttpRequestMessage(HttpMethod.Post, $"{CONST_KP_URL}:{CONST_KP_PORT}/{operation}");
+        var requestMessage = new HttpRequestMessage(HttpMethod.Post, $"{GetKpUrl()}/{operation}");
         requestMessage.Content = new StringContent(jsonParam, GetEncoding(), appjs);
         
         var response = await client.SendAsync(requestMessage);

@@ -1,5 +1,4 @@
 using VellaDor.CryptAPI.Avest;
-using VellaDor.Log;
 using BraroRa;
 
 namespace VellaDor.CryptAPI.KP

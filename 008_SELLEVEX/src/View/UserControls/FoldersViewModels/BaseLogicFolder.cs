@@ -402,7 +402,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 //просмотр эцп
                 VellaDor.CryptAPI.Avest.WindowHelper.ShowPkcsMessageInfo(
                     MainWindow.Instance, fPath, file.DescriptFull, sigs,
-                     VellaDor.AvCmVerifySignFlag.None
+                     VellaDor.AvCmVerifySignFlag.DEFAULT
                      );
             }
             catch (Exception ex)

@@ -484,7 +484,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     File.WriteAllBytes(sigBytesPath, Convert.FromBase64String(file.Sigs[j].Content));
                 }
 
-                VellaDor.CryptAPI.Avest.WindowHelper.ShowPkcsMessageInfo(MainWindow.Instance, fPath, file.DescriptFull, sigs, VellaDor.AvCmVerifySignFlag.NotSet);
+                VellaDor.CryptAPI.Avest.WindowHelper.ShowPkcsMessageInfo(MainWindow.Instance, fPath, file.DescriptFull, sigs, VellaDor.AvCmVerifySignFlag.DEFAULT);
             }
             catch (Exception ex)
             {

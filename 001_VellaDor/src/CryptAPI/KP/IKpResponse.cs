@@ -1,0 +1,9 @@
+namespace VellaDor.CryptAPI.KP
+{
+    /// <summary>
+    /// Ответ службы NT Client Software
+    /// </summary>
+    public interface IKpResponse
+    {
+    }
+}
