@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace SelleVex.Crypto
 {
@@ -29,7 +30,7 @@ namespace SelleVex.Crypto
                 {
                     var current = sie.Current;
                     //Информация о подписи
-                    string[] items = current.Certificate.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines).Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] items = current.Certificate.SubjectName.Decode(X500DistinguishedNameFlags.UseNewLines).Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                     result.SetSubj(items);
                     result.CertSerial = current.Certificate.SerialNumber;
                     result.CertValidFrom = current.Certificate.NotBefore;
@@ -134,8 +135,30 @@ namespace SelleVex.Crypto
         public static string VerifySig(string datFilePath, string sigFilePath)
         {
             ((LoggerBase<ReceiverLogger>)LoggerBase<ReceiverLogger>.Instance).Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "'...", "VerifySig");
-            var result = AvVerifier.AvVerifyEdsAsFile(datFilePath, sigFilePath, AvCmVerifySignFlag.VerifyWithoutValidationChain);
-            if (result.Code != AvCmResult.OK) return CriptoUtils.CONST_SIG_ERROR_INVALID_ECP;
+            var result = AvVerifier.AvVerifyEdsAsFile(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
+            return CheckVerifyResult(result, sigFilePath);
+        }
+
+        /// <summary>
+        /// Проверка ЭЦП: через EdAgent (useEdAgent) или напрямую с помощью Avest (VerifySig)
+        /// </summary>
+        /// <returns>Пустоту, если все прошло удачно, текст ошибки - если есть проблемы</returns>
+        public static async Task<string> VerifySigAsync(string datFilePath, string sigFilePath, bool useEdAgent)
+        {
+            if (!useEdAgent) return VerifySig(datFilePath, sigFilePath);
+
+            ((LoggerBase<ReceiverLogger>)LoggerBase<ReceiverLogger>.Instance).Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "' через EdAgent...", "VerifySigAsync");
+            EdAgentHelper.CheckAgentIsRunning();
+            var result = await EdAgentHelper.VerifyFileWithEdsAsFileAsync(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
+            return CheckVerifyResult(result, sigFilePath);
+        }
+
+        /// <summary>
+        /// Результат проверки Avest и попадание времени подписи в срок действия сертификата
+        /// </summary>
+        private static string CheckVerifyResult(AvCmResultModel result, string sigFilePath)
+        {
+            if (result.Code != AvCmResult.AVCMR_SUCCESS) return CriptoUtils.CONST_SIG_ERROR_INVALID_ECP;
             try
             {
                 var psi = CriptoUtils.GetSignInfoBySigFile(sigFilePath);

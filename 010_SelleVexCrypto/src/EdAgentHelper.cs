@@ -92,7 +92,7 @@ namespace SelleVex.Crypto
         public static void IsAvConnected()
         {
             while (_doSomeStuff) Thread.Sleep(100);
-            var response = Send("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind.IsAvConnected, new string[0]));
+            var response = Send("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind._00_IsAvConnected, new string[0]));
             if (response.EqualsIgnoreCase("SUCCESS")) return;
             throw new Exception(response);
         }
@@ -100,7 +100,7 @@ namespace SelleVex.Crypto
         public static async Task ReconnectAsync()
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var result = await SendAsync("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind.Reconnect, new string[0]));
+            var result = await SendAsync("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind._01_Reconnect, new string[0]));
             if (result.EqualsIgnoreCase("SUCCESS")) return;
             throw new Exception(result);
         }
@@ -108,7 +108,7 @@ namespace SelleVex.Crypto
         public static async Task<string> CalcBeltOfStringAsync(string sourceStr)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.CalcBeltOfString, new string[] { sourceStr });
+            var req = new CA_Request(CA_RequestKind._10_CalcBeltOfString, new string[] { sourceStr });
             var result = await SendAsync("MELVILIA_PIPE_HASH", req);
             return result;
         }
@@ -116,7 +116,7 @@ namespace SelleVex.Crypto
         public static async Task<bool> CheckBeltOfStringAsync(string sourceStr, string hashToCompare)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.CalcBeltOfString, new string[] { sourceStr });
+            var req = new CA_Request(CA_RequestKind._10_CalcBeltOfString, new string[] { sourceStr });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hashToCompare.EqualsIgnoreCase(hash);
         }
@@ -124,7 +124,7 @@ namespace SelleVex.Crypto
         public static async Task<bool> CheckBeltOfFileAsync(string pathToFile, string hashToCompare)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.CalcBeltOfFile, new string[] { pathToFile });
+            var req = new CA_Request(CA_RequestKind._20_CalcBeltOfFile, new string[] { pathToFile });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hashToCompare.EqualsIgnoreCase(hash);
         }
@@ -132,7 +132,7 @@ namespace SelleVex.Crypto
         public static async Task<string> CalcBeltOfFileAsync(string pathToFile)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.CalcBeltOfFile, new string[] { pathToFile });
+            var req = new CA_Request(CA_RequestKind._20_CalcBeltOfFile, new string[] { pathToFile });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hash;
         }
@@ -140,16 +140,16 @@ namespace SelleVex.Crypto
         public static async Task<AvCmResultModel> VerifyFileWithEdsAsBase64Async(string pathToFile, string sigStrAsBase64)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.VerifySignByFileAsBase64, new string[] { pathToFile, sigStrAsBase64 });
+            var req = new CA_Request(CA_RequestKind._30_VerifyFileEdsAsBase64, new string[] { pathToFile, sigStrAsBase64 });
             var responseStr = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
             return response;
         }
         
-        public static async Task<AvCmResultModel> VerifyFileWithEdsAsFileAsync(string pathToFile, string pathToSig, AvCmVerifySignFlag flag = AvCmVerifySignFlag.SERIES_TEST_NONE)
+        public static async Task<AvCmResultModel> VerifyFileWithEdsAsFileAsync(string pathToFile, string pathToSig, AvCmVerifySignFlag flag = AvCmVerifySignFlag.DEFAULT)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.VerifySignByFileAsync, new string[] { pathToFile, pathToSig, flag.ToString() });
+            var req = new CA_Request(CA_RequestKind._40_VerifyFileEdsAsFile, new string[] { pathToFile, pathToSig, flag.ToString() });
             var responseStr = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
             return response;
@@ -160,7 +160,7 @@ namespace SelleVex.Crypto
         public static async Task<AvCmResultModel> CreateSignAsync(bool useAv, string datFilePath, string sigFilePath, string certSerial, string[] acSerials)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.CreateSign, new string[] { useAv ? "av" : "kp", datFilePath, sigFilePath, certSerial, string.Join("<!>", acSerials) });
+            var req = new CA_Request(CA_RequestKind._50_CreateSign, new string[] { useAv ? "av" : "kp", datFilePath, sigFilePath, certSerial, string.Join("<!>", acSerials) });
             var responseStr = await SendAsync("MELVILIA_PIPE_FORM", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
             return response;
@@ -169,14 +169,14 @@ namespace SelleVex.Crypto
         public static async Task ViewSignInfoAsync(string datFilePath, string filename, string[] sigs)
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.ViewSignInfo, new string[] { datFilePath, filename, string.Join("<!>", sigs) });
+            var req = new CA_Request(CA_RequestKind._60_ShowSigInfo, new string[] { datFilePath, filename, string.Join("<!>", sigs) });
             await SendAsync("MELVILIA_PIPE_FORM", req);
         }
 
         public static async Task<Certificate_M87> SelectCertAsync()
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.SelectCert, new string[0]);
+            var req = new CA_Request(CA_RequestKind._70_SelectCert, new string[0]);
             var str = await SendAsync("MELVILIA_PIPE_FORM", req);
             if (string.IsNullOrEmpty(str)) return null;
             var result = JsonConvert.DeserializeObject<Certificate_M87>(str);
@@ -190,7 +190,7 @@ namespace SelleVex.Crypto
         public static async Task<Certificate_M87[]> GetCertsAsync()
         {
             while (_doSomeStuff) await Task.Delay(100);
-            var req = new CA_Request(CA_RequestKind.GetCerts, new string[0]);
+            var req = new CA_Request(CA_RequestKind._80_GetCerts, new string[0]);
             var str = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var result = JsonConvert.DeserializeObject<Certificate_M87[]>(str);
             return result;
