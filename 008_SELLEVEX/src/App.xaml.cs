@@ -194,7 +194,7 @@ namespace SELLEVEX
         {
             var sjs = SharedSettings.ReadSettingsDirect();
             bool isupMaster = string.IsNullOrEmpty(sjs.LocalUpdateSource);
-            var um = new UpdateManager(AppForUpdate.MainApp, Assembly.GetExecutingAssembly(), isupMaster, sjs.LocalUpdateSource);
+            var um = new UpdateManager(AppForUpdate.SELLEVEX, Assembly.GetExecutingAssembly(), isupMaster, sjs.LocalUpdateSource);
             if (um.IsUpdateAvail == false)
             {
                 EdMessa.ShowInfo("У вас актуальная версия ИПО СМДО.", "Информация");

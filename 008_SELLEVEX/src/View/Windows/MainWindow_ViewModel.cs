@@ -621,7 +621,7 @@ namespace SELLEVEX.View.Windows {
 			if(SharedSettings.Current.CheckForUpdatesOnStartup) {
 				try {
 					bool isNetwork = string.IsNullOrEmpty(SharedSettings.Current.LocalUpdateSource);
-					EdUpdater.UpdateManager updateManager = new EdUpdater.UpdateManager(EdUpdater.AppForUpdate.MELVILIA, Assembly.GetExecutingAssembly(), isNetwork, SharedSettings.Current.LocalUpdateSource);
+					EdUpdater.UpdateManager updateManager = new EdUpdater.UpdateManager(EdUpdater.AppForUpdate.SELLEVEX, Assembly.GetExecutingAssembly(), isNetwork, SharedSettings.Current.LocalUpdateSource);
 					updateManager.InformIfUpdateAvailable(true);
 				}
 				catch {
