@@ -43,8 +43,8 @@ namespace EdUpdater
 				if (!Directory.Exists(localPath))
 					throw new Exception("Папка локального обновления не существует");
 
-				_updateTxtUrl = Path.Combine(localPath, CONST_UPDATE_JSN);
-				_updateZipUrl = Path.Combine(localPath, CONST_UPDATE_ZIP);
+				_updateTxtUrl = $"{localPath}\\{CONST_UPDATE_JSN}";
+				_updateZipUrl = $"{localPath}\\{CONST_UPDATE_ZIP}";
 			}
 
 			_newVersion = Grabber.GetUpdateInfo(_updateTxtUrl);
