@@ -25,11 +25,19 @@ namespace SelleVex.Stubs.Graf
             string pem = Path.Combine(dir, port + ".pem");
             if (!File.Exists(cer) || !File.Exists(pvk))
             {
-                using (var rsa = new RSACryptoServiceProvider(2048))
+                // Один сертификат на все порты: доверять нужно только ему
+                string sharedCer = Path.Combine(dir, "GrafServer-localhost.cer");
+                string sharedPvk = Path.Combine(dir, "GrafServer-localhost.pvk");
+                if (!File.Exists(sharedCer) || !File.Exists(sharedPvk))
                 {
-                    File.WriteAllBytes(cer, Build(rsa, "localhost"));
-                    File.WriteAllBytes(pvk, Pvk(rsa));
+                    using (var rsa = new RSACryptoServiceProvider(2048))
+                    {
+                        File.WriteAllBytes(sharedPvk, Pvk(rsa));
+                        File.WriteAllBytes(sharedCer, Build(rsa, "localhost"));
+                    }
                 }
+                File.Copy(sharedCer, cer, true);
+                File.Copy(sharedPvk, pvk, true);
                 File.Delete(pem);
             }
             if (!File.Exists(pem))
@@ -54,26 +62,52 @@ namespace SelleVex.Stubs.Graf
             }
             if (Type.GetType("Mono.Runtime") == null)
                 return;
-            // Хэш имени субъекта, как у OpenSSL: SHA1 канонической записи имени (у CN=localhost она совпадает с DER)
-            byte[] name = Tlv(0x31, Seq(Oid("2.5.4.3"), Tlv(0x0C, Encoding.UTF8.GetBytes("localhost"))));
+            // Хэш имени субъекта, как у OpenSSL: SHA1 канонической записи имени (для имён, которые пишет Build,
+            // это их DER без заголовка SEQUENCE: значения UTF8String в нижнем регистре)
+            string cn = null, ou = null;
+            foreach (string part in new X509Certificate2(der).Subject.Split(','))
+            {
+                string[] kv = part.Trim().Split(new[] { '=' }, 2);
+                if (kv[0] == "CN") cn = kv[1];
+                if (kv[0] == "OU") ou = kv[1];
+            }
+            byte[] name = NameContent(cn, ou);
             byte[] sha;
             using (var sha1 = SHA1.Create())
                 sha = sha1.ComputeHash(name);
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "new-certs", "Trust");
             Directory.CreateDirectory(dir);
-            File.Copy(pemPath, Path.Combine(dir, BitConverter.ToUInt32(sha, 0).ToString("x8", CultureInfo.InvariantCulture) + ".0"), true);
+            string text = File.ReadAllText(pemPath);
+            string hash = BitConverter.ToUInt32(sha, 0).ToString("x8", CultureInfo.InvariantCulture);
+            for (int n = 0; ; n++)
+            {
+                // Сертификаты с тем же именем субъекта лежат под {хэш}.0, {хэш}.1, ...
+                string file = Path.Combine(dir, hash + "." + n);
+                if (!File.Exists(file))
+                {
+                    File.WriteAllText(file, text);
+                    return;
+                }
+                if (File.ReadAllText(file) == text)
+                    return;
+            }
         }
 
-        /// <summary>X.509 v3: CN=localhost, SAN localhost и 127.0.0.1, SHA256 с RSA</summary>
+        /// <summary>X.509 v3: CN=localhost, SAN localhost и 127.0.0.1, идентификаторы ключа, SHA256 с RSA</summary>
         private static byte[] Build(RSA rsa, string host)
         {
             RSAParameters key = rsa.ExportParameters(false);
             byte[] sigAlg = Seq(Oid("1.2.840.113549.1.1.11"), Tlv(0x05));
-            byte[] name = Seq(Tlv(0x31, Seq(Oid("2.5.4.3"), Tlv(0x0C, Encoding.UTF8.GetBytes(host)))));
-            DateTime now = DateTime.UtcNow;
             byte[] serial = new byte[8];
             using (var rng = RandomNumberGenerator.Create())
                 rng.GetBytes(serial);
+            // OU с номером сертификата делает имя субъекта (и его хэш в хранилище доверия) уникальным
+            byte[] name = Seq(NameContent(host, "grafserver-" + BitConverter.ToString(serial).Replace("-", "").ToLowerInvariant()));
+            DateTime now = DateTime.UtcNow;
+            byte[] publicKey = Seq(Int(key.Modulus), Int(key.Exponent));
+            byte[] keyId;
+            using (var sha1 = SHA1.Create())
+                keyId = sha1.ComputeHash(publicKey);
             byte[] tbs = Seq(
                 Tlv(0xA0, Int(new byte[] { 2 })),
                 Int(serial),
@@ -81,9 +115,11 @@ namespace SelleVex.Stubs.Graf
                 name,
                 Seq(Time(now.AddDays(-1)), Time(now.AddYears(10))),
                 name,
-                Seq(Seq(Oid("1.2.840.113549.1.1.1"), Tlv(0x05)), Tlv(0x03, new byte[] { 0 }.Concat(Seq(Int(key.Modulus), Int(key.Exponent))).ToArray())),
+                Seq(Seq(Oid("1.2.840.113549.1.1.1"), Tlv(0x05)), Tlv(0x03, new byte[] { 0 }.Concat(publicKey).ToArray())),
                 Tlv(0xA3, Seq(
                     Seq(Oid("2.5.29.19"), Tlv(0x04, Seq(Tlv(0x01, new byte[] { 0xFF })))),
+                    Seq(Oid("2.5.29.14"), Tlv(0x04, Tlv(0x04, keyId))),
+                    Seq(Oid("2.5.29.35"), Tlv(0x04, Seq(Tlv(0x80, keyId)))),
                     Seq(Oid("2.5.29.17"), Tlv(0x04, Seq(Tlv(0x82, Encoding.ASCII.GetBytes(host)), Tlv(0x87, new byte[] { 127, 0, 0, 1 })))))));
             byte[] signature = rsa.SignData(tbs, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             return Seq(tbs, sigAlg, Tlv(0x03, new byte[] { 0 }.Concat(signature).ToArray()));
@@ -108,6 +144,13 @@ namespace SelleVex.Stubs.Graf
         }
 
         #region DER
+
+        /// <summary>Содержимое имени: SET{CN}[, SET{OU}]</summary>
+        private static byte[] NameContent(string cn, string ou)
+        {
+            byte[] content = Tlv(0x31, Seq(Oid("2.5.4.3"), Tlv(0x0C, Encoding.UTF8.GetBytes(cn))));
+            return ou == null ? content : content.Concat(Tlv(0x31, Seq(Oid("2.5.4.11"), Tlv(0x0C, Encoding.UTF8.GetBytes(ou))))).ToArray();
+        }
 
         private static byte[] Tlv(byte tag, params byte[][] content)
         {
