@@ -13,7 +13,7 @@ namespace SelleVex.Loggers
                 else
                     rule.DisableLoggingForLevel(NLog.LogLevel.Trace);
                 
-                NLog.LogManager.Configuration.Reload();
+                NLog.LogManager.ReconfigExistingLoggers();
             }
         }
     }
