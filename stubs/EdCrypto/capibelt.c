@@ -7,8 +7,9 @@
  * One provider is installed: "Avest CSP Bel (stand-in)" of type 423. The BELT hash OID
  * 1.2.112.0.2.0.34.101.31.81 is registered with ALG_ID 0x8031. Honest substitute: BELT
  * (STB 34.101.31) is not in OpenSSL, so the hash object computes SHA-256, which has the same
- * 32-byte size; its values do not match real BELT hashes. The system stores hold no CRLs. Errors are set as the Win32 last error
- * (errno, which Mono reads for SetLastError), and FormatMessageW gives their texts.
+ * 32-byte size; its values do not match real BELT hashes. The system stores hold no CRLs.
+ * Errors are set as the Win32 last error (errno, which Mono reads for SetLastError), and
+ * FormatMessageW gives their texts.
  * Strings of the W functions are UTF-16, as Mono marshals CharSet.Unicode.
  */
 #include <errno.h>
