@@ -131,7 +131,7 @@ namespace VellaDor.CryptAPI.Avest {
 
 				var atrCert=new AtrCert(objectHnd,certBlob,sern,serHex,notBefore,notAfter);
 
-				byte[] atributesCount=new byte[0];
+				byte[] atributesCount=new byte[1];
 				long okr=0;
 				result=EdCrypto.AvCmGetCertAttr3(objectHnd,AvAttrKind.AVCM_ATTR_COUNT,0,ref atributesCount,ref okr,AvFlags.AVCMF_ALLOC|AvFlags.AVCMF_ATTR_BY_NUM);
 				result.ThrowExceptionIfNotSuccess();

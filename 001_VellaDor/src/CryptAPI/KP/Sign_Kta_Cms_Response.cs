@@ -1,4 +1,5 @@
 using System;
+using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 
 namespace VellaDor.CryptAPI.KP
@@ -33,7 +34,9 @@ namespace VellaDor.CryptAPI.KP
         _signatureStr = value;
         if (!string.IsNullOrEmpty(_signatureStr))
         {
-          sigX509 = new X509Certificate2(Convert.FromBase64String(_signatureStr));
+          var cms = new SignedCms();
+          cms.Decode(Convert.FromBase64String(_signatureStr));
+          sigX509 = cms.SignerInfos[0].Certificate;
         }    
       }
     }
