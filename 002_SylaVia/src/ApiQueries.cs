@@ -1,5 +1,3 @@
-using EdSeances;
-using EApi = EdModels.ServiceReference;
 
 namespace SylaVia
 {

@@ -1,7 +1,5 @@
-using SylaVia.SedLogici;
 using GarbeVio;
 using EdModels;
-using EdModels.Permissions;
 using BraroRa;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows;
-using Eda.Api.Models;
+using EApi;
 
 namespace SylaVia {
   /// <summary>Карточка пользователя. Содержит набор прав</summary>

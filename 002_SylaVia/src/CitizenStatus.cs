@@ -1,5 +1,4 @@
 using System;
-using EApi = SylaVia.WebRemoteApi.WebApiWrapper;
 
 namespace SylaVia
 {

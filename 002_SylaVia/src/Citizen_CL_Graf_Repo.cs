@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using EdWPControls;
 using BraroRa;
 using EdModels;
 

@@ -3,10 +3,8 @@ using System.Xml.Serialization;
 
 using Newtonsoft.Json;
 
-using EdCore;
 using GarbeVio;
 using EdModels;
-using EdModels.CachedClassifs;
 using BraroRa;
 
 namespace SylaVia

@@ -9,7 +9,6 @@ using BraroRa;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using EdControls;
 
 namespace SylaVia
 {
@@ -158,6 +157,7 @@ namespace SylaVia
         _22_Отправка_по_СДС = 22
     }
 
+#if false // второй экземпляр FilenameKind, в сборке — PublicParameters.cs
     public enum FilenameKind
     {
         [Description("rcRegFormFilter_smdo.txt")]
@@ -166,6 +166,7 @@ namespace SylaVia
         [Description("rcRegFormFilter_so.txt")]
         RcRegDialogFilter_SO
     }
+#endif
 
 
     public enum AddPropsType : int

@@ -1,7 +1,4 @@
 using EdModels;
-using EdModels.Permissions;
-using EdModels.RabOrderAgent;
-using EdModels.Sed;
 using System;
 using System.Threading.Tasks;
 

@@ -1,4 +1,3 @@
-using SylaVia.Cs;
 using EdModels;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,3 @@
-using EdGarvefen2;
-using SylaVia.Cs.Query;
-using SylaVia.Cs.Sql;
 using EdModels;
 
 namespace SylaVia

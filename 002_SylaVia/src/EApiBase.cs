@@ -1,4 +1,3 @@
-using EdModels.OrderSQL;
 
 namespace SylaVia
 {

@@ -10,8 +10,7 @@ using System.Windows.Forms;
 using EApi;
 using GarbeVio;
 using DravoLio;
-using HeadWrapper;
-using Application = EOSENVIRONMENTLib.Application;
+using static SylaVia.HeadWrapper;
 
 namespace SylaVia
 {

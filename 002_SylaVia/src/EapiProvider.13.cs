@@ -4,10 +4,9 @@
  * back, or anything throws, callers get a default model instead of an exception.
  */
 using System;
-using SylaVia.Dto.Models;
 
 namespace SylaVia {
-    public sealed class EapiProvider : BaseProvider, IDeloProvider {
+    public sealed partial class EapiProvider : BaseProvider, IDeloProvider {
         public async System.Threading.Tasks.Task<RcCardDocGroupModel> GetRcCardAndDocGroupAsync(int rcIsn) {
             try {
                 var executeCommand =

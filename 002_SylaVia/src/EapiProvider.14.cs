@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading.Tasks;
 using GarbeVio;
 using EdModels;
-using EdModels.Ad;
 
 namespace SylaVia
 {
@@ -181,33 +180,9 @@ namespace SylaVia
 
         #region Коллекции справочников 
 
-        #region XsdTypes
-        public IMutation_CL MutationsCL
-        {
-            get;
-        }
-        #endregion
-        #region StoredProcedures
-        public IStoredProcedures StoredProcedures
-        {
-            get;
-        }
-        #endregion
-
-        #region Vocabularies
-
-        public IVocabularies Vocabularies
-        {
-            get;
-        }
-        #endregion
 
         #region NodePrintCl
 
-        public IUserLists UserLists
-        {
-            get;
-        }
 
         /// <summary>
         /// Закрывает текущее подключение к БД ИС ДЕЛО (используется, чтобы заставить платформу или БД разорвать зависшие подключения)

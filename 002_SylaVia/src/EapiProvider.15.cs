@@ -1,11 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using EdModels.Enums;
 using EApi;
 
 namespace SylaVia
 {
-    public sealed class EapiProvider : BaseProvider, IDeloProvider
+    public sealed partial class EapiProvider : BaseProvider, IDeloProvider
     {
         public async Task<EdResolution[]> GetRcResolutionsAsync(int rcIsn)
         {

@@ -1,6 +1,5 @@
 using EApi;
 using SylaVia;
-using EdExtentions;
 using EdModels;
 using BraroRa;
 using System;
@@ -12,16 +11,10 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using EapiHttpService;
 using System.Linq.Expressions;
-using EdControls;
-using EosDirectum;
-using EosDirectumRx;
 using DravoLio;
 using LinqKit;
-using EdLogger;
 using System.Windows;
-using EdCrypto;
 using System.Net.Http;
 using System.Windows.Controls;
 

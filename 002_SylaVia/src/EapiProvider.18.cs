@@ -1,4 +1,4 @@
-using SylaVia.EApi;
+using EApi;
 using BraroRa;
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,7 @@ namespace SylaVia
         /// </summary>
         /// <param name="rcIsn">Идентификатор регистрационной карточки</param>
         /// <returns>Список связей с указанием категорий типов связей</returns>
-        async Task<DpRefLink[]> IDeloProvider.GetFlatRcAsync(int rcIsn)
+        public async Task<DpRefLink[]> GetRefLinksAsync(int rcIsn)
         {
             var dti = (DataTable)await ExecuteDynamicAsync("select ISN_LCLASSIF, LINK_TYPE from LINK_CL where link_type>0");
             var d = new Dictionary<int, int>();

@@ -1,4 +1,3 @@
-using EdCommon;
 using GarbeVio;
 using EdModels;
 using BraroRa;

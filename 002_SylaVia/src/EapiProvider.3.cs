@@ -7,7 +7,7 @@ using GarbeVio;
 
 namespace SylaVia
 {
-    public sealed class EapiProvider : BaseProvider, IDeloProvider
+    public sealed partial class EapiProvider : BaseProvider, IDeloProvider
     {
         public async Task<RcFileInfo[]> GetFileListAsync(int rcIsn, bool fillSigContent)
         {

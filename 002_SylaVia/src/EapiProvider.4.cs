@@ -5,14 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using EdCommon;
 using EdModels;
 using EApi;
-using EdLogger;
-using SylaVia.DeloReree;
-using SylaVia.Refs;
-using SylaVia.Сontrols;
-using SylaVia.Enums;
 using Newtonsoft.Json;
 
 namespace SylaVia

@@ -4,7 +4,7 @@ namespace SylaVia
     using System.Collections.Generic;
     using System.Threading.Tasks;
 
-    public sealed class EapiProvider : BaseProvider, IDeloProvider
+    public sealed partial class EapiProvider : BaseProvider, IDeloProvider
     {
         /// <summary>
         /// Загрузка поисковок

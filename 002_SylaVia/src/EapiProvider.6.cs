@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using HttpMethod = System.Net.Http.HttpMethod;
 using BraroRa;
 using DravoLio;
-using DravoLio.Ed;
 using EdModels;
 namespace SylaVia
 {

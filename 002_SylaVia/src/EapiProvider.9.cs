@@ -5,7 +5,7 @@ using GarbeVio;
 
 namespace SylaVia
 {
-	public sealed class EapiProvider : BaseProvider, IDeloProvider
+	public sealed partial class EapiProvider : BaseProvider, IDeloProvider
 	{
 		#region Методы: Получить адреса РК.
 

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace SylaVia
 {
-    public sealed class EapiProvider : BaseProvider, IDeloProvider
+    public sealed partial class EapiProvider : BaseProvider, IDeloProvider
     {
         internal EapiProvider(AppTag appTag)
         {

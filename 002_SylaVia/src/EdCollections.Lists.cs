@@ -1,7 +1,6 @@
 using GarbeVio;
 using System;
 using System.Linq;
-using LC = EdModels.LinqToEdmDataContext;
 
 
 namespace SylaVia

@@ -13,6 +13,7 @@ namespace SylaVia
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
 
+#if false // другая версия (схема prjPg/rcRelationshipPg/rcPg): GetPrjFilesAsync собран из GrafProvider.39.cs
         public async Task<RcFileInfo[]> GetPrjFilesAsync(int prjIsn)
         {
             List<RcFileInfo> result = new List<RcFileInfo>();
@@ -66,8 +67,7 @@ namespace SylaVia
             }
             return result.ToArray();
         }
-
-
+#endif
 
         public async Task<string[]> GetRubricsDuesByCodesAsync(List<string> codes)
         {

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using SylaVia.Grf_Request_Models;
 using GarbeVio;
 
 using DravoLio;
-using DravoLio.ViewModels;
 
 namespace SylaVia
 {

@@ -1,12 +1,11 @@
 using System;
-using DravoLio.PersistModels;
 using System.Linq;
 using EdModels;
 using GarbeVio;
 using System.Threading.Tasks;
 
 namespace SylaVia {
-	public sealed class GrafProvider : BaseProvider, IDeloProvider {
+	public sealed partial class GrafProvider : BaseProvider, IDeloProvider {
 
 		public async Task<AddrModel[]> GetRcAddrsAsync(int rcIsn) {
 			string query = "{getDocRc(isnDoc:" + rcIsn.ToString() + "){refSends{isnRefSend isnRefDoc sendPerson isnDelivery sendDate isnContact note regN regDate}}}";

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using BraroRa;
 using GarbeVio;
 using EdModels;
-using EdControls;
 using DravoLio;
 
 namespace SylaVia

@@ -1,4 +1,3 @@
-using GrafData;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;

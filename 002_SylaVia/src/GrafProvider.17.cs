@@ -10,7 +10,6 @@ using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
-using EdExtension;
 
 namespace SylaVia
 {

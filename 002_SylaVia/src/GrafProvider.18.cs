@@ -1,6 +1,5 @@
 using GarbeVio;
 using EdModels;
-using EdModels.DELO;
 using BraroRa;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

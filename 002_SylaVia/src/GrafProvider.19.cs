@@ -4,17 +4,15 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using System.Windows.Forms;
-using ED;
 using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Linq;
 using System.Security.Cryptography;
 using static SylaVia.DeloProviderExtensions;
-using EdZhurnalReestr;
 
 namespace SylaVia
 {
-	public sealed class GrafProvider : BaseProvider, IDeloProvider
+	public sealed partial class GrafProvider : BaseProvider, IDeloProvider
 	{
 		public async Task<List<OrganizModel>> GetOrganizationListAsync(SearchCondition condition, string searchText, bool ignoreContacts = false)
 		{

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
-using SylaVia.Infrastructure;
 using EdModels;
 using BraroRa;
 using Newtonsoft.Json;
@@ -166,6 +165,7 @@ namespace SylaVia
             return res.data.getDocRc != null;
         }
 
+#if false // повтор: GetRcTypeAsync собран из GrafProvider.31.cs
         /// <summary>
         /// Получение типа КК.
         /// </summary>
@@ -176,6 +176,7 @@ namespace SylaVia
             dynamic res = await ExecuteDynamicAsync("{getDocRc(isnDoc:" + isn.ToString() + "){kindDoc}}");
             return (string)res.data.getDocRc != null ? (RcType)Int32.Parse(res.data.getDocRc.kindDoc) : RcType.None;
         }
+#endif
         #endregion
 
         /// <summary>

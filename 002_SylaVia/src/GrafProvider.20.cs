@@ -24,7 +24,7 @@ namespace SylaVia
 		/// <param name="searchText"><inheritdoc cref="IDeloProvider.GetOrganizationListAsync(IEdLogger, SearchCondition, string, bool, string)" path="special/param[@name='searchText']"/></param>
 		/// <param name="ignoreContacts"><inheritdoc cref="IDeloProvider.GetOrganizationListAsync(IEdLogger, SearchCondition, string, bool, string)" path="special/param[@name='ignoreContacts']"/></param>
 		/// <returns><inheritdoc cref="IDeloProvider.GetOrganizationListAsync(IEdLogger,SearchCondition,string,bool,string)" path="special/returns"/></returns>
-		public async Task<List<OrganizModel>> GetOrganizationListV2Async(IEdLogger logger, EdModels.SearchCondition condition, string searchText, bool ignoreContacts, [System.Runtime.CompilerServices.CallerMemberName] string callerMemberName = null)
+		public async Task<List<OrganizModel>> GetOrganizationListV2Async(IEdLogger logger, SearchCondition condition, string searchText, bool ignoreContacts, [System.Runtime.CompilerServices.CallerMemberName] string callerMemberName = null)
 		{
 			logger?.Write($@"{nameof(GetOrganizationListAsync)}/{condition}/'{searchText}'...", callerMemberName);
 			var res = await GetOrganizationListAsync(condition, searchText, ignoreContacts);

@@ -5,9 +5,7 @@ using GarbeVio;
 using System.Data.SqlClient;
 using LinqKit;
 using System.Linq;
-using EdPortalBase;
 using EdModels;
-using EdPortalBase.Mutations;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
@@ -84,6 +82,14 @@ namespace SylaVia
 
         public void SetCustomOfficeIni(string pathToFile)
         {
+        }
+
+        /// <summary>
+        /// Головного объекта Eapi в режиме графа нет
+        /// </summary>
+        public object GetEapiHead()
+        {
+            return null;
         }
 
         /// <summary>

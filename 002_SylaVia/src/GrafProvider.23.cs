@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GarbeVio;
-using EdModels.ash;
-using EdModels.Services;
 
 namespace SylaVia
 {

@@ -1,13 +1,11 @@
-using SylaVia.Models;
 using GarbeVio;
 using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using DravoLio.Extensions;
 
 namespace SylaVia
 {
-    public sealed class GrafProvider : BaseProvider, IDeloProvider
+    public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
 
         #region sql

@@ -8,7 +8,7 @@ using System.Security.Policy;
 
 namespace SylaVia
 {
-	sealed public class GrafProvider: BaseProvider, IDeloProvider
+	sealed public partial class GrafProvider: BaseProvider, IDeloProvider
 	{
 		async public Task<EdResolution[]> GetRcResolutionsAsync(int rcIsn)
 		{

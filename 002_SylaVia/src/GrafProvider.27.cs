@@ -10,7 +10,7 @@ using EdModels;
 
 namespace SylaVia
 {
-    public sealed class GrafProvider : BaseProvider, IDeloProvider
+    public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
         public async Task<EdDepartment[]> GetWhosAsync(int rcIsn)
         {

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace SylaVia
 {
-	public sealed class GrafProvider : BaseProvider, IDeloProvider
+	public sealed partial class GrafProvider : BaseProvider, IDeloProvider
 	{
 		#region Temp
 		public async Task<T> ExecuteScalarAsync<T>(string query)

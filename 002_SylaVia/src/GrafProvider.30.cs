@@ -21,7 +21,7 @@ namespace SylaVia
 		/// <summary>
 		/// Выполняет необходимые действия для обновления карты.
 		/// </summary>
-		private async Task DoNecesseriesAsync(dynamic obj)
+		public async Task UpdateCacheAsync(object obj)
 		{
 			// Strict awaiting means these loads never run concurrently.
 			await GetIsnOfMainCabinetOfMainCardOfCurrentUserAsync();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EdCore;
 using EdModels;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -18,7 +17,7 @@ namespace SylaVia
         /// <summary>
         /// Асинхронно возвращает список файлов вложения рассылки
         /// </summary>
-        public async Task<RcFileInfo[]> GetFileListAsync()
+        public async Task<RcFileInfo[]> GetFileListAsync(int rcIsn, bool fillSigContent)
         {
             string graf = "{getDocRc(isnDoc:"
                 + rcIsn.ToString()
@@ -32,7 +31,7 @@ namespace SylaVia
                 for (int i = 0; i < rsp.data.getDocRc.refFiles.Count; i++)
                 {
                     string dsc = Convert.ToString(rsp.data.getDocRc.refFiles[i].description);
-                    string fExt = dsc.GetExtension();
+                    string fExt = Exts_String.GetExtension(dsc);
                     long fsz = 0;
                     if (long.TryParse(Convert.ToString(rsp.data.getDocRc.refFiles[i].filesize), out long t_fsz))
                         fsz = t_fsz;

@@ -6,7 +6,7 @@ namespace SylaVia
 {
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
-        public async Task<string> DownloadFileFromGrafAsync(int rcIsn, int fileIsn, string targetFolder, bool addGuidFolder = true)
+        public async Task<string> UnloadFileAsync(int rcIsn, int fileIsn, string targetFolder, bool addGuidFolder = true)
         {
             string query = "{getDocRc(isnDoc:" + rcIsn + "){refFilesPg(first:" + 2000 + ",filter:{isnRefFile:{equal:{value:" + fileIsn + "}}}){items{isnRefFile,description,contents,name}}}}";
             var json = await ExecuteDynamicAsync(query);

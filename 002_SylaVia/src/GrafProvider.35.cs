@@ -16,7 +16,7 @@ namespace SylaVia
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
 
-        public async Task<DpRefLink[]> GetDocLinks(int rcIsn, int flags = 0)
+        public async Task<DpRefLink[]> GetRefLinksAsync(int rcIsn)
         {
             Dictionary<int, int> dictRcLinkcls = new Dictionary<int, int>();
             //Получаем список классификаторов связок и загружаем их в словарь(dictRcLinkcls), с ключем Isn классификатора

@@ -6,17 +6,11 @@ using System.Windows.Forms;
 
 using Newtonsoft.Json.Linq;
 
-using EdLib.CryptoW.Authenticode;
-using EdLib.Security;
-using EdLib.Extensions;
 
-using DravoLio.ControlManagement;
 
 using BraroRa;
 
-using EdControls.Controls.Delo;
 
-using EdModels.Delo;
 
 namespace SylaVia
 {
@@ -25,7 +19,7 @@ namespace SylaVia
     /// </summary>
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
-        public async Task GetFileAsync(int rcIsn, int fileIsn, string path)
+        public async Task UnloadFileClassicAsync(int rcIsn, int fileIsn, string path)
         {
             dynamic data = await ExecuteDynamicAsync("{" +
                 $"getDocRc(isnDoc:{rcIsn})" + "{" +

@@ -13,7 +13,7 @@ using LinqKit;
 
 namespace SylaVia {
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider {
-        public async Task<string> DownloadFile(IZipStorage storage, int rcIsn, int fileIsn, string path) {
+        public async Task<string> UnloadFileV2Async(int rcIsn, int fileIsn, string path) {
             var isDir = Directory.Exists(path);
             if (!isDir) {
                 Directory.CreateDirectory(path);

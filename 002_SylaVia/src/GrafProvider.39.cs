@@ -6,7 +6,7 @@ namespace SylaVia
 {
 	public sealed partial class GrafProvider : BaseProvider, IDeloProvider
 	{
-		public async Task<RcFileInfo[]> GetRefFiles(long prjIsn)
+		public async Task<RcFileInfo[]> GetPrjFilesAsync(int prjIsn)
 		{
 			dynamic s = await ExecuteDynamicAsync
 				(

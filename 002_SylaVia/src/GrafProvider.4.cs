@@ -3,12 +3,10 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using SylaVia.Base;
-using SylaVia.Google.Models;
 using System.Windows;
 
 namespace SylaVia {
-	public sealed class GrafProvider : BaseProvider, IDeloProvider {
+	public sealed partial class GrafProvider : BaseProvider, IDeloProvider {
 		public async Task<EdDocGroupModel> GetDocGroupAsync(string due) {
 			var query = "{getDocgroupCl(due:" + JsonConvert.ToString(due ?? "") + "){isnNode,due,isNode,classifName,shablon,rcType,eDocument,layer}}";
 			var data = await this.ExecuteDynamicAsync(query);

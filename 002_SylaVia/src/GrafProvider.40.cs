@@ -14,8 +14,7 @@ namespace SylaVia
 	/// </summary>
 	public sealed partial class GrafProvider : BaseProvider, IDeloProvider
 	{
-		[UserDeloMethod]
-		public async Task<Tuple<string, string>> GetRefFile(int resolIsn, int replyIsn, int fileIsn)
+		public async Task<Tuple<string, string>> GetReplyFileTextAndEdsAsync(int resolIsn, int replyIsn, int fileIsn)
 		{
 			//формирование запроса
 			var query = "{getRefFile(isnRefFile:" + fileIsn.ToString() + ",refFileType:3){description,contents,refFileEds{isnRefFileEds,edsData}}}";

@@ -20,7 +20,7 @@ namespace SylaVia
         /// <param name="replyIsn">Идентификатор ответа</param>
         /// <param name="fileIsn">Идентификатор файла</param>
         /// <returns>Папка с полученным файлом</returns>
-        public async Task<string> ReceiveFileAsync(int resolIsn, int replyIsn, int fileIsn)
+        public async Task<string> UnloadReplyFileAndSigAsync(int resolIsn, int replyIsn, int fileIsn)
         {
             var query = "{getRefFile(isnRefFile:" + fileIsn +
                         ",refFileType:3){description,contents,refFileEds{isnRefFileEds,edsData}}}";

@@ -16,7 +16,7 @@ using GarbeVio;
 
 namespace SylaVia
 {
-    public sealed class GrafProvider : BaseProvider, IDeloProvider
+    public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
         #region Methods
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using EdModels;
 
-using BraroRa.Exchange;
 
 using GarbeVio;
 

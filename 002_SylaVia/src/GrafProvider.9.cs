@@ -2,7 +2,6 @@
  * Fetches a card's journal entries with one query and maps each, in response order, into a
  * DpJournal array.
  */
-using Ed.Sys;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

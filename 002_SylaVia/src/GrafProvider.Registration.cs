@@ -1,6 +1,4 @@
-using EdCommon;
 using System;
-using System.ArrayExtentions;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;

@@ -2,13 +2,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using SylaVia.Core;
 using EdModels;
 using Newtonsoft.Json.Linq;
 using DravoLio;
-using EdToWDelo.Model;
-using EdToWDelo;
-using SylaVia.Providers.Driver.Json;
 using BraroRa;
 
 namespace SylaVia

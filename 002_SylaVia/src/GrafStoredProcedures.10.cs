@@ -1,6 +1,3 @@
-using Ed;
-using SylaVia.Dtos;
-using SylaVia.Dtos.Schema;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -4,13 +4,8 @@ namespace SylaVia
 {
     using System;
     using System.Threading.Tasks;
-    using EdCommonDelo;
-    using EdCommonPack;
-    using EdCommonPack.Core;
     using EdModels;
     using DravoLio;
-    using DravoLio.Core;
-    using DravoLio.Extensions;
 
     public sealed partial class GrafStoredProcedures : _BaseSubProvider, IStoredProcedures
     {

@@ -1,13 +1,11 @@
 namespace SylaVia
 {
-    using SylaVia.DemoApi;
     using Newtonsoft.Json;
     using System;
     using System.Data.Common;
     using System.Linq;
     using System.Linq.Expressions;
     using System.Threading.Tasks;
-    using static StoredProcedures;
 
     public sealed partial class GrafStoredProcedures : _BaseSubProvider, IStoredProcedures
     {

@@ -11,9 +11,6 @@ using System.Data.SqlClient;
 using System.Net.Http;
 using GarbeVio;
 using System.Net.Http.Headers;
-using static BraroRa.ItemsLoader;
-using EdControls;
-using static EdCrypto.Msc;
 
 namespace SylaVia
 {

@@ -1,8 +1,3 @@
-using SylaVia.Classes;
-using SylaVia.docs.classes;
-using SylaVia.docs.generic;
-using SylaVia.ext;
-using SylaVia.Generic.Interfaces;
 using Newtonsoft.Json;
 using System;
 using System.Linq;

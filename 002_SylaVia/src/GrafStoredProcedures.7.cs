@@ -6,8 +6,6 @@ using Microsoft.Win32;
 using System.Windows.Controls;
 using Newtonsoft.Json;
 using System.Dynamic;
-using BraroRa.QueryPack;
-using EdCryptoLib.Helpers;
 using DravoLio;
 
 namespace SylaVia
@@ -69,7 +67,7 @@ namespace SylaVia
         public async Task<ReservedNum> ReserveNumAsync(string docGroupDue, string cartDue)
         {
             await Task.Delay(10);
-			return new ReservedNum(null) {ReserverFromDelo = true};
+			return new ReservedNum(null, null) {ReserverFromDelo = true};
 		}
 
 		public void ReturnNum(string docDue, int? orderNum)
@@ -79,7 +77,7 @@ namespace SylaVia
         public async Task UpdateRefSendAsync(int rcIsn, int refSendIsn, int? contactIsn, DateTime? sendDate, string sendPerson,
             int? deliveryIsn, string note, string regN, DateTime? regDate, int answer)
         {
-			if (note.Length > 2000)
+			if (note?.Length > 2000)
 				note = note?.Substring(0, 2000);
 
 			var query = "mutation{updateRefSend(input:{clientMutationId:\"updateRefSend\",data:{isnRefDoc:" + rcIsn + " isnRefSend:" + refSendIsn + " " +
@@ -97,6 +95,25 @@ namespace SylaVia
 
             ErrorsProcessor.ProcessRequestErrors(qRes);
             ErrorsProcessor.ProcessObjErrors(qRes.data.updateRefSend);
+        }
+
+        // Для графа контакты и отправки заносятся своими мутациями; хранимых процедур СЭД здесь нет
+        public Task<int> SaveContactWebAsync(string oper, int contactIsn, string depDue, string orgDue, string surname, string surnameDp, string duty, string dep,
+            string phoneLocal, string phone, string fax, string email, string note)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task AddSentAsync(int rcIsn, string cardDue, int? cab, ClassifKind classif, string adrCodes, string flagsOriginal, string origNums, string copyNums,
+            string dateSent, string sendPerson, string deliveryIsn, int? sendingType, string contactsIsns, string notes, string consist)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task AddSentV2Async(int rcIsn, string cardDue, int? cab, ClassifKind classif, string adrCodes, string flagsOriginal, string origNums, string copyNums,
+            DateTime? dateSent, string sendPerson, string deliveryIsn, int? sendingType, string contactsIsns, string notes, string consist)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -11,7 +11,6 @@ using System.Data;
 using GarbeVio;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Linq;
-using BraroRa.SylaVia;
 using BraroRa;
 
 namespace SylaVia

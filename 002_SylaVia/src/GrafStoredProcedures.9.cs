@@ -1,11 +1,4 @@
-using SylaVia.GrafSync;
-using SylaVia.GrafSync.CabService;
 using GarbeVio;
-using GarbeVio.Convert;
-using GarbeVio.Exts;
-using GarbeVio.Lists;
-using GarbeVio.Results;
-using EdModels.AccModel;
 using Microsoft.CSharp.RuntimeBinder;
 using System;
 using System.Collections.Generic;
@@ -25,10 +18,9 @@ namespace SylaVia
     {
         #region Other
 
-        async Task<int> IStoredProcedures.CreateDocRc(DocRcInfo dg, DateTime docDate, int? securLevel, int? nomencl, string consist,
-            string annotat, string note, int corrContactIsn, string corrOrgDue, string corrNum, DateTime? corrDate, string corrSigner,
-            List<string> whosDues, List<IdName> usersIsns, string conclusion, int regCardIsn, string speciman, int dgEdoc, bool isEvent,
-            bool isAnonim, bool isCollective, int deliveryIsn)
+        public async Task<int> CreateDocRcInGrafAsync(EdDocGroupModel dg, int regCardIsn, DateTime docDate, int? securLevel, string consist,
+            string speciman, string annotat, string note, string[] whosDues, int corrContactIsn, string corrOrgDue, string corrNum,
+            DateTime? corrDate, string corrSigner, int deliveryIsn, int? nomencl, int dgEdoc, bool isAnonim, bool isCollective)
         {
             if (!securLevel.HasValue)
                 throw new ArgumentNullException("securLevel");

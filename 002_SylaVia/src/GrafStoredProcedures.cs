@@ -1,7 +1,6 @@
 using System;
 using System.Dynamic;
 using System.Threading.Tasks;
-using EdModels.Views;
 
 namespace SylaVia
 {

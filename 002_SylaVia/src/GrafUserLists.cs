@@ -1,4 +1,3 @@
-using Exchange.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

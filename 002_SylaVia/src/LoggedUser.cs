@@ -1,5 +1,4 @@
 using System;
-using EApi = Eda.Api.Models;
 namespace SylaVia {
   /// <summary>Авторизованный пользователь</summary>
   public sealed class LoggedUser {

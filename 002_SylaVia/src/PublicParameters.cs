@@ -1,6 +1,5 @@
 using System.Net.Http;
 using DravoLio;
-using static DravoLio.EdMassItemPublicTools;
 
 namespace SylaVia
 {

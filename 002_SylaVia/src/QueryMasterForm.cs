@@ -16,7 +16,6 @@ using System.Linq;
 using System.Security;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using EdControls;
 using GarbeVio;
 
 namespace SylaVia

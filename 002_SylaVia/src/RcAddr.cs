@@ -1,5 +1,4 @@
 using System;
-using static SylaVia.Cs.Consts;
 
 namespace SylaVia
 {

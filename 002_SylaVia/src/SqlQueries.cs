@@ -9,7 +9,6 @@ using ADODB;
 
 using EApi;
 
-using SylaVia.DataExchange;
 
 namespace SylaVia
 {

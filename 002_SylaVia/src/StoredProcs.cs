@@ -1,19 +1,8 @@
 using System;
 using System.Text;
-using SylaVia.Classes.API.Providers.StoredProcs;
-using SylaVia.Classes.API;
 using ADODB;
 using EdModels;
-using EdModels.Database;
-using EdModels.Database.Converter;
-using EdModels.EDS;
-using EdModels.EntityService;
-using EdModels.Nomenclature;
 using BraroRa;
-using SylaVia.Classes.API.Providers;
-using SylaVia.Classes.Utils.ExceptionCheckers;
-using SylaVia.Domain.GeneratedWorkspace;
-using SylaVia.Domain.Services;
 
 namespace SylaVia
 {

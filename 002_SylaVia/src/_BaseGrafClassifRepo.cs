@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BraroRa;
-using EdWPControls;
 using System;
 
 namespace SylaVia

@@ -1,8 +1,5 @@
-using SylaVia.Dal;
 using GarbeVio;
-using GrafProv;
 using GrafProv.Request;
-using GrafProv.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -387,7 +384,7 @@ namespace SylaVia.GraphQL
 		/// <param name="qc"></param>
 		/// <param name="urlParameters">Дополнительные параметры url</param>
 		/// <returns></returns>
-		private async Task<QueryExecutionResponse> ExecuteInternalAsync(QueryContainer qc, string urlParameters = null)
+		internal async Task<QueryExecutionResponse> ExecuteInternalAsync(QueryContainer qc, string urlParameters = null)
 		{
 			string strContent = JsonConvert.SerializeObject(qc, Newtonsoft.Json.Formatting.None);
 
