@@ -18,7 +18,7 @@ namespace SylaVia
             if (resultSet != null)
             {
                 if (resultSet.ErrCode != 0)
-                    throw new BrirariaException(resultSet.ErrCode, resultSet.ErrText);
+                    throw new EosException(resultSet.ErrCode, resultSet.ErrText);
                 var items = new dynamic[resultSet.Count];
                 for (var i = 0; i < resultSet.Count; i++)
                 {
@@ -53,7 +53,7 @@ namespace SylaVia
             if (resultSet != null)
             {
                 if (resultSet.ErrCode != 0)
-                    throw new BrirariaException(resultSet.ErrCode, resultSet.ErrText);
+                    throw new EosException(resultSet.ErrCode, resultSet.ErrText);
                 if (resultSet.Count > 0) return (T)resultSet[0];
             }
             return null;

@@ -71,7 +71,7 @@ namespace SylaVia
 				var sex = Convert.ToString(row["sex"]);
 				if (string.IsNullOrEmpty(sex))
 					Sex = SexKind.none;
-				else Sex = sex == "0" ? SexKind.male : SexKind.female;
+				else Sex = sex == "0" ? SexKind.Муж : SexKind.Жен;
 
 				PassSerial = Convert.ToString(row["series"]);
 				PassNumber = Convert.ToString(row["n_pasport"]);
@@ -112,7 +112,7 @@ namespace SylaVia
 				var sex = Convert.ToString(item.sex);
 				if (string.IsNullOrEmpty(sex))
 					Sex = SexKind.none;
-				else Sex = sex == "0" ? SexKind.male : SexKind.female;
+				else Sex = sex == "0" ? SexKind.Муж : SexKind.Жен;
 
 				PassSerial = (string)item.series;
 				PassNumber = (string)item.nPasport;

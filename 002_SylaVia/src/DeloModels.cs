@@ -235,8 +235,8 @@ namespace SylaVia
         Task CheckDocGroupTermExecSettingsAsync(int dgIsn);
 
         Task<T> ExecuteScalarAsync<T>(string query);
-        Task<object> ExecuteDynamicAsync(string query);
-        Task<object> ExecuteDynamicAsync(string query, string urlParameters);
+        Task<dynamic> ExecuteDynamicAsync(string query);
+        Task<dynamic> ExecuteDynamicAsync(string query, string urlParameters);
 
         [Obsolete("use dynamic")]
         Task<EdDataRow[]> ExecuteRowsAsync(string query);

@@ -10,7 +10,7 @@ namespace SylaVia
 		///<summary>Получить поставщик по типу подключения</summary>
 		public static IDeloProvider GetProvider(DeloApiKind api, AppTag appTag)
 		{
-			if (api == DeloApiKind.ECOM)
+			if (api == DeloApiKind.EAPI)
 				return new EapiProvider(appTag);
 			else
 				return new GrafProvider(appTag);

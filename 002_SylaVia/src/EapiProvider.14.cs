@@ -52,7 +52,7 @@ namespace SylaVia
                 SimpleCard result = new SimpleCard(
                         isn: int.Parse(res[0].Columns[0].Data),
                         due: due,
-                        name: res[0].Columns[1].Data
+                        cardName: res[0].Columns[1].Data
                     );
 
                 return result;

@@ -77,11 +77,10 @@ namespace SylaVia
 
             switch (kind_doc)
             {
-                case 0: return RcType.Входящий;
-                case 1: return RcType.Исходящий;
-                case 2: return RcType.Внутренний;
-                case 3: return RcType.УдалённоВходящий;
-                case 7: return RcType.Поручение;
+                case 1: return RcType.Входящий;
+                case 2: return RcType.Письмо;
+                case 3: return RcType.Исходящий;
+                case 7: return RcType.Проект;
                 default: throw new Exception($"Не удалось определить тип РК: {kind_doc}");
             }
         }
@@ -238,7 +237,7 @@ namespace SylaVia
         {
             ExternalLogger.Write("FillCardsForRegAsync ... ", "FillCardsForRegAsync");
 
-            var sedAvailCards = _AvailableCards.Where(x => x.Permissions.Contains(CardPermission.Registered));
+            var sedAvailCards = _AvailableCards.Where(x => x.Permissions.Contains(CardPermission.REGDOC));
             CardsForRegistration = new List<CardFullModel>();
 
             if (sedAvailCards == null)
@@ -342,7 +341,7 @@ namespace SylaVia
                     #endregion
 
                     var cardFull = new CardFullModel(
-                        selectGroupsTab: selectAllGroups,
+                        isMain: selectAllGroups,
                         card: card
                     );
 

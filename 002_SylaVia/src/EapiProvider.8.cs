@@ -15,7 +15,7 @@ namespace SylaVia
 		/// </summary>
 		public async Task<DpFlatRc> GetFlatRcAsync (int rcIsn, bool fillAddProps=false)
 		{
-			var rc = BrirariaLogic.GetRc(rcIsn);
+			var rc = EosLogic.GetRc(rcIsn);
 
 			if (rc == null)
 				return null;

@@ -50,7 +50,7 @@ namespace SylaVia
             {
                 srv = of.ServerName;
                 dbn = of.Owner;
-                if (of.LoginType == DBMSLoginType.ltPassword)
+                if (of.LoginType == LoginKind.Classic)
                 {
                     this.AuthKind = AuthKindEnum.EapiClassic;
                     if(string.IsNullOrEmpty(lng) || string.IsNullOrEmpty(paswd))
@@ -66,7 +66,7 @@ namespace SylaVia
             else
             {
 
-                if (of.LoginType == DBMSLoginType.ltPassword)
+                if (of.LoginType == LoginKind.Classic)
                 {
                     this.AuthKind = AuthKindEnum.EapiClassic;
                     if (String.IsNullOrEmpty(lng) || String.IsNullOrEmpty(paswd))
@@ -104,12 +104,12 @@ namespace SylaVia
                 List<string> consoleOutput;
                 if (this.AppTag == AppTag.MELVILIA_AIS)
                 {
-                    consoleOutput = _AvailableCards.Where(a => a.Permissions.Contains(CardPermission.PFok_edit)).Select(a => "\t" + a.Name)
+                    consoleOutput = _AvailableCards.Where(a => a.Permissions.Contains(CardPermission.DEPOSIT)).Select(a => "\t" + a.Name)
                         .ToList();
                 }
                 else
                 {
-                   consoleOutput = _AvailableCards.Where(a => a.Permissions.Contains(CardPermission.PFok_view)).Select(a => "\t" + a.Name)
+                   consoleOutput = _AvailableCards.Where(a => a.Permissions.Contains(CardPermission.W_DELO)).Select(a => "\t" + a.Name)
                         .ToList();
                 }
 

@@ -54,12 +54,12 @@ namespace SylaVia {
 
 		public async Task AddRefLinkAsync(int rcIsn, int linkedRcIsn, int linkClIsn) {
 			await Task.Delay(10);
-			StoredProcs.ADD_LINK(rcIsn, linkedRcIsn, linkClIsn);
+			StoredProcs.ADD_LINK(rcIsn, linkedRcIsn, linkClIsn, null, null, null);
 		}
 
 		public async Task AddRubricAsync(int rcIsn, string rubricDue) {
 			await Task.Delay(10);
-			StoredProcs.ADD_RUBRIC(rcIsn, rubricDue);
+			StoredProcs.ADD_RUBRIC(rcIsn, rubricDue, null);
 		}
 
 		public async Task<int> CreateDocRcInEapiAsync(string aDueCard, string aDueDocgroup, int? aOrderNum, string aFreeNum, DateTime aDocDate, int? aSecurlevel, string aConsists, string aSpecimen, DateTime? aPlanDate, DateTime? aFactDate, int? aControlState, string aAnnotat, string aNote, string aDuePersonWhos, int? aIsnDelivery, string aDueOrganiz, int? aIsnContact, string aCorrespNum, DateTime? aCorrespDate, string aCorrespSign, int? aIsnCitizen, int? aIsCollective, int? aIsAnonim, string aSigns, string aDuePersonExe, int? aIsnNomenc, int? aNothardcopy, int? aCito, int? aIsnLinkingDoc, int? aIsnLinkingPrj, int? aIsnClLink, string aCopyShablon, string aVisas, short? aEDocument, string aSends, string askipcopy_ref_file_isns, short? aIsnLinkTranparent, short? aIsnLinkTranparentPare, string aTelNum, short? aAccessMode) {
@@ -130,7 +130,7 @@ namespace SylaVia {
 
 		public async Task AddSentV2Async(int rcIsn, string cardDue, int? cab, ClassifKind classif, string adrCodes, string flagsOriginal, string origNums, string copyNums, DateTime? dateSent, string sendPerson, string deliveryIsn, int? sendingType, string contactsIsns, string notes, string consist) {
 			await Task.Delay(10);
-			dynamic dateCorrected = PG.FormatValue(dateSent, "yyyyMMdd HH:mm:ss");
+			dynamic dateCorrected = PG.FormatValue(dateSent, dateTimeMask: "yyyyMMdd HH:mm:ss");
 			StoredProcs.ADD_SEND(rcIsn, cardDue, cab, classif, adrCodes, flagsOriginal, origNums, copyNums, dateCorrected, sendPerson, deliveryIsn, sendingType, contactsIsns, notes, consist);
 		} // public async Task AddSentV2Async(int rcIsn, string cardDue, int? cab, ClassifKind classif, string adrCodes, string flagsOriginal, string origNums, string copyNums, DateTime? dateSent, string sendPerson, string deliveryIsn, int? sendingType, string contactsIsns, string notes, string consist) {
 
@@ -145,7 +145,7 @@ namespace SylaVia {
 
 		public async Task DeleteFileFromRcAsync(int fileIsn, int rcIsn) {
 			var kind = await Owner.ExecuteScalarAsync<int>("select kind_doc from doc_rc where isn_doc=" + rcIsn);
-			StoredProcs.DeleteFileFromRc(isn_ref_file: fileIsn, isn_doc: rcIsn, kind_doc: kind, ext: "", memo: null, record_trxn: 1, nomencdefault: 0, authors: null, checkin: 0, notecheckin: "", is172above: true);
+			StoredProcs.DeleteFileFromRc(fileIsn: fileIsn, rcIsn: rcIsn, aKind_Doc: kind, description: null, category: null, securLevel: null, lockFlag: null, accessDues: null, dontDelFlag: null, fileName: "", isGreater172: true);
 		}
 
 		public async Task ChangeFileLockFlagAsync(int? fileIsn, int rcIsn, int kind, string ext, string name, bool locked, bool isGreater172) {

@@ -95,7 +95,7 @@ namespace SylaVia
             return cards;
         }
 
-        public static object GetRc(int isn)
+        public static dynamic GetRc(int isn)
         {
             if (HeadWrapper.HeadLink == null) return null;
             ResultSet result = HeadWrapper.HeadLink.GetResultSet();

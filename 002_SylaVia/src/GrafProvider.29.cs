@@ -39,7 +39,7 @@ namespace SylaVia
                 }
             }
 
-            SetConnectedAs(isn, classifName, surnamePatron, note, DB_SERVER);
+            SetConnectedAs(isn, classifName, surnamePatron, note, DB_SERVER, DB_OWNER);
 
             string db_ver = await GetDeloDbVersionAsync();
             DB_VERSION = db_ver;
@@ -47,7 +47,7 @@ namespace SylaVia
             await UpdateCacheAsync(data);
 
             List<string> card_names = _AvailableCards
-                .Where(a => a.PermissionsG.Contains(FuncList.Enter))
+                .Where(a => a.PermissionsG.Contains(FuncList._22_Отправка_по_СДС))
                 .Select(a => "\t" + a.Name)
                 .ToList();
 

@@ -19,7 +19,7 @@ namespace SylaVia
             bool goodSedDbVer = BaseProvider.IsDBVerIsGreaterThan15_3(DB_VERSION);
 
             //исходные данные Функциональных карточек (с правами на этот самый функционал)
-            var cardsWithRegPermission = AvailableCards.Where(x => x.PermissionsG.Contains(FuncList.Регистрация)).ToArray();
+            var cardsWithRegPermission = AvailableCards.Where(x => x.PermissionsG.Contains(FuncList._01_Регистрация_документов)).ToArray();
 
             //короче, формируем в векторе(скалларное поле) UserCardDocGroups запись вида { CardDue,DocGroupDue,Allowed } на основании UserCardDocGroupsPg:[UserCardDocGroup]
             //конечный вектор все также должен включать все функции, доступные юзеру (или это будет применяться на другом уровне data access?)

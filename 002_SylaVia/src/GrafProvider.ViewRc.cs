@@ -29,7 +29,7 @@ namespace SylaVia
             if (rcKındInt == 2) { rcKindStr = "LET"; }
             if (rcKındInt == 3) { rcKindStr = "OUT"; }
 
-            if (vrk == ViewRcKind.CardFromDoc)
+            if (vrk == ViewRcKind.CardAndCabFromRc)
             {
                 cardDue = Convert.ToString(q0.getDocRc.data.cardReg.due);
 

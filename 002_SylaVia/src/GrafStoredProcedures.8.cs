@@ -66,7 +66,7 @@ namespace SylaVia
 
 		public async Task<int> UploadSigAsync(int fileIsn, string sigContent, int? kindIsn, string certOwner, DateTime? signTime)
 		{
-			return await Owner.CreateVirtualRefFileSigAsync(fileIsn, sigContent, certOwner, $"{kindIsn}", signTime);
+			return await this.CreateRefFileEds(fileIsn, kindIsn, sigContent, signTime, certOwner);
 		}
 
 		public async Task WriteToProtocolAsync(int isn, ProtocolOperationType protocolOperationType, string comment = "")

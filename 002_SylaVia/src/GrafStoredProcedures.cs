@@ -1,6 +1,7 @@
 using System;
 using System.Dynamic;
 using System.Threading.Tasks;
+using GarbeVio;
 
 namespace SylaVia
 {
@@ -42,7 +43,7 @@ namespace SylaVia
             {
                 arNameValue = arName + ":" + arValue.FixForGrafSubquery();
             }
-            if (dataType == DataTypeKind.Регистрационный)
+            if (dataType == DataTypeKind.Строковый)
             {
                 if(arValue.Length > 2000)
                 {

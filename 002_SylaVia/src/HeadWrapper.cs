@@ -99,8 +99,8 @@ namespace SylaVia
 		public static void UpdateSessionInfo(bool connected)
 		{
 			ActiveUser = connected ? new LoggedUser(_headLink.UserInfo) : null;
-			ActiveUserMainCard = connected ? BrirariaLogic.GetMainCard() : null;
-			SystemVersion = connected ? BrirariaLogic.GetSysVersion() : "0.0";
+			ActiveUserMainCard = connected ? EosLogic.GetMainCard() : null;
+			SystemVersion = connected ? EosLogic.GetSysVersion() : "0.0";
 		}
 
         internal static void GenerateConnectionStringForWebUser(DatabaseKind dk, string dbHost, string dbName)

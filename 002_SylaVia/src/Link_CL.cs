@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 
 namespace SylaVia
   {
-  public sealed class Link_CL : _BaseLineClassif
+  public sealed class Link_CL : _BaseLineClassif, IClassifList
     {
     public Link_CL() { }
 

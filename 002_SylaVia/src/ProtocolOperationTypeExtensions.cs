@@ -10,9 +10,9 @@ namespace SylaVia
 
         static ProtocolOperationTypeExtensions() {
             _operationTypes = new Dictionary<ProtocolOperationType, string>(3);
-            _operationTypes.Add( ProtocolOperationType.Operations, "BAS" );
-            _operationTypes.Add( ProtocolOperationType.GrifAction, "COF" );
-            _operationTypes.Add( ProtocolOperationType.ActionAdd, "COD" );
+            _operationTypes.Add( ProtocolOperationType.ChangeOrganizName, "BAS" );
+            _operationTypes.Add( ProtocolOperationType.ChangeContactName, "COF" );
+            _operationTypes.Add( ProtocolOperationType.ChangeContactPost, "COD" );
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace SylaVia
   {
-  public sealed class Security_CL : _BaseLineClassif
+  public sealed class Security_CL : _BaseLineClassif, IClassifList
     {
     public Security_CL() { }
 

@@ -16,7 +16,7 @@ namespace SylaVia
                 string description = string.Empty;
                 try
                 {
-                    description = $"\r\nверсия ТК:{BrirariaLogic.GetFatClientVersion()}\r\nверсия БД:{BrirariaLogic.GetSysVersion()}";
+                    description = $"\r\nверсия ТК:{EosLogic.GetFatClientVersion()}\r\nверсия БД:{EosLogic.GetSysVersion()}";
                     
                 }
                 catch

@@ -4,9 +4,26 @@ namespace ADODB
 {
     public interface Command
     {
+        Parameter CreateParameter(string Name, DataTypeEnum Type, ParameterDirectionEnum Direction, int Size, object Value);
+        Parameters Parameters { get; }
+    }
+
+    public interface Parameters
+    {
+        void Append(object Object);
+        Parameter this[object Index] { get; }
     }
 
     public interface Parameter
+    {
+        dynamic Value { get; set; }
+    }
+
+    public interface Recordset
+    {
+    }
+
+    public interface Record
     {
     }
 

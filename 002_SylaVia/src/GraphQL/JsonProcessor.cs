@@ -20,7 +20,7 @@ namespace SylaVia
 			JToken root;
 			using (var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None })
 				root = JToken.ReadFrom(reader);
-			return (root as JObject)?["data"]?.Descendants().OfType<JValue>().FirstOrDefault()?.Value;
+			return ((root as JObject)?["data"] as JContainer)?.Descendants().OfType<JValue>().FirstOrDefault()?.Value;
 		}
 	}
 }
