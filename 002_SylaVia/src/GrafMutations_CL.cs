@@ -68,7 +68,7 @@ namespace SylaVia
             dynamic data = await Owner.ExecuteDynamicAsync(query);            
             foreach(var rec in data.data.contactsPg.items)
             {
-                string lv = Convert.ToString(rec.email)?.Trim();
+                string lv = Convert.ToString(rec.eMail)?.Trim();
                 if (!string.IsNullOrEmpty(lv))
                 {
                     result = lv;

@@ -17,13 +17,13 @@ namespace SylaVia
             var pq0 = $"{{getDocRc(isnDoc:{isn}){{kindDoc isnCabinetReg cardReg{{due}}}}}}";
             dynamic q0 = await ExecuteDynamicAsync(pq0);
 
-            if (q0.getDocRc.data == null)
+            if (q0.data.getDocRc == null)
             {
                 EdMessa.ShowInfo("РК не найдена", "Информация");
                 return;
             }
 
-            int rcKındInt = Convert.ToInt32(q0.getDocRc.data.kindDoc);
+            int rcKındInt = Convert.ToInt32(q0.data.getDocRc.kindDoc);
 
             if (rcKındInt == 1) { rcKindStr = "INP"; }
             if (rcKındInt == 2) { rcKindStr = "LET"; }
@@ -31,9 +31,9 @@ namespace SylaVia
 
             if (vrk == ViewRcKind.CardAndCabFromRc)
             {
-                cardDue = Convert.ToString(q0.getDocRc.data.cardReg.due);
+                cardDue = Convert.ToString(q0.data.getDocRc.cardReg.due);
 
-                cabRegIsn = Convert.ToString(q0.getDocRc.data.isnCabinetReg);
+                cabRegIsn = Convert.ToString(q0.data.getDocRc.isnCabinetReg);
             }
 
             if (vrk == ViewRcKind.CardAndCabFromUser)
@@ -41,7 +41,7 @@ namespace SylaVia
                 var pq1 = "{getCurrentUserCl{userCardsPg(first:1,filter:{homeCard:{equal:{value:1}}}){items{due,userCabinetsPg(first:1,filter:{homeCabinet:{equal:{value:1}}}){items{isnCabinet}}}}}}";
                 dynamic q1 = await ExecuteDynamicAsync(pq1);
 
-                foreach (var userCards in q1.getCurrentUserCl.data.userCardsPg.items)
+                foreach (var userCards in q1.data.getCurrentUserCl.userCardsPg.items)
                 {
                     cardDue = Convert.ToString(userCards.due);
 

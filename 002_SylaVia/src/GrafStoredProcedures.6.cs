@@ -33,8 +33,8 @@ namespace SylaVia
             var query2 = "{getDocRc(isnDoc:" + rcIsn.ToString() + "){kindDoc isnCabinetReg cardReg{due}}}";
             var data = await this.Owner.ExecuteDynamicAsync(query2);
 
-            string card_id = Convert.ToString(data.getDocRc.cardReg.due);
-            string cabinet_id = Convert.ToString(data.getDocRc.isnCabinetReg);
+            string card_id = Convert.ToString(data.data.getDocRc.cardReg.due);
+            string cabinet_id = Convert.ToString(data.data.getDocRc.isnCabinetReg);
 
             var forwards = new string[departmentDues.Length];
             for (int i = 0; i < departmentDues.Length; i++)
@@ -46,7 +46,7 @@ namespace SylaVia
             var response = await Owner.ExecuteDynamicAsync(request_query, request_data);
 
             ErrorsProcessor.ProcessRequestErrors(response);
-            ErrorsProcessor.ProcessObjErrors(response.updateDocRc.data);
+            ErrorsProcessor.ProcessObjErrors(response.data.updateDocRc);
         }
 
         public async Task AddJournalCopyAsync(int rcIsn, String aCard, String[] depDues)
@@ -67,7 +67,7 @@ namespace SylaVia
             var response = await Owner.ExecuteDynamicAsync(request_query, request_data);
 
             ErrorsProcessor.ProcessRequestErrors(response);
-            ErrorsProcessor.ProcessObjErrors(response.updateDocRc.data);
+            ErrorsProcessor.ProcessObjErrors(response.data.updateDocRc);
         }
 
         private static string EscapeGraphString(string value)

@@ -53,7 +53,7 @@ namespace SylaVia
 				dynamic response = JToken.Parse(await request.Content.ReadAsStringAsync());
 				// Обрабатываем ответ сервера.
 				ErrorsProcessor.ProcessRequestErrors(response);
-				ErrorsProcessor.ProcessObjErrors(response.updateDocRc.data);
+				ErrorsProcessor.ProcessObjErrors(response.data.updateDocRc);
 			}
 
 
@@ -84,7 +84,7 @@ namespace SylaVia
 			var request = $"mutation{{writeProt(input:{{tableId: \"{tableId}\",operId: \"U\",suboperId: \"U\",operDescribe: \"{operDescribe}\",refIsn: {isn},operComment: {ToGraphQlString(comment)}}}){{success,message,messageCode,systemMessage}}}}";
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.writeProt.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.writeProt);
 		}
 
 		public async Task DeleteFileFromRcAsync(int fileIsn, int rcIsn)
@@ -93,7 +93,7 @@ namespace SylaVia
 
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.deleteRefFile.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.deleteRefFile);
 		}
 
 		public async Task ChangeFileLockFlagAsync(int? fileIsn, int rcIsn, int kind, string ext, string name, bool locked, bool isGreater172)
@@ -107,7 +107,7 @@ namespace SylaVia
 
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.updateRefFile.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.updateRefFile);
 		}
 
 		#endregion

@@ -54,6 +54,7 @@ namespace SylaVia
                     "items" +
                     "{" + "isnLclassif classifName signText" +
                     "}" +
+                "}" +
                 "}";
 
                 var dynRoot = await _prov.ExecuteDynamicAsync(s);
