@@ -37,7 +37,7 @@ namespace SylaVia
 
 		EdDataRow[] ToCustomRows(string source)
 		{
-			IJEnumerable<JToken> json = JToken.Parse(source).Children().Children().Children().Children().Children();
+			IJEnumerable<JToken> json = JToken.Parse(source).Children().Children().Children().Children().Children().Children();
 			int total = json.Children().Count();
 			EdDataRow[] res = new EdDataRow[total];
 

@@ -41,7 +41,7 @@ namespace SylaVia
 					"okpo: \"" + organization.Okpo?.FixForGrafSubquery() + "\"," +
 					"inn: \"" + organization.Inn?.FixForGrafSubquery() + "\"," +
 					(string.IsNullOrEmpty(organization.RegionDue) ? string.Empty : ("regionCl:{attachRegionCl:{due:\"" + organization.RegionDue.FixForGrafSubquery() + "\"}} ")) +
-					(string.IsNullOrEmpty(organization.Email) ? string.Empty : ("contacts:{updateContact:{isnContact:" + contactIsn + " eMail:\"" + organization.Email.FixForGrafSubquery() + "\"}}")) +
+					(string.IsNullOrEmpty(organization.Email) ? string.Empty : ("contacts:{" + (string.IsNullOrEmpty(contactIsn) ? "createContact:{ordernum:0" : "updateContact:{isnContact:" + contactIsn) + " eMail:\"" + organization.Email.FixForGrafSubquery() + "\"}}")) +
 					"mailForAll:" + organization.MailForAll.ToString() + "," +
 					(organization.IsnAddrCat.HasValue ? "isnAddrCategory:" + organization.IsnAddrCat.ToString() + "," : "") +
 					"note:\"" + organization.Note?.FixForGrafSubquery() + "\"" +

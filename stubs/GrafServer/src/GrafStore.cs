@@ -704,9 +704,19 @@ namespace SelleVex.Stubs.Graf
             }
         }
 
-        /// <summary>Связка документов в СЭД двусторонняя: ответная запись со связкой-парой</summary>
+        /// <summary>
+        /// Связка документов в СЭД двусторонняя: ответная запись со связкой-парой.
+        /// Новая РК доступна в картотеке регистрации
+        /// </summary>
         private void AfterInsert(GrafType type, JObject row)
         {
+            if (type.Name == "docRc" && !IsNull(row["isnCardReg"]))
+                Table("refAccessCard").Add(new JObject
+                {
+                    ["isnRefAccessCard"] = NextIsn(),
+                    ["isnRefDoc"] = row["isnDoc"].DeepClone(),
+                    ["due"] = Table("department").FirstOrDefault(x => AreEqual(x["isnNode"], row["isnCardReg"]))?["due"]?.DeepClone(),
+                });
             if (type.Name != "refLink")
                 return;
             List<JObject> links = Table("refLink");
