@@ -322,7 +322,7 @@ namespace SELLEVEX
 
                 var parameters = new Dictionary<RequestBuilderParameterType, string>
                 {
-                    { RequestBuilderParameterType.Message ,  jsonPacket}
+                    { RequestBuilderParameterType.RegistrationTokenContent ,  jsonPacket}
                 };
 
                 if (document.FileCount != 0)
@@ -463,7 +463,7 @@ namespace SELLEVEX
             try
             {
                 StoredSettings ss = OpsInDb.Main.GetSS();
-                answer = HttpContext.SendRequest(RequestType.Registration, parameters, ss, out responseCode, out url);
+                answer = HttpContext.SendRequest(RequestType.Пакет_регистрации, parameters, ss, out responseCode, out url);
                 parsedAnswer = JsonConvert.DeserializeObject<OutPackage>(answer);
 
                 return true;
@@ -641,7 +641,7 @@ namespace SELLEVEX
                 var jsonPacket = JsonConvert.SerializeObject(packet);
                 var parameters = new Dictionary<RequestBuilderParameterType, string>
                 {
-                    { RequestBuilderParameterType.Message ,  jsonPacket}
+                    { RequestBuilderParameterType.RegistrationTokenContent ,  jsonPacket}
                 };
 
                 OutPackage parsedAnswer = null;
@@ -662,7 +662,7 @@ namespace SELLEVEX
                 {
                     UserSenderLogger.Instance.Write("Отправка пакета документа");
 
-                    answer = HttpContext.SendRequest(RequestType.Registration, parameters, ss, out responseCode, out url);
+                    answer = HttpContext.SendRequest(RequestType.Пакет_регистрации, parameters, ss, out responseCode, out url);
                     parsedAnswer = JsonConvert.DeserializeObject<OutPackage>(answer);
                     parsedAnswer.Files = new List<FileWithEdsModel>(packet.Files);
                 }
@@ -1348,13 +1348,13 @@ namespace SELLEVEX
                 var parameters =
                     new Dictionary<RequestBuilderParameterType, string>
                     {
-                        { RequestBuilderParameterType.Sigature ,  signInJson},
-                        { RequestBuilderParameterType.PackageId, packageId},
-                        { RequestBuilderParameterType.AttachId , attachId }
+                        { RequestBuilderParameterType.Eds ,  signInJson},
+                        { RequestBuilderParameterType.PacketId, packageId},
+                        { RequestBuilderParameterType.FileId , attachId }
                     };
 
                 responseString =
-                    HttpContext.SendRequest(RequestType.Signature, parameters, ss, out responseCode, out url);
+                    HttpContext.SendRequest(RequestType.Отправка_эцп, parameters, ss, out responseCode, out url);
                 var test = JsonConvert.DeserializeObject<OutAttachment>(responseString);
 
                 return true;
@@ -1376,10 +1376,10 @@ namespace SELLEVEX
         {
             var parameters = new Dictionary<RequestBuilderParameterType, string>
             {
-                { RequestBuilderParameterType.PackageId, packageId }
+                { RequestBuilderParameterType.PacketId, packageId }
             };
 
-            var result = HttpContext.GetRequest(RequestType.Confirmation, parameters, true,
+            var result = HttpContext.GetRequest(RequestType.Отправка_в_маршрутизатор, parameters, true,
                 out responseCode, out answer);
 
             return result;

@@ -60,8 +60,9 @@ namespace SelleVex.Dictionaries
 
         /// <summary>
         /// Обновление списка в соответствии с актуальным файлом справочника
+        /// (DictionaryLogic вызывает после каждой загрузки списка)
         /// </summary>
-        protected void UpdateElementList()
+        protected internal void UpdateElementList()
         {
             this.elementList = this.GetElementList();
             this.RaiseOnDictionaryUpdated();
@@ -80,6 +81,7 @@ namespace SelleVex.Dictionaries
         /// <returns></returns>
         protected abstract IEnumerable<U> GetElementList();
 
+#if SOAP_DICTIONARIES // старая загрузка через SOAP-сервис справочников: прокси WebReference в репозитории нет, вне сборки (README)
         /// <summary>
         /// Uses two calls: chargeActualDictionary requests the directory for today's date in
         /// dd.MM.yyyy format, and its requestGuid is then passed to receiveActualDictionary. An
@@ -125,6 +127,7 @@ namespace SelleVex.Dictionaries
             else
                 throw new Exception(paramResult.message);
         }
+#endif
         #endregion
     }
 }

@@ -13,19 +13,21 @@ namespace SelleVex.Dictionaries
     public sealed class DictionaryDocumentKind : AbstractDictionary<DictionaryDocumentKind, DocumentType>
     {
         /// <summary>
-        /// Returns the DictionaryLogic list; ElementList keeps the list object returned when the
-        /// singleton was created.
+        /// Returns the DictionaryLogic list; ElementList is taken again each time DictionaryLogic
+        /// loads a new list.
         /// </summary>
         protected override IEnumerable<DocumentType> GetElementList()
         {
             return DictionaryLogic.NcesDocKindList;
         }
 
+#if SOAP_DICTIONARIES // старая загрузка через SOAP-сервис справочников: прокси WebReference в репозитории нет, вне сборки (README)
         #region Загрузка словаря
         public void DownloadDictionary()
         {
             this.DownloadDictionary("b774521b-c2db-44ea-8118-244cbc07ab00", "DocumentKind");
         }
         #endregion
+#endif
     }
 }

@@ -46,12 +46,14 @@ namespace SelleVex.Dictionaries
         }
         #endregion
 
+#if SOAP_DICTIONARIES // старая загрузка через SOAP-сервис справочников: прокси WebReference в репозитории нет, вне сборки (README)
         #region Загрузка словаря
         public void DownloadDictionary()
         {
             this.DownloadDictionary("888b497b-f7ca-41ca-9009-3d7be72d4b38", "FileType");
         }
         #endregion
+#endif
 
         #region Проверка наличия расширения файла в справочнике
         /// <summary>

@@ -78,12 +78,14 @@ namespace SelleVex.Dictionaries
         }
         #endregion
 
+#if SOAP_DICTIONARIES // старая загрузка через SOAP-сервис справочников: прокси WebReference в репозитории нет, вне сборки (README)
         #region Загрузка словаря
         public void DownloadDictionary()
         {
             this.DownloadDictionary("0a367424-6786-4fc2-887c-9ebff8ed2196", "IDAdminProc");
         }
         #endregion
+#endif
 
         public AdministrativeProcedure GetElementBySmdoCode(string smdoCode)
         {

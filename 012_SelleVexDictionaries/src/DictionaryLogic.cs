@@ -39,8 +39,8 @@ namespace SelleVex.Dictionaries
         internal static List<DocumentType> ncesDocKindList = new List<DocumentType>();
         /// <summary>
         /// These properties return whatever list object the field holds now. The Download_ and
-        /// Read_ methods assign new lists, so a caller that kept an earlier reference still sees
-        /// the old contents.
+        /// Read_ methods assign new lists (and refresh the dictionary singletons' ElementList), so
+        /// any other caller that kept an earlier reference still sees the old contents.
         /// </summary>
         public static List<DocumentType> NcesDocKindList => ncesDocKindList;
 
@@ -102,13 +102,14 @@ namespace SelleVex.Dictionaries
             string jsonData;
             string filePath;
             string ignored1, ignored2;
-            jsonData = HttpContext.SendRequest(RequestType.DocTypesList, new Dictionary<RequestBuilderParameterType, string>(), ss, out ignored1, out ignored2);
+            jsonData = HttpContext.SendRequest(RequestType.GetDocTypeDictionary, new Dictionary<RequestBuilderParameterType, string>(), ss, out ignored1, out ignored2);
             if (jsonData == null)
                 return false;
             else
             {
                 DictionaryHelper.Save(DictionaryTypeKind.DocTypes, ref jsonData, out filePath);
                 ncesDocKindList = JsonConvert.DeserializeObject<List<DocumentType>>(jsonData);
+                DictionaryDocumentKind.Instance.UpdateElementList();
                 IsLoaded_DocTypes = true;
                 DocKindDictionaryDate = "От " + (FileExtensions.GetFileChangeDateAsString(filePath));
                 return true;
@@ -125,13 +126,14 @@ namespace SelleVex.Dictionaries
             string jsonData;
             string filePath;
             string ignored1, ignored2;
-            jsonData = HttpContext.SendRequest(RequestType.FileTypes, new Dictionary<RequestBuilderParameterType, string>(), ss, out ignored1, out ignored2);
+            jsonData = HttpContext.SendRequest(RequestType.GetFileTypeDictionary, new Dictionary<RequestBuilderParameterType, string>(), ss, out ignored1, out ignored2);
             if (jsonData == null)
                 return false;
             else
             {
                 DictionaryHelper.Save(DictionaryTypeKind.FileTypes, ref jsonData, out filePath);
                 ncesFileTypeList = JsonConvert.DeserializeObject<List<FileType>>(jsonData);
+                DictionaryFileType.Instance.UpdateElementList();
                 IsLoaded_FileTypes = true;
                 FileTypeDictionaryDate = "От " + (FileExtensions.GetFileChangeDateAsString(filePath));
                 return true;
@@ -235,6 +237,7 @@ namespace SelleVex.Dictionaries
             // The caches hold results from the previous list, so they are cleared once the new
             // list is in place; reading Instance creates the singleton if it does not exist yet.
             AbstractDictionary<DictionaryOrganization, Subscriber>.Instance.ClearAllCache();
+            DictionaryOrganization.Instance.UpdateElementList();
             return true;
         }
         #endregion
@@ -271,6 +274,7 @@ namespace SelleVex.Dictionaries
                 if (!string.IsNullOrEmpty(jsonData))
                 {
                     ncesDocKindList = JsonConvert.DeserializeObject<List<DocumentType>>(jsonData);
+                    DictionaryDocumentKind.Instance.UpdateElementList();
                     IsLoaded_DocTypes = true;
                     DocKindDictionaryDate = "От " + (FileExtensions.GetFileChangeDateAsString(filePath));
                 }
@@ -296,6 +300,7 @@ namespace SelleVex.Dictionaries
                 if (!string.IsNullOrEmpty(jsonData))
                 {
                     ncesFileTypeList = JsonConvert.DeserializeObject<List<FileType>>(jsonData);
+                    DictionaryFileType.Instance.UpdateElementList();
                     IsLoaded_FileTypes = true;
                     FileTypeDictionaryDate = "От " + (FileExtensions.GetFileChangeDateAsString(filePath));
                 }
@@ -312,7 +317,7 @@ namespace SelleVex.Dictionaries
 
         /// <summary>
         /// Streams the organizations file object by object, like the second pass of
-        /// Download_OrgsAsync, adding entries to the list already held and then setting
+        /// Download_OrgsAsync, into a new list that replaces the one held, and then sets
         /// NcesOrganizationsListCount from its Count. If no file exists, GetFilePath leaves the
         /// path empty, the open fails, and the catch logs it with the flag still false.
         /// </summary>
@@ -324,6 +329,7 @@ namespace SelleVex.Dictionaries
                 string filePath;
                 DictionaryHelper.GetFilePath(DictionaryTypeKind.Organizations, out filePath);
                 JsonSerializer serializer = new JsonSerializer();
+                List<Subscriber> list = new List<Subscriber>();
                 using (StreamReader sr = new StreamReader(File.OpenRead(filePath)))
                 {
                     using (JsonTextReader jtr = new JsonTextReader(sr))
@@ -333,7 +339,7 @@ namespace SelleVex.Dictionaries
                             if (jtr.TokenType == JsonToken.StartObject)
                             {
                                 var result = serializer.Deserialize<Subscriber>(jtr);
-                                ncesOrganizationsList.Add(result);
+                                list.Add(result);
                             }
                         }
                         jtr.Close();
@@ -341,6 +347,8 @@ namespace SelleVex.Dictionaries
                     sr.Close();
                 }
 
+                ncesOrganizationsList = list;
+                DictionaryOrganization.Instance.UpdateElementList();
                 NcesOrganizationsListCount = ncesOrganizationsList.Count;
                 IsLoaded_Organizations = true;
                 OrgDictionaryDate = "От " + (FileExtensions.GetFileChangeDateAsString(filePath));

@@ -43,8 +43,8 @@ namespace SelleVex.Dictionaries
 
         #region Перегрузки
         /// <summary>
-        /// Returns the DictionaryLogic list; ElementList keeps the object returned when the
-        /// singleton was created.
+        /// Returns the DictionaryLogic list; ElementList is taken again each time DictionaryLogic
+        /// loads a new list.
         /// </summary>
         protected override IEnumerable<Subscriber> GetElementList()
         {
@@ -52,12 +52,14 @@ namespace SelleVex.Dictionaries
         }
         #endregion
 
+#if SOAP_DICTIONARIES // старая загрузка через SOAP-сервис справочников: прокси WebReference в репозитории нет, вне сборки (README)
         #region Загрузка словаря
         public void DownloadDictionary()
         {
             this.DownloadDictionary("bd3141f9-aed3-4f62-a74c-8a093a0b2ba9", "Organization");
         }
         #endregion
+#endif
 
         /// <summary>
         /// Получение организации по СМДО-коду

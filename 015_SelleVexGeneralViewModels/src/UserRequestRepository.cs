@@ -334,10 +334,10 @@ namespace SelleVex.GeneralViewModels
                     Page = page,
                     ParentId = null,
                     ReplyDATE = DateTime.Now,
-                    Request = response,
+                    Request = null,
                     RequestDATE = DateTime.Now,
                     RequestTYPE = RequestKind.RK_DownloadPackage,
-                    Response = null,
+                    Response = response,
                     Size = null,
                     UserIdMELVILIA = SharedSettings.Current.UserId,
                 };

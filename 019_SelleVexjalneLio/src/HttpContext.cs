@@ -1,7 +1,6 @@
 namespace SelleVex.jalneLio
 {
     using GarbeVio;
-    using SelleVex.jalneLio.Contracts;
     using SelleVex.Loggers;
     using SelleVex.MelviliaDatabase;
     using Newtonsoft.Json;
@@ -281,7 +280,7 @@ namespace SelleVex.jalneLio
         /// <summary>
         /// Скачивание архива заявки
         /// </summary>
-        public static async Task<ClientResult> DownloadAttachmentAsync(string tempFilePath, string packagetId, string attachmentId, long fileSize)
+        public static async Task<ClientResult> DownloadAttachmentAsync(string tempFilePath, string packagetId, string attachmentId, long fileSize, bool isFirstTime = true)
         {
             ClientResult result = new ClientResult();
             result.AttachmentId = attachmentId;
@@ -307,9 +306,9 @@ namespace SelleVex.jalneLio
 
 
                             HttpContent content = response.Content;
-                            if (content is StreamContent streamContent)
+                            if (content != null)
                             {
-                                var s = await streamContent.ReadAsStreamAsync();
+                                var s = await content.ReadAsStreamAsync();
 
                                 var customStreamContent = new StreamContent(s, bufferSize);
 
@@ -336,10 +335,9 @@ namespace SelleVex.jalneLio
 
                             break;
 
-                        case System.Net.HttpStatusCode.Unauthorized: // 401
+                        case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
                             ReceiverLogger.Instance.Write("352");
-                            await DownloadAttachmentAsync(tempFilePath, packagetId, attachmentId, fileSize);
-                            return result;
+                            return await DownloadAttachmentAsync(tempFilePath, packagetId, attachmentId, fileSize, false);
 
                         case System.Net.HttpStatusCode.InternalServerError: // 500;
                             ReceiverLogger.Instance.Write("358");
@@ -530,7 +528,7 @@ namespace SelleVex.jalneLio
         /// </summary>
         /// <param name="pid"></param>
         /// <returns></returns>
-        public static async Task<ClientResult> ConfirmPackageReceivingAsync(string pid, string confirmId, bool fromAdmin = false)
+        public static async Task<ClientResult> ConfirmPackageReceivingAsync(string pid, string confirmId, bool fromAdmin = false, bool isFirstTime = true)
         {
             ClientResult result = new ClientResult();
             string admFlag = fromAdmin ? " (режим администрирования)" : "";
@@ -560,9 +558,8 @@ namespace SelleVex.jalneLio
                             result.Completed = true;
                             return result;
 
-                        case System.Net.HttpStatusCode.Unauthorized: // 401
-                            await ConfirmPackageReceivingAsync(pid, confirmId, fromAdmin);
-                            break;
+                        case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            return await ConfirmPackageReceivingAsync(pid, confirmId, fromAdmin, false);
 
                         default:
                             string err = $"Подтверждение пакета {pid}: {result.ResponseJson} ({result.ResponseCode})";
@@ -589,7 +586,7 @@ namespace SelleVex.jalneLio
         /// <param name="json"></param>
         /// <returns></returns>
         [Obsolete("возможно не используется")]
-        public static async Task<ClientResult> SendReceiptToRouter(string json)
+        public static async Task<ClientResult> SendReceiptToRouter(string json, bool isFirstTime = true)
         {
             ClientResult result = new ClientResult();
             try
@@ -611,9 +608,8 @@ namespace SelleVex.jalneLio
                         case System.Net.HttpStatusCode.NoContent: // не возвращается при регистрации пакета
                             result.Completed = true;
                             return result;
-                        case System.Net.HttpStatusCode.Unauthorized: // 401
-                            await SendReceiptToRouter(json);
-                            break;
+                        case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            return await SendReceiptToRouter(json, false);
                     }
                 }
             }
@@ -659,7 +655,7 @@ namespace SelleVex.jalneLio
         #region Отправить пакет в маршрутизатор
 
         [Obsolete("возможно не используется")]
-        public static async Task<ClientResult> SendReceiptToRouterForProcessingAsync(string packageId)
+        public static async Task<ClientResult> SendReceiptToRouterForProcessingAsync(string packageId, bool isFirstTime = true)
         {
             ClientResult result = new ClientResult();
             try
@@ -680,9 +676,8 @@ namespace SelleVex.jalneLio
                         case System.Net.HttpStatusCode.NoContent: //  204
                             result.Completed = true;
                             return result;
-                        case System.Net.HttpStatusCode.Unauthorized: // 401
-                            await SendReceiptToRouterForProcessingAsync(packageId);
-                            break;
+                        case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            return await SendReceiptToRouterForProcessingAsync(packageId, false);
                     }
                 }
 
