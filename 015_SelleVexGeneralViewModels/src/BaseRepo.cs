@@ -13,7 +13,6 @@ using System.Threading.Tasks;
 using System.Windows;
 
 using SelleVex.MelviliaDatabase;
-using SelleVex.MelviliaDatabase.Poco;
 
 using LinqKit;
 

@@ -38,7 +38,7 @@ namespace SelleVex.GeneralViewModels
             Melvilia_Licence_VM vm = null;
 
             try {
-                using (MelviliaDatabaseContext melviliaContext = new MelviliaDatabaseContext(connectionString: MelviliaDatabaseMaster.GetConnectionString(prm))) {
+                using (MelviliaDatabaseContext melviliaContext = new MelviliaDatabaseContext(null, null, MelviliaDatabaseMaster.GetConnectionString(prm))) {
 
                     Melvilia_Licence lic = melviliaContext.Melvilia_Licences.FirstOrDefault();
 

@@ -12,7 +12,7 @@ namespace SelleVex.GeneralViewModels
             host = null;
             bool onLine = false;
             try {
-                using (MelviliaDatabaseContext db = new MelviliaDatabaseContext(connectionString: conStr ?? MelviliaDatabaseMaster.GetConnectionString())) {
+                using (MelviliaDatabaseContext db = new MelviliaDatabaseContext(null, null, conStr ?? MelviliaDatabaseMaster.GetConnectionString())) {
                     db.Faster();
                     var q = db.Melvilia_User_Activities.Where(e => e.UserId == userId).Select(e => new { e.Host, e.LastActivity }).FirstOrDefault();
                     if (q != null) {

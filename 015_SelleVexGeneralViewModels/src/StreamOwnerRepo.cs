@@ -27,7 +27,7 @@ namespace SelleVex.GeneralViewModels
             //для одного юзера заполним
             try
             {
-                using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(conStr: conStr))
+                using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(null, null, conStr))
                 {
                     int count = ctx.NextStreamOwners.Select(e => e.Id).Count();
                     if (count == 0)

@@ -16,7 +16,7 @@ namespace SelleVex.GeneralViewModels
                     ? MelviliaDatabaseMaster.GetConnectionString()
                     : MelviliaDatabaseMaster.GetConnectionString(melviliaConnectionData);
                 
-	            using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(conStr: conStr))
+	            using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(null, null, conStr))
 	            {
 	                si = ctx.System_Items.FirstOrDefault();
 	            }
@@ -37,7 +37,7 @@ namespace SelleVex.GeneralViewModels
         	try
 			{
                 string conStr = MelviliaDatabaseMaster.GetConnectionString();
-	            using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(conStr: conStr))
+	            using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(null, null, conStr))
 	            {
 	                si = ctx.System_Items.FirstOrDefault();
 	                switch (itemName)
@@ -72,7 +72,7 @@ namespace SelleVex.GeneralViewModels
             try
             {
                 string conStr = MelviliaDatabaseMaster.GetConnectionString();
-                using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(conStr: conStr))
+                using (MelviliaDatabaseContext ctx = new MelviliaDatabaseContext(null, null, conStr))
                 {
                     int si = ctx.System_Items.Select(x => x.Semaphore).FirstOrDefault(); 
                     return si;

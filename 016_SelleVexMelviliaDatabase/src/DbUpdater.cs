@@ -1,7 +1,6 @@
 using System.Linq;
 using GarbeVio;
 using SelleVex.Enumerates;
-using SelleVex.MelviliaDatabase.Poco;
 using SelleVex.Parameters;
 using System;
 using System.ComponentModel.DataAnnotations;

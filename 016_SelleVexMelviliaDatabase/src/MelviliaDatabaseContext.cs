@@ -11,13 +11,12 @@ using System.Data.Entity.Validation;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using SelleVex.MelviliaDatabase.Poco;
 
 namespace SelleVex.MelviliaDatabase
 {
 	public sealed class MelviliaDatabaseContext : DbContext
 	{
-		public MelviliaDatabaseContext()
+		public MelviliaDatabaseContext() : this(null)
 		{
 		}
 

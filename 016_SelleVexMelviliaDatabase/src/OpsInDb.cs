@@ -1,7 +1,6 @@
 using GarbeVio;
 using SelleVex.Enumerates;
 using SelleVex.Extensions;
-using SelleVex.MelviliaDatabase.Poco;
 using SelleVex.Loggers;
 using SelleVex.Parameters;
 using System.Data.Entity;

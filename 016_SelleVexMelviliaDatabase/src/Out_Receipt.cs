@@ -65,7 +65,7 @@ namespace SelleVex.MelviliaDatabase
         /// <summary>
         /// Статус отправки ЭП
         /// </summary>
-        public SentStatusKind SentStatus { get; set; } = SentStatusKind.NeedSent;
+        public SentStatusKind SentStatus { get; set; } = SentStatusKind.Создана;
 
         /// <summary>
         /// Id маршрута

@@ -41,12 +41,12 @@ namespace SelleVex.MelviliaDatabase
 		/// <summary>
 		/// Признак конвертации вложений
 		/// </summary>
-		public FilesConvertationType EnableInFilesConvertation { get; set; } = FilesConvertationType.None;
+		public FilesConvertationType EnableInFilesConvertation { get; set; } = FilesConvertationType.DontConvert;
 
 		/// <summary>
 		/// Признак конвертации вложений
 		/// </summary>
-		public AttachFilesType AttachFilesConvertation { get; set; } = AttachFilesType.None;
+		public AttachFilesType AttachFilesConvertation { get; set; } = AttachFilesType.DontAttach;
 
 		/// <summary>
 		/// Признак автоматической загрузки
@@ -56,7 +56,7 @@ namespace SelleVex.MelviliaDatabase
 		/// <summary>
 		/// Отправлять по псевдониму
 		/// </summary>
-		public SendAliasType SendAlias { get; set; } = SendAliasType.ByPseudonim;
+		public SendAliasType SendAlias { get; set; } = SendAliasType.DontSend;
 
 		/// <summary>
 		/// Алиас для СМДО

@@ -1,5 +1,4 @@
 using SelleVex.Enumerates;
-using SelleVex.MelviliaDatabase.Poco;
 using SelleVex.Parameters;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace SelleVex.MelviliaDatabase
 
 		public string ErrorCode { get; set; } = string.Empty;
 
-		public RequestStatus IsError { get; set; } = RequestStatus.InWork;
+		public RequestStatus IsError { get; set; } = RequestStatus.Unknown;
 
 		public UserRequest()
 		{
@@ -28,7 +27,7 @@ namespace SelleVex.MelviliaDatabase
 
 			MelviliaFileId = null;
 			MelviliaDocumentId = message.Id;
-			RequestTYPE = RequestKind.SearchMessages;
+			RequestTYPE = RequestKind._010_создание_заявки_на_отправку_документа;
 			MESSAGE_GUID = message.Message_Guid;
 			ACK_MESSAGE_GUID = null;
 			PackageId = message.PackageId;
@@ -52,7 +51,7 @@ namespace SelleVex.MelviliaDatabase
 			Request = userRequest;
 			Response = answer;
 			CREATE_DATE = DateTime.Now;
-			IsError = isSuccess ? RequestStatus.Success : RequestStatus.Failed;
+			IsError = isSuccess ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ;
 		}
 
 		public UserRequest(Out_File file, string errorCode, string errorText, UserRequestData userRequest, UserRequestData answer, bool isSuccess, string packageId, DateTime requestDate)
@@ -61,7 +60,7 @@ namespace SelleVex.MelviliaDatabase
 
 			MelviliaFileId = file.Id;
 			MelviliaDocumentId = file.Message_Id;
-			RequestTYPE = RequestKind.Upload;
+			RequestTYPE = RequestKind._020_добавление_файла_к_документу;
 			MESSAGE_GUID = null;
 			ACK_MESSAGE_GUID = null;
 			PackageId = packageId;
@@ -85,7 +84,7 @@ namespace SelleVex.MelviliaDatabase
 			Request = userRequest;
 			Response = answer;
 			CREATE_DATE = DateTime.Now;
-			IsError = isSuccess ? RequestStatus.Success : RequestStatus.Failed;
+			IsError = isSuccess ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ;
 		}
 
 		public UserRequest(Out_Message message, Out_File file, string errorCode, string errorText, UserRequestData userRequest, UserRequestData answer, bool isSuccess, string packageId, DateTime requestDate)
@@ -94,7 +93,7 @@ namespace SelleVex.MelviliaDatabase
 
 			MelviliaFileId = file.Id;
 			MelviliaDocumentId = message.Id;
-			RequestTYPE = RequestKind.DownloadAttachment;
+			RequestTYPE = RequestKind._030_добавление_ЭЦП_к_документу;
 			MESSAGE_GUID = null;
 			ACK_MESSAGE_GUID = null;
 			PackageId = packageId;
@@ -118,7 +117,7 @@ namespace SelleVex.MelviliaDatabase
 			Request = userRequest;
 			Response = answer;
 			CREATE_DATE = DateTime.Now;
-			IsError = isSuccess ? RequestStatus.Success : RequestStatus.Failed;
+			IsError = isSuccess ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ;
 		}
 
 		public UserRequest(Out_Message message, string errorCode, string errorText, UserRequestData userRequest, UserRequestData answer, bool isSuccess, string packageId, DateTime requestDate)
@@ -127,7 +126,7 @@ namespace SelleVex.MelviliaDatabase
 
 			MelviliaFileId = null;
 			MelviliaDocumentId = message.Id;
-			RequestTYPE = RequestKind.SearchFormalizedElements;
+			RequestTYPE = RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку;
 			MESSAGE_GUID = null;
 			ACK_MESSAGE_GUID = null;
 			PackageId = packageId;
@@ -151,7 +150,7 @@ namespace SelleVex.MelviliaDatabase
 			Request = userRequest;
 			Response = answer;
 			CREATE_DATE = DateTime.Now;
-			IsError = isSuccess ? RequestStatus.Success : RequestStatus.Failed;
+			IsError = isSuccess ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ;
 		}
 
 		/// <summary>

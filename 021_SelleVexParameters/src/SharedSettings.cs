@@ -84,9 +84,9 @@ namespace SelleVex.Parameters
                 {
                     _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_WorkJson);
                     // Подстраховка - сбой предыдущей версии ИПО при создании файла настроек.
-                    if (_Current.SedIsGrafApi == DbApi.NotDefinedYet)
+                    if (_Current.SedIsGrafApi == DbApi.undefined)
                     {
-                        _Current.SedIsGrafApi = DbApi.Before15_3;
+                        _Current.SedIsGrafApi = DbApi.eapi;
                         SaveToFile(false);
                     }
                     return true;
@@ -94,9 +94,9 @@ namespace SelleVex.Parameters
                 else if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
                 {
                     _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_BackJson);
-                    if (_Current.SedIsGrafApi == DbApi.NotDefinedYet)
+                    if (_Current.SedIsGrafApi == DbApi.undefined)
                     {
-                        _Current.SedIsGrafApi = DbApi.Before15_3;
+                        _Current.SedIsGrafApi = DbApi.eapi;
                         SaveToFile(false);
                     }
                     return true;
@@ -148,7 +148,7 @@ namespace SelleVex.Parameters
         /// </summary>
         public static void AskToGraf(bool save, bool notify)
         {
-            if (_Current.SedIsGrafApi == DbApi.NotDefinedYet)
+            if (_Current.SedIsGrafApi == DbApi.undefined)
             {
                 var dr = MessageBox.Show(
                     "Для взаимодействия с ИПО используется СЭД \"Электронное ДЕЛО\" версии 24.3 и выше?\r\n\r\n" +
@@ -161,10 +161,10 @@ namespace SelleVex.Parameters
                 switch (dr)
                 {
                     case MessageBoxResult.Yes:
-                        _Current.SedIsGrafApi = DbApi.After15_3;
+                        _Current.SedIsGrafApi = DbApi.graf;
                         break;
                     case MessageBoxResult.No:
-                        _Current.SedIsGrafApi = DbApi.Before15_3;
+                        _Current.SedIsGrafApi = DbApi.eapi;
                         break;
                     default:
                         throw new AppKillRequestException();
@@ -231,9 +231,9 @@ namespace SelleVex.Parameters
 
         #region Константа с ключом
 
-        private const string CRYPTO_KEZ_KEY = "<RSA_PRIVATE_KEY_XML_PLACEHOLDER>";
+        private const string CRYPTO_KEZ_KEY = "<RSAKeyValue><Modulus>gAuCbz3le5sLqLRS5wcbhD8md9UnbU+OtCk9kOlySd7SbwNgJY3b570CAAblC30FZ/8JDwf/w85fBfzKY6dUK8xdP10HnxVWe0gWpNglgjR5n8ruCbvRxJ2UBz3tVzryjZurktBnKJaeVE2eeXlK2aDYqZdVQrRlSZ2EnmeG0J0=</Modulus><Exponent>AQAB</Exponent><P>+SmJn48qNO0tt/YGZJxEU94ctapvDNQ9V14c+vaNzbiHUnSb5WvP5K1pKdDnmF7dmtuq1RKhjOmgCzT3ZMCeLw==</P><Q>g48TUtjHQ5vN1OlkCnPr5LJe1cEstgH0SkLEL7PkyZ/xRw2sG2xosOslvWQpLzE+sxo/M6Hd1YmLC4eBbel28w==</Q><DP>jtflcnhdNiKTh1egqqV79qjrxKqFJ9G1qRTngGlBOqOD0R3REmIQuYVBORvu6kfYvCMbeTRJMcPuYP5opnZXOQ==</DP><DQ>T/qRQtJrAZ0cmw1wNjKW/Ce8I7MWnWe+vc6tOlrhAfpsUkfrk5hqZPPvs53Ks9f6SCPyvE7xb7n4f//XHZzLJQ==</DQ><InverseQ>gAZGqfUGII6s8j6t4RgV0BD9zxlbns9n9Gtehn1MsV7s6V04yBDTetUDXUEOfrevph4rCP+Qj5hkRcX1pYPkVA==</InverseQ><D>ZqHTELs6H5MtCzJOaONniN7dRJvTmGh2Z63OrUKQ2ukBHv5DqJZGNz9mRQNBv62cEbl4V1YACcB2pePzjWDns2pW+eAg0RWoGcPEBsuHzUjvnKBTOTai3zOXt2Mk8QK5VDGBS3eGiJUpPQpTXxlmJq4zFXuLHEOooBNEhesF6jk=</D></RSAKeyValue>";
 
-        private const string CRYPTO_PKE_KEY = "<RSAKeyValue><Modulus>jDmMXoFSshxkoqNu/vWmNHPqqgLlID/Je6U0iKYLZr4m52LplypoAO94LL3WFAxvGAOqslRHNCSjy5TtmAuPw/CgwMQr6BLJYvGGYv9JPek6r7b3s88o0ogYwxhWe7St8y+Mswn7oN7wNva9/TG57P7zqVS2n9W0INdBt8KZcq0=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+        private const string CRYPTO_PKE_KEY = "<RSAKeyValue><Modulus>gAuCbz3le5sLqLRS5wcbhD8md9UnbU+OtCk9kOlySd7SbwNgJY3b570CAAblC30FZ/8JDwf/w85fBfzKY6dUK8xdP10HnxVWe0gWpNglgjR5n8ruCbvRxJ2UBz3tVzryjZurktBnKJaeVE2eeXlK2aDYqZdVQrRlSZ2EnmeG0J0=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
         private const int CRYPTO_KEY_SIZE = 1024;
 
         #endregion

@@ -3,6 +3,7 @@ using GarbeVio;
 
 namespace SelleVex.Parameters
 {
+#if false // Вторая копия LicenseOptions; в сборке - LicenseOption_enum.cs
     #region Класс LicenseOptions - опции лицензионного ключа
     /// <summary>
     /// Опции, закодированные в содержимом лицензионного ключа
@@ -31,6 +32,7 @@ namespace SelleVex.Parameters
         AppealIntergration
     }
     #endregion
+#endif
 
 
     #region Класс IntegrationKind - созджение карточки - полуавтомат, автомат

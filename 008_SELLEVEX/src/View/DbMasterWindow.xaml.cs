@@ -58,7 +58,7 @@ namespace SELLEVEX.View
             string connString = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=master;User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";";
             try
             {
-                using (var db = new MelviliaDatabaseContext(connString: connString))
+                using (var db = new MelviliaDatabaseContext(null, null, connString))
                 {
                     // Only opening the connection is tested; disposing the context at the end of
                     // the using block releases it.
@@ -169,7 +169,7 @@ namespace SELLEVEX.View
             // Points the context at the new database name, so CreateIfNotExists creates that
             // database rather than touching master.
             connStringConcreteDB = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=" + dbName + ";User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";";
-            using (var db = new MelviliaDatabaseContext(connString: connStringConcreteDB))
+            using (var db = new MelviliaDatabaseContext(null, null, connStringConcreteDB))
             {
                 try
                 {
@@ -274,7 +274,7 @@ namespace SELLEVEX.View
             string connString;
             connString = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=" + dbNameTextBox.Text + ";User ID=" + srvUserTextBox.Text +
                 ";Password=" + srvPassTextBox.Password + ";";
-            using (var db = new MelviliaDatabaseContext(connString: connString))
+            using (var db = new MelviliaDatabaseContext(null, null, connString))
             {
                 try
                 {

@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-namespace SelleVex.MelviliaDatabase.Poco
+namespace SelleVex.MelviliaDatabase
 {
   [Table("MELVILIA_VERSION")]
   public class MelviliaVersion : BaseEntity
