@@ -2,7 +2,7 @@ using System;
 
 namespace SelleVex.Loggers
 {
-    internal static class Extensions
+    public static class Extensions
     {
         public static Exception GetRootException(this Exception ex)
         {
