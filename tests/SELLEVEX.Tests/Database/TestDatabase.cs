@@ -1,0 +1,39 @@
+// Только для тестов: готовит БД ИПО на MariaDB (127.0.0.1, база и пользователь sellevex_test; сервер ставит и запускает .ci/run).
+using SelleVex.MelviliaDatabase;
+using SelleVex.Parameters;
+
+namespace SELLEVEX.Tests.Database
+{
+    public static class TestDatabase
+    {
+        private static readonly object _lock = new object();
+        private static bool _created;
+
+        /// <summary>
+        /// Параметры подключения - в настройках программы (пароль зашифрован её ключом), строку собирает MelviliaDatabaseMaster;
+        /// схема создаётся заново из MelviliaDatabaseContext один раз за прогон
+        /// </summary>
+        public static string Prepare()
+        {
+            lock (_lock)
+            {
+                SharedSettings.Current.MelviliaDatabaseServer = "127.0.0.1";
+                SharedSettings.Current.MelviliaDatabaseName = "sellevex_test";
+                SharedSettings.Current.MelviliaDatabaseLogin = "sellevex_test";
+                SharedSettings.Current.SetMelviliaDatabasePassword("sellevex_test");
+                string conStr = MelviliaDatabaseMaster.GetConnectionString();
+                if (!_created)
+                {
+                    using (var db = new MelviliaDatabaseContext(null, null, conStr))
+                    {
+                        if (db.Database.Exists()) db.Database.Delete();
+                        db.Database.Create();
+                    }
+                    _created = true;
+                }
+                OpsInDb.Main.SetConnectionString(conStr);
+                return conStr;
+            }
+        }
+    }
+}
