@@ -1,7 +1,7 @@
 using System;
 using System.Dynamic;
 using System.Threading.Tasks;
-using EdModels.Views;
+using GarbeVio;
 
 namespace SylaVia
 {
@@ -43,7 +43,7 @@ namespace SylaVia
             {
                 arNameValue = arName + ":" + arValue.FixForGrafSubquery();
             }
-            if (dataType == DataTypeKind.Регистрационный)
+            if (dataType == DataTypeKind.Строковый)
             {
                 if(arValue.Length > 2000)
                 {
