@@ -149,6 +149,7 @@ namespace SelleVex.Dictionaries
         {
             string dictFilePath = DictionaryHelper.GetFullPath(DictionaryTypeKind.UsvcService);
             string tempFilePath = dictFilePath + ".temp";
+            Directory.CreateDirectory(DictionaryHelper.GetDictionaryFolder());
 
             await DictonariesDownloader.Download_UsvcPaging(tempFilePath);
             if (!File.Exists(tempFilePath))
@@ -176,6 +177,7 @@ namespace SelleVex.Dictionaries
         {
             string dictFilePath = DictionaryHelper.GetFullPath(DictionaryTypeKind.Organizations);
             string tempFilePath = dictFilePath + ".temp";
+            Directory.CreateDirectory(DictionaryHelper.GetDictionaryFolder());
 
             await DictonariesDownloader.Download_OrganizationsPaging(tempFilePath, token);
             if (!File.Exists(tempFilePath))

@@ -1,0 +1,19 @@
+using System;
+using System.Threading.Tasks;
+using SelleVex.jalneLio;
+using Xunit;
+
+namespace SELLEVEX.Tests.Router
+{
+    public class TokenTests
+    {
+        [Fact]
+        public async Task ApkOnlineCheck_KnownAccountPasses_WrongPasswordRefused()
+        {
+            await HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, TestRouter.Pair("org1", "org1-pass"));
+
+            var ex = await Assert.ThrowsAsync<Exception>(() => HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, TestRouter.Pair("org1", "wrong")));
+            Assert.Contains("Невозможно получить токен", ex.Message);
+        }
+    }
+}
