@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading.Tasks;
 using GarbeVio;
 using EdModels;
-using EdModels.Ad;
 
 namespace SylaVia
 {
@@ -53,7 +52,7 @@ namespace SylaVia
                 SimpleCard result = new SimpleCard(
                         isn: int.Parse(res[0].Columns[0].Data),
                         due: due,
-                        name: res[0].Columns[1].Data
+                        cardName: res[0].Columns[1].Data
                     );
 
                 return result;
@@ -181,33 +180,9 @@ namespace SylaVia
 
         #region Коллекции справочников 
 
-        #region XsdTypes
-        public IMutation_CL MutationsCL
-        {
-            get;
-        }
-        #endregion
-        #region StoredProcedures
-        public IStoredProcedures StoredProcedures
-        {
-            get;
-        }
-        #endregion
-
-        #region Vocabularies
-
-        public IVocabularies Vocabularies
-        {
-            get;
-        }
-        #endregion
 
         #region NodePrintCl
 
-        public IUserLists UserLists
-        {
-            get;
-        }
 
         /// <summary>
         /// Закрывает текущее подключение к БД ИС ДЕЛО (используется, чтобы заставить платформу или БД разорвать зависшие подключения)
