@@ -31,7 +31,7 @@ namespace SelleVex.Delo
         public static string SMDO_DOCPARENT
         {
             // Для СЭД ДЕЛО
-            get { return Hatiko.ApiKind == SylaVia.DeloApiKind.dcem ? "smdo_docparent" : _doc_parent_graf; }
+            get { return Hatiko.ApiKind == SylaVia.DeloApiKind.EAPI ? "smdo_docparent" : _doc_parent_graf; }
         }
     }
 }

@@ -45,11 +45,11 @@ namespace SelleVex.Delo
 
                 switch (x)
                 {
-                    case Parameters.FileOutError.NoFileExtension: tmp += "Нет расширения"; break;
-                    case Parameters.FileOutError.NoFileNceaKind: tmp += "Нет типа файла (НЦЭУ)"; break;
-                    case Parameters.FileOutError.RepeatFileName: tmp += "Повтор имени файла"; break;
-                    case Parameters.FileOutError.ZeroSizeFileName: tmp += "Размер файла = 0"; break;
-                    case Parameters.FileOutError.InvalideFileName: tmp += @"Имя файла содержит недопустимые символы (\ / : ? "" < > |)"; break;
+                    case Parameters.FileOutError.NoExtension: tmp += "Нет расширения"; break;
+                    case Parameters.FileOutError.InvalidExtension: tmp += "Нет типа файла (НЦЭУ)"; break;
+                    case Parameters.FileOutError.NameDuplication: tmp += "Повтор имени файла"; break;
+                    case Parameters.FileOutError.ZeroSize: tmp += "Размер файла = 0"; break;
+                    case Parameters.FileOutError.InvalidFileName: tmp += @"Имя файла содержит недопустимые символы (\ / : ? "" < > |)"; break;
                 }
             }
             return tmp;

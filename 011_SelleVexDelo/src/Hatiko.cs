@@ -20,7 +20,7 @@ namespace SelleVex.Delo
             {
                 Loggers.TraceLogger.Instance.Write("Инициализация провайдера СЭД ДЕЛО...");
                 _ApiKind = api;
-                _CurrentProvider = DeloProviderMgr.GetProvider(ApiKind, AppTag.Smdo);
+                _CurrentProvider = DeloProviderMgr.GetProvider(ApiKind, AppTag.SELLEVEX);
                 _initialized = true;
                 Loggers.TraceLogger.Instance.Write("ОК");
             }
@@ -30,7 +30,7 @@ namespace SelleVex.Delo
             bool useIni, string srv, string db, string usr, string pwd)
         {
             Loggers.TraceLogger.Instance.Write("LoginAsync...");
-            if (ApiKind == DeloApiKind.dcem)
+            if (ApiKind == DeloApiKind.EAPI)
             {
                 await CurrentProvider.LoginAsync(useIni.ToString(), srv, db, usr, pwd);
 
@@ -76,7 +76,7 @@ namespace SelleVex.Delo
             catch (Exception ex)
             {
                 SelleVex.UI.MessageBox.DialogFactory.ShowMessage(ex.Message,
-                       SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.OK | SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.Error);
+                       SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.None | SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.Error);
             }
             SelleVex.Parameters.SharedVariables.IsSedDbVerGreatThan15_3 = BaseProvider.IsDBVerIsGreaterThan15_3(CurrentProvider.DB_VERSION);
 
@@ -104,7 +104,7 @@ namespace SelleVex.Delo
             }
 
             // Определим ISN
-            if (ApiKind == DeloApiKind.dcem)
+            if (ApiKind == DeloApiKind.EAPI)
                 SelleVex.Parameters.SharedSettings.Current.DeliveryKindIsn = await CurrentProvider.ExecuteScalarAsync<int>(
                     $"SELECT ISN_LCLASSIF FROM DELIVERY_CL WHERE UPPER(CLASSIF_NAME)='{EscapeSql(SelleVex.Parameters.SharedSettings.Current.DeliveryKindName.ToUpper())}'");
             else

@@ -14,7 +14,7 @@ namespace SelleVex.Delo
 		public static async Task<List<SignerModel>> GetSignersOut(int[] isns)
 		{
 			var result = new List<SignerModel>();
-			if (Hatiko.ApiKind == DeloApiKind.Eapi)
+			if (Hatiko.ApiKind == DeloApiKind.EAPI)
 			{
 				var query = $"SELECT DOC_SIGN.ISN_DOC as isn, DEPARTMENT.CLASSIF_NAME as name FROM DOC_SIGN JOIN DEPARTMENT ON DOC_SIGN.DUE_PERSON=DEPARTMENT.DUE WHERE DOC_SIGN.ISN_DOC in ({string.Join(",", isns)})";
 				EdDataRow[] rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(query);
@@ -61,11 +61,11 @@ namespace SelleVex.Delo
 			if (Hatiko.CurrentProvider.AvailableCards == null) return result; // на сервере запускается только пакетный объект
 
 			var cardListWP = Hatiko.CurrentProvider.AvailableCards.Where(x => x.Permissions != null).ToArray();
-			var cardList = cardListWP.Where(x => x.Permissions.Contains(CardPermission.Write) && x.Permissions.Contains(CardPermission.Package)).ToArray();
+			var cardList = cardListWP.Where(x => x.Permissions.Contains(CardPermission.EDITRC) && x.Permissions.Contains(CardPermission.W_DELO)).ToArray();
 			// если нет ни одной разрешенной РКК, то нет смысла выполнять запрос
 			if (cardList.Length == 0) return result;
 
-			if (Hatiko.ApiKind == DeloApiKind.Eapi)
+			if (Hatiko.ApiKind == DeloApiKind.EAPI)
 				result = await GetRCsSendForEapiAsync(cardList, deliveryKindIsn);
 			else
 				result = await GetRCsSendForGrafAsync(cardList, deliveryKindIsn);

@@ -1,9 +1,4 @@
 using SylaVia;
-using SylaVia.Data;
-using SylaVia.Delo.ConvertFromArray;
-using SylaVia.Enumerates;
-using SylaVia.Parameters;
-using SylaVia.QueryProcs;
 using GarbeVio;
 using SelleVex.Loggers;
 using SelleVex.Parameters;
@@ -13,10 +8,53 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using Mailer = SelleVex.GeneralViewModels.MailViewModel;
 
 namespace SelleVex.Delo {
     public static partial class SqlQueriesCustom {
+        /// <summary>
+        /// Список РК к отправке (API графов): вх./исх. РК доступных картотек с адресатами по правилу доставки
+        /// </summary>
+        [Obsolete("Untested query")]
+        private static async Task<List<RcModel>> GetRCsSendForGrafAsync(CardModel[] cardList, int deliveryKindIsn) {
+            var result = new List<RcModel>();
+            string sentDateFilter = (AppCommandArgs.ShowAllToSend) ? "" : " sendDate:{isNull:true} ";
+            string cardValues = String.Join(",", cardList.Select(x => @"{value: " + x.Isn.ToString() + "}"));
+            int rcLimit = 500, processed = -1;
+
+            do {
+                string q = @"{docRcsPg(after:""" + processed.ToString() + @""",first:" + rcLimit.ToString() +
+                    @",filter:{and:{kindDoc:{in:[{value: 1},{value: 3}]} isnCardReg:{in:[" + cardValues + @"]} " +
+                    @"refSends:{any:{isnDelivery:{equal:{value:" + deliveryKindIsn.ToString() + @"}} " + sentDateFilter + @"}}}},orderby:{isnDoc:Asc})" +
+                    @"{items {isnDoc,kindDoc,docDate,isnCardReg,dueDocgroup,freeNum,annotat,refFiles{isnRefFile}}}}";
+                var taskRcs = await Hatiko.CurrentProvider.ExecuteDynamicAsync(q);
+                processed += rcLimit;
+                if (taskRcs.data.docRcsPg.items.Count == 0) {
+                    break;
+                }
+                foreach (var item in taskRcs.data.docRcsPg.items) {
+                    int isnDoc = Convert.ToInt32(item.isnDoc);
+                    int isnCardReg = Convert.ToInt32(item.isnCardReg);
+                    int kindDoc = Convert.ToInt32(item.kindDoc);
+                    int fileCount = Convert.ToInt32(item.refFiles.Count);
+                    string freeNum = Convert.ToString(item.freeNum);
+                    string annotat = Convert.ToString(item.annotat);
+                    string dueDocgroup = Convert.ToString(item.dueDocgroup);
+                    DateTime docDate = EdDateTimeExtensions.TryGetDateTime((object)item.docDate);
+                    string regCardDue = cardList.FirstOrDefault(x => x.Isn == isnCardReg)?.DCode;
+                    result.Add(new RcModel(isnDoc, freeNum, docDate, kindDoc, annotat, fileCount, isnCardReg, regCardDue ?? "", dueDocgroup));
+                }
+            } while (true);
+
+            if (result.Count == 0) {
+                return result;
+            }
+            List<AddrModelSimple> addrs = await GetAddressesForGrafAsync(deliveryKindIsn, result.Select(x => x.Isn).ToArray());
+            foreach (RcModel rc in result) {
+                rc.AddrList = addrs.Where(x => x.IsnRefDoc == rc.Isn).ToArray();
+            }
+            return result;
+        }
+
         private static async Task<List<AddrModelSimple>> GetAddressesForGrafAsync(int deliveryKindIsn, int[] rcIsns) {
             List<AddrModelSimple> result = null;
             string sentDateFilter = (AppCommandArgs.ShowAllToSend) ? "" : " sendDate:{isNull:true} ";

@@ -11,7 +11,7 @@ namespace SelleVex.Delo
         [System.Obsolete("Untested query")]
         public static async Task<CardDocGroupRightsModel[]> GetCardRightsFromUserRightsAsync(int userIsn, int funcNum)
         {
-            string q = Hatiko.ApiKind == DeloApiKind.OldUrl
+            string q = Hatiko.ApiKind == DeloApiKind.EAPI
                 ? string.Format("select DUE_CARD as dueCard, due, allowed from USER_CARD_DOCGROUP where ISN_LCLASSIF = {0} and FUNC_NUM = {1}", userIsn, funcNum)
                 : @"{userCardDocgroupsPg(first:5000,filter:{and:{isnLclassif:{equal:{value:" + userIsn + "}},funcNum:{equal:{value:" + funcNum + "}}}}){items{dueCard due allowed}}}";
             var rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(q);
@@ -32,7 +32,7 @@ namespace SelleVex.Delo
         [System.Obsolete("Untested query")]
         public static async Task<CardDocGroupRightsModel[]> GetBlockedDocGroupAsync(int userIsn)
         {
-            string q = Hatiko.ApiKind == DeloApiKind.OldUrl
+            string q = Hatiko.ApiKind == DeloApiKind.EAPI
                 ? string.Format("SELECT DUE,ALLOWED FROM USER_DOCGROUP_ACCESS where ISN_LCLASSIF= {0}", userIsn)
                 : @"{userDocgroupAccessesPg(first:5000,filter:{isnLclassif:{equal:{value:" + userIsn + "}}}){items{due allowed}}}";
 
@@ -49,7 +49,7 @@ namespace SelleVex.Delo
 
         public static async Task<OrganizModel> GetOrganisationVertexByNameAsync(string name)
         {
-            var filter = Hatiko.ApiKind == DeloApiKind.OldUrl
+            var filter = Hatiko.ApiKind == DeloApiKind.EAPI
                 ? "CLASSIF_NAME = '" + (name ?? "").Replace("'", "''") + "'"
                 : @"{classifName: {equal: {value: """ + (name ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + @"""}}}";
 
@@ -58,7 +58,7 @@ namespace SelleVex.Delo
 
         public static async Task<OrganizModel> GetOrganisationVertexByCodeAsync(string code)
         {
-            var filter = Hatiko.ApiKind == DeloApiKind.OldUrl
+            var filter = Hatiko.ApiKind == DeloApiKind.EAPI
                 ? "due = '" + (code ?? "").Replace("'", "''") + "'"
                 : @"{due: {equal: {value: """ + (code ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + @"""}}}";
 

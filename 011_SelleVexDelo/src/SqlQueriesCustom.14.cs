@@ -10,7 +10,7 @@ namespace SelleVex.Delo
         [Obsolete("Untested query")]
         static async Task<OrganizModel> GetOrganisationVertexByFieldAsync(string filter)
         {
-            if (Hatiko.ApiKind == DeloApiKind.SqlMetod)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 string queryText = "SELECT ISN_NODE, DUE, ISN_HIGH_NODE, IS_NODE, CLASSIF_NAME, DELETED, " +
                              $"FULLNAME, INN, ADDRESS FROM ORGANIZ_CL WHERE ISN_HIGH_NODE = 0 AND {filter}";

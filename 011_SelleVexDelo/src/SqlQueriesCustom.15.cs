@@ -21,7 +21,7 @@ namespace SelleVex.Delo
         {
             List<String> result = new List<string>();
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 query = string.Format(@"SELECT DEPARTMENT.CLASSIF_NAME FROM DOC_SIGN JOIN DEPARTMENT ON DOC_SIGN.DUE_PERSON=DEPARTMENT.DUE WHERE DOC_SIGN.ISN_DOC={0}", rcIsn);
                 System.Data.DataTable dt = await Hatiko.CurrentProvider.ExecuteDynamicAsync(query);
@@ -56,17 +56,17 @@ namespace SelleVex.Delo
         [Obsolete("Untested query")]
         public static async Task<MessageType> DetermineMessageTypeAsync(bool findSmdoDocParent, int rcIsn)
         {
-            MessageType result = MessageType.Request;
+            MessageType result = MessageType.Document;
 
             if (findSmdoDocParent)
             {
                 string addPropValue = await Hatiko.CurrentProvider.GetRcArValueAsync(rcIsn, ArNames.SMDO_DOCPARENT);
                 if (!String.IsNullOrEmpty(addPropValue))
-                    result = MessageType.Response;
+                    result = MessageType.DocumentAnswer;
             }
             
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 query = @"SELECT count (DOC_RC.ISN_DOC) FROM DOC_RC JOIN REF_LINK ON DOC_RC.ISN_DOC = REF_LINK.ISN_REF_DOC WHERE "
                             + string.Format(@"  DOC_RC.ISN_DOC={0} AND ", rcIsn)
@@ -75,7 +75,7 @@ namespace SelleVex.Delo
                             + @"  REF_LINK.KIND_LINKED_DOC<>4";
                 int cnt = await Hatiko.CurrentProvider.ExecuteScalarAsync<int>(query);
                 if (cnt > 0)
-                    result = MessageType.Primary;
+                    result = MessageType.AddDocuments;
             }
             else
             {
@@ -85,7 +85,7 @@ namespace SelleVex.Delo
                                   + @"kindLinkedDoc:{notEqual:{value:4}}}}}}){items{isnDoc}}}";
                 EdDataRow[] rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(query);
                 if (rows.Length > 0)
-                    result = MessageType.Primary;
+                    result = MessageType.AddDocuments;
             }
             return result;
         }
@@ -98,7 +98,7 @@ namespace SelleVex.Delo
         public static async Task<String> GetContactEmail(int isn)
         {
             string result;
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(string.Format("SELECT E_MAIL FROM CONTACT WHERE ISN_ORGANIZ={0} AND ORDERNUM=0", isn));
             else
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(@"{contactsPg(first:1000,filter:{isnOrganiz:{equal:{value:" + isn + @"}}}){items{eMail}}}");
@@ -113,7 +113,7 @@ namespace SelleVex.Delo
         public static async Task<String> GetRubricDueAsync(string rubricName)
         {
             string result;
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(String.Format("SELECT due FROM RUBRIC_CL where upper(CLASSIF_NAME) = '{0}'", rubricName.Replace("'", "''").ToUpper()));
             else
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(@"{rubricClsPg(filter:{classifName:{equal:{value:""" + rubricName.FixForGrafSubquery() + @"""}}}){items{due}}}");
@@ -130,7 +130,7 @@ namespace SelleVex.Delo
             if (string.IsNullOrEmpty(grifName)) return null;
 
             string result;
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(String.Format("SELECT SECURLEVEL FROM SECURITY_CL where upper(GRIF_NAME) = '{0}'", grifName.Replace("'", "''").ToUpper()));
             else
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(@"{securityClsPg(filter:{grifName:{equal:{value:""" + grifName.FixForGrafSubquery() + @"""}}}){items{securlevel}}}");
@@ -151,7 +151,7 @@ namespace SelleVex.Delo
             if (String.IsNullOrEmpty(corrNum))
                 return false;
 
-            if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
 
                 string sql = @"select CORRESP_DATE, ISN_REF_CORRESP from REF_CORRESP where CORRESP_NUM_SEARCH = '" + corrNum?.Replace("'", "''")?.ToUpper() + @"' and DUE_ORGANIZ='" + orgDue?.Replace("'", "''") + @"'";
@@ -216,28 +216,27 @@ namespace SelleVex.Delo
             if (copies.Length > 0)
             {
                 var copyLinks =
-                    copies.Select(x => x.Columns["isn_doc"].Data)
+                    copies.Select(x => "{value:" + x.Columns[0].Data + "}")
                         .ToList();
                 EdDataRow[] copyLinkedParents = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"{	docRcsPg(filter:{refLinks:{any:{and:{" +
-                                                                                            @"isnCllink:{in:{value:""" + string.Join(",", copyLinks) + @"""}}"
+                                                                                            @"isnCllink:{in:[" + string.Join(",", copyLinks) + @"]}"
                                                                                                                           + @"kindLinkedDoc:{equal:{value:" + (int)LinkType.Original + @"}}}}}}){items{isnDoc}}}");
-                result = copyLinkedParents.Select(x => Convert.ToInt32(x.Columns["isn_doc"].Data)).ToArray();
+                result = copyLinkedParents.Select(x => Convert.ToInt32(x.Columns[0].Data)).ToArray();
             }
             else
             {
                 MessageType signMessageType;
-                if (messageType == MessageType.PrimaryDeliveryInfo || messageType == MessageType.ExecutionInfo)
-                    signMessageType = MessageType.Primary;
+                if (messageType == MessageType.Acknowledgement)
+                    signMessageType = MessageType.AddDocuments;
                 else
-                    signMessageType = MessageType.Response;
+                    signMessageType = MessageType.DocumentAnswer;
 
                 switch (messageType)
                 {
-                    case MessageType.PrimaryDeliveryInfo:
-                    case MessageType.ExecutionInfo:
+                    case MessageType.Acknowledgement:
                         EdDataRow[] results;
 
-                        if (Hatiko.ApiKind == DeloApiKind.LegacySql)
+                        if (Hatiko.ApiKind == DeloApiKind.EAPI)
                         {
                             results = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"SELECT doc_rc.isn_doc FROM doc_rc"
                                                                         + @" JOIN ref_ext on doc_rc.isn_doc=ref_ext.isnrefdoc"
@@ -249,12 +248,12 @@ namespace SelleVex.Delo
                         }
                         else
                         {
-                            results = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"{docRcsPg(filter:{and:{refExts:{any:{num:{equal:{value:""" + corrNum.FixForGrafSubquery() + @"""}}}}"
-                                                                    + @"refExts:{any:{extdate:{equal:{value:""" + corrDate.ToString("MM/dd/yyyy") + @"""}}}}"
+                            results = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"{docRcsPg(filter:{and:{refExts:{any:{num:{equal:{value:""" + corrNum.FixForGrafSubquery() + @"""}}"
+                                                                    + @"extdate:{equal:{value:""" + corrDate.ToString("MM/dd/yyyy") + @"""}}}}"
                                                                     + @"docSigns:{any:{duePerson:{equal:{value:""" + senderDue?.FixForGrafSubquery() + @"""}}"
                                                                     + @"kindSign:{equal:{value:" + (int)signMessageType + @"}}}}}}){items{isnDoc}}}");
                         }
-                        result = results.Select(x => Convert.ToInt32(x.Columns["isn_doc"].Data)).ToArray();
+                        result = results.Select(x => Convert.ToInt32(x.Columns[0].Data)).ToArray();
                         break;
                     default:
                         result = new int[] {};

@@ -16,7 +16,7 @@ namespace SelleVex.Delo
             var result = new List<int>();
             var strCorrDate = corrDate.ToString("MM/dd/yyyy");
 
-            if (Hatiko.ApiKind == DeloApiKind.Api2)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 dynamic data = await Hatiko.CurrentProvider.ExecuteDynamicAsync(
                 "select ISN_REF_CORRESP as isnRefCorresp, CORRESP_SIGN as correspSign, ISN_DOC_INP as isnDocInp, CORRESP_DATE as correspDate from REF_CORRESP where CORRESP_NUM = '" + corrNum?.Replace("'", "''") + "' and DUE_ORGANIZ='" + senderDue?.Replace("'", "''") + "'");
@@ -31,7 +31,7 @@ namespace SelleVex.Delo
                                 continue;
 
                         int isn = System.Convert.ToInt32(row[2]);
-                        if (messageType == MessageType.RKK)
+                        if (messageType == MessageType.Document)
                         {
                             if (!string.IsNullOrEmpty(System.Convert.ToString(row[1])))
                             {
@@ -60,7 +60,7 @@ namespace SelleVex.Delo
                             continue;
 
                     var isn = System.Convert.ToInt32(item.isnDocInp);
-                    if (messageType == MessageType.RKK)
+                    if (messageType == MessageType.Document)
                     {
                         if (!string.IsNullOrEmpty(System.Convert.ToString(item.correspSign)))
                         {

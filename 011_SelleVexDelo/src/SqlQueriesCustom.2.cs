@@ -7,14 +7,14 @@ using SylaVia;
 
 namespace SelleVex.Delo
 {
-    public static class SqlQueriesCustom
+    public static partial class SqlQueriesCustom
     {
         public static async Task<HashSet<string>> GetContactDutyListAsync()
         {
             var result = new HashSet<string>();
             string query;
 
-            if (Hatiko.ApiKind == DeloApiKind.OleDb)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 // DUTY может отсутствовать — это не критичный реквизит
                 query = "SELECT DUTY FROM CONTACT WHERE ORDERNUM > 0 group by DUTY order by DUTY";

@@ -6,13 +6,13 @@ using System.Threading.Tasks;
 
 namespace SelleVex.Delo
 {
-    public static class SqlQueriesCustom
+    public static partial class SqlQueriesCustom
     {
         [Obsolete("Untested query")]
         public static async Task<List<DocKindModel>> GetDocKindListAsync()
         {
             List<DocKindModel> result = new List<DocKindModel>();
-            string query = Hatiko.ApiKind == DeloApiKind.SOAP
+            string query = Hatiko.ApiKind == DeloApiKind.EAPI
                 ? "SELECT CLASSIF_NAME as classifName, RUBRIC_CODE as rubricCode, DELETED as deleted FROM RUBRIC_CL WHERE IS_NODE=1"
                 : "{rubricClsPg(first:10000, filter:{isNode:{equal:{value:1}}}){items{classifName,rubricCode,deleted}}}";
             EdDataRow[] rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(query);
@@ -35,7 +35,7 @@ namespace SelleVex.Delo
         private static async Task<List<DocKindModel>> FillAllDocKindNodesAsync(string name, string identifier)
         {
             List<DocKindModel> result = new List<DocKindModel>();
-            if (Hatiko.ApiKind == DeloApiKind.SOAP)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 string foo1 = string.Empty;
                 if (identifier.Trim() != "")

@@ -9,7 +9,7 @@ namespace SelleVex.Delo
     /// <summary>
     /// Собственные запросы к БД (SYLAVIA)
     /// </summary>
-    public static class SqlQueriesCustom
+    public static partial class SqlQueriesCustom
     {
         /// <summary>
         /// Поиск ISN вида документа по его названию
@@ -21,7 +21,7 @@ namespace SelleVex.Delo
         {
             int? result          = null;
             string docKindName = "";
-            if (Hatiko.ApiKind == DeloApiKind.SqlServer)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 try
                 {
@@ -62,6 +62,28 @@ namespace SelleVex.Delo
         }
 
         /// <summary>
+        /// ISN рубрики (узла) по её наименованию, строкой
+        /// </summary>
+        /// <param name="rubricName">Наименование рубрики</param>
+        public static async Task<string> GetRubrByNameAsync(string rubricName)
+        {
+            int? isn = await SelectDocKindIsnByNameFromRubricsAsync(rubricName);
+            return isn?.ToString();
+        }
+
+        /// <summary>
+        /// DUE рубрики вида доп. материалов (дочерней к "СМДО_Виды доп.материалов") по коду вида
+        /// </summary>
+        /// <param name="addType">Вид доп. материалов (код рубрики оканчивается на -addType)</param>
+        public static async Task<string> GetRubricDueAddDocumentsAsync(int addType)
+        {
+            string parentIsn = await GetRubrByNameAsync(Parameters.Constants.AddDocumentsRubricParentName);
+            if (string.IsNullOrEmpty(parentIsn))
+                return null;
+            return await GetDocKindDueByCodeAsync(parentIsn, addType.ToString());
+        }
+
+        /// <summary>
         /// Вернет список всех дочерних видов документов
         /// </summary>
         /// <param name="isnHighNode">Предок дерева классификатора</param>
@@ -73,7 +95,7 @@ namespace SelleVex.Delo
             if (isnHighNode.HasValue)
             {
                 string query = string.Empty;
-                if (Hatiko.ApiKind == DeloApiKind.SqlServer)
+                if (Hatiko.ApiKind == DeloApiKind.EAPI)
                     query =
                         $@"SELECT CLASSIF_NAME as classifName,RUBRIC_CODE as rubricCode, DELETED FROM RUBRIC_CL where ISN_HIGH_NODE={isnHighNode}";
                 else
@@ -102,7 +124,7 @@ namespace SelleVex.Delo
         public static async Task<string> GetDocKindDueByCodeAsync(string isnHighNode, string rubricCode)
         {
             string result = "";
-            if (Hatiko.ApiKind == DeloApiKind.SqlServer)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 try
                 {
@@ -131,23 +153,13 @@ namespace SelleVex.Delo
         public static async Task<string> GetDocKindNameByDueAsync(string due)
         {
             string result;
-            if (Hatiko.ApiKind == DeloApiKind.SqlServer)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<string>(
                     $@"SELECT CLASSIF_NAME FROM RUBRIC_CL where DUE='{EscapeSql(due)}'");
             else
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<string>(
                     $@"{{rubricClsPg(filter:{{due:{{equal:{{value:""{EscapeGraphQl(due)}""}}}}}}){{items{{classifName}}}}}}");
             return result;
-        }
-
-        private static string EscapeSql(string value)
-        {
-            return value?.Replace("'", "''");
-        }
-
-        private static string EscapeGraphQl(string value)
-        {
-            return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }

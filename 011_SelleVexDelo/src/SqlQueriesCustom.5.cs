@@ -17,8 +17,7 @@ namespace SelleVex.Delo
         {
             List<OrganizModel> result = new List<OrganizModel>();
 
-            // если работаем с файлом, то выполняем запрос к dl4io.db.
-            if (Hatiko.ApiKind == DeloApiKind.FILE_DL4)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 OrganizModel currentOrganiz = null;
 

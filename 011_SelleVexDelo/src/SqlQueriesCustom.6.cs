@@ -15,7 +15,7 @@ namespace SelleVex.Delo
             List<string> result = new List<string>();
 
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.ODataApi)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 query = $@"SELECT DUTY FROM CONTACT WHERE ISN_ORGANIZ={isnOrganiz} AND UPPER(LTRIM(RTRIM(SURNAME)))='СМДО' AND DELETED=0";
             else
                 query = $@"{{contactsPg(first:1000, filter:{{and:{{isnOrganiz:{{equal:{{value:{isnOrganiz}}}}},deleted:{{equal:{{value:0}}}},surname:{{equal:{{value:""СМДО""}}}}}}}}){{items{{duty}}}}}}";
@@ -37,7 +37,7 @@ namespace SelleVex.Delo
             List<IsnOrgItem> result = new List<IsnOrgItem>();
 
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.ODataApi)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 query = $@"SELECT ISN_ORGANIZ as isnOrganiz, DUTY FROM CONTACT WHERE ISN_ORGANIZ IN ({string.Join(", ", orgIsns)}) AND UPPER(LTRIM(RTRIM(SURNAME)))='СМДО' AND DELETED=0";
                 

@@ -12,7 +12,7 @@ using GarbeVio;
 
 namespace SelleVex.Delo
 {
-    public static class SqlQueriesCustom 
+    public static partial class SqlQueriesCustom 
     {
 
         [Obsolete("Untested query")]
@@ -20,7 +20,7 @@ namespace SelleVex.Delo
         {
             RcModelSimple result = null;
 
-            if (Hatiko.ApiKind == DeloApiKind.Sql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 var rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(String.Format("select doc_date, free_num from doc_rc where isn_doc={0}", isn));
 

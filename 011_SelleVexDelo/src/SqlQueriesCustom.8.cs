@@ -12,7 +12,7 @@ namespace SelleVex.Delo
     {
 
       List<int> result = new List<int>();
-      if (Hatiko.ApiKind == DeloApiKind.SqlApi)
+      if (Hatiko.ApiKind == DeloApiKind.EAPI)
       {
         var query = "select isn_doc, doc_date from doc_rc where kind_doc=3 and free_num='" + EscapeSql(num) + "'";
         var dt = await Hatiko.CurrentProvider.ExecuteDynamicAsync(query);
@@ -47,7 +47,7 @@ namespace SelleVex.Delo
     {
       List<RubricModel> result = new List<RubricModel>();
       string query = string.Empty;
-      if (Hatiko.ApiKind == DeloApiKind.SqlApi)
+      if (Hatiko.ApiKind == DeloApiKind.EAPI)
       {
         query = "SELECT   CLASSIF_NAME as classifName, rubric_code as rubricCode "
           + "FROM   RUBRIC_CL "
@@ -81,16 +81,6 @@ namespace SelleVex.Delo
         }
       }
       return result;
-    }
-
-    private static string EscapeSql(string value)
-    {
-      return value?.Replace("'", "''");
-    }
-
-    private static string EscapeGraphQl(string value)
-    {
-      return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
     }
   }
 }

@@ -8,13 +8,22 @@ using System.Threading.Tasks;
 
 namespace SelleVex.Delo
 {
-    public static class SqlQueriesCustom
+    public static partial class SqlQueriesCustom
     {
+        /// <summary>
+        /// Получить список подписантов (корреспондентов) по входящей РК
+        /// </summary>
+        public static async Task<List<string>> GetSignersInAsync(int rcIsn)
+        {
+            List<SignerModel> signers = await GetSignersIn(new[] { rcIsn });
+            return signers.Select(x => x.SignerName).ToList();
+        }
+
         [Obsolete("Untested query")]
         public static async Task<List<SignerModel>> GetSignersIn(int[] isns)
         {
             List<SignerModel> result = new List<SignerModel>();
-            if (Hatiko.ApiKind == DeloApiKind.Sql)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 string query =
                     "SELECT ISN_DOC_INP as isn, CORRESP_SIGN as sign " +

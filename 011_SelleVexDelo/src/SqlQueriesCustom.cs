@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace SelleVex.Delo
 {
-    public static class SqlQueriesCustom
+    public static partial class SqlQueriesCustom
     {
         /// <summary>
         /// Check if delivery kind exists
@@ -20,7 +20,7 @@ namespace SelleVex.Delo
         public static async Task<bool> IsDeliveryKindExistsAsync(int isn)
         {
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.System) {
+            if (Hatiko.ApiKind == DeloApiKind.EAPI) {
                 query = string.Format(@"SELECT ISN_LCLASSIF FROM DELIVERY_CL WHERE ISN_LCLASSIF={0}", isn);
             } else {
                 query = "{getDeliveryCl(isnLclassif: " + isn + ") {isnLclassif}}";
@@ -36,7 +36,7 @@ namespace SelleVex.Delo
         public static async Task<bool> IsOrganizationExistsAsync(string due)
         {
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.System) {
+            if (Hatiko.ApiKind == DeloApiKind.EAPI) {
                 query = @"SELECT DUE FROM ORGANIZ_CL WHERE DUE='" + EscapeSql(due) + "' AND IS_NODE=0";
             } else {
                 query = "{organizClsPg(first:1000,filter:{and:{isNode:{equal:{value:0}}due:{equal:{value:\"" + EscapeGraphQl(due) + "\"}}}}){items{due}}}";
@@ -50,15 +50,15 @@ namespace SelleVex.Delo
         {
             var result = new Dictionary<int, MessageType>();
             foreach (var isn in isns) {
-                result.Add(isn, MessageType.OAIS);
+                result.Add(isn, MessageType.Document);
             }
-            if (Hatiko.ApiKind == DeloApiKind.System) {
+            if (Hatiko.ApiKind == DeloApiKind.EAPI) {
                 var rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"SELECT ISN_RC, " + ArNames.SMDO_DOCPARENT + @" FROM AR_RC_VALUE " +
                     "WHERE ISN_RC in (" + string.Join(",", isns) + ")");
                 foreach (var row in rows) {
                     int isn = Convert.ToInt32(row.Columns[0].Data);
                     if (!string.IsNullOrEmpty(row.Columns[1].Data)) {
-                        result[isn] = MessageType.RC;
+                        result[isn] = MessageType.DocumentAnswer;
                     }
                 }
             } else {
@@ -70,7 +70,7 @@ namespace SelleVex.Delo
                     int isn = Convert.ToInt32(doc.isnDoc);
                     string addPropValue = Convert.ToString(doc.arRcValue.smdoDocparent);
                     if (!string.IsNullOrEmpty(addPropValue)) {
-                        result[isn] = MessageType.RC;
+                        result[isn] = MessageType.DocumentAnswer;
                     }
                 }
             }
@@ -81,7 +81,7 @@ namespace SelleVex.Delo
         public static async Task<List<AddrModel>> GetAddrListAsync(params int[] isnRefSendList)
         {
             var result = new List<AddrModel>();
-            if (Hatiko.ApiKind == DeloApiKind.System) {
+            if (Hatiko.ApiKind == DeloApiKind.EAPI) {
                 string query = "SELECT ISN_REF_SEND, ISN_REF_DOC, SEND_PERSON, ISN_DELIVERY, SEND_DATE, ISN_CONTACT, NOTE, " +
                     "REG_N, REG_DATE FROM REF_SEND WHERE ISN_REF_SEND=" + String.Join(@" OR ISN_REF_SEND=", isnRefSendList);
                 try {
@@ -124,7 +124,7 @@ namespace SelleVex.Delo
         {
             var result = new List<int>();
             string query;
-            if (Hatiko.ApiKind == DeloApiKind.System) {
+            if (Hatiko.ApiKind == DeloApiKind.EAPI) {
                 if (addresseeOrg is null) {
                     query = @"SELECT ISN_REF_SEND FROM REF_SEND JOIN DOC_RC ON REF_SEND.ISN_REF_DOC=DOC_RC.ISN_DOC " +
                         $"WHERE DOC_RC.FREE_NUM_SEARCH='{EscapeSql(regNumber.ToUpper())}' AND REF_SEND.NOTE LIKE '%{EscapeSql(messageGuid)}%'";
