@@ -20,7 +20,7 @@ namespace SelleVex.FormatSmdo
         [JsonProperty("address")]
         public OutAddress30 Address { get; set; }
 
-        [JsonProperty("acontact")]
+        [JsonProperty("econtact")]
         public List<Econtact30> Econtact { get; set; }
     }
 }

@@ -47,10 +47,10 @@ namespace SelleVex.FormatSmdo
             string result = string.Empty;
             switch (rc.Kind)
             {
-                case RcType.Incoming:
+                case RcType.Входящий:
                     result = rc.Corresps[correspNumber].Organiz.Name;
                     break;
-                case RcType.OutgoingIntra:
+                case RcType.Исходящий:
                     result = currentOrganizName;
                     break;
                 default:
@@ -65,7 +65,7 @@ namespace SelleVex.FormatSmdo
 
             switch (rc.Kind)
             {
-                case RcType.Incoming:
+                case RcType.Входящий:
                     var name = rc.Corresps[i].Sign;
                     if (Convert.IsDBNull(name))
                         throw new CustomException($"в РК документа отсутствует значение в поле \"Подписал\" у корреспондента \"{rc.Corresps[i].Organiz.Name}\".");
@@ -73,7 +73,7 @@ namespace SelleVex.FormatSmdo
                     officialPersonWithSigns.Add(new OfficialPersonWithSign30(name));
 
                     break;
-                case RcType.OutgoingIntra:
+                case RcType.Исходящий:
                     if (rc.PersonSigns.Count == 0)
                         throw new CustomException($"в РК документа отсутствует значение в поле \"Подписали\".");
                     foreach (var rcPersonsign in rc.PersonSigns)

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SelleVex.Parameters;
 using SelleVex.Delo;
 using SelleVex.GeneralViewModels;
@@ -86,6 +87,22 @@ namespace SelleVex.FormatSmdo
         [JsonProperty("additionalProperties")]
         public string AdditionalProperties { get; set; }
 
+
+        /// <summary>
+        /// Объем файлов пакета в байтах
+        /// </summary>
+        public long FilesSize()
+        {
+            return this.Files.Sum(x => x.Size);
+        }
+
+        /// <summary>
+        /// Количество файлов пакета
+        /// </summary>
+        public int FilesCount()
+        {
+            return this.Files.Count;
+        }
 
         /// <summary>
         /// Вычисляет общее кол-во файлов в пакете, включая ЭП и ДП

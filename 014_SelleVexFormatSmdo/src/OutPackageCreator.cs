@@ -33,7 +33,7 @@ namespace SelleVex.FormatSmdo
             {
                 case MessageType.Document:
                     return await CreateDocumentPackageAsync(rc, createParams);
-                case MessageType.Aswer:
+                case MessageType.DocumentAnswer:
                     return await CreateAswerPackageAsync(rc, createParams, sobr);
                 case MessageType.AddDocuments:
                     return await CreateAddDocumentPackageAsync(rc, createParams);
@@ -205,7 +205,7 @@ namespace SelleVex.FormatSmdo
             Header30 result = new Header30
             {
                 msg_type = (int)messageType,
-                msg_acknow = messageType == MessageType.Notification ? 0 : 2,
+                msg_acknow = messageType == MessageType.Acknowledgement ? 0 : 2,
                 Sender = sender,
                 Receiver = GetResieversList(addressList, isOais)
             };
@@ -333,7 +333,7 @@ namespace SelleVex.FormatSmdo
                 Value = rc.RegNum,
                 Regdate = rc.DocDate.ToString("yyyy-MM-dd")
             };
-            if (createParams.Document.Type == MessageType.Aswer)
+            if (createParams.Document.Type == MessageType.DocumentAnswer)
             {
                 result.DocParent = await CreateDocParentAsync(rc);
             }
@@ -448,7 +448,7 @@ namespace SelleVex.FormatSmdo
                     RegNumber30 regNumber = new RegNumber30
                     {
                         Value = Convert.ToString(rcLink.RegNum),
-                        Regdate = rcLink.DocDate.GetStringValue("yyyy-MM-dd"),
+                        Regdate = rcLink.DocDate.GetString("yyyy-MM-dd"),
                     };
                     reffered.RegNumber = regNumber;
 
@@ -463,7 +463,7 @@ namespace SelleVex.FormatSmdo
         {
             string[] smdoDocParent = null;
 
-            if (Hatiko.ApiKind == DeloApiKind.Classic)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 foreach (EdAddProp addProp in rc.AddProps)
                 {
@@ -490,7 +490,7 @@ namespace SelleVex.FormatSmdo
                 !string.IsNullOrWhiteSpace(smdoDocParent[2]) &&
                 !string.IsNullOrWhiteSpace(smdoDocParent[3])))
                 throw new CustomException("Передача сведений для документа-ответа невозможна - не " +
-                $"хватает данных в дополнительном реквизите \"{ArNames.SMDO_DOCPARENT}\".", ErrorCode.SMDO_Send_InsertFailedDocParent);
+                $"хватает данных в дополнительном реквизите \"{ArNames.SMDO_DOCPARENT}\".", ErrorCode.NO_FULL_DATA_IN_SMDO_DOCPARENT);
 
             DocParent30 docParent = new DocParent30(smdoDocParent);
             return docParent;
@@ -590,7 +590,7 @@ namespace SelleVex.FormatSmdo
             var resultPath = Path.Combine(folderPath, newFileName);
 
             if (File.Exists(resultPath))
-                throw new CustomException("В документе есть файлы с одинаковыми именами: " + newFileName, ErrorCode.SMDO_Send_InsertFailed_SameFileNames);
+                throw new CustomException("В документе есть файлы с одинаковыми именами: " + newFileName, ErrorCode.DUPLICATE_FILES_TO_SEND);
 
 
 
@@ -619,7 +619,7 @@ namespace SelleVex.FormatSmdo
                         Log($"Файл не выгружен по пути {exportPath}. Файл - {newFileName}, РК - {rc.RegNum} от {rc.DocDate.ToShortDateString()}", isOais);
 
                     if (!File.Exists(exportPath))
-                        throw new CustomException($"Возникла ошибка при выгрузке файла: isn - {result.Isn}, имя - {result.Name}", ErrorCode.SMDO_Send_UploadPackFile_Exception);
+                        throw new CustomException($"Возникла ошибка при выгрузке файла: isn - {result.Isn}, имя - {result.Name}", ErrorCode.FILE_NOT_FOUND);
 
                     exportPath = null;
                 }
@@ -736,30 +736,30 @@ namespace SelleVex.FormatSmdo
                 string sigKindText = SharedSettings.Current.SendOnlySomeSigns ? " с видом \"Утверждающая\"" : String.Empty;
                 String msg = $"Следующие файлы не подписаны ЭЦП от ГосСУОК{ sigKindText }:\r\n\r\n{string.Join(", \r\n", unsignedFileList)}";
 
-                throw new CustomException(msg, ErrorCode.SMDO_Send_UploadPackFile_UnsignedErr);
+                throw new CustomException(msg, ErrorCode.SOME_FILES_NOT_SIGNED);
             }
         }
 
         private static void CheckFiles(List<FileWithEdsModel> filesList, List<Addressee> addressList)
         {
             if (filesList.Count == 0)
-                throw new CustomException("Для отправки не выбрано ни одного файла.", ErrorCode.SMDO_Send_PackageError_DocfilesZero);
+                throw new CustomException("Для отправки не выбрано ни одного файла.", ErrorCode.NO_FILES_SELECTED);
 
             if (filesList.Count() > 20)
                 throw new CustomException(string.Format("Количество выбранных для отправки файлов ({0}) превышает максимально допустимое ({1}).",
-                    filesList.Count(), 20), ErrorCode.SMDO_Send_InsertFailed_FilesCntErr);
+                    filesList.Count(), 20), ErrorCode.FILES_COUNT_OVER_LIMIT);
 
 
             var addrDocNRPA = addressList.FirstOrDefault(x => x.IsChecked == true && x.SmdoCode.EqualsIgnoreCase("Org12983"));
             if (addrDocNRPA != null && filesList.Select(x => Path.GetExtension(x.Name)?.ToLower()).Any(x => !SharedVariables.AIS_NRPA_EXTS.Contains(x)))
             {
-                throw new CustomException($@"Отправка файлов адресату 'АИС НРПА' возможна только в формате .doc, .docx и .pdf.", ErrorCode.SMDO_Send_InsertFailed_FileHasErrs);
+                throw new CustomException($@"Отправка файлов адресату 'АИС НРПА' возможна только в формате .doc, .docx и .pdf.", ErrorCode.FILES_WITH_ERRORS_SELECTED);
             }
 
             IEnumerable<FileWithEdsModel> filesListWithErrs = filesList.Where(x => x.ErrorsList.Count > 0);
             if (filesListWithErrs.Count() > 0)
             {
-                bool isFilesOutWithOnlyDupsError = IsFilesOutWithOnlyError(filesListWithErrs, FileOutError.Duplicate);
+                bool isFilesOutWithOnlyDupsError = IsFilesOutWithOnlyError(filesListWithErrs, FileOutError.NameDuplication);
                 if (isFilesOutWithOnlyDupsError)
                 {
                     IEnumerable<string> dupsFileOuts = filesListWithErrs.GroupBy(x => x.Name).Where(x => x.Count() > 1).Select(x => x.Key);
@@ -767,29 +767,29 @@ namespace SelleVex.FormatSmdo
                     {
                         throw new CustomException(
                             $@"Для отправки выбраны одноимённые файлы:{Environment.NewLine}{Environment.NewLine}{string.Join(Environment.NewLine,
-                                    dupsFileOuts)}", ErrorCode.SMDO_Send_InsertFailed_SameFileNames);
+                                    dupsFileOuts)}", ErrorCode.DUPLICATE_FILES_TO_SEND);
                     }
                 }
                 else
                 {
                     throw new CustomException(
                         $@"Для отправки выбраны файлы с ошибками:{Environment.NewLine}{Environment.NewLine}{string.Join(Environment.NewLine,
-                            filesListWithErrs.Select(x => x.NameWithErrors))}", ErrorCode.SMDO_Send_InsertFailed_FileHasErrs);
+                            filesListWithErrs.Select(x => x.NameWithErrors))}", ErrorCode.FILES_WITH_ERRORS_SELECTED);
                 }
             }
 
             if (filesList.Sum(x => x.Size) > 1048576000L)
                 throw new CustomException(string.Format("Общий размер выбранных для отправки файлов превышает максимально допустимый ({0} МБ).",
-                    1000), ErrorCode.SMDO_Send_InsertFailed_TooLargeTransferFiles);
+                    1000), ErrorCode.FILES_SIZE_OVER_LIMIT);
         }
 
         private static async Task CheckMessageeTypeAsync(EdRcOut rc, MessageType type)
         {
             bool checkOk = false;
 
-            if (type == MessageType.Aswer)
+            if (type == MessageType.DocumentAnswer)
             {
-                if (Hatiko.ApiKind == DeloApiKind.Classic)
+                if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 {
                     foreach (EdAddProp addProp in rc.AddProps)
                     {
@@ -813,7 +813,7 @@ namespace SelleVex.FormatSmdo
                     catch { }
                 }
                 if (!checkOk)
-                    throw new CustomException($"Документ не может быть отправлен с типом сообщения \"документ-ответ\" (в РК документа отсутствует или не заполнен дополнительный реквизит \"{ArNames.SMDO_DOCPARENT}\").", ErrorCode.SMDO_Send_DocMsgType_NotForWiew);
+                    throw new CustomException($"Документ не может быть отправлен с типом сообщения \"документ-ответ\" (в РК документа отсутствует или не заполнен дополнительный реквизит \"{ArNames.SMDO_DOCPARENT}\").", ErrorCode.NO_REACT);
             }
             else if (type == MessageType.AddDocuments)
             {
@@ -829,7 +829,7 @@ namespace SelleVex.FormatSmdo
                     }
                 }
                 if (!checkOk)
-                    throw new CustomException($"Документ не может быть отправлен с типом сообщения \"доп. материалы\" (документ не принадлежит группе \"{SharedSettings.Current.CurrentAdditionalDocGroupName}\" или в РК документа отсутствует связка \"{SharedSettings.Current.CurrentAdditionalDocLinkName} - {SharedSettings.Current.CurrentAdditionalDocPareLinkName}\").", ErrorCode.SMDO_Send_DocMsgType_NotForWiew);
+                    throw new CustomException($"Документ не может быть отправлен с типом сообщения \"доп. материалы\" (документ не принадлежит группе \"{SharedSettings.Current.CurrentAdditionalDocGroupName}\" или в РК документа отсутствует связка \"{SharedSettings.Current.CurrentAdditionalDocLinkName} - {SharedSettings.Current.CurrentAdditionalDocPareLinkName}\").", ErrorCode.NO_REACT);
             }
         }
 
@@ -871,7 +871,7 @@ namespace SelleVex.FormatSmdo
                            sigKindText, file.Name, file.Edses.Count(), Constants.MAX_EDS_COUNT_IN_DOCUMENT);
                     var result = DialogFactory.ShowDialogThreaded($@"{edsCountMessage}{Environment.NewLine}Будет отправлено ЭЦП: { 
                         Constants.MAX_EDS_COUNT_IN_DOCUMENT}{Environment.NewLine}Продолжить?", MelviliaMsgBoxButtonSet.YesNo);
-                    if(!result) throw new CancelException(ErrorCode.SMDO_Send_DocCancelled_InCaseOfEdsCountErr);
+                    if(!result) throw new CancelException(ErrorCode.CANSEL);
                 }
 
                 file.Edses.RemoveRange(Constants.MAX_EDS_COUNT_IN_DOCUMENT - 1,
@@ -940,13 +940,13 @@ namespace SelleVex.FormatSmdo
             switch (messageType)
             {
                 case MessageType.Document:
-                case MessageType.Aswer:
+                case MessageType.DocumentAnswer:
                     switch (docKind)
                     {
-                        case RcType.Out:
+                        case RcType.Исходящий:
                             subject = "Исх. " + documentInfo;
                             break;
-                        case RcType.In:
+                        case RcType.Входящий:
                             subject = "Вх. " + documentInfo;
                             break;
                         default:
@@ -957,7 +957,7 @@ namespace SelleVex.FormatSmdo
                     break;
                 case MessageType.AddDocuments:
                     subject = "Дополнительные материалы к № " + message.Body.AddDocuments.Folder[0].Referred.RegNumber.Value + " от " +
-                        message.Body.AddDocuments.Folder[0].Referred.RegNumber.Regdate.GetStringValue("dd.MM.yyyy");
+                        message.Body.AddDocuments.Folder[0].Referred.RegNumber.Regdate.GetDateTime(default(DateTime)).GetString("dd.MM.yyyy");
                     break;
                 default:
                     subject = documentInfo;
@@ -983,13 +983,13 @@ namespace SelleVex.FormatSmdo
             List<Author30> result = new List<Author30>();
             switch (rc.Kind)
             {
-                case RcType.In:
+                case RcType.Входящий:
                     for (int i = 0; i < rc.Corresps.Count; i++)
                     {
                         result.Add(new Author30(rc, currentOrganizName, i));
                     }
                     break;
-                case RcType.Out:
+                case RcType.Исходящий:
                     result.Add(new Author30(rc, currentOrganizName, 0));
                     break;
             }

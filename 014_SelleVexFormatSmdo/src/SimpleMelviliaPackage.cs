@@ -28,7 +28,7 @@ namespace SelleVex.FormatSmdo
         {
             get
             {
-                if (Kind == PackageTypeKind.Document) return "Документ: " + MsgStatus.GetDescriptionV2();
+                if (Kind == PackageTypeKind.Документ) return "Документ: " + MsgStatus.GetDescriptionV2();
                 else return AckIsFailed ? "Квитанция: Ошибка" : "Квитанция: успешно";
             }
         }

@@ -12,7 +12,7 @@ namespace SelleVex.FormatSmdo
         /// <summary>
         /// номер
         /// </summary>
-        [JsonProperty("Value")]
+        [JsonProperty("value")]
         public string Value { get; set; }
 
         /// <summary>
