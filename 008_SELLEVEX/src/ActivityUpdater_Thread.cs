@@ -132,9 +132,9 @@ namespace SELLEVEX
                 // A SqlException wrapped as the inner exception is reported with its server name;
                 // any other error is reported with its root message.
                 if (ex.InnerException is SqlException se)
-                    DialogFactory.ShowMessage($"Поток отслеживания действий пользователя остановлен. Причина: {se.Message} (сервер: {se.Server}). ИПО закрыто. Для дальнейшей работы нажмите ОК и запустите ИПО.", MelviliaMsgBoxFlags.CritialError);
+                    DialogFactory.ShowMessage($"Поток отслеживания действий пользователя остановлен. Причина: {se.Message} (сервер: {se.Server}). ИПО закрыто. Для дальнейшей работы нажмите ОК и запустите ИПО.", MelviliaMsgBoxFlags.Error);
                 else
-                    DialogFactory.ShowMessage($"Поток отслеживания действий пользователя остановлен. Причина: {ex.GetRootMessage()}. ИПО закрыто. Для дальнейшей работы нажмите ОК и запустите ИПО.", MelviliaMsgBoxFlags.CritialError);
+                    DialogFactory.ShowMessage($"Поток отслеживания действий пользователя остановлен. Причина: {ex.GetRootMessage()}. ИПО закрыто. Для дальнейшей работы нажмите ОК и запустите ИПО.", MelviliaMsgBoxFlags.Error);
                 IsWorking = false;
                 TokenSource.Cancel();
                 SharedVariables.RequestSuicide();

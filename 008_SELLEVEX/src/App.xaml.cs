@@ -155,7 +155,7 @@ namespace SELLEVEX
             {
                 DialogFactory.ShowMessage(
                     $"Ошибка при чтении справочников (2563): {ex.GetRootMessage()}",
-                    MelviliaMsgBoxFlags.XErr
+                    MelviliaMsgBoxFlags.Error
                 );
             }
         }
@@ -326,7 +326,7 @@ namespace SELLEVEX
                 {
                     DialogFactory.ShowMessage($"Не найдены файлы справочников:" + "\r\n" +
                         s + " Обновите недостающие справочники вручную.",
-                        MelviliaMsgBoxFlags.OkOnly);
+                        MelviliaMsgBoxFlags.None);
 
                     if (ow.ShowDialog() != true)
                         return false;
@@ -337,7 +337,7 @@ namespace SELLEVEX
             if (!CheckSettings())
             {
                 if (!isConnect)
-                    DialogFactory.ShowMessage("Не удалось подключится к БД СЭД, проверьте настройки", MelviliaMsgBoxFlags.OkOnly);
+                    DialogFactory.ShowMessage("Не удалось подключится к БД СЭД, проверьте настройки", MelviliaMsgBoxFlags.None);
                 SettingsWindow s = new SettingsWindow();
                 if (s.ShowDialog() == true) return true; else return false;
             }
@@ -350,7 +350,7 @@ namespace SELLEVEX
                 if (!DictionaryOrganization.Instance.IsOrgExists(SharedSettings.Current.CurrentOrganizationId))
                     DialogFactory.ShowMessage(
                         $"В справочнике организаций НЦЭУ отсутствует действующая запись (isReal=1) организации с кодом СМДО текущей организации ({SharedSettings.Current.CurrentOrganizationId}). В оснастке \"Справочники\" выполните обновление справочника организаций НЦЭУ и перевыберите текущую организацию в настройках ИПО на вкладке СЭД.",
-                        MelviliaMsgBoxFlags.OkOnly);
+                        MelviliaMsgBoxFlags.None);
             }
             catch
             {
@@ -526,7 +526,7 @@ namespace SELLEVEX
                 }
             }
 
-            if (!noErrors) DialogFactory.ShowMessage(sb.ToString(), MelviliaMsgBoxFlags.OkOnly);
+            if (!noErrors) DialogFactory.ShowMessage(sb.ToString(), MelviliaMsgBoxFlags.None);
 
             return noErrors;
         }

@@ -18,7 +18,7 @@ namespace SELLEVEX
             }
             catch
             {
-                ShowMessage($"Каталог \"{path}\" отсутствует.", MelviliaMsgBoxFlags.OK | MelviliaMsgBoxFlags.Error);
+                ShowMessage($"Каталог \"{path}\" отсутствует.", MelviliaMsgBoxFlags.Error);
             }
         }
     }

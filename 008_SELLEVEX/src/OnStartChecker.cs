@@ -54,7 +54,7 @@ namespace SELLEVEX
             catch (Exception ex)
             {
                 DialogFactory.ShowMessage("Ошибка при подготовке настроек: " + ex.GetRootMessage(),
-                                          MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.IconError);
+                                          MelviliaMsgBoxFlags.Error);
             }
         }
 
@@ -81,7 +81,7 @@ namespace SELLEVEX
                 else
                 {
                     DialogFactory.ShowMessage(ww.Errors,
-                                              MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.IconError);
+                                              MelviliaMsgBoxFlags.Error);
 
                     int code = 0;
                     if (ww.IsMelviliaOnline == false) code = 1;
@@ -123,14 +123,14 @@ namespace SELLEVEX
                 if (showSuccessMessage)
                     DialogFactory.ShowMessage(
                         "Получение токена прошло успешно. Проверка остальных сервисов маршрутизатора мСМДО не выполнялась.",
-                        MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.IconSuccess);
+                        MelviliaMsgBoxFlags.Information);
             }
             catch (Exception ex)
             {
                 result = false;
                 lw.Close();
                 DialogFactory.ShowMessage("Не удалось получить токен. Причина: " + ex.GetRootMessage(),
-                                          MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.IconError);
+                                          MelviliaMsgBoxFlags.Error);
             }
             return result;
         }

@@ -106,7 +106,7 @@ namespace SELLEVEX
                                 {
                                     DialogFactory.ShowMessage(
                                         errorMessage,
-                                        MelviliaMsgBoxFlags.OK | MelviliaMsgBoxFlags.Icon_Error);
+                                        MelviliaMsgBoxFlags.Error);
 
                                     // ProcessExit works with the WPF main window, so it is
                                     // marshalled to the UI thread with Dispatcher.Invoke.
@@ -331,7 +331,7 @@ namespace SELLEVEX
             catch (Exception ex)
             {
                 string message = $"Возникла критическая ошибка при отправке ОАИС:\r\n{ex}";
-                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.OK | MelviliaMsgBoxFlags.Icon_Error);
+                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Error);
                 OutOaisLogger.Instance.Write(message, nameof(SendOaisAsync));
             }
         }

@@ -122,7 +122,7 @@ namespace SELLEVEX
                 if (AppCommandArgs.IsDevModeEnabled)
                 {
                     bool yesOAIS = DialogFactory.ShowDialog("Включить поток отправки оаис?", MelviliaMsgBoxButtonSet.YesNo, MelviliaMsgBoxFlags.Information,
-                        new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.Default);
+                        new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.EnableAll);
                     if (!yesOAIS)
                         SharedVariables.IsSendOais = false;
                 }
@@ -172,7 +172,7 @@ namespace SELLEVEX
 
                         if (AppCommandArgs.IsDevModeEnabled)
                             DialogFactory.ShowDialog("Сейчас будет осуществлена отправка файла " + file.Name + " для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                                MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                                MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
 
                         string attachId = await GetFileAttachmentIdAsync(file, message.PackageId, rc, ss);
 
@@ -190,7 +190,7 @@ namespace SELLEVEX
                         {
                             if (AppCommandArgs.IsDevModeEnabled)
                                 DialogFactory.ShowDialog("Сейчас будет осуществлена отправка эцп к файлу " + file.Name + " для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                                    MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                                    MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
 
                             string signInJson = await GetSignInJsonAsync(rc, edsToSend, file.Isn_Ref_File);
 
@@ -215,7 +215,7 @@ namespace SELLEVEX
 
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Сейчас будет осуществлена отправка запроса подтверждения отправки для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                            MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
 
                     OutOaisLogger.Instance.Write($"Отправка заявки подтверждения пакета для документа №{message.Regnum} от {message.Docdate}");
                     bool confirmResult = ConfirmPackageSend(message.PackageId, out string responseCode, out string answer);
@@ -234,7 +234,7 @@ namespace SELLEVEX
                 {
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Получена ошибка типа: " + error.GetType().Name + ", текст:" + error.GetAllMessagesInString(),
-                            MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
 
                     HandleError(error, message, true, out string outMessageMessage, out string noteMessage, out string logMessage, out string dialogMessage,
                         out string errorCode, out OutMessageStatus status);
@@ -277,7 +277,7 @@ namespace SELLEVEX
                 {
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Сейчас будет осуществлена отправка пакета заявки для документа №" + document.RegNum + " от " + document.DocDate.ToShortDateString(),
-                            MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
 
                     OutOaisLogger.Instance.Write("Получение адресатов");
                     var addrsPacks = GetAddrsPacks(document, true, false, false);
@@ -293,7 +293,7 @@ namespace SELLEVEX
                     if (AppCommandArgs.IsDevModeEnabled)
                     {
                         DialogFactory.ShowDialog("Документ №" + document.RegNum + " - " + document.DocDate.ToShortDateString() + ":\r\nВозникла ошибка при отправке: \r\n" + error.GetAllMessagesInString(),
-                            MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
                     }
                     var code = (error as IErrorType)?.ErrCode ?? ErrorCode._34;
                     ShowOaisMessages(error.GetAllMessagesInString(), document.RegNum, "", document.DocDate.ToShortDateString(), code);
@@ -484,8 +484,8 @@ namespace SELLEVEX
         public static async Task<bool> SendDocumentAsync(bool isOais, DocOut document, List<string> notSendedDocumentInfoList)
         {
             MelviliaMsgBoxFlags messageFlags = isOais
-                ? MelviliaMsgBoxFlags.ReportToDeveloper | MelviliaMsgBoxFlags.NextBlockVisibility
-                : MelviliaMsgBoxFlags.Default;
+                ? MelviliaMsgBoxFlags.SendMail
+                : MelviliaMsgBoxFlags.None;
 
             string documentInfo = string.Empty;
             string currentMsgId = string.Empty;
@@ -495,7 +495,7 @@ namespace SELLEVEX
                     CheckinTargetType.Document, document.Isn, out string errorText))
             {
                 DialogFactory.ShowMessage($"Заявка на отправку документа {document} от {document.DocDate.ToShortDateString()} уже формируется другим пользователем.",
-                    MelviliaMsgBoxFlags.ReportToDeveloper);
+                    MelviliaMsgBoxFlags.SendMail);
                 notSendedDocumentInfoList.Add(document.ToString());
                 return false;
             }
@@ -589,7 +589,7 @@ namespace SELLEVEX
 
                 NoticeInfo ni = null;
                 if (ex.ErrCode != ErrorCode._16)
-                    if (messageFlags.HasFlag(MelviliaMsgBoxFlags.ReportToDeveloper))
+                    if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                         ni = new NoticeInfo(ex.ErrCode, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
                 DialogFactory.ShowMessage("Документ " + documentInfo + " не отправлен по СМДО: " + ex.GetRootMessage(),
                     MelviliaMsgBoxFlags.Error | messageFlags, null, ni);
@@ -603,7 +603,7 @@ namespace SELLEVEX
                 AddToNotSendedDocumentInfoList(notSendedDocumentInfoList, documentInfo);
 
                 NoticeInfo ni = null;
-                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.ReportToDeveloper))
+                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                     ni = new NoticeInfo(ErrorCode._11, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
                 DialogFactory.ShowMessage(
                     "Документ " + documentInfo + " не отправлен по СМДО",
@@ -1131,7 +1131,7 @@ namespace SELLEVEX
             if (isHaveErrors)
             {
                 NoticeInfo ni = null;
-                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.ReportToDeveloper))
+                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                     ni = new NoticeInfo(ErrorCode._9, message.PackageContent.Envelop.msg_id, docOut.RegNum, docOut.DocDate, PacketKind.Send);
                 DialogFactory.ShowMessage("Ошибка при проставлении отметки отправки адресату документа " + documentInfo +
                                           ": " + updateRefSendError + Environment.NewLine + Environment.NewLine + "Отметка отправки адресату документа не проставлена!",
@@ -1552,7 +1552,7 @@ namespace SELLEVEX
             string documentInfo = "Документ №" + regnum + " от " + regDate +
                 " с видом отправки \"ОАИС\" не отправлен по СМДО: " + message;
 
-            DialogFactory.ShowMessage(documentInfo, MelviliaMsgBoxFlags.Warning | MelviliaMsgBoxFlags.ReportToDeveloper | MelviliaMsgBoxFlags.NextBlockVisibility, null, ni);
+            DialogFactory.ShowMessage(documentInfo, MelviliaMsgBoxFlags.Warning | MelviliaMsgBoxFlags.SendMail, null, ni);
         }
 
         #endregion

@@ -15,9 +15,9 @@ namespace SELLEVEX
             if (writeLog) TraceLogger.Instance.Write(message?.Replace("\r\n\r\n", " ")?.Replace("\r\n", " "), "Show");
             if (showDialog)
             {
-                if (ntype == NotificationType.error) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.MELVILIA_MSGBOX_ERR);
-                if ((ntype == NotificationType.warning) || (ntype == NotificationType.display)) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.MELVILIA_MSGBOX_WARN);
-                if (ntype == NotificationType.information) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.MELVILIA_MSGBOX_INFO);
+                if (ntype == NotificationType.Error) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Error);
+                if ((ntype == NotificationType.Warning) || (ntype == NotificationType.Success)) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning);
+                if (ntype == NotificationType.Info) DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Information);
             }
 		}
 

@@ -63,7 +63,7 @@ namespace SELLEVEX
             catch (Exception ex)
             {
                 DialogFactory.ShowMessage("Ошибка при обновлении информации в логических папках из БД.",
-                    MelviliaMsgBoxFlags.Ok | MelviliaMsgBoxFlags.DefaultButton1 | MelviliaMsgBoxFlags.TypeCriticalError,
+                    MelviliaMsgBoxFlags.Error,
                     ex.GetRootMessage() + "\r\n" + ex.StackTrace, null);
 
                 MainWindow.Instance.MyNotifyIcon.Icon = TempStatic.GetStateIcon(AppIconKind.Error_3);

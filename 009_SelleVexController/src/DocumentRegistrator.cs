@@ -52,7 +52,7 @@ namespace SelleVex.Controller
             // проверка на блокировку
             if (!Checkin_Repository.CheckCheckIn(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, document.Id, out string errorText))
             {
-                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.Warning);
                 WriteMessageToLog(errorText, document.IsOais);
                 return false;
             }
@@ -75,7 +75,7 @@ namespace SelleVex.Controller
                 DialogFactory.ShowMessage($@"Регистрация окончена. Зарегистрировано РК: {_registeredRegNums.Count};" + "\r\n\r\n" +
                                           "Регистрационные номера:\r\n   " + string.Join(";\r\n   ", _registeredRegNums) + ";\r\n\r\nДля доступа к РК перейдите в окно СЭД " +
                                           "\"Документы, зарегистрированные сегодня\"",
-                        MelviliaMsgBoxFlags.ImageInformation | MelviliaMsgBoxFlags.ButtonOk);
+                        MelviliaMsgBoxFlags.Information);
                 WriteMessageToLog($"Регистрация окончена. Зарегистрировано РК: {_registeredRegNums.Count}", document.IsOais);
             }
 
@@ -119,8 +119,8 @@ namespace SelleVex.Controller
         private async Task<bool> RegisterDocumentAsync(bool isOais, DocIn document)
         {
             var result = true;
-            var messageFlags = (isOais ? MelviliaMsgBoxFlags.NoButtons | MelviliaMsgBoxFlags.SendReport : MelviliaMsgBoxFlags.ButtonOk);
-            if ((isOais) && (OpsInDb.Main.OaisEnableManualRegistration)) messageFlags &= ~MelviliaMsgBoxFlags.NoButtons;
+            var messageFlags = (isOais ? MelviliaMsgBoxFlags.Oais | MelviliaMsgBoxFlags.SendMail : MelviliaMsgBoxFlags.None);
+            if ((isOais) && (OpsInDb.Main.OaisEnableManualRegistration)) messageFlags &= ~MelviliaMsgBoxFlags.Oais;
 
             try
             {
@@ -208,7 +208,7 @@ namespace SelleVex.Controller
                                               "Группа документов для регистрации входящих доп. материалов.\r\n\r\n" +
                                               "Сохраните настройки и повторите регистрацию.";
                                 WriteMessageToLog(message, isOais);
-                                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageError);
+                                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Error);
                                 return false;
                             }
                         }
@@ -226,7 +226,7 @@ namespace SelleVex.Controller
                             var message = $@"Документ № {regNum} от {regDat} от корреспондента ""{document.SenderName}"" уже зарегистрирован.";
                             WriteMessageToLog(message, isOais);
                             var dialogResult = DialogFactory.ShowDialogThreaded(message + Environment.NewLine + Environment.NewLine + @"Продолжить регистрацию?",
-                                MelviliaMsgBoxButtonSet.YesNo | MelviliaMsgBoxButtonSet.ImageWarning);
+                                MelviliaMsgBoxButtonSet.YesNo);
                             if (dialogResult == false)
                             {
                                 WriteMessageToLog("Отмена регистрации", isOais);
@@ -251,7 +251,7 @@ namespace SelleVex.Controller
                     DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ нет действующей записи отправителя документа " +
                         $@"(название органиазции отправителя: {envelop.Header.Sender.Name}, идентификатор: {senderId}). " +
                         "Обновите справочник организаций НЦЭУ.",
-                        MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                        MelviliaMsgBoxFlags.Warning);
                     return false;
                 }
 
@@ -271,7 +271,7 @@ namespace SelleVex.Controller
 
                             DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ у организации-отправителя " +
                                 $@"(название: {envelop.Header.Sender.Name}, идентификатор: {senderId}) отсутствует код СМДО (идентификатор записи в справочнике НЦЭУ: {organization.id}).",
-                                MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                                MelviliaMsgBoxFlags.Warning);
                             return false;
                         }
 
@@ -285,7 +285,7 @@ namespace SelleVex.Controller
 
                         DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ нет действующей записи отправителя документа " +
                             $@"(название организации отправителя: {envelop.Header.Sender.Name}, идентификатор: {senderId}). Обновите справочник организаций НЦЭУ.",
-                            MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                            MelviliaMsgBoxFlags.Warning);
                         return false;
                     }
                 }
@@ -426,7 +426,7 @@ namespace SelleVex.Controller
                 if (document.Regdate != null)
                     regdate = document.Regdate.Value.GetString();
                 NoticeInfo ni = null;
-                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                 {
                     ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.UnableToRegister);
                 }
@@ -437,7 +437,7 @@ namespace SelleVex.Controller
                 
                 DialogFactory.ShowMessage(
                     msgForUser,
-                    MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk | messageFlags, null, ni);
+                    MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
             }
 
             return result;
@@ -775,7 +775,7 @@ namespace SelleVex.Controller
                     catch (Exception eee)
                     {
                         var errm = $"Запись ЖПД не добавлялась: {eee.GetRootMessage()}";
-                        DialogFactory.ShowMessage(errm, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | messageFlags);
+                        DialogFactory.ShowMessage(errm, MelviliaMsgBoxFlags.Warning | messageFlags);
                         WriteMessageToLog(errm, isOais);
                     }
 
@@ -890,7 +890,7 @@ namespace SelleVex.Controller
                         catch (Exception ex)
                         {
                             NoticeInfo ni = null;
-                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
                                 ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
                             }
@@ -898,7 +898,7 @@ namespace SelleVex.Controller
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";
 
                             WriteMessageToLog(message, isOais);
-                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonCopy | messageFlags, null, ni);
+                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
                             if (Hatiko.ApiKind == DeloApiKind.DirectDB)
                             {
                                 if (ex.Message.Contains("Общая ошибка сети") || ex.Message.Contains("Ошибка соединения"))
@@ -1081,7 +1081,7 @@ namespace SelleVex.Controller
                         catch (Exception ex)
                         {
                             NoticeInfo ni = null;
-                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
                                 ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
                             }
@@ -1089,7 +1089,7 @@ namespace SelleVex.Controller
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";
 
                             WriteMessageToLog(message, isOais);
-                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonCopy | messageFlags, null, ni);
+                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
                             if (Hatiko.ApiKind == DeloApiKind.DirectDB)
                             {
                                 if (ex.Message.Contains("Общая ошибка сети") || ex.Message.Contains("Ошибка соединения"))
@@ -1164,7 +1164,7 @@ namespace SelleVex.Controller
             bool canRegister = Checkin_Repository.CheckCheckIn(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id, out errorText);
             if (!canRegister)
             {
-                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.Warning);
                 return false;
             }
             Checkin_Repository.AddCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id); // блокировка документа
@@ -1175,7 +1175,7 @@ namespace SelleVex.Controller
             {
                 //снятие блокировки документа
                 Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                DialogFactory.ShowMessage(@"Отказ в регистрации недоступен для пакетов ОАИС.", MelviliaMsgBoxFlags.ImageInformation);
+                DialogFactory.ShowMessage(@"Отказ в регистрации недоступен для пакетов ОАИС.", MelviliaMsgBoxFlags.Information);
                 return false;
             }
 
@@ -1194,7 +1194,7 @@ namespace SelleVex.Controller
                 {
                     //снятие блокировки документа
                     Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                    DialogFactory.ShowMessage("Не удалось получить содержимое json документа из базы данных ИПО", MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonOk);
+                    DialogFactory.ShowMessage("Не удалось получить содержимое json документа из базы данных ИПО", MelviliaMsgBoxFlags.Warning);
                     return false;
                 }
 
@@ -1220,13 +1220,13 @@ namespace SelleVex.Controller
             {
                 //снятие блокировки документа
                 Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                DialogFactory.ShowMessage("Ошибка при отказе в регистрации", MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonCopy | MelviliaMsgBoxFlags.ButtonOk, ex.GetRootMessage() + "\r\n" + ex.StackTrace);
+                DialogFactory.ShowMessage("Ошибка при отказе в регистрации", MelviliaMsgBoxFlags.Warning, ex.GetRootMessage() + "\r\n" + ex.StackTrace);
                 return false;
             }
             
             //снятие блокировки документа
             Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-            DialogFactory.ShowMessage($@"Отказ в регистрации окончен. Обработано пакетов: {1}", MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageInformation | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonCopy);
+            DialogFactory.ShowMessage($@"Отказ в регистрации окончен. Обработано пакетов: {1}", MelviliaMsgBoxFlags.Information);
             return true;
         }
         #endregion

@@ -64,8 +64,8 @@ namespace SelleVex.Controller
 
                                 dialogResult = DialogFactory.ShowDialog(
                                                             dialogErrorText,
-                                                            MelviliaMsgBoxButtonSet.OK,
-                                                            MelviliaMsgBoxFlags.WithErrorIcon,
+                                                            MelviliaMsgBoxButtonSet.OKCancel,
+                                                            MelviliaMsgBoxFlags.Error,
                                                             notice);
                             }
                             else
@@ -81,7 +81,7 @@ namespace SelleVex.Controller
 
                                 DialogFactory.ShowMessage(
                                                             dialogErrorText,
-                                                            MelviliaMsgBoxFlags.WithInformationIcon,
+                                                            MelviliaMsgBoxFlags.Information,
                                                             null,
                                                             notice);
                             }

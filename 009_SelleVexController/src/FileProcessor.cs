@@ -99,7 +99,7 @@ namespace SelleVex.Controller
             }
             catch (Exception ex)
             {
-                DialogFactory.ShowMessage("Просмотр файла:\r\n" + ex.GetRootMessage(), MelviliaMsgBoxFlags.ico_error, null);
+                DialogFactory.ShowMessage("Просмотр файла:\r\n" + ex.GetRootMessage(), MelviliaMsgBoxFlags.Error, null);
                 return false;
             }
         }

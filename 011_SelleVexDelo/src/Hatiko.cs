@@ -76,7 +76,7 @@ namespace SelleVex.Delo
             catch (Exception ex)
             {
                 SelleVex.UI.MessageBox.DialogFactory.ShowMessage(ex.Message,
-                       SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.OK | SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.Error);
+                       SelleVex.UI.MessageBox.MelviliaMsgBoxFlags.Error);
             }
             SelleVex.Parameters.SharedVariables.IsSedDbVerGreatThan15_3 = BaseProvider.IsDBVerIsGreaterThan15_3(CurrentProvider.DB_VERSION);
 

@@ -17,6 +17,10 @@ namespace SelleVex.Enumerates {
         /// <summary>
         /// 110 - повторная реакция на отказанный полученный исходящий документ
         /// </summary>
-        _110_повтор_отказанного = 110
+        _110_повтор_отказанного = 110,
+        /// <summary>
+        /// тестовая блокировка (Checkin_Repository.AddTestCheckin)
+        /// </summary>
+        OKUD_Personal
     }
 }

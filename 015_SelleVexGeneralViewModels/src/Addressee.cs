@@ -51,7 +51,7 @@ namespace SelleVex.GeneralViewModels
 
             if (ErrorList.Count == 0
                 || ErrorList.Count(x => x.ErrorKind ==
-                                        AddresseeErrorKind.ErrorOrgIsDisabled) == 1)
+                                        AddresseeErrorKind.OrgDisabled) == 1)
             {
                 NameNces = ncesData?.FullName;
                 ShortNameNces = ncesData?.ShortName;
@@ -106,22 +106,22 @@ namespace SelleVex.GeneralViewModels
 
         public void GetAckResultIfError()
         {
-            if (SmdoStatusCode == MessageStatus.ERROR
-                || SmdoStatusCode == MessageStatus.DELO_ERROR
-                || SmdoStatusCode == MessageStatus.ERROR_NOT_RESEND
-                || SmdoStatusCode == MessageStatus.DELO_ERROR_NOT_RESEND
-                || SmdoStatusCode == MessageStatus.TIMEOUT
-                || SmdoStatusCode == MessageStatus.CONTROL_TIMEOUT
-                || SmdoStatusCode == MessageStatus.DELO_TIMEOUT)
+            if (SmdoStatusCode == MessageStatus._200_DeliveredToDispatcherError
+                || SmdoStatusCode == MessageStatus._400_DeliveredToAddresseeError
+                || SmdoStatusCode == MessageStatus._220_SentToAddresseeError
+                || SmdoStatusCode == MessageStatus._410_RefusedError
+                || SmdoStatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected
+                || SmdoStatusCode == MessageStatus._210_Obsolete_SentToAddresseeError
+                || SmdoStatusCode == MessageStatus._211_Obsolete_SentToAddresseeErrorDisconnected)
             {
                 var receipt = ReceiptList
-                    .Where(x => x.StatusCode == MessageStatus.ERROR
-                        || x.StatusCode == MessageStatus.DELO_ERROR
-                        || x.StatusCode == MessageStatus.ERROR_NOT_RESEND
-                        || x.StatusCode == MessageStatus.DELO_ERROR_NOT_RESEND
-                        || x.StatusCode == MessageStatus.TIMEOUT
-                        || x.StatusCode == MessageStatus.CONTROL_TIMEOUT
-                        || x.StatusCode == MessageStatus.DELO_TIMEOUT)
+                    .Where(x => x.StatusCode == MessageStatus._200_DeliveredToDispatcherError
+                        || x.StatusCode == MessageStatus._400_DeliveredToAddresseeError
+                        || x.StatusCode == MessageStatus._220_SentToAddresseeError
+                        || x.StatusCode == MessageStatus._410_RefusedError
+                        || x.StatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected
+                        || x.StatusCode == MessageStatus._210_Obsolete_SentToAddresseeError
+                        || x.StatusCode == MessageStatus._211_Obsolete_SentToAddresseeErrorDisconnected)
                     .OrderByDescending(x => x.StatusCode).FirstOrDefault();
                 if (receipt != null)
                 {
@@ -252,23 +252,23 @@ namespace SelleVex.GeneralViewModels
 
             if (string.IsNullOrEmpty(SmdoCode))
             {
-                result.Add(new AddresseeError(AddresseeErrorKind.ErrorSedOrgIsEmpty, true));
+                result.Add(new AddresseeError(AddresseeErrorKind.DeloNoCode, true));
             }
             else if (SmdoCode.Contains(Environment.NewLine))
             {
-                result.Add(new AddresseeError(AddresseeErrorKind.ErrorSedMultipleOrgInCell, true));
+                result.Add(new AddresseeError(AddresseeErrorKind.DeloMultipleCodes, true));
             }
             else if (ncesData == null)
             {
-                result.Add(new AddresseeError(AddresseeErrorKind.ErrorNcesOrgIsNotFound, true));
+                result.Add(new AddresseeError(AddresseeErrorKind.NcesNoCode, true));
             }
-            if (!result.Any(x => x.ErrorKind == AddresseeErrorKind.ErrorNcesOrgIsNotFound))
+            if (!result.Any(x => x.ErrorKind == AddresseeErrorKind.NcesNoCode))
                 if (ncesData != null) if (!ncesData.IsActual())
-                    result.Add(new AddresseeError(AddresseeErrorKind.ErrorOrgIsDisabled, true));
-            if (!result.Any(x => x.ErrorKind == AddresseeErrorKind.ErrorNcesOrgIsNotFound))
+                    result.Add(new AddresseeError(AddresseeErrorKind.OrgDisabled, true));
+            if (!result.Any(x => x.ErrorKind == AddresseeErrorKind.NcesNoCode))
                 if (ncesData != null)
                     if (ncesData.IsReal != true)
-                        result.Add(new AddresseeError(AddresseeErrorKind.ErrorOrgIsNotReal, true));
+                        result.Add(new AddresseeError(AddresseeErrorKind.NoRealRecord, true));
             return result;
         }
 
@@ -288,22 +288,22 @@ namespace SelleVex.GeneralViewModels
                 }
                 switch (errorInfo.ErrorKind)
                 {
-                    case AddresseeErrorKind.ErrorSedMultipleOrgInCell:
+                    case AddresseeErrorKind.DeloMultipleCodes:
                         result += "Несколько Org";
                         break;
-                    case AddresseeErrorKind.ErrorSedOrgIsEmpty:
+                    case AddresseeErrorKind.DeloNoCode:
                         result += "Нет Org (СЭД)";
                         break;
-                    case AddresseeErrorKind.ErrorNcesOrgIsNotFound:
+                    case AddresseeErrorKind.NcesNoCode:
                         result += "Нет Org (НЦЭУ)";
                         break;
-                    case AddresseeErrorKind.ErrorOrgDataIsDoubled:
+                    case AddresseeErrorKind.OrgDuplication:
                         result += "Дублирование Org";
                         break;
-                    case AddresseeErrorKind.ErrorOrgIsDisabled:
+                    case AddresseeErrorKind.OrgDisabled:
                         result += "Отключен " + (SmdoCode.ContainsIgnoreCase("ap")? "(ОАИС)": "(НЦЭУ)");
                         break;
-                    case AddresseeErrorKind.ErrorOrgIsNotReal:
+                    case AddresseeErrorKind.NoRealRecord:
                         result += "Нет действ. записи " + (SmdoCode.ContainsIgnoreCase("ap") ? "(ОАИС)" : "(НЦЭУ)");
                         break;
                     default:
@@ -345,10 +345,10 @@ namespace SelleVex.GeneralViewModels
         {
             get
             {
-                if (SmdoStatusCode == MessageStatus.ERROR || 
-                    SmdoStatusCode == MessageStatus.DELO_ERROR || 
-                    SmdoStatusCode == MessageStatus.ERROR_NOT_RESEND ||
-                    SmdoStatusCode == MessageStatus.TIMEOUT)
+                if (SmdoStatusCode == MessageStatus._200_DeliveredToDispatcherError || 
+                    SmdoStatusCode == MessageStatus._400_DeliveredToAddresseeError || 
+                    SmdoStatusCode == MessageStatus._220_SentToAddresseeError ||
+                    SmdoStatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected)
                        return true;
                 else
                        return false;

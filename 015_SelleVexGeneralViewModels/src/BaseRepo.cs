@@ -85,7 +85,7 @@ namespace SelleVex.GeneralViewModels
 
         // Outgoing messages still waiting to be sent (NeedSend), and incoming receipts that did
         // not fail, do not count toward the oldest date.
-        var outMessage_OldestDate = await db.Out_Messages.Where(e => e.Status != SelleVex.Enumerates.OutMessageStatus.NeedSend).
+        var outMessage_OldestDate = await db.Out_Messages.Where(e => e.Status != SelleVex.Enumerates.OutMessageStatus.ИдетОтправДокум).
           OrderBy(e => e.CREATE_DATE).Select(e => e.CREATE_DATE).FirstOrDefaultAsync();
         if (outMessage_OldestDate.HasValue)
           dats.Add(outMessage_OldestDate.Value);

@@ -106,7 +106,7 @@ namespace SelleVex.GeneralViewModels
 
             IsOais = isOais;
 
-            if (RepeatType != RepeatTypeKind.None)
+            if (RepeatType != RepeatTypeKind.Поступил_впервые)
             {
                 RepeatIconVisibility = Visibility.Visible;
             }

@@ -23,7 +23,7 @@ namespace SelleVex.GeneralViewModels
             Reason=poco.Refusal_Reason ;
             UserIdStream=poco.UserIdStream ;
 
-            if (RepeatType != RepeatTypeKind.None ) RepeatIconVisibility = Visibility.Visible;
+            if (RepeatType != RepeatTypeKind.Поступил_впервые ) RepeatIconVisibility = Visibility.Visible;
         }
 
         public DocInError(  string  packageId, DateTime receiveDate, RepeatTypeKind repeatType,
@@ -35,7 +35,7 @@ namespace SelleVex.GeneralViewModels
             Reason=reason  ;
             UserIdStream=userIdStream;
 
-            if (RepeatType != RepeatTypeKind.None ) RepeatIconVisibility = Visibility.Visible;
+            if (RepeatType != RepeatTypeKind.Поступил_впервые ) RepeatIconVisibility = Visibility.Visible;
         }
 
         public string PackageId { get; }

@@ -185,10 +185,10 @@ namespace SelleVex.GeneralViewModels
         {
             get
             {
-                if (AddresseeList != null && !_hidden && AddresseeList.Any(x => x.SmdoStatusCode == MessageStatus.HAS_DELIVERY_ERRORS
-                                                                                || x.SmdoStatusCode == MessageStatus.RETURNED_TO_DELIVER
-                                                                                || x.SmdoStatusCode == MessageStatus.STARTED_INTERAGENCY
-                                                                                || x.SmdoStatusCode == MessageStatus.DELIVERED_ADDRESSEE_ERROR
+                if (AddresseeList != null && !_hidden && AddresseeList.Any(x => x.SmdoStatusCode == MessageStatus._200_DeliveredToDispatcherError
+                                                                                || x.SmdoStatusCode == MessageStatus._220_SentToAddresseeError
+                                                                                || x.SmdoStatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected
+                                                                                || x.SmdoStatusCode == MessageStatus._400_DeliveredToAddresseeError
                                                                               ))
                     return true;
 
@@ -206,7 +206,7 @@ namespace SelleVex.GeneralViewModels
                 {
                     foreach (var receipt in notify.ReceiptList)
                     {
-                        if (receipt.StatusCode == MessageStatus.REGISTERED && receipt.ErrorCode == 0)
+                        if (receipt.StatusCode == MessageStatus._420_Registered && receipt.ErrorCode == 0)
                         {
                             if (notify.RegNum.ContainsIgnoreCase(do25_ERR) && receipt.AckResult.ContainsIgnoreCase(do25_MES))
                             {
@@ -226,7 +226,7 @@ namespace SelleVex.GeneralViewModels
                 {
                     foreach (var receipt in notify.ReceiptList)
                     {
-                        if (receipt.StatusCode == MessageStatus.DELIVERED && receipt.ErrorCode == 0)
+                        if (receipt.StatusCode == MessageStatus._405_DeliveredToAddressee && receipt.ErrorCode == 0)
                         {
                             if (receipt.AckResult.ContainsIgnoreCase(done_MES1) && receipt.AckResult.ContainsIgnoreCase(done_MES2))
                             {
@@ -331,11 +331,11 @@ namespace SelleVex.GeneralViewModels
             switch (docKind)
             {
                 /// РКО ) - входящий
-                case RcType.Incoming:
+                case RcType.Входящий:
                     retVal = "/Images/RcIn.png";
                     break;
                 /// РКО ) - исходящий 
-                case RcType.Outgoing:
+                case RcType.Исходящий:
                     retVal = "/Images/RcOut.png";
                     break;
             }
@@ -385,7 +385,7 @@ namespace SelleVex.GeneralViewModels
             foreach (Addressee addressee in addresseeList)
             {
                 AddresseeError[] errors =
-                    addressee.ErrorList.Where(x => x.ErrorKind == AddresseeErrorKind.ОшибкаУсероваДублированиеПолучателя).ToArray();
+                    addressee.ErrorList.Where(x => x.ErrorKind == AddresseeErrorKind.OrgDuplication).ToArray();
                 if (errors != null && errors.Length > 0)
                 {
                     foreach (var error in errors)
@@ -394,7 +394,7 @@ namespace SelleVex.GeneralViewModels
 
                 if (!string.IsNullOrEmpty(addressee.SmdoCode))
                     if (addresseeList.Count(x => x.SmdoCode.Equals(addressee.SmdoCode) && x.IsChecked) > 1)
-                        addressee.AddToErrorList(new AddresseeError(AddresseeErrorKind.ОшибкаУсероваДублированиеПолучателя, true));
+                        addressee.AddToErrorList(new AddresseeError(AddresseeErrorKind.OrgDuplication, true));
             }
 
         }
@@ -411,23 +411,23 @@ namespace SelleVex.GeneralViewModels
         public void GetAddresseeCount()
         {
             AddresseeCount = AddresseeList.Count;
-            AddresseeCountNotDelivered = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.NOT_VERIFIED
-                                                                  || x.SmdoStatusCode == MessageStatus.DELIVESRY_NOT_RIGISTER
-                                                                  || x.SmdoStatusCode == MessageStatus.INTERDEPARTMENT_ERROR
-                                                                  || x.SmdoStatusCode == MessageStatus.INTERAGENCY_ERROR
-                                                                  || x.SmdoStatusCode == MessageStatus.HAS_DELIVERY_ERRORS
-                                                                  || x.SmdoStatusCode == MessageStatus.TEST_OF_ERROR_SUBMISSION
-                                                                  || x.SmdoStatusCode == MessageStatus.DELIVERED_ADDRESSEE_NOT_REGISTERED
-                                                                  || x.SmdoStatusCode == MessageStatus.RETURNED_TO_DELIVER
-                                                                  || x.SmdoStatusCode == MessageStatus.STARTED_INTERAGENCY
-                                                                  || x.SmdoStatusCode == MessageStatus.READY_TO_DELIVER);
-            AddresseeCountDeliveredAddressee = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.DELIVERED);
-            AddresseeCountDeliveredAddresseeError = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.DELIVERED_ADDRESSEE_ERROR);
-            AddresseeCountRegistered = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.REGISTERED);
-            AddresseeCountRefused = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.REFUSED_DELIVERY || x.SmdoStatusCode == MessageStatus.DELIVERED_ADDRESSEE_REFUSE);
-            AddresseeCountNotDeliveredDispatcher = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.NOT_VERIFIED || x.SmdoStatusCode == MessageStatus.DELIVESRY_NOT_RIGISTER);
-            AddresseeCountDeliveredDispatcher = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.INTERDEPARTMENT_ERROR || x.SmdoStatusCode == MessageStatus.INTERAGENCY_ERROR);
-            AddresseeCountDeliveredDispatcherError = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus.HAS_DELIVERY_ERRORS || x.SmdoStatusCode == MessageStatus.TEST_OF_ERROR_SUBMISSION || x.SmdoStatusCode == MessageStatus.DELIVERED_ADDRESSEE_NOT_REGISTERED || x.SmdoStatusCode == MessageStatus.RETURNED_TO_DELIVER || x.SmdoStatusCode == MessageStatus.STARTED_INTERAGENCY);
+            AddresseeCountNotDelivered = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._100_Created
+                                                                  || x.SmdoStatusCode == MessageStatus._110_SentToDispatcher
+                                                                  || x.SmdoStatusCode == MessageStatus._205_DeliveredToDispatcher
+                                                                  || x.SmdoStatusCode == MessageStatus._215_SentToAddressee
+                                                                  || x.SmdoStatusCode == MessageStatus._200_DeliveredToDispatcherError
+                                                                  || x.SmdoStatusCode == MessageStatus._210_Obsolete_SentToAddresseeError
+                                                                  || x.SmdoStatusCode == MessageStatus._211_Obsolete_SentToAddresseeErrorDisconnected
+                                                                  || x.SmdoStatusCode == MessageStatus._220_SentToAddresseeError
+                                                                  || x.SmdoStatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected
+                                                                  || x.SmdoStatusCode == MessageStatus._300_DeliveredToArm);
+            AddresseeCountDeliveredAddressee = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._405_DeliveredToAddressee);
+            AddresseeCountDeliveredAddresseeError = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._400_DeliveredToAddresseeError);
+            AddresseeCountRegistered = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._420_Registered);
+            AddresseeCountRefused = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._410_RefusedError || x.SmdoStatusCode == MessageStatus._415_Refused);
+            AddresseeCountNotDeliveredDispatcher = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._100_Created || x.SmdoStatusCode == MessageStatus._110_SentToDispatcher);
+            AddresseeCountDeliveredDispatcher = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._205_DeliveredToDispatcher || x.SmdoStatusCode == MessageStatus._215_SentToAddressee);
+            AddresseeCountDeliveredDispatcherError = AddresseeList.Count(x => x.SmdoStatusCode == MessageStatus._200_DeliveredToDispatcherError || x.SmdoStatusCode == MessageStatus._210_Obsolete_SentToAddresseeError || x.SmdoStatusCode == MessageStatus._211_Obsolete_SentToAddresseeErrorDisconnected || x.SmdoStatusCode == MessageStatus._220_SentToAddresseeError || x.SmdoStatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected);
             AddresseeCountDeliveredError = AddresseeCountDeliveredAddresseeError;
         }
     }

@@ -106,18 +106,18 @@ namespace SelleVex.GeneralViewModels
 
             var rest = Path.GetInvalidFileNameChars();
             if (Name.Any(x => rest.Contains(x)))
-                errorList.Add(FileOutError.ErrorInFileName);
+                errorList.Add(FileOutError.InvalidFileName);
 
             var splittedName = Name.Split('.');
             if (splittedName.Length < 2)
             {
-                errorList.Add(FileOutError.ExtensionErrorNone);
+                errorList.Add(FileOutError.NoExtension);
             }
             else
             {
                 var ext = "." + splittedName.Last();
                 if (!AbstractDictionary<DictionaryFileType, FileType>.Instance.CheckExtension(ext))
-                    errorList.Add(FileOutError.ExtensionErrorByUsur);
+                    errorList.Add(FileOutError.InvalidExtension);
             }
 
             return errorList;
@@ -138,19 +138,19 @@ namespace SelleVex.GeneralViewModels
                 }
                 switch (errr)
                 {
-                    case FileOutError.ExtensionErrorNone:
+                    case FileOutError.NoExtension:
                         retVal += "Нет расширения";
                         break;
-                    case FileOutError.ExtensionErrorByUsur:
+                    case FileOutError.InvalidExtension:
                         retVal += "Нет типа файла (НЦЭУ)";
                         break;
-                    case FileOutError.FileNameError:
+                    case FileOutError.NameDuplication:
                         retVal += "Повтор имени файла";
                         break;
-                    case FileOutError.FileSizeIsZero:
+                    case FileOutError.ZeroSize:
                         retVal += "Размер файла = 0";
                         break;
-                    case FileOutError.ErrorInFileName:
+                    case FileOutError.InvalidFileName:
                         retVal += "Имя файла содержит недопустимые символы (\\ / : ? \" < > |)";
                         break;
                 }

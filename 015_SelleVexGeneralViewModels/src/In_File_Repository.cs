@@ -1,4 +1,3 @@
-using SylaVia.BARS;
 using SelleVex.Enumerates;
 using SelleVex.Extensions;
 using SelleVex.MelviliaDatabase;
@@ -84,7 +83,7 @@ namespace SelleVex.GeneralViewModels
         public static async Task<string> DropOnDiskAsync(int inFileId, bool markAsNomal = true)
         {
             var res = default(string);
-            Logger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropOnDiskAsync));
+            TraceLogger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropOnDiskAsync));
 
             using (var db = new MelviliaDatabaseContext())
             {
@@ -100,20 +99,20 @@ namespace SelleVex.GeneralViewModels
                     if (!Directory.Exists(SharedSettings.FolderTemp)) Directory.CreateDirectory(SharedSettings.FolderTemp);
                     var safeFileName = GetSafeFileName(selectedFile.RealName);
                     res = await Bigger.ReadFromDbAsync(info.filedata_id.Value, safeFileName);
-                    Logger.Instance.Write($"Сброс файла (id:{inFileId}) на диск - успешно: '{res}'", nameof(DropOnDiskAsync));
+                    TraceLogger.Instance.Write($"Сброс файла (id:{inFileId}) на диск - успешно: '{res}'", nameof(DropOnDiskAsync));
                     File.SetAttributes(res, markAsNomal ? FileAttributes.Normal : FileAttributes.ReadOnly);
                 }
                 else ThrowNoFile();
             }
 
-            Logger.Instance.Write($"Сброс файла на диск завершен", nameof(DropOnDiskAsync));
+            TraceLogger.Instance.Write($"Сброс файла на диск завершен", nameof(DropOnDiskAsync));
             return res;
         }
 
         public static async Task<string> DropOnDiskForPreviewAsync(int inFileId, string unloadFolder)
         {
             var res = default(string);
-            Logger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropOnDiskForPreviewAsync));
+            TraceLogger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropOnDiskForPreviewAsync));
             using (var db = new MelviliaDatabaseContext())
             {
                 var query = $"select filedata_id from in_file where id={inFileId}";
@@ -140,7 +139,7 @@ namespace SelleVex.GeneralViewModels
                     while (File.Exists(Path.Combine(unloadFolder, pdfAName)))
                         pdfAName = Path.GetRandomFileName();
                     res = await Bigger.ReadFromDbAsync(file.FileDataPdfAId.Value, pdfAName, unloadFolder);
-                    Logger.Instance.Write($"Сброс pdf файла (id:{inFileId}) на диск - успешно: '{res}'",
+                    TraceLogger.Instance.Write($"Сброс pdf файла (id:{inFileId}) на диск - успешно: '{res}'",
                         nameof(DropOnDiskForPreviewAsync));
                 }
                 else if (file != null && info.filedata_id.HasValue && Path.GetExtension(file.RealName).ToLower() == ".pdf")
@@ -152,18 +151,18 @@ namespace SelleVex.GeneralViewModels
                     while (File.Exists(Path.Combine(unloadFolder, pdfName)))
                         pdfName = Path.GetRandomFileName();
                     res = await Bigger.ReadFromDbAsync(info.filedata_id.Value, pdfName, unloadFolder);
-                    Logger.Instance.Write($"Сброс файла (id:{inFileId}) на диск - успешно: '{res}'", nameof(DropOnDiskForPreviewAsync));
+                    TraceLogger.Instance.Write($"Сброс файла (id:{inFileId}) на диск - успешно: '{res}'", nameof(DropOnDiskForPreviewAsync));
                 }
             }
 
-            Logger.Instance.Write($"Сброс файла на диск завершен", nameof(DropOnDiskForPreviewAsync));
+            TraceLogger.Instance.Write($"Сброс файла на диск завершен", nameof(DropOnDiskForPreviewAsync));
             return res;
         }
 
         public static async Task<string> DropPreviewFileOnDiskAsync(int inFileId, bool markAsNomal = true)
         {
             var res = default(string);
-            Logger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropPreviewFileOnDiskAsync));
+            TraceLogger.Instance.Write($"Сброс файла (id:{inFileId}) из БД ИПО на диск...", nameof(DropPreviewFileOnDiskAsync));
             using (var db = new MelviliaDatabaseContext())
             {
                 var query = $"select filedata_id from in_file where id={inFileId}";
@@ -186,12 +185,12 @@ namespace SelleVex.GeneralViewModels
                         Directory.CreateDirectory(SharedSettings.FolderTemp);
                     var safeFileName = GetSafeFileName(selectedFile.NamePdfA);
                     res = await Bigger.ReadFromDbAsync(selectedFile.FileDataPdfAId.Value, safeFileName);
-                    Logger.Instance.Write($"Сброс pdf файла (id:{inFileId}) на диск - успешно: '{res}'",
+                    TraceLogger.Instance.Write($"Сброс pdf файла (id:{inFileId}) на диск - успешно: '{res}'",
                         nameof(DropPreviewFileOnDiskAsync));
                 }
             }
 
-            Logger.Instance.Write($"Сброс файла на диск завершен", nameof(DropPreviewFileOnDiskAsync));
+            TraceLogger.Instance.Write($"Сброс файла на диск завершен", nameof(DropPreviewFileOnDiskAsync));
             return res;
         }
 

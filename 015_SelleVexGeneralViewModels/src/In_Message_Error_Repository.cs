@@ -17,7 +17,7 @@ namespace SelleVex.GeneralViewModels
         {
             var items = await db.In_Messages
                 .Where(x =>
-                          x.Status < Enumerates.IncomingDocumentStatus.RegisteredErrorNetwork
+                          x.Status < Enumerates.IncomingDocumentStatus._10_DeliveredNotConfirmed
                        && x.CREATE_DATE >= trackedDate)
                 .ToArrayAsync();
             var result = new List<DocInError>(items.Length);
@@ -36,7 +36,7 @@ namespace SelleVex.GeneralViewModels
             List<In_Message> List = new List<In_Message>();
 
             List = db.In_Messages
-                .Where(x => x.Status < Enumerates.IncomingDocumentStatus.RegisteredErrorNetwork
+                .Where(x => x.Status < Enumerates.IncomingDocumentStatus._10_DeliveredNotConfirmed
                  && x.CREATE_DATE >= dateFrom
                  && x.CREATE_DATE <= dateTo)
                 .ToList();

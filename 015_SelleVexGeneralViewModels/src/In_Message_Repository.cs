@@ -171,11 +171,11 @@ namespace SelleVex.GeneralViewModels
         {
             var response = new In_Message[0];
             response = await (from msg in db.In_Messages.Include("Files")
-                              where (msg.Status == IncomingDocumentStatus.DelivryConfirmed
-                              || msg.Status == IncomingDocumentStatus.NonRegistrred
-                              || msg.Status == IncomingDocumentStatus.RefferedToUser
-                              || msg.Status == IncomingDocumentStatus.DeclinedReceiving)
-                              && msg.Hidden != HiddenLevelKind.Hidden
+                              where (msg.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed
+                              || msg.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed
+                              || msg.Status == IncomingDocumentStatus._50_Registered
+                              || msg.Status == IncomingDocumentStatus._40_RefusedRegistration)
+                              && msg.Hidden != HiddenLevelKind.Скрытый
                               select msg).ToArrayAsync();
             TraceLogger.Instance.Write($"Отобрано входящих документов для обновления папок (не зарегистрированных): {response.Length}");
             return response;
@@ -185,9 +185,9 @@ namespace SelleVex.GeneralViewModels
             var response = new In_Message[0];
             response = await (from msg in db.In_Messages.Include("Files")
                 where (msg.CREATE_DATE >= trackedDate
-                        || msg.Status == IncomingDocumentStatus.DelivryConfirmed
-                        || msg.Status == IncomingDocumentStatus.NonRegistrred)
-                && msg.Hidden != HiddenLevelKind.Hidden
+                        || msg.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed
+                        || msg.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed)
+                && msg.Hidden != HiddenLevelKind.Скрытый
                 select msg).ToArrayAsync();
             TraceLogger.Instance.Write($"Отобрано входящих документов для обновления папок (оаис): {response.Length}");
             return response;
@@ -207,10 +207,10 @@ namespace SelleVex.GeneralViewModels
                 {
                     var doc = db.In_Messages.Where(x => x.PackageId.Equals(packageId, StringComparison.OrdinalIgnoreCase)
                     && x.MessageGuid == messageId 
-                    && x.Status == IncomingDocumentStatus.Verified ).OrderByDescending(x => x.Id).FirstOrDefault();
+                    && x.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed ).OrderByDescending(x => x.Id).FirstOrDefault();
                     if (doc != null)
                     {
-                        doc.Status = IncomingDocumentStatus.NonRegistrred;
+                        doc.Status = IncomingDocumentStatus._10_DeliveredNotConfirmed;
                         db.SaveChanges();
                     }
                 }
@@ -221,10 +221,10 @@ namespace SelleVex.GeneralViewModels
                 {
                     var doc = db.In_Messages.Where(x => x.PackageId.Equals(packageId, StringComparison.OrdinalIgnoreCase)
                     && x.MessageGuid == messageId
-                    && x.Status == IncomingDocumentStatus.RequestToConfirmDelivery).OrderByDescending(x => x.Id).FirstOrDefault();
+                    && x.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed).OrderByDescending(x => x.Id).FirstOrDefault();
                     if (doc != null)
                     {
-                        doc.Status = IncomingDocumentStatus.DelivryConfirmed;
+                        doc.Status = IncomingDocumentStatus._20_DeliveredAndConfirmed;
                         db.SaveChanges();
                     }
                 }
@@ -240,7 +240,7 @@ namespace SelleVex.GeneralViewModels
                 var doc = db.In_Messages.FirstOrDefault(x => x.Id == id);
                 if (doc!=null)
                 {
-                    doc.Hidden = HiddenLevelKind.Hidden;
+                    doc.Hidden = HiddenLevelKind.Скрытый;
                     db.SaveChanges();
                 }
             }
@@ -252,7 +252,7 @@ namespace SelleVex.GeneralViewModels
                 var doc = db.In_Messages.FirstOrDefault(x => x.Id == messageId);
                 if (doc != null)
                 {
-                    doc.Status = IncomingDocumentStatus.DeclinedReceiving;
+                    doc.Status = IncomingDocumentStatus._40_RefusedRegistration;
                     doc.Refusal_Reason = reason;
                     doc.Refusal_Date = DateTime.Now;
                     doc.UserIdMELVILIA = SharedSettings.Current.UserId;
@@ -301,13 +301,13 @@ namespace SelleVex.GeneralViewModels
             {
                 var existAlready = db.In_Messages.Any(x => x.MessageGuid.Equals(msgId, StringComparison.OrdinalIgnoreCase) &&
                                                                        x.SENDER_ID.Equals(senderId,StringComparison.OrdinalIgnoreCase) &&
-                                                                       (x.Status == IncomingDocumentStatus.NonRegistrred ||
-                                                                       x.Status == IncomingDocumentStatus.DelivryConfirmed ||
-                                                                       x.Status == IncomingDocumentStatus.RefferedToUser ||
-                                                                       x.Status == IncomingDocumentStatus.DeclinedReceiving ||
-                                                                       x.Status == IncomingDocumentStatus.RefferedToAmendment));
+                                                                       (x.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed ||
+                                                                       x.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed ||
+                                                                       x.Status == IncomingDocumentStatus._50_Registered ||
+                                                                       x.Status == IncomingDocumentStatus._40_RefusedRegistration ||
+                                                                       x.Status == IncomingDocumentStatus._30_RefusedDelivery));
 
-                return existAlready ? RepeatTypeKind.Repeat : RepeatTypeKind.Normal;
+                return existAlready ? RepeatTypeKind.Поступил_повторно : RepeatTypeKind.Поступил_впервые;
             }
         }
 

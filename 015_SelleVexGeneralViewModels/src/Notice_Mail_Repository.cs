@@ -17,7 +17,7 @@ namespace SelleVex.GeneralViewModels
       {
         today = DateTime.Today;
         String errorCodeStr = Enum.GetName(typeof(ErrorCode), noticeInfo.ErrorCode);
-        if (noticeInfo.PacketKind == PacketKind.NotifNoDeliv)
+        if (noticeInfo.PacketKind == PacketKind.Inc)
         {
           notice_Mail = db.Notice_Mail.FirstOrDefault(x => x.Error == errorCodeStr && x.Message_Guid == noticeInfo.MessageGuid);
         }
@@ -63,7 +63,7 @@ namespace SelleVex.GeneralViewModels
         DateTime today = DateTime.Today;
         String errorCodeStr = Enum.GetName(typeof(ErrorCode), noticeInfo.ErrorCode);
         Notice_Mail notice_Mail = null;
-        if (noticeInfo.PacketKind == PacketKind.NotifNoDeliv)
+        if (noticeInfo.PacketKind == PacketKind.Inc)
         {
           notice_Mail = db.Notice_Mail.FirstOrDefault(x => x.Error == errorCodeStr && x.Message_Guid == noticeInfo.MessageGuid.ToUpper());
         }

@@ -41,7 +41,7 @@ namespace SelleVex.GeneralViewModels
       {
         using (MelviliaDatabaseContext db = new MelviliaDatabaseContext())
         {
-          if (msgStatus == MessageStatus.StatusConfirmation)
+          if (msgStatus == MessageStatus._1_Unknown)
             result = db.Out_Addressees.Join(db.Out_Messages, adr => adr.Message_Id, msg => msg.Id, (adr, msg) => new { adr, msg })
               .Where(x => x.adr.IdAbonent == idAbon && x.msg.PackageId == parentId)
               .Select(x => x.adr).ToArray();

@@ -1,4 +1,3 @@
-using SylaVia.DAO;
 using System;
 using System.Collections.Generic;
 using System.Linq;

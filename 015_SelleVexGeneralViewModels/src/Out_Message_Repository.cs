@@ -83,7 +83,7 @@ namespace SelleVex.GeneralViewModels
         {
             using (var db = new MelviliaDatabaseContext())
             {
-                var data = db.Out_Messages.Where(x => ((x.Status == OutMessageStatus.Awaiting || x.Status == OutMessageStatus.Receiving || x.Status == OutMessageStatus.Sending || x.Status == OutMessageStatus.Stopping) && (x.UserIdMELVILIA == SharedSettings.Current.UserId) && (x.IsOais == false))).ToList();
+                var data = db.Out_Messages.Where(x => ((x.Status == OutMessageStatus.ЗаявкаПринятаМарш || x.Status == OutMessageStatus.ОтправДокумПродолжПользов || x.Status == OutMessageStatus.ИдетОтправДокум || x.Status == OutMessageStatus.ЗапросНаОстановОтправДокум) && (x.UserIdMELVILIA == SharedSettings.Current.UserId) && (x.IsOais == false))).ToList();
                 return data;
             }
         }
@@ -92,7 +92,7 @@ namespace SelleVex.GeneralViewModels
         {
             using (var db = new MelviliaDatabaseContext())
             {
-                var data = db.Out_Messages.Where(x => ((x.Status == OutMessageStatus.Awaiting || x.Status == OutMessageStatus.Receiving || x.Status == OutMessageStatus.Sending || x.Status == OutMessageStatus.Stopping) && (x.IsOais == true))).ToList();
+                var data = db.Out_Messages.Where(x => ((x.Status == OutMessageStatus.ЗаявкаПринятаМарш || x.Status == OutMessageStatus.ОтправДокумПродолжПользов || x.Status == OutMessageStatus.ИдетОтправДокум || x.Status == OutMessageStatus.ЗапросНаОстановОтправДокум) && (x.IsOais == true))).ToList();
                 return data;
             }
         }
@@ -208,10 +208,10 @@ namespace SelleVex.GeneralViewModels
                         var requestType = request.RequestType;
                         switch (requestType)
                         {
-                            case RequestKind.SendAttachPort:
-                            case RequestKind.SendMsgAttachment:
-                            case RequestKind.SendMsgsReceivedConfirmation:
-                            case RequestKind.SendMsgsAttach:
+                            case RequestKind._020_добавление_файла_к_документу:
+                            case RequestKind._030_добавление_ЭЦП_к_документу:
+                            case RequestKind._430_подтверждение_получения_одного_пакета:
+                            case RequestKind._410_Получение_Вложения:
                                 fileClientIds.Add(request.MelviliaFileId.Value);
                                 break;
                             default:
@@ -255,47 +255,47 @@ namespace SelleVex.GeneralViewModels
                     var requestType = request.RequestType;
                     switch (requestType)
                     {
-                        case RequestKind.SendMessage:
+                        case RequestKind._010_создание_заявки_на_отправку_документа:
                             
                             messageGuid = $"msg_id {request.MessageGuid}";
                             attachRealId = $"msg_id {request.MessageGuid}";
                             attachClientId = $"packageId {request.PackageId}";
                             break;
-                        case RequestKind.SendAttachPort:
+                        case RequestKind._020_добавление_файла_к_документу:
                             file = !request.MelviliaFileId.HasValue ? null : fileClients.FirstOrDefault(x => x.Id == request.MelviliaFileId.Value);
                             messageGuid = $"packageId {request.PackageId}";
                             attachRealId = $"packageId {request.PackageId}";
                             attachClientId = $"attachId {request.AttachmentId}";
                             break;
-                        case RequestKind.SendMsgAttachment:
+                        case RequestKind._030_добавление_ЭЦП_к_документу:
                             file = !request.MelviliaFileId.HasValue ? null : fileClients.FirstOrDefault(x => x.Id == request.MelviliaFileId.Value);
                             messageGuid = $"attachId {request.AttachmentId}";
                             attachRealId = $"packageId: {request.PackageId}\r\nattachId: {request.AttachmentId}";
                             attachCrControlCode = file.CountEDS;
                             break;
-                        case RequestKind.SendMsgStatusUpdate:
+                        case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
                             messageGuid = $"packageId {request.PackageId}";
                             attachRealId = $"packageId {request.PackageId}";
                             break;
-                        case RequestKind.SendMsgsReceivedConfirmation:
+                        case RequestKind._430_подтверждение_получения_одного_пакета:
                             file = !request.MelviliaFileId.HasValue ? null : fileClients.FirstOrDefault(x => x.Id == request.MelviliaFileId.Value);
                             messageGuid = $"attachId {request.AttachmentId}";
                             attachRealId = $"attachId {request.AttachmentId}";
                             break;
-                        case RequestKind.SendMsgsAttach:
+                        case RequestKind._410_Получение_Вложения:
                             file = !request.MelviliaFileId.HasValue ? null : fileClients.FirstOrDefault(x => x.Id == request.MelviliaFileId.Value);
                             messageGuid = $"attachId {request.AttachmentId}";
                             attachRealId = $"attachId {request.AttachmentId}";
                             break;
-                        case RequestKind.GetListMsgs:
+                        case RequestKind._300_запрос_списка_пакетов:
                             messageGuid = $"packageId {request.PackageId}";
                             attachRealId = $"packageId {request.PackageId}";
                             break;
-                        case RequestKind.GetMsg:
+                        case RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу:
                             messageGuid = $"packageId {request.PackageId}";
                             attachRealId = $"packageId {request.PackageId}";
                             break;
-                        case RequestKind.GetProcessingResult:
+                        case RequestKind._080_получение_неотправленного_на_обработку_пакета:
                             messageGuid = $"packageId {request.PackageId}";
                             attachRealId = $"packageId {request.PackageId}";
                             break;
@@ -304,7 +304,7 @@ namespace SelleVex.GeneralViewModels
                     var requestSending = new RequestOutSending(request.Id, request.IsError,
                     request.RequestType, request.RequestDate, file?.Name ?? "" , file?.AttachName ?? "",
                     attachCrControlCode, request.ResponseCode, request.ErrorText ?? "",
-                    messageGuid, attachRealId, attachClientId, attachCrSHA256: string.Empty, request.UserIdMelvilia, request.SenderId);
+                    messageGuid, attachRealId, attachClientId, string.Empty, request.UserIdMelvilia, request.SenderId);
                     doc.Requests.Add(requestSending);
                 }
 
@@ -340,7 +340,7 @@ namespace SelleVex.GeneralViewModels
                             doc.Files.Add(new FileOutSending(file.Name, file.AttachName, file.Size, (byte)file.CountEDS));
                         }
 
-                        var mRequests = UserRequestRepository.GetByMessageId2(SourceFolder.Out, message.Id).ToList();
+                        var mRequests = UserRequestRepository.GetByMessageId2(SourceFolder.Исходящие, message.Id).ToList();
                         foreach (var request in mRequests)
                         {
                             Out_File file = null;
@@ -353,47 +353,47 @@ namespace SelleVex.GeneralViewModels
                             var requestType = request.RequestType;
                             switch (requestType)
                             {
-                                case RequestKind.SendMessage:
+                                case RequestKind._010_создание_заявки_на_отправку_документа:
 
                                     messageGuid = $"msg_id {request.MessageGuid}";
                                     attachRealId = $"msg_id {request.MessageGuid}";
                                     attachClientId = $"packageId {request.PackageId}";
                                     break;
-                                case RequestKind.SendAttachPort:
+                                case RequestKind._020_добавление_файла_к_документу:
                                     file = Out_File_Repository.SelectFileById(db, request.MelviliaFileId.HasValue ? request.MelviliaFileId.Value : -1);
                                     messageGuid = $"packageId {request.PackageId}";
                                     attachRealId = $"packageId {request.PackageId}";
                                     attachClientId = $"attachId {request.AttachmentId}";
                                     break;
-                                case RequestKind.SendMsgAttachment:
+                                case RequestKind._030_добавление_ЭЦП_к_документу:
                                     file = Out_File_Repository.SelectFileById(db, request.MelviliaFileId.HasValue ? request.MelviliaFileId.Value : -1);
                                     messageGuid = $"attachId {request.AttachmentId}";
                                     attachRealId = $"packageId: {request.PackageId}\r\nattachId: {request.AttachmentId}";
                                     attachCrControlCode = file.CountEDS;
                                     break;
-                                case RequestKind.SendMsgStatusUpdate:
+                                case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
                                     messageGuid = $"packageId {request.PackageId}";
                                     attachRealId = $"packageId {request.PackageId}";
                                     break;
-                                case RequestKind.SendMsgsReceivedConfirmation:
+                                case RequestKind._430_подтверждение_получения_одного_пакета:
                                     file = Out_File_Repository.SelectFileById(db, request.MelviliaFileId.HasValue ? request.MelviliaFileId.Value : -1);
                                     messageGuid = $"attachId {request.AttachmentId}";
                                     attachRealId = $"attachId {request.AttachmentId}";
                                     break;
-                                case RequestKind.SendMsgsAttach:
+                                case RequestKind._410_Получение_Вложения:
                                     file = Out_File_Repository.SelectFileById(db, request.MelviliaFileId.HasValue ? request.MelviliaFileId.Value : -1);
                                     messageGuid = $"attachId {request.AttachmentId}";
                                     attachRealId = $"attachId {request.AttachmentId}";
                                     break;
-                                case RequestKind.GetListMsgs:
+                                case RequestKind._300_запрос_списка_пакетов:
                                     messageGuid = $"packageId {request.PackageId}";
                                     attachRealId = $"packageId {request.PackageId}";
                                     break;
-                                case RequestKind.GetMsg:
+                                case RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу:
                                     messageGuid = $"packageId {request.PackageId}";
                                     attachRealId = $"packageId {request.PackageId}";
                                     break;
-                                case RequestKind.GetProcessingResult:
+                                case RequestKind._080_получение_неотправленного_на_обработку_пакета:
                                     messageGuid = $"packageId {request.PackageId}";
                                     attachRealId = $"packageId {request.PackageId}";
                                     break;
@@ -402,7 +402,7 @@ namespace SelleVex.GeneralViewModels
                             var requestSending = new RequestOutSending(request.Id, request.IsError,
                             request.RequestType, request.RequestDate, file?.Name ?? "", file?.AttachName ?? "",
                             attachCrControlCode, request.ResponseCode, request.ErrorText ?? "",
-                            messageGuid, attachRealId, attachClientId, attachCrSHA256: string.Empty, request.UserIdMelvilia, request.SenderId);
+                            messageGuid, attachRealId, attachClientId, string.Empty, request.UserIdMelvilia, request.SenderId);
                             doc.Requests.Add(requestSending);
                         }
                         messagesSent.Add(doc);

@@ -28,8 +28,8 @@ namespace SelleVex.GeneralViewModels
             var receipts = from receipt in db.Out_Receipts
                            join inMessage in db.In_Messages on receipt.Message_Id equals inMessage.Id
                            where inMessage.ReceiveDate >= trackedDate ||
-                                 inMessage.Status == IncomingDocumentStatus.BEING_PROCESSED ||
-                                 inMessage.Status == IncomingDocumentStatus.CORRUPT
+                                 inMessage.Status == IncomingDocumentStatus._01_Сб_Дост_НеПодтв ||
+                                 inMessage.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв
                            select new
                            {
                                receipt.Id,
@@ -111,7 +111,7 @@ namespace SelleVex.GeneralViewModels
         {
             Out_Receipt_ViewModel[] viewModel = null;
             var result = (from x in db.Out_Receipts
-                          where x.SentStatus == SentStatusKind.UNSENDED || x.SentStatus == SentStatusKind.NEEDS_RESEND
+                          where x.SentStatus == SentStatusKind.Создана || x.SentStatus == SentStatusKind.НеОтправлена
                           select new
                           {
                               x.Id,

@@ -36,7 +36,7 @@ namespace SelleVex.GeneralViewModels
             CreateDate = vm.DateSent;
             ErrorCode = vm.ERROR_CODE;
             AckResult = vm.ACK_RESULT;
-            SentStatus = SentStatusKind.SendWasFailed;
+            SentStatus = SentStatusKind.НеОтправлена;
             PackageId = vm.PackageId;
             Message_Id = vm.Message_Id;
             ParentId = vm.ParentId;
@@ -51,7 +51,7 @@ namespace SelleVex.GeneralViewModels
             CreateDate = vm.DateSent;
             ErrorCode = vm.ERROR_CODE;
             AckResult = vm.ACK_RESULT;
-            SentStatus = SentStatusKind.SendWasFailed;
+            SentStatus = SentStatusKind.НеОтправлена;
             PackageId = vm.PackageId;
             Message_Id = vm.MESSAGE_ID;
             ParentId = vm.ParentId;
@@ -98,22 +98,22 @@ namespace SelleVex.GeneralViewModels
 
                 switch (_SentStatus)
                 {
-                    case SentStatusKind.NotSend:
+                    case SentStatusKind.Создана:
                         SentStatusToolTip = "Квитанция создана, но еще не отправлена";
                         break;
-                    case SentStatusKind.SendWasFailed:
+                    case SentStatusKind.НеОтправлена:
                         SentStatusToolTip = "При отправке квитанции получен ответ от Маршрутизатора с ошибкой или не было связи с мОАИС";
                         break;
-                    case SentStatusKind.Send:
+                    case SentStatusKind.Ожидаем:
                         SentStatusToolTip = "Квитанция отправлена, ожидается подтверждение (квитанция) от Маршрутизатора";
                         break;
-                    case SentStatusKind.Delivered:
+                    case SentStatusKind.Успешно:
                         SentStatusToolTip = "Квитанция отправлена, получено подтверждение (квитанция) от Маршрутизатора";
                         break;
-                    case SentStatusKind.AckReceiptError:
+                    case SentStatusKind.Ошибочно:
                         SentStatusToolTip = "Квитанция отправлена, получен отказ в приеме (квитанция) от Маршрутизатора";
                         break;
-                    case SentStatusKind.ReceivedAckError:
+                    case SentStatusKind.Внимание:
                         SentStatusToolTip = "Квитанция получена, не получено подтверждение на запрос от Маршрутизатора";
                         break;
 
@@ -130,6 +130,6 @@ namespace SelleVex.GeneralViewModels
         /// </summary>
         public int OrderNum { get; internal set; }
 
-        public bool IsHaveError => ErrorCode != 0 || StatusCode == MessageStatus.STARTED_INTERAGENCY;
+        public bool IsHaveError => ErrorCode != 0 || StatusCode == MessageStatus._221_SentToAddresseeErrorDisconnected;
     }
 }

@@ -101,10 +101,10 @@ namespace SelleVex.GeneralViewModels
                 // which is null on a fresh object.
                 switch (_Status)
                 {
-                    case RequestStatus.Success:
+                    case RequestStatus.Положительный_ответ:
                         StatusToolTip = "Запрос выполнен успешно";
                         break;
-                    case RequestStatus.Error:
+                    case RequestStatus.Отрицательный_ответ:
                         StatusToolTip = "Запрос не выполнен: получен ответ от Маршрутизатора с ошибкой или не было связи с мОАИС";
                         break;
                 }

@@ -14,8 +14,8 @@ namespace SelleVex.GeneralViewModels
                 {
                     _MessageTypeDictionary = new Dictionary<MessageType, string>(3);
                     _MessageTypeDictionary.Add(MessageType.Document, "документ");
-                    _MessageTypeDictionary.Add(MessageType.Addition, "доп. материалы");
-                    _MessageTypeDictionary.Add(MessageType.ResponseDocumnet, "документ-ответ");
+                    _MessageTypeDictionary.Add(MessageType.AddDocuments, "доп. материалы");
+                    _MessageTypeDictionary.Add(MessageType.DocumentAnswer, "документ-ответ");
                 }
                 return _MessageTypeDictionary;
             }

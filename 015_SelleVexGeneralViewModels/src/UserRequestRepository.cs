@@ -29,7 +29,7 @@ namespace SelleVex.GeneralViewModels
             {
                 db.Faster();
                 var val = await db.UserRequests.Include("Response")
-                    .FirstOrDefaultAsync(x => packageId.Equals(x.PackageId, StringComparison.OrdinalIgnoreCase) && x.RequestTYPE == RequestKind.RK_FolderInPackageResponseGet);
+                    .FirstOrDefaultAsync(x => packageId.Equals(x.PackageId, StringComparison.OrdinalIgnoreCase) && x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу);
                 responseData = val?.Response?.Data;
             }
             return responseData;
@@ -62,11 +62,11 @@ namespace SelleVex.GeneralViewModels
                     t = new UserRequest_ViewModel(item.Id, item.MelviliaDocumentId, item.RequestTYPE, item.MESSAGE_GUID, item.PackageId, item.MelviliaFileId, item.AttachmentsId, item.IsError, item.ErrorCode, item.ErrorText, item.UserIdMELVILIA, item.RequestDATE, item.ConfirmId, item.SenderId);
                     switch (sourceFolder)
                     {
-                        case SourceFolder.InReceipts:
-                            if (item.RequestTYPE < RequestKind.RK_FolderInPackageResponseGet) res.Add(t);
+                        case SourceFolder.Исходящие:
+                            if (item.RequestTYPE < RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу) res.Add(t);
                             break;
-                        case SourceFolder.OutReceipts:
-                            if (item.RequestTYPE >= RequestKind.RK_FolderInPackageResponseGet) res.Add(t);
+                        case SourceFolder.Входящие:
+                            if (item.RequestTYPE >= RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу) res.Add(t);
                             break;
                     }
                 }
@@ -101,7 +101,7 @@ namespace SelleVex.GeneralViewModels
                     t = new UserRequest_ViewModel(item.Id, item.MelviliaDocumentId, item.RequestTYPE, item.MESSAGE_GUID, item.PackageId, item.MelviliaFileId, item.AttachmentsId, item.IsError, item.ErrorCode, item.ErrorText, item.UserIdMELVILIA, item.RequestDATE, item.ConfirmId, item.SenderId);
                     switch (item.RequestTYPE)
                     {
-                        case RequestKind.RK_FolderInPackageResponseGet:
+                        case RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу:
                             res.Add(t);
                             break;
                     }
@@ -117,11 +117,11 @@ namespace SelleVex.GeneralViewModels
             {
                 switch (sourceFolder)
                 {
-                    case SourceFolder.InReceipts:
-                        if (item.RequestTYPE < RequestKind.RK_FolderInPackageResponseGet) res.Add(item);
+                    case SourceFolder.Исходящие:
+                        if (item.RequestTYPE < RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу) res.Add(item);
                         break;
-                    case SourceFolder.OutReceipts:
-                        if (item.RequestTYPE >= RequestKind.RK_FolderInPackageResponseGet) res.Add(item);
+                    case SourceFolder.Входящие:
+                        if (item.RequestTYPE >= RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу) res.Add(item);
                         break;
                 }
             }
@@ -156,8 +156,8 @@ namespace SelleVex.GeneralViewModels
                     t = new UserRequest_ViewModel(item.Id, item.MelviliaDocumentId, item.RequestTYPE, item.MESSAGE_GUID, item.PackageId, item.MelviliaFileId, item.AttachmentsId, item.IsError, item.ErrorCode, item.ErrorText, item.UserIdMELVILIA, item.RequestDATE, item.ConfirmId, item.SenderId);
                     switch (sourceFolder)
                     {
-                        case SourceFolder.InReceipts:
-                            if (item.RequestTYPE <= RequestKind.RK_SendMessage) res.Add(t);
+                        case SourceFolder.Исходящие:
+                            if (item.RequestTYPE <= RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку) res.Add(t);
                             break;
                     }
                 }
@@ -168,7 +168,7 @@ namespace SelleVex.GeneralViewModels
         {
             List<UserRequest_ViewModel> res = new List<UserRequest_ViewModel>();
             UserRequest_ViewModel t;
-            var q = db.UserRequests.Where(e => messagesIds.Contains(e.MelviliaDocumentId.Value) && e.RequestTYPE <= RequestKind.RK_SendMessage).Select(e => new
+            var q = db.UserRequests.Where(e => messagesIds.Contains(e.MelviliaDocumentId.Value) && e.RequestTYPE <= RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку).Select(e => new
             {
                 Id = e.Id,
                 MelviliaDocumentId = e.MelviliaDocumentId,
@@ -264,10 +264,10 @@ namespace SelleVex.GeneralViewModels
             {
                 
                 br = datacontext.UserRequests.AsNoTracking().Where(x => x.MelviliaDocumentId == receiptId && x.PackageId == receiptPackageId && 
-                (x.RequestTYPE == RequestKind.RK_FolderInPackageResponseGet 
-                || x.RequestTYPE == RequestKind.RK_FolderInMessageBlockResponseGet)).OrderBy(x=>x.RequestDATE).ToList();
+                (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу 
+                || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)).OrderBy(x=>x.RequestDATE).ToList();
                 tr = datacontext.UserRequests.AsNoTracking().Where(x => x.MelviliaDocumentId == receiptId && x.PackageId == receiptPackageId && 
-                x.RequestTYPE == RequestKind.RK_FolderInMessageBlockResponseGet).OrderBy(x=>x.RequestDATE).ToList();
+                x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета).OrderBy(x=>x.RequestDATE).ToList();
                 res.AddRange(br);
                 res.AddRange(tr);
             }
@@ -281,11 +281,11 @@ namespace SelleVex.GeneralViewModels
             {
                 if (string.IsNullOrEmpty(receiptPackageId))
                 {
-                    res = datacontext.UserRequests.AsNoTracking().Where(x => x.MESSAGE_GUID == msgId && (x.RequestTYPE == RequestKind.RK_ReceiveMessage || x.RequestTYPE == RequestKind.RK_ItemSended)).ToList();
+                    res = datacontext.UserRequests.AsNoTracking().Where(x => x.MESSAGE_GUID == msgId && (x.RequestTYPE == RequestKind._200_создание_пакета_с_квитанцией || x.RequestTYPE == RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор)).ToList();
                 }
                 else {
-                    res = datacontext.UserRequests.AsNoTracking().Where(x => (x.MelviliaDocumentId == receiptId && (x.RequestTYPE == RequestKind.RK_ReceiveMessage || x.RequestTYPE == RequestKind.RK_ItemSended))
-                    || (x.ParentId == receiptPackageId && (x.RequestTYPE == RequestKind.RK_FolderInPackageResponseGet || x.RequestTYPE == RequestKind.RK_FolderInMessageBlockResponseGet)))
+                    res = datacontext.UserRequests.AsNoTracking().Where(x => (x.MelviliaDocumentId == receiptId && (x.RequestTYPE == RequestKind._200_создание_пакета_с_квитанцией || x.RequestTYPE == RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор))
+                    || (x.ParentId == receiptPackageId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)))
                     .OrderBy(x => x.RequestDATE).ToList();
                 }
                 
@@ -311,7 +311,7 @@ namespace SelleVex.GeneralViewModels
                 UserRequestData response = new UserRequestData();
                 response.Data = fullResponse;
                 response.MultiPartReply = true;
-                response.RequestDataType = RequestDataTypeKind.RDTK_ResponseData;
+                response.RequestDataType = RequestDataTypeKind.Ответ;
                 db.UserRequestsData.Add(response);
                 UserRequest request = new UserRequest()
                 {
@@ -336,7 +336,7 @@ namespace SelleVex.GeneralViewModels
                     ReplyDATE = DateTime.Now,
                     Request = response,
                     RequestDATE = DateTime.Now,
-                    RequestTYPE = RequestKind.RK_DownloadPackage,
+                    RequestTYPE = RequestKind._300_запрос_списка_пакетов,
                     Response = null,
                     Size = null,
                     UserIdMELVILIA = SharedSettings.Current.UserId,
@@ -362,19 +362,19 @@ namespace SelleVex.GeneralViewModels
                 {
                     Data = requestJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_RequestData,
+                    RequestDataType = RequestDataTypeKind.Запрос,
                     Url = requestUrl
                 };
                 UserRequestData response = new UserRequestData()
                 {
                     Data = responseJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_ResponseData,
+                    RequestDataType = RequestDataTypeKind.Ответ,
                     Url = responseUrl
                 };
                 UserRequest ur = new UserRequest()
                 {
-                    RequestTYPE = RequestKind.RK_DownloadFile,
+                    RequestTYPE = RequestKind._410_Получение_Вложения,
                     MESSAGE_GUID = null,
                     ACK_MESSAGE_GUID = null,
                     PackageId = packageId,
@@ -399,7 +399,7 @@ namespace SelleVex.GeneralViewModels
                     MelviliaDocumentId = null,
                     Request = request,
                     Response = response,
-                    IsError = responseCode.IsSuccess() ? RequestStatus.Success : RequestStatus.Error,
+                    IsError = responseCode.IsSuccess() ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ,
                     Elements = null
                 };
                 db.UserRequests.Add(ur);
@@ -415,20 +415,20 @@ namespace SelleVex.GeneralViewModels
                 {
                     Data = requestJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_RequestData,
+                    RequestDataType = RequestDataTypeKind.Запрос,
                     Url = requestUrl
                 };
                 UserRequestData response = new UserRequestData()
                 {
                     Data = responseJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_ResponseData,
+                    RequestDataType = RequestDataTypeKind.Ответ,
                     Url = responseUrl
                 };
                 string ackGuid = db.UserRequests.Where(x => x.PackageId == confirmId && !string.IsNullOrEmpty(x.MESSAGE_GUID)).FirstOrDefault()?.MESSAGE_GUID;
                 UserRequest ur = new UserRequest()
                 {
-                    RequestTYPE = RequestKind.RK_FolderInMessageBlockResponseGet,
+                    RequestTYPE = RequestKind._430_подтверждение_получения_одного_пакета,
                     MESSAGE_GUID = msgId,
                     ACK_MESSAGE_GUID = ackGuid,
                     PackageId = packageId,
@@ -453,7 +453,7 @@ namespace SelleVex.GeneralViewModels
                     MelviliaDocumentId = docId,
                     Request = request,
                     Response = response,
-                    IsError = responseCode.IsSuccess() ? RequestStatus.Success : RequestStatus.Error,
+                    IsError = responseCode.IsSuccess() ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ,
                     Elements = null,
                     SenderId = senderId
                 };
@@ -470,19 +470,19 @@ namespace SelleVex.GeneralViewModels
                 {
                     Data = requestJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_RequestData,
+                    RequestDataType = RequestDataTypeKind.Запрос,
                     Url = requestUrl
                 };
                 UserRequestData response = new UserRequestData()
                 {
                     Data = responseJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_ResponseData,
+                    RequestDataType = RequestDataTypeKind.Ответ,
                     Url = responseUrl
                 };
                 UserRequest ur = new UserRequest()
                 {
-                    RequestTYPE = RequestKind.RK_FolderInPackageResponseGet,
+                    RequestTYPE = RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу,
                     MESSAGE_GUID = null,
                     ACK_MESSAGE_GUID = null,
                     PackageId = packageId,
@@ -507,7 +507,7 @@ namespace SelleVex.GeneralViewModels
                     MelviliaDocumentId = null,
                     Request = request,
                     Response = response,
-                    IsError = responseCode.IsSuccess() ? RequestStatus.Success : RequestStatus.Error,
+                    IsError = responseCode.IsSuccess() ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ,
                     Elements = null,
                     SenderId = senderId
                 };
@@ -526,14 +526,14 @@ namespace SelleVex.GeneralViewModels
                 {
                     Data = requestJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_RequestData,
+                    RequestDataType = RequestDataTypeKind.Запрос,
                     Url = requestUrl
                 };
                 UserRequestData response = new UserRequestData()
                 {
                     Data = responseJson,
                     MultiPartReply = false,
-                    RequestDataType = RequestDataTypeKind.RDTK_ResponseData,
+                    RequestDataType = RequestDataTypeKind.Ответ,
                     Url = responseUrl
                 };
                 string ackGuid = db.UserRequests.Where(x => x.PackageId == confirmId && !string.IsNullOrEmpty(x.MESSAGE_GUID)).FirstOrDefault()?.MESSAGE_GUID;
@@ -564,7 +564,7 @@ namespace SelleVex.GeneralViewModels
                     MelviliaDocumentId = melviliaDocId,
                     Request = request,
                     Response = response,
-                    IsError = responseCode.IsSuccess() ? RequestStatus.Success : RequestStatus.Error,
+                    IsError = responseCode.IsSuccess() ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ,
                     Elements = null,
                     SenderId = senderId
                 };

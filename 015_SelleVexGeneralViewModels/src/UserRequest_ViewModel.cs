@@ -32,7 +32,7 @@ namespace SelleVex.GeneralViewModels
         public string PackageId { get; }
         public int? MelviliaFileId { get; }
         public string AttachmentId { get; }
-        public RequestStatus IsError { get; } = RequestStatus.Default;
+        public RequestStatus IsError { get; } = RequestStatus.Unknown;
         public string ResponseCode { get; }
         public string ErrorText { get; }
         public int UserIdMelvilia { get; }

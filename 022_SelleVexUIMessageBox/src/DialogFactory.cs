@@ -27,7 +27,7 @@ namespace SelleVex.UI.MessageBox
 		/// <param name="stackTrace">Для внутренних ошибок (трассировка), на самом деле - подробное описание исключения</param>
 		/// <param name="noticeInfo">Для отправки на почту</param>
 		public static void ShowMessage(string message,
-			MelviliaMsgBoxFlags messageFlags,
+			MelviliaMsgBoxFlags messageFlags = MelviliaMsgBoxFlags.Information,
 			string stackTrace = null,
 			NoticeInfo noticeInfo = null)
 		{
@@ -144,7 +144,7 @@ namespace SelleVex.UI.MessageBox
 		/// <param name="message">Сообщение</param>
 		/// <param name="button">Набор кнопок</param>
 		/// <returns></returns>
-		public static bool ShowDialog(string message, MelviliaMsgBoxButtonSet button, MelviliaMsgBoxFlags messageFlags, NoticeInfo noticeInfo, MelviliaMsgBoxButtonsState buttonState = MelviliaMsgBoxButtonsState.EnableAll)
+		public static bool ShowDialog(string message, MelviliaMsgBoxButtonSet button, MelviliaMsgBoxFlags messageFlags, NoticeInfo noticeInfo = null, MelviliaMsgBoxButtonsState buttonState = MelviliaMsgBoxButtonsState.EnableAll)
 		{
 			StoredSettings ss = OpsInDb.Main.GetSS(nameof(ShowDialog));
 

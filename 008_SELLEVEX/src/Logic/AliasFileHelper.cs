@@ -34,7 +34,7 @@ namespace SELLEVEX.Logic
                     DialogFactory.ShowMessage("Файл “Alias.xml” не найден в папке Dictionarу." +
                         " Атрибут “Псевдоним ДЛ, кому направляется документ” " +
                         "(<writer: organization: organization_string:>) не будет передаваться в пакетах исходящих документов.",
-                        MelviliaMsgBoxFlags.OK);
+                        MelviliaMsgBoxFlags.None);
                     UserSenderLogger.Instance.Write($"Файл Alias.xml не найден по пути: {aliasFilePath}. " +
                         "Атрибут “Псевдоним ДЛ, кому направляется документ” не будет передаваться в пакетах исходящих документов.",
                         nameof(CheckAndReadAlias));
@@ -46,7 +46,7 @@ namespace SELLEVEX.Logic
                 {
                     DialogFactory.ShowMessage("Возникла ошибка при чтении данных из файла “Alias.xml”. " +
                         "Атрибут “Псевдоним ДЛ, кому направляется документ” (<writer: organization: organization_string:>) не будет передаваться в пакетах исходящих документов.",
-                        MelviliaMsgBoxFlags.OK);
+                        MelviliaMsgBoxFlags.None);
                     UserSenderLogger.Instance.Write($"Возникла ошибка при чтении данных из файла “Alias.xml”. " +
                         "Атрибут “Псевдоним ДЛ, кому направляется документ” не будет передаваться в пакетах исходящих документов.",
                         nameof(CheckAndReadAlias));
@@ -59,7 +59,7 @@ namespace SELLEVEX.Logic
                     if (!dateSuccess)
                     {
                         DialogFactory.ShowMessage("Возникла ошибка при чтении даты файла “Alias.xml”. Дата в окне настроек отображаться не будет.",
-                            MelviliaMsgBoxFlags.OK);
+                            MelviliaMsgBoxFlags.None);
                         UserSenderLogger.Instance.Write($"Возникла ошибка при чтении даты файла “Alias.xml”.", 
                             nameof(CheckAndReadAlias));
                     }

@@ -175,7 +175,7 @@ namespace SELLEVEX.View.Windows
             }
             catch (Exception exc)
             {
-                DialogFactory.ShowMessage(exc.GetRootMessage(), MelviliaMsgBoxFlags.IconHand | MelviliaMsgBoxFlags.OK);
+                DialogFactory.ShowMessage(exc.GetRootMessage(), MelviliaMsgBoxFlags.Error);
             }
         }
 
@@ -196,7 +196,7 @@ namespace SELLEVEX.View.Windows
             // a warning instead of an exception.
             if (selectedUserRequest == null)
             {
-                DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.IconWarning | MelviliaMsgBoxFlags.OK);
+                DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.Warning);
                 return;
             }
 
@@ -251,7 +251,7 @@ namespace SELLEVEX.View.Windows
             }
             catch (Exception exc)
             {
-                DialogFactory.ShowMessage(exc.GetAllMessagesInString(), MelviliaMsgBoxFlags.IconError | MelviliaMsgBoxFlags.OK);
+                DialogFactory.ShowMessage(exc.GetAllMessagesInString(), MelviliaMsgBoxFlags.Error);
             }
         }
     }

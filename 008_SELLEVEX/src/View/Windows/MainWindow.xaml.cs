@@ -209,7 +209,7 @@ namespace SELLEVEX.View.Windows
             {
                 if (SharedSettings.Current.UserId == 0)
                 {
-                    DialogFactory.ShowMessage("Необходимо задать порядковый номер пользователя.", MelviliaMsgBoxFlags.IconError | MelviliaMsgBoxFlags.OK);
+                    DialogFactory.ShowMessage("Необходимо задать порядковый номер пользователя.", MelviliaMsgBoxFlags.Error);
                     // Сначала задаём порядковый номер пользователя ИПО:
                     while (SharedSettings.Current.UserId == 0)
                     {
@@ -234,7 +234,7 @@ namespace SELLEVEX.View.Windows
             {
                 if (!LicenseChecker.Contains_MELVILIA_KL)
                 {
-                    DialogFactory.ShowMessage($@"С компьютера '{computerName}' уже выполнена активация пользователя в ИПО СМДО." + $@"{Environment.NewLine}Для одновременной работы нескольких пользователей необходимо приобрести опцию ИПО [КЛ].", MelviliaMsgBoxFlags.IconError | MelviliaMsgBoxFlags.OK);
+                    DialogFactory.ShowMessage($@"С компьютера '{computerName}' уже выполнена активация пользователя в ИПО СМДО." + $@"{Environment.NewLine}Для одновременной работы нескольких пользователей необходимо приобрести опцию ИПО [КЛ].", MelviliaMsgBoxFlags.Error);
                     _forceExit = true;
                     return;
                 }
@@ -243,7 +243,7 @@ namespace SELLEVEX.View.Windows
                     string computerISsuser;
                     while (Melvilia_User_Activity_Repository.IsUserOnline(null, SharedSettings.Current.UserId, out computerISsuser))
                     {
-                        DialogFactory.ShowMessage($"Пользователь с порядковым номером '{SharedSettings.Current.UserId}' уже работает в ИПО СМДО с компьютера '{computerISsuser}'. " + "Выберите новый порядковый номер.", MelviliaMsgBoxFlags.IconWarning | MelviliaMsgBoxFlags.OK);
+                        DialogFactory.ShowMessage($"Пользователь с порядковым номером '{SharedSettings.Current.UserId}' уже работает в ИПО СМДО с компьютера '{computerISsuser}'. " + "Выберите новый порядковый номер.", MelviliaMsgBoxFlags.Warning);
                         bool? settignsDialogResult = new SettingsWindow(this, "klTab").ShowDialog();
                         if (settignsDialogResult == false)
                         {
@@ -461,7 +461,7 @@ namespace SELLEVEX.View.Windows
             _processingExit = true;
 
             if (showMessage)
-                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.IconError | MelviliaMsgBoxFlags.OK);
+                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Error);
 
             if (ActivityUpdater_Thread.Instance.IsInitialized && ActivityUpdater_Thread.Instance.IsWorking)
             {
@@ -493,7 +493,7 @@ namespace SELLEVEX.View.Windows
                     string exitMessage = $"Поступили новые документы, но не отображены в папке Для регистрации - {SharedVariables.NewDocumentCount}, {Environment.NewLine}" +
                                       $"не отправлены документы - {unsendedDocCount}. {Environment.NewLine}" +
                                       $"Продолжение работы с этими документами возможно при следующем запуске ИПО.";
-                    DialogFactory.ShowMessage(exitMessage, MelviliaMsgBoxFlags.IconWarning | MelviliaMsgBoxFlags.NoCancel | MelviliaMsgBoxFlags.OK);
+                    DialogFactory.ShowMessage(exitMessage, MelviliaMsgBoxFlags.Warning);
                 }
             }
 
@@ -565,7 +565,7 @@ namespace SELLEVEX.View.Windows
                 }
 
                 if (!silent & errored)
-                    DialogFactory.ShowMessage("Не удается очистить папку " + SharedSettings.FolderTemp + " - " + ex?.Message, MelviliaMsgBoxFlags.IconError);
+                    DialogFactory.ShowMessage("Не удается очистить папку " + SharedSettings.FolderTemp + " - " + ex?.Message, MelviliaMsgBoxFlags.Error);
             }
         }
 
@@ -684,7 +684,7 @@ namespace SELLEVEX.View.Windows
             }
             catch (Exception ex)
             {
-                DialogFactory.ShowMessage($"Ошибка при обновлении информации в логических папках: {ex.GetRootMessage()}{Environment.NewLine}{ex.StackTrace}", MelviliaMsgBoxFlags.IconError | MelviliaMsgBoxFlags.NoCancel | MelviliaMsgBoxFlags.OK); ;
+                DialogFactory.ShowMessage($"Ошибка при обновлении информации в логических папках: {ex.GetRootMessage()}{Environment.NewLine}{ex.StackTrace}", MelviliaMsgBoxFlags.Error); ;
             }
 
             this.viewModel.UpdateGroupTitles();

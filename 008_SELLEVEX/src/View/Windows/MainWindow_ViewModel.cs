@@ -610,9 +610,9 @@ namespace SELLEVEX.View.Windows {
 						showDays = $"осталcя {restDays} день";
 					}
 					if(restDays == 0)
-						DialogFactory.ShowMessage("Срок действия лицензии истекает сегодня в 23:59:59.", MelviliaMsgBoxFlags.SI_Information);
+						DialogFactory.ShowMessage("Срок действия лицензии истекает сегодня в 23:59:59.", MelviliaMsgBoxFlags.Information);
 					else
-						DialogFactory.ShowMessage("До истечения срока действия лицензии " + showDays, MelviliaMsgBoxFlags.SI_Information);
+						DialogFactory.ShowMessage("До истечения срока действия лицензии " + showDays, MelviliaMsgBoxFlags.Information);
 				}
 			}
 		}

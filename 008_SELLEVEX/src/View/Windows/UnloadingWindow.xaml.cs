@@ -59,7 +59,7 @@ namespace SELLEVEX.View.Windows
 
             if (folderList.Count == 0)
             {
-                DialogFactory.ShowMessage("В параметрах не выбрана ни одна логическая папка. Выберите логическую папку для выгрузки данных.", MelviliaMsgBoxFlags.OkOnly | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage("В параметрах не выбрана ни одна логическая папка. Выберите логическую папку для выгрузки данных.", MelviliaMsgBoxFlags.Warning);
                 return;
             }
             // Параметры вывода данных из БД
@@ -95,7 +95,7 @@ namespace SELLEVEX.View.Windows
             }
             catch (Exception e)
             {
-                DialogFactory.ShowMessage("Ошибка при выгрузке данных в Excel: " + e.GetRootMessage(), MelviliaMsgBoxFlags.OkOnly | MelviliaMsgBoxFlags.ImageError);
+                DialogFactory.ShowMessage("Ошибка при выгрузке данных в Excel: " + e.GetRootMessage(), MelviliaMsgBoxFlags.Error);
             }
             finally
             {
@@ -138,7 +138,7 @@ namespace SELLEVEX.View.Windows
             }
             catch
             {
-                DialogFactory.ShowMessage($"Отсутствует каталог \"{outFile}\"", MelviliaMsgBoxFlags.OkOnly | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage($"Отсутствует каталог \"{outFile}\"", MelviliaMsgBoxFlags.Warning);
                 return;
             }
         }

@@ -490,7 +490,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           }
           catch (Exception ex)
           {
-            DialogFactory.ShowMessage("Ошибка при добавлении информации в поле Примечание адресату документа " + message.Regnum + ": " + ex.Message, MelviliaMsgBoxFlags.WARNING, (string) null, (NoticeInfo) null);
+            DialogFactory.ShowMessage("Ошибка при добавлении информации в поле Примечание адресату документа " + message.Regnum + ": " + ex.Message, MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null);
           }
         }
         else if (addrList.Count == 0)
@@ -503,7 +503,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       UserRequest byIdIncludeRequestData = UserRequestRepository.GetByIdIncludeRequestData(this.SelectedRequest.Id);
       if (byIdIncludeRequestData == null)
       {
-        DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.ERROR, (string) null, (NoticeInfo) null);
+        DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.Error, (string) null, (NoticeInfo) null);
       }
       else
       {
@@ -533,7 +533,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       }
       catch (Exception ex)
       {
-        DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.WARNING, (string) null, (NoticeInfo) null);
+        DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null);
       }
     }
 
@@ -548,7 +548,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           Out_Message_Repository.Update_Hidden(LogicFolderKind._020_OutSending, docOutSending.Id, true);
         this.DocStatusChanged(docOutSending.Id);
       }
-      DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.OK, (string) null, (NoticeInfo) null);
+      DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.None, (string) null, (NoticeInfo) null);
     }
 
     private void UploadFileStart()

@@ -408,7 +408,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             OnPropertyChanged("DocumentsTitle");
 
             RepeatDocSort?.Invoke();
-            DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.OK);
+            DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.None);
         }
         #endregion
 

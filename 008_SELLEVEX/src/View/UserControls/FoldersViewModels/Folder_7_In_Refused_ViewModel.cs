@@ -207,7 +207,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
 
 
-                        bool result = DialogFactory.ShowDialog($"Отправить пакет с идентификатором {localSelectedDoc.PackageId} на повторное получение?", Ok_No, Warning);
+                        bool result = DialogFactory.ShowDialog($"Отправить пакет с идентификатором {localSelectedDoc.PackageId} на повторное получение?", YesNo, Warning);
 
                         if (result)
                         {

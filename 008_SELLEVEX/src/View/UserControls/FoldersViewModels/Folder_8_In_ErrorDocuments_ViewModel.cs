@@ -97,7 +97,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
             catch (Exception ea)
             {
-                DialogFactory.ShowMessage(ea.GetRootMessage(), MelviliaMsgBoxFlags.BT_Error);
+                DialogFactory.ShowMessage(ea.GetRootMessage(), MelviliaMsgBoxFlags.Error);
             }
 
             SelectedDocument = TryRestoreSelectedLastSelected(DocumentList, _DocumentListICollView);
@@ -110,7 +110,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     DialogFactory.ShowMessage($"ВНИМАНИЕ!!! В папке Входящие / Сбойные пакеты / Документы есть сбойные документы ({countErr}), " +
                         "полученные за последние 7 дней.\r\nВыполните отправку этих документов на повторную обработку. В случае повторного получения " +
                         "этих документов в папке Входящие / Сбойные пакеты / Документы обратитесь за консультацией по данному вопросу в ООО \"Сервисный центр\" по" +
-                        " тел. (8000) 000-00-00.", MelviliaMsgBoxFlags.BT_Warning);
+                        " тел. (8000) 000-00-00.", MelviliaMsgBoxFlags.Warning);
                 }
 
 
@@ -171,7 +171,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             {
                 TraceLogger.Instance.Write($"Результат обработки: Статус документа изменился и не позволяет выполнить повторную обработку.");
                 DialogFactory.ShowMessage($"Статус документа изменился и не позволяет выполнить повторную обработку." +
-                    $"Для обновления данных в ИПО нажмите кнопку \"Обновить (F5)\".", MelviliaMsgBoxFlags.BT_Warning);
+                    $"Для обновления данных в ИПО нажмите кнопку \"Обновить (F5)\".", MelviliaMsgBoxFlags.Warning);
                 return;
             }
 
@@ -184,13 +184,13 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     if (ur.Count == 0)
                     {
                         TraceLogger.Instance.Write($"Результат обработки: В БД ИПО не найдены сведения о пакете с документом. Повторная обработка пакета не выполнена.");
-                        DialogFactory.ShowMessage("В БД ИПО не найдены сведения о пакете с документом. Повторная обработка пакета не выполнена.", MelviliaMsgBoxFlags.BT_Warning);
+                        DialogFactory.ShowMessage("В БД ИПО не найдены сведения о пакете с документом. Повторная обработка пакета не выполнена.", MelviliaMsgBoxFlags.Warning);
                         return;
                     }
                     if (ur.Count >= 2)
                     {
                         TraceLogger.Instance.Write($"Результат обработки: В БД ИПО найдено задвоение сведений о пакете с документом. Повторная обработка пакета не выполнена.");
-                        DialogFactory.ShowMessage("В БД ИПО найдено задвоение сведений о пакете с документом. Повторная обработка пакета не выполнена.", MelviliaMsgBoxFlags.BT_Warning);
+                        DialogFactory.ShowMessage("В БД ИПО найдено задвоение сведений о пакете с документом. Повторная обработка пакета не выполнена.", MelviliaMsgBoxFlags.Warning);
                         return;
                     }
                     var responseJson = ur.FirstOrDefault()?.Response?.Data;
@@ -198,7 +198,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     if (string.IsNullOrEmpty(responseJson))
                     {
                         var msg = $"Не найдено тело пакета {item.PackageId}. Повторная обработка пакета не выполнена.";
-                        DialogFactory.ShowMessage(msg, MelviliaMsgBoxFlags.BT_Error | MelviliaMsgBoxFlags.BT_Retry);
+                        DialogFactory.ShowMessage(msg, MelviliaMsgBoxFlags.Error);
 
                         return;
                     }
@@ -219,18 +219,18 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                                 RefreshDocuments(FolderKinds._130_InRefusedDelivery);
                                 RefreshDocuments(FolderKinds._150_InErrorDocuments);
                             }
-                            else DialogFactory.ShowMessage($"Документ с Id: {item.Id} уже обработан повторно", MelviliaMsgBoxFlags.BT_Error | MelviliaMsgBoxFlags.BT_Retry);
+                            else DialogFactory.ShowMessage($"Документ с Id: {item.Id} уже обработан повторно", MelviliaMsgBoxFlags.Error);
                         }
                         catch (Exception e)
                         {
                             var ex = e;
-                            DialogFactory.ShowMessage("Ошибка при повторном разборе: " + ex.Message, MelviliaMsgBoxFlags.BT_Critical);
+                            DialogFactory.ShowMessage("Ошибка при повторном разборе: " + ex.Message, MelviliaMsgBoxFlags.Error);
                         }
                     }
                     catch (Exception e)
                     {
                         var ex = e;
-                        DialogFactory.ShowMessage("Ошибка при десериализации пакета: " + ex.Message, MelviliaMsgBoxFlags.BT_Critical);
+                        DialogFactory.ShowMessage("Ошибка при десериализации пакета: " + ex.Message, MelviliaMsgBoxFlags.Error);
                     }
 
                 }
