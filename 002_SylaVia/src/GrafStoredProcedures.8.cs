@@ -11,7 +11,6 @@ using System.Data;
 using GarbeVio;
 using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json.Linq;
-using BraroRa.SylaVia;
 using BraroRa;
 
 namespace SylaVia
@@ -54,7 +53,7 @@ namespace SylaVia
 				dynamic response = JToken.Parse(await request.Content.ReadAsStringAsync());
 				// Обрабатываем ответ сервера.
 				ErrorsProcessor.ProcessRequestErrors(response);
-				ErrorsProcessor.ProcessObjErrors(response.updateDocRc.data);
+				ErrorsProcessor.ProcessObjErrors(response.data.updateDocRc);
 			}
 
 
@@ -67,7 +66,7 @@ namespace SylaVia
 
 		public async Task<int> UploadSigAsync(int fileIsn, string sigContent, int? kindIsn, string certOwner, DateTime? signTime)
 		{
-			return await Owner.CreateVirtualRefFileSigAsync(fileIsn, sigContent, certOwner, $"{kindIsn}", signTime);
+			return await this.CreateRefFileEds(fileIsn, kindIsn, sigContent, signTime, certOwner);
 		}
 
 		public async Task WriteToProtocolAsync(int isn, ProtocolOperationType protocolOperationType, string comment = "")
@@ -85,7 +84,7 @@ namespace SylaVia
 			var request = $"mutation{{writeProt(input:{{tableId: \"{tableId}\",operId: \"U\",suboperId: \"U\",operDescribe: \"{operDescribe}\",refIsn: {isn},operComment: {ToGraphQlString(comment)}}}){{success,message,messageCode,systemMessage}}}}";
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.writeProt.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.writeProt);
 		}
 
 		public async Task DeleteFileFromRcAsync(int fileIsn, int rcIsn)
@@ -94,7 +93,7 @@ namespace SylaVia
 
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.deleteRefFile.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.deleteRefFile);
 		}
 
 		public async Task ChangeFileLockFlagAsync(int? fileIsn, int rcIsn, int kind, string ext, string name, bool locked, bool isGreater172)
@@ -108,7 +107,7 @@ namespace SylaVia
 
 			var r = await Owner.ExecuteDynamicAsync(request);
 			ErrorsProcessor.ProcessRequestErrors(r);
-			ErrorsProcessor.ProcessObjErrors(r.updateRefFile.data);
+			ErrorsProcessor.ProcessObjErrors(r.data.updateRefFile);
 		}
 
 		#endregion
