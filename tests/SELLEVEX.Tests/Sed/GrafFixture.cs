@@ -3,9 +3,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using SelleVex.Delo;
+using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
 using SylaVia;
-using Xunit;
 
 namespace SELLEVEX.Tests.Sed
 {
@@ -28,20 +29,24 @@ namespace SELLEVEX.Tests.Sed
             Server.TrustCertificate();
         }
 
-        /// <summary>Провайдер Graf, как его выбирает программа, вошедший с настройками сервера СЭД</summary>
-        public async Task<IDeloProvider> LoginAsync(string password = "smdo")
+        /// <summary>
+        /// Подключение к СЭД, как при запуске программы: настройки СЭД (Graf, сервер, пользователь, вид доставки),
+        /// Hatiko.Init по виду API из настроек (App), полная проверка подключения (NewSedDbChecker.TestConnectionAsync)
+        /// </summary>
+        public async Task<IDeloProvider> ConnectAsync(string password = "smdo")
         {
-            IDeloProvider provider = DeloProviderMgr.GetProvider(DeloApiKind.Graf, AppTag.SELLEVEX);
-            await provider.LoginAsync(Server.ServerAddress, "smdo", password);
-            return provider;
+            var settings = SharedSettings.Current;
+            settings.SedIsGrafApi = DbApi.graf;
+            settings.SedDatabaseServer = Server.ServerAddress;
+            settings.SedDatabaseLogin = "smdo";
+            settings.SetSedDatabasePassword(password);
+            settings.DeliveryKindName = "СМДО";
+            if (settings.SedIsGrafApi == DbApi.graf) Hatiko.Init(DeloApiKind.Graf); else Hatiko.Init(DeloApiKind.EAPI);
+            await Hatiko.CheckConnectionAsync(settings.UseOfficeIni, settings.SedDatabaseServer, settings.SedDatabaseOwner,
+                settings.SedDatabaseLogin, settings.GetSedDatabasePassword());
+            return Hatiko.CurrentProvider;
         }
 
         public void Dispose() => Server.Dispose();
-    }
-
-    /// <summary>Сессия CoreHost одна на приложение (статическая): тесты СЭД идут по одному</summary>
-    [CollectionDefinition("Graf")]
-    public sealed class GrafCollection : ICollectionFixture<GrafFixture>
-    {
     }
 }

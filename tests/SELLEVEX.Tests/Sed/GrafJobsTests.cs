@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using SelleVex.Delo;
+using SelleVex.Parameters;
 using SylaVia;
 using Xunit;
 
@@ -12,8 +14,8 @@ namespace SELLEVEX.Tests.Sed
     /// Задания СЭД в режиме Graf через стенд-ин (stubs/GrafServer): вход и кэш, РК исходящего с файлами
     /// и подписями, регистрация входящего с файлом и подписью, отметка об отправке, неудачный вход
     /// </summary>
-    [Collection("Graf")]
-    public class GrafJobsTests
+    [Collection("SharedSettings")]
+    public class GrafJobsTests : IClassFixture<GrafFixture>
     {
         private readonly GrafFixture _graf;
 
@@ -22,7 +24,7 @@ namespace SELLEVEX.Tests.Sed
         [Fact]
         public async Task Login_FillsUserCardsAndDocGroupsForRegistration()
         {
-            IDeloProvider sed = await _graf.LoginAsync();
+            IDeloProvider sed = await _graf.ConnectAsync();
 
             Assert.Equal(3611, sed.ActiveUser.Isn);
             Assert.Equal("24.3.1", sed.DB_VERSION);
@@ -33,19 +35,22 @@ namespace SELLEVEX.Tests.Sed
             var groups = Assert.Single(sed.CardsForRegistration).DocGroups;
             Assert.Equal(new[] { "0.11.", "0.13." }, groups.Select(x => x.DCode).OrderBy(x => x));
             Assert.Equal(RcType.Входящий, groups.Single(x => x.DCode == "0.11.").RcKind);
+            Assert.Equal(40, SharedSettings.Current.DeliveryKindIsn);
+            Assert.True(SharedVariables.HasSmdoDocPar);
+            Assert.True(SharedVariables.IsSedDbVerGreatThan15_3);
         }
 
         [Fact]
         public async Task Login_WithWrongPassword_FailsWithServerMessage()
         {
-            var ex = await Assert.ThrowsAsync<Exception>(() => _graf.LoginAsync("wrong"));
-            Assert.Equal("Неверное имя пользователя или пароль", ex.Message);
+            var ex = await Assert.ThrowsAsync<Exception>(() => _graf.ConnectAsync("wrong"));
+            Assert.Equal("Ошибка при подключении к БД СЭД: Неверное имя пользователя или пароль", ex.Message);
         }
 
         [Fact]
         public async Task GetEdRcOut_ReadsOutgoingCardWithFileAndSignature()
         {
-            IDeloProvider sed = await _graf.LoginAsync();
+            IDeloProvider sed = await _graf.ConnectAsync();
 
             EdRcOut rc = await sed.GetEdRcOutAsync(500);
 
@@ -70,13 +75,16 @@ namespace SELLEVEX.Tests.Sed
         [Fact]
         public async Task RegisterIncoming_CreatesCardAndAttachesFileWithSignature()
         {
-            IDeloProvider sed = await _graf.LoginAsync();
+            IDeloProvider sed = await _graf.ConnectAsync();
             CardFullModel card = sed.CardsForRegistration.Single();
             EdDocGroupModel group = card.DocGroups.Single(x => x.DCode == "0.11.");
 
+            var corrDate = new DateTime(2024, 6, 3);
+            Assert.False(await SqlQueriesCustom.CheckDocumentExistanceAsync("01-02/15", corrDate, "0.81."));
+
             int cardIsn = await sed.ExecuteScalarAsync<int>($"{{getDepartment(due:\"{card.Card.DCode}\"){{isnNode}}}}");
             int rcIsn = await sed.StoredProcedures.CreateDocRcInGrafAsync(group, cardIsn, DateTime.Now, 1, "2 л.", null,
-                "О входящем документе", "СМДО", new[] { "0.1.5." }, 90, "0.81.", "01-02/15", new DateTime(2024, 6, 3), "Петров", 40, null, 1, false, false);
+                "О входящем документе", "СМДО", new[] { "0.1.5." }, 90, "0.81.", "01-02/15", corrDate, "Петров", 40, null, 1, false, false);
             RcCardDocGroupModel reg = await sed.GetRcCardAndDocGroupAsync(rcIsn);
             Assert.Equal("0.1.", reg.CardDue);
             Assert.Equal("0.11.", reg.DocGroupDue);
@@ -95,14 +103,13 @@ namespace SELLEVEX.Tests.Sed
             RkFileSign fileSig = Assert.Single(file.Sigs);
             Assert.Equal(sigIsn, fileSig.Isn);
             Assert.Equal(sig, fileSig.Content);
-            var corresp = _graf.Server.Rows("refCorresp").Single(x => (int)x["isnDocInp"] == rcIsn);
-            Assert.Equal("01-02/15", (string)corresp["correspNum"]);
+            Assert.True(await SqlQueriesCustom.CheckDocumentExistanceAsync("01-02/15", corrDate, "0.81."));
         }
 
         [Fact]
         public async Task UpdateRefSend_MarksAddresseeAsSent()
         {
-            IDeloProvider sed = await _graf.LoginAsync();
+            IDeloProvider sed = await _graf.ConnectAsync();
             var sent = new DateTime(2024, 6, 4, 12, 0, 0);
 
             await sed.StoredProcedures.UpdateRefSendAsync(500, 502, 90, sent, "Министерство связи", 40, "отправлено по СМДО", "", null, 0);
@@ -115,7 +122,7 @@ namespace SELLEVEX.Tests.Sed
         [Fact]
         public async Task ExecuteRows_ReturnsOneRowPerItemWithItsFields()
         {
-            IDeloProvider sed = await _graf.LoginAsync();
+            IDeloProvider sed = await _graf.ConnectAsync();
 
             EdDataRow[] rows = await sed.ExecuteRowsAsync("{contactsPg(filter:{isnOrganiz:{equal:{value:81}}}){items{isnContact duty}}}");
             Assert.Equal(new[] { "90", "91" }, rows.Select(x => x.Columns["isnContact"].Data));
