@@ -109,7 +109,7 @@ namespace SelleVex.FormatSmdo
 
             Envelop30 envelop = new Envelop30  //in docs: envelope
             {
-                dtstamp = DateTime.Now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:ssZ"),
+                dtstamp = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 type = "SDIP-2.1.1",
                 msg_id = createParams.MessageID.ToString(),
                 Header = header,
@@ -157,7 +157,7 @@ namespace SelleVex.FormatSmdo
 
             Envelop30 envelop = new Envelop30   //in docs: envelope
             {
-                dtstamp = DateTime.Now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:ssZ"),
+                dtstamp = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ"),
                 type = "SDIP-2.1.1",
                 msg_id = createParams.MessageID.ToString()
             };
@@ -681,7 +681,7 @@ namespace SelleVex.FormatSmdo
                         signDate = (DateTime?)rcFiEds.SignDate;
 
                     edsm.Signer = serial;
-                    edsm.SignTime = signDate?.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:ssZ");
+                    edsm.SignTime = signDate?.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");
                     edsm.Hash = BeltCalculator.CalcBeltOfContent(edsm.Content);
                     edsm.OwnerFullName = rcFiEds.Certificate_Owner;
 

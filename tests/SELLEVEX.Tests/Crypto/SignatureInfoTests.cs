@@ -19,7 +19,7 @@ namespace SELLEVEX.Tests.Crypto
         private const string CaCer = "MIICvzCCAiigAwIBAgIUOUvaEJGSKfMJzCHekiYIa0SJXnYwDQYJKoZIhvcNAQELBQAwgYAxCzAJBgNVBAYTAkJZMREwDwYDVQQKDAjQndCm0K3QozFeMFwGA1UEAwxV0KDQtdGB0L/Rg9Cx0LvQuNC60LDQvdGB0LrQuNC5INGD0LTQvtGB0YLQvtCy0LXRgNGP0Y7RidC40Lkg0YbQtdC90YLRgCDQk9C+0YHQodCj0J7QmjAgFw0yNjEyMTgxMTQyNTNaGA8yMTI2MTEyNDExNDI1M1owgYAxCzAJBgNVBAYTAkJZMREwDwYDVQQKDAjQndCm0K3QozFeMFwGA1UEAwxV0KDQtdGB0L/Rg9Cx0LvQuNC60LDQvdGB0LrQuNC5INGD0LTQvtGB0YLQvtCy0LXRgNGP0Y7RidC40Lkg0YbQtdC90YLRgCDQk9C+0YHQodCj0J7QmjCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkCgYEAyRP/ey6S97VEaEcFuvUraraMK+MCasJMdHgKiD0QyCmcQN1qQP+k4NvnknOQuLsqrOGnCzyh73yu3rQXZimwzNm7ltVju8c+T/yzgUh/wJAxEVGT3whAmYDikSsHGpaMI2maXm2NCqxoU/H9fz2haDq1BHKvNz7WPqaTTqpYk1cCAwEAAaMyMDAwDwYDVR0TAQH/BAUwAwEB/zAdBgNVHQ4EFgQU1cbnXu+Ajr6Wl7eqErka1w0MW8MwDQYJKoZIhvcNAQELBQADgYEAasCjvMSjUqLU7mSTUKTGC5jVl1uQfXA67CJcoSINIMvhWPEaeksdvfjkymVvVMIvVsGKZf5DjJj/k6e7kZY6jd3IbOVslyotYdHIw0k65w+Z5qctN7x/G9Fk8kcIO3bpowNDs91b5cuElIhdY1tvelYxZO+Cw3M616b+i9mNV6E=";
         private static readonly DateTime SigningTime = new DateTime(2027, 3, 1, 10, 20, 30, DateTimeKind.Utc);
 
-        private static byte[] MakeCms()
+        internal static byte[] MakeCms()
         {
             var signer = new CmsSigner(new X509Certificate2(Convert.FromBase64String(LeafPfx), string.Empty)) { IncludeOption = X509IncludeOption.WholeChain };
             signer.Certificates.Add(new X509Certificate2(Convert.FromBase64String(CaCer)));
