@@ -67,7 +67,7 @@ namespace SelleVex.FormatSmdo
             {
                 case RcType.Входящий:
                     var name = rc.Corresps[i].Sign;
-                    if (Convert.IsDBNull(name))
+                    if (string.IsNullOrEmpty(name))
                         throw new CustomException($"в РК документа отсутствует значение в поле \"Подписал\" у корреспондента \"{rc.Corresps[i].Organiz.Name}\".");
 
                     officialPersonWithSigns.Add(new OfficialPersonWithSign30(name));
