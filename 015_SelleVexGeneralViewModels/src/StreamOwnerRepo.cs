@@ -159,7 +159,7 @@ namespace SelleVex.GeneralViewModels
                 string act = "select * from sys.dm_exec_sessions where login_name=@loginName and database_id=@databaseId";
 
                 SqlCommand cmd2 = new SqlCommand(act, con);
-                cmd2.Parameters.AddWithValue("@loginName", (object)dbName ?? string.Empty);
+                cmd2.Parameters.AddWithValue("@loginName", (object)SharedSettings.Current.MelviliaDatabaseLogin ?? string.Empty);
                 cmd2.Parameters.AddWithValue("@databaseId", val_id ?? DBNull.Value);
                 SqlDataReader rd = cmd2.ExecuteReader();
                 while (rd.Read())
