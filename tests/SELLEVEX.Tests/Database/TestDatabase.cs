@@ -1,4 +1,5 @@
 // Только для тестов: готовит БД ИПО на MariaDB (127.0.0.1, база и пользователь sellevex_test; сервер ставит и запускает .ci/run).
+using System.Linq;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 
@@ -28,6 +29,9 @@ namespace SELLEVEX.Tests.Database
                     {
                         if (db.Database.Exists()) db.Database.Delete();
                         db.Database.Create();
+                        // строки с MaxLength провайдер создаёт в "utf8" (у MariaDB это utf8mb3), а MySql.Data 6.9.5 не читает utf8mb3
+                        foreach (var table in db.Database.SqlQuery<string>("select distinct convert(table_name using utf8mb4) from information_schema.columns where table_schema = database() and collation_name like 'utf8mb3%'").ToList())
+                            db.Database.ExecuteSqlCommand("alter table `" + table + "` convert to character set utf8mb4");
                     }
                     _created = true;
                 }
