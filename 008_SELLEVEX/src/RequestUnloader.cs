@@ -79,7 +79,7 @@ namespace SELLEVEX
                                                                             req.RequestDATE, req.ErrorCode,
                                                                             req.ErrorText, confirmCheckCommon,
                                                                             statusCheckResult, req.UserIdMELVILIA,
-                                                                            login: "", req.SenderId);
+                                                                            "", req.SenderId);
                         UnloadRequest(sf, i, requestOS, mainFolderPath);
                     }
                 }

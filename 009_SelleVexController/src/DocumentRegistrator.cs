@@ -428,7 +428,7 @@ namespace SelleVex.Controller
                 NoticeInfo ni = null;
                 if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                 {
-                    ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.UnableToRegister);
+                    ni = new NoticeInfo(ErrorCode.UnableToRegister, document.MessageGuid, null, null, PacketKind.Inc);
                 }
                 var msgForUser = $"Ошибка при регистрации документа № {document.RegNumber} от {regdate}." + "\r\n" + ex.GetRootMessage();
                 var msgForUserWithStackTrace = msgForUser + @"\r\n" + ex.StackTrace;
@@ -892,7 +892,7 @@ namespace SelleVex.Controller
                             NoticeInfo ni = null;
                             if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
-                                ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
+                                ni = new NoticeInfo(ErrorCode.RubricNotAdded, document.MessageGuid, null, null, PacketKind.Inc);
                             }
                             var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate.Value.GetString("dd.MM.yyyy")}: {ex.Message}" +
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";
@@ -1083,7 +1083,7 @@ namespace SelleVex.Controller
                             NoticeInfo ni = null;
                             if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
-                                ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
+                                ni = new NoticeInfo(ErrorCode.RubricNotAdded, document.MessageGuid, null, null, PacketKind.Inc);
                             }
                             var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate.Value.GetString("dd.MM.yyyy")}: {ex.Message}" +
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";

@@ -187,7 +187,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 				return;
 			}
 
-			string fPath = await In_File_Repository.DropOnDiskAsync(SelectedFile.Id, closeFile: false);
+			string fPath = await In_File_Repository.DropOnDiskAsync(SelectedFile.Id, false);
 			string documentJson = await UserRequestRepository.Get_FolderIn_PackageResponseAsync(SelectedDocument.PackageId);
 			var package = await Task.Run(() => JsonConvert.DeserializeObject<IncomePackage>(documentJson));
 			var sigs = new List<string>();
