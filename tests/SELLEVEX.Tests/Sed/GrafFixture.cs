@@ -12,7 +12,8 @@ namespace SELLEVEX.Tests.Sed
 {
     /// <summary>
     /// Стенд-ин Graf API СЭД (stubs/GrafServer) на свободном порту localhost по https; его сертификат
-    /// доверенный, как был бы сертификат настоящего сервера СЭД
+    /// доверенный, как был бы сертификат настоящего сервера СЭД. Свой сервер, не Delo/TestSed: тесты здесь
+    /// меняют данные (отметка отправки 502 убирает РК 500 из списка к отправке)
     /// </summary>
     public sealed class GrafFixture : IDisposable
     {

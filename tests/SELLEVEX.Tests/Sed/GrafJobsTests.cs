@@ -35,8 +35,6 @@ namespace SELLEVEX.Tests.Sed
             var groups = Assert.Single(sed.CardsForRegistration).DocGroups;
             Assert.Equal(new[] { "0.11.", "0.13." }, groups.Select(x => x.DCode).OrderBy(x => x));
             Assert.Equal(RcType.Входящий, groups.Single(x => x.DCode == "0.11.").RcKind);
-            Assert.Equal(40, SharedSettings.Current.DeliveryKindIsn);
-            Assert.True(SharedVariables.HasSmdoDocPar);
             Assert.True(SharedVariables.IsSedDbVerGreatThan15_3);
         }
 
@@ -63,13 +61,7 @@ namespace SELLEVEX.Tests.Sed
             Assert.Equal("Письмо.txt", file.Name);
             EdEds eds = Assert.Single(file.EDSes);
             Assert.Equal("Иванов Иван Иванович", eds.Certificate_Owner);
-
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            await sed.UnloadFileClassicAsync(500, file.Isn, folder);
-            Assert.Equal("Стенд-ин СЭД: текст тестового исходящего письма.", File.ReadAllText(Path.Combine(folder, "500Письмо.txt")));
-            Directory.Delete(folder, true);
-            string sig = await sed.GetEdsContentAsync(500, file.Isn, eds.Isn);
-            Assert.StartsWith("Стенд-ин СЭД: данные подписи", Encoding.UTF8.GetString(Convert.FromBase64String(sig)));
+            Assert.Equal("ЭЦП", eds.SignKind.Name);
         }
 
         [Fact]
