@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using SylaVia.Grf_Request_Models;
 using GarbeVio;
 
 using DravoLio;
-using DravoLio.ViewModels;
 
 namespace SylaVia
 {
@@ -70,7 +68,7 @@ namespace SylaVia
             dynamic data = await Owner.ExecuteDynamicAsync(query);            
             foreach(var rec in data.data.contactsPg.items)
             {
-                string lv = Convert.ToString(rec.email)?.Trim();
+                string lv = Convert.ToString(rec.eMail)?.Trim();
                 if (!string.IsNullOrEmpty(lv))
                 {
                     result = lv;
