@@ -4,6 +4,7 @@ using SelleVex.Parameters;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Controls;
 
 namespace SelleVex.Controller
@@ -42,6 +43,14 @@ namespace SelleVex.Controller
 
         public List<T> Data { get; internal set; }
 
+        /// <summary>
+        /// Обновление данных списка (списки папок переопределяют)
+        /// </summary>
+        public virtual Task RefreshAsync(MelviliaDatabase.MelviliaDatabaseContext db)
+        {
+            return Task.CompletedTask;
+        }
+
         internal void ChechAddresseeErrors(List<Addressee> adrs)
         {
             for (int i = 0; i < adrs.Count; i++)
@@ -49,7 +58,7 @@ namespace SelleVex.Controller
                 var adr = adrs[i];
                 if (!string.IsNullOrEmpty(adr.SmdoCode) && adrs.Where(x => adr.SmdoCode.Equals(x.SmdoCode)).Count() > 1)
                 {
-                    adr.AddToErrorList(new AddresseeError(Parameters.AddresseeErrorKind.SmdoCodeDouble, true));
+                    adr.AddToErrorList(new AddresseeError(Parameters.AddresseeErrorKind.OrgDuplication, true));
                 }
             }
         }
@@ -109,7 +118,7 @@ namespace SelleVex.Controller
                         docIn.ReceiptList.Add(new Receipt_ViewModel(outrcp));
                     }
 
-                    if (adminProc == docIn.SenderCode.StartsWithIgnoreCase("AP") || docIn.SenderCode.StartsWithIgnoreCase("Orgoais"))
+                    if (adminProc == (docIn.SenderCode.StartsWithIgnoreCase("AP") || docIn.SenderCode.StartsWithIgnoreCase("Orgoais")))
                     {
                         Data.Add(docIn);
                     }

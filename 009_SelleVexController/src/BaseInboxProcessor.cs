@@ -41,25 +41,25 @@ namespace SelleVex.Controller
         }
         protected MessageStatus GetReceiptFromOrg(IncomePackage package)
         {
-            var receiptType = MessageStatus.NoData;
-            if (package.Body.Envelop.Body.Acknowledgement.Ack_type == AckType.Accept ||
-                package.Body.Envelop.Body.Acknowledgement.Ack_type == AckType.Reject)
+            var receiptType = MessageStatus._1_Unknown;
+            if (package.Body.Envelop.Body.Acknowledgement.Ack_type == AckType.AboutDelivery ||
+                package.Body.Envelop.Body.Acknowledgement.Ack_type == AckType.AboutRegistration)
             {
                 if (package.Body.Envelop.Header.Sender.Id.EqualsIgnoreCase("SMDO_DISPATCHER"))
                 {
                     if (package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.Value.ContainsIgnoreCase("отключен от")))
                     {
-                        receiptType = MessageStatus.DisconnectedOrgError;
+                        receiptType = MessageStatus._221_SentToAddresseeErrorDisconnected;
                     }
                     else
                     {
                         if (package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => RegexContainer.GetAddresseeOrgRegex.IsMatch(x.Value)))
                         {
-                            receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus.FormatOrgOkQuit : MessageStatus.FormatOrgError;
+                            receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus._215_SentToAddressee : MessageStatus._220_SentToAddresseeError;
                         }
                         else
                         {
-                            receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus.FormatOk : MessageStatus.FormatError;
+                            receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus._205_DeliveredToDispatcher : MessageStatus._200_DeliveredToDispatcherError;
                         }
                     }
                 }
@@ -67,23 +67,23 @@ namespace SelleVex.Controller
                 {
                     if (package.Body.Envelop.Header.Sender.System.EqualsIgnoreCase("АРМ СМДО"))
                     {
-                        receiptType = MessageStatus.FormatOrgOk;
+                        receiptType = MessageStatus._300_DeliveredToArm;
                     }
                     else
                     {
                         switch (package.Body.Envelop.Body.Acknowledgement.Ack_type)
                         {
-                            case AckType.Accept:
-                                receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus.ProcessOk : MessageStatus.ProcessError;
+                            case AckType.AboutDelivery:
+                                receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0) ? MessageStatus._405_DeliveredToAddressee : MessageStatus._400_DeliveredToAddresseeError;
                                 break;
-                            case AckType.Reject:
+                            case AckType.AboutRegistration:
                                 if (package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 0))
                                 {
-                                    receiptType = MessageStatus.RouteOrgOk;
+                                    receiptType = MessageStatus._420_Registered;
                                 }
                                 else
                                 {
-                                    receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 1 || x.ErrorCode == 2) ? MessageStatus.RouteOrgError : MessageStatus.RouteError;
+                                    receiptType = package.Body.Envelop.Body.Acknowledgement.AckResult.Any(x => x.ErrorCode == 1 || x.ErrorCode == 2) ? MessageStatus._415_Refused : MessageStatus._410_RefusedError;
                                 }
                                 break;
                         }
@@ -138,7 +138,7 @@ namespace SelleVex.Controller
             regDate = originalRegDate;
             if (addresseeFromMelviliaDatabase == null && !Convert.IsDBNull(originalRegDate)) return regNum;
             if (addresseeFromMelviliaDatabase != null && !(addresseeFromMelviliaDatabase.Smdo_Status < receiptType)) return regNum;
-            if (receiptType == MessageStatus.RouteOrgOk)
+            if (receiptType == MessageStatus._420_Registered)
             {
                 regNum = string.IsNullOrEmpty(incNumber) ? "номер не указан" : incNumber;
                 regDate = incDate.GetDateTime(creationDate);
@@ -168,7 +168,7 @@ namespace SelleVex.Controller
                 ACK_RESULT = package.Body.Envelop?.Body?.Acknowledgement?.AckResult?.FirstOrDefault()?.Value,
                 REASON = reason,
                 IsFailed = true,
-                DateSent = DateTime.Parse(package.DateSent),
+                DateSent = package.DateSentTs,
             };
             if (!string.IsNullOrEmpty(reason)) {
                 try {
@@ -192,7 +192,7 @@ namespace SelleVex.Controller
         protected static async Task<int[]> FindRefSendsAsync(MessageStatus receiptType, string messageGuid, string sourceAddrOrg, string regNumber)
         {
             int[] isnRefSendList;
-            if (receiptType == MessageStatus.FormatError || receiptType == MessageStatus.FormatOk)
+            if (receiptType == MessageStatus._200_DeliveredToDispatcherError || receiptType == MessageStatus._205_DeliveredToDispatcher)
             {
                 isnRefSendList = await SqlQueriesCustom.GetAddrIsnListAsync(regNumber, messageGuid, null);
             }

@@ -50,17 +50,19 @@ namespace SelleVex.Controller
                               $@"msg id: {document.MessageGuid}, packageId: {document.PackageId}", document.IsOais);
 
             // проверка на блокировку
-            if (!Checkin_Repository.CheckCheckIn(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, document.Id, out string errorText))
+            if (!Checkin_Repository.CheckCheckIn(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, document.Id, out string errorText))
             {
-                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.Warning);
                 WriteMessageToLog(errorText, document.IsOais);
                 return false;
             }
-            Checkin_Repository.AddCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, document.Id); // блокировка документа
+            Checkin_Repository.AddCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, document.Id); // блокировка документа
 
             _registeredRegNums = new List<string>();
             var registerResult = false;
 
+            try
+            {
             if (document.IsOais)
             {
                 registerResult = await RegisterOaisAsync(document);
@@ -75,11 +77,14 @@ namespace SelleVex.Controller
                 DialogFactory.ShowMessage($@"Регистрация окончена. Зарегистрировано РК: {_registeredRegNums.Count};" + "\r\n\r\n" +
                                           "Регистрационные номера:\r\n   " + string.Join(";\r\n   ", _registeredRegNums) + ";\r\n\r\nДля доступа к РК перейдите в окно СЭД " +
                                           "\"Документы, зарегистрированные сегодня\"",
-                        MelviliaMsgBoxFlags.ImageInformation | MelviliaMsgBoxFlags.ButtonOk);
+                        MelviliaMsgBoxFlags.Information);
                 WriteMessageToLog($"Регистрация окончена. Зарегистрировано РК: {_registeredRegNums.Count}", document.IsOais);
             }
-
-            Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, document.Id); // снятие блокировки документа
+            }
+            finally
+            {
+                Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, document.Id); // снятие блокировки документа
+            }
 
             return registerResult;
         }
@@ -119,8 +124,8 @@ namespace SelleVex.Controller
         private async Task<bool> RegisterDocumentAsync(bool isOais, DocIn document)
         {
             var result = true;
-            var messageFlags = (isOais ? MelviliaMsgBoxFlags.NoButtons | MelviliaMsgBoxFlags.SendReport : MelviliaMsgBoxFlags.ButtonOk);
-            if ((isOais) && (OpsInDb.Main.OaisEnableManualRegistration)) messageFlags &= ~MelviliaMsgBoxFlags.NoButtons;
+            var messageFlags = (isOais ? MelviliaMsgBoxFlags.Oais | MelviliaMsgBoxFlags.SendMail : MelviliaMsgBoxFlags.None);
+            if ((isOais) && (OpsInDb.Main.OaisEnableManualRegistration)) messageFlags &= ~MelviliaMsgBoxFlags.Oais;
 
             try
             {
@@ -155,7 +160,7 @@ namespace SelleVex.Controller
 
                 #region Получение списка организаций в справочнике СЭД
 
-                var organizModelList = await SqlQueriesCustom.GetOrganizationListAsync(SearchCondition.OrganizationOrProxyOrLevel3Proxy, senderId);
+                var organizModelList = await SqlQueriesCustom.GetOrganizationListAsync(SearchCondition.SmdoCode, senderId);
                 WriteMessageToLog($"Организаций найдено - {organizModelList.Count}", isOais);
 
                 switch (organizModelList.Count)
@@ -208,7 +213,7 @@ namespace SelleVex.Controller
                                               "Группа документов для регистрации входящих доп. материалов.\r\n\r\n" +
                                               "Сохраните настройки и повторите регистрацию.";
                                 WriteMessageToLog(message, isOais);
-                                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageError);
+                                DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Error);
                                 return false;
                             }
                         }
@@ -226,7 +231,7 @@ namespace SelleVex.Controller
                             var message = $@"Документ № {regNum} от {regDat} от корреспондента ""{document.SenderName}"" уже зарегистрирован.";
                             WriteMessageToLog(message, isOais);
                             var dialogResult = DialogFactory.ShowDialogThreaded(message + Environment.NewLine + Environment.NewLine + @"Продолжить регистрацию?",
-                                MelviliaMsgBoxButtonSet.YesNo | MelviliaMsgBoxButtonSet.ImageWarning);
+                                MelviliaMsgBoxButtonSet.YesNo);
                             if (dialogResult == false)
                             {
                                 WriteMessageToLog("Отмена регистрации", isOais);
@@ -251,7 +256,7 @@ namespace SelleVex.Controller
                     DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ нет действующей записи отправителя документа " +
                         $@"(название органиазции отправителя: {envelop.Header.Sender.Name}, идентификатор: {senderId}). " +
                         "Обновите справочник организаций НЦЭУ.",
-                        MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                        MelviliaMsgBoxFlags.Warning);
                     return false;
                 }
 
@@ -271,7 +276,7 @@ namespace SelleVex.Controller
 
                             DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ у организации-отправителя " +
                                 $@"(название: {envelop.Header.Sender.Name}, идентификатор: {senderId}) отсутствует код СМДО (идентификатор записи в справочнике НЦЭУ: {organization.id}).",
-                                MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                                MelviliaMsgBoxFlags.Warning);
                             return false;
                         }
 
@@ -285,7 +290,7 @@ namespace SelleVex.Controller
 
                         DialogFactory.ShowMessage($@"Регистрация документа исх. № {document.RegNumber} от {regdate} невозможна: в справочнике организаций НЦЭУ нет действующей записи отправителя документа " +
                             $@"(название организации отправителя: {envelop.Header.Sender.Name}, идентификатор: {senderId}). Обновите справочник организаций НЦЭУ.",
-                            MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk);
+                            MelviliaMsgBoxFlags.Warning);
                         return false;
                     }
                 }
@@ -306,9 +311,16 @@ namespace SelleVex.Controller
                     if (envelop.Body?.Document?.Confident != null)
                         numCopy = envelop.Body.Document.Confident.Numcopy;
 
+                        RegDialogResult rw;
+                        // авторегистрация ОАИС: картотека и группа документов из настроек ОАИС, без диалога
+                        if (isOais && !OpsInDb.Main.OaisEnableManualRegistration)
+                            rw = await GetOaisAutoRegistrationAsync(envelop.Header.Sender.Id);
+                        else
+                        {
                         TraceLogger.Instance.Write("RDA: Поднятие диалога регистрации ...");
-                        var rw = await Hatiko.CurrentProvider.ShowRegistrationDialogAsync(SharedVariables.AssignOriginalInElectronicForm, confFlag, numCopy);
+                        rw = await Hatiko.CurrentProvider.ShowRegistrationDialogAsync(SharedVariables.AssignOriginalInElectronicForm, confFlag, numCopy);
                         TraceLogger.Instance.Write("RDA: Диалог закрыт");
+                        }
 
                         if (rw == null)
                         {
@@ -352,7 +364,7 @@ namespace SelleVex.Controller
 
                 #region Закрытие / удаление
                 //регистрация завершена - помечаем зарегистрированным, удалем JSON
-                document.Status = IncomingDocumentStatus.Registered;
+                document.Status = IncomingDocumentStatus._50_Registered;
                 In_Messages_Jsons_Repository.DeleteByInMessageId(document.Id);
 
                 // А также удалим содержимое файлов, если в настройках стоит
@@ -422,13 +434,14 @@ namespace SelleVex.Controller
                     throw new Exception(ex.Message);
                 }
 
+                result = false;
                 var regdate = "не указано";
                 if (document.Regdate != null)
                     regdate = document.Regdate.Value.GetString();
                 NoticeInfo ni = null;
-                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                 {
-                    ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.UnableToRegister);
+                    ni = new NoticeInfo(ErrorCode.EXCEPTION_WHILE_REGISTRATION, document.MessageGuid, document.RegNumber, document.Regdate, PacketKind.Inc);
                 }
                 var msgForUser = $"Ошибка при регистрации документа № {document.RegNumber} от {regdate}." + "\r\n" + ex.GetRootMessage();
                 var msgForUserWithStackTrace = msgForUser + @"\r\n" + ex.StackTrace;
@@ -437,7 +450,7 @@ namespace SelleVex.Controller
                 
                 DialogFactory.ShowMessage(
                     msgForUser,
-                    MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonOk | messageFlags, null, ni);
+                    MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
             }
 
             return result;
@@ -459,14 +472,14 @@ namespace SelleVex.Controller
             #region Определение номера
 
             var aIsnNomenc = default(int?);
-            if (Hatiko.CurrentProvider.SpecificParams.ContainsKey(SpecificParamKind.ProviderInfo))
-                WriteMessageToLog(Hatiko.CurrentProvider.SpecificParams[SpecificParamKind.ProviderInfo], isOais);
+            if (Hatiko.CurrentProvider.SpecificParams.ContainsKey(SpecificParamKind.DatabaseType))
+                WriteMessageToLog(Hatiko.CurrentProvider.SpecificParams[SpecificParamKind.DatabaseType], isOais);
 
             if (SharedVariables.Registration_DocGroup.Pattern.Contains("{3}"))
             {
                 // Если в шаблоне для создания регистрационных номеров входящих документов содержится {3} то выполняем выбор номенклатуры:
                 WriteMessageToLog("Выбор номенклатуры...", isOais);
-                aIsnNomenc = await NomenclSelector.SelectNomenclature();
+                aIsnNomenc = (await Hatiko.CurrentProvider.SelectNomenclAsync())?.ISN_LCLASSIF;
                 if (!aIsnNomenc.HasValue)
                     return new Tuple<bool, int>(item1: false, item2: 0);
             }
@@ -475,7 +488,7 @@ namespace SelleVex.Controller
             SylaVia.ReservedNum rn = await ReserveNumbersAsync(SharedVariables.Registration_DocGroup.Pattern, SharedVariables.Registration_DocGroup.DCode, 
                                                               сartDue, isOais);
 
-            if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
                 WriteMessageToLog($@"Присвоен номер: {rn.aFreeNum}", isOais);
             }
@@ -498,8 +511,8 @@ namespace SelleVex.Controller
                 {
                     var ruleDue = await SqlQueriesCustom.GetDocKindDueByCodeAsync(oaisRubricForMsgTypeSetting.ToString(), envelop.Body.Expansion.Varset.docType.ToString());
                     var rightCard = Hatiko.CurrentProvider.AvailableCards.Where(x => x.DCode == сartDue).First();
-                    WriteMessageToLog($"Права на редактирование рубрик: { rightCard.Permissions.Contains(CardPermission.UpdateRubric)}", isOais);
-                    if (rightCard.Permissions.Contains(CardPermission.UpdateRubric) && !string.IsNullOrEmpty(ruleDue))
+                    WriteMessageToLog($"Права на редактирование рубрик: { rightCard.Permissions.Contains(CardPermission.EDIT_REF_RUBRIC)}", isOais);
+                    if (rightCard.Permissions.Contains(CardPermission.EDIT_REF_RUBRIC) && !string.IsNullOrEmpty(ruleDue))
                     {
                         rubricDueForCurrentMsgType = ruleDue;
                     }
@@ -545,7 +558,7 @@ namespace SelleVex.Controller
             if (isSpecException)
             {
                 aNote = $"{noteAddon}\r\n{aNote}";
-                if (!Hatiko.CurrentProvider.AvailableCards.Where(x => x.DCode == сartDue).First().Permissions.Contains(CardPermission.UpdateRubric))
+                if (!Hatiko.CurrentProvider.AvailableCards.Where(x => x.DCode == сartDue).First().Permissions.Contains(CardPermission.EDIT_REF_RUBRIC))
                     aNote = $"{docTypeDue}; \r\n{aNote}";
             }
 
@@ -570,23 +583,20 @@ namespace SelleVex.Controller
 
                 #region Вызов процедуры добавления документа
 
-                if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 {
                     await Hatiko.CurrentProvider.ReconnectAsync();
 
                     newRcIsn = await Hatiko.CurrentProvider.StoredProcedures.CreateDocRcInEapiAsync(
-                            cDUE: сartDue, aDgrDUE: SharedVariables.Registration_DocGroup.DCode, aOrderNum: rn.aOrderNum, aRegNum: rn.aFreeNum, aRegDat: DateTime.Now, actuality: classVal,
-                            docConsist: pages, 
-                            aSpecimen: sSpecimen,
-                            aClassVal: null, aPapers: null, aCopyPages: null,
-                            aAnnotat: content, aNote: aNote, sDepIsns: sDepIsns, deliveryKind: deliveryKindIsn, 
-                            aIsnOrganiz: organizModelList[0].DCode, aIsnContact: aIsnContact,
-                            aInCorrespNum: document.RegNumber, aInCorrespDate: document.Regdate, aCorrespSign: addCorrespSign, docKind: null,
-                            docType: null, aIsnNomenc: aIsnNomenc,
-                            aIsnResponsible: null, aIsnCorrespondent: null, aIsnLinkingDoc: null,
-                            aIsnDocSig: null, aIsnClLink: null, aOtvetispoln: null, aHranenie: null,
-                            aEDoc: eDoc, aIdMessage: null, aAddress: null, aBsk: null, aForcedReg: null, aIroProcess: null,
-                            aEdeVer: null);
+                            aDueCard: сartDue, aDueDocgroup: SharedVariables.Registration_DocGroup.DCode, aOrderNum: rn.aOrderNum, aFreeNum: rn.aFreeNum, aDocDate: DateTime.Now,
+                            aSecurlevel: classVal, aConsists: pages, aSpecimen: sSpecimen, aPlanDate: null, aFactDate: null, aControlState: null,
+                            aAnnotat: content, aNote: aNote, aDuePersonWhos: sDepIsns, aIsnDelivery: deliveryKindIsn,
+                            aDueOrganiz: organizModelList[0].DCode, aIsnContact: aIsnContact,
+                            aCorrespNum: document.RegNumber, aCorrespDate: document.Regdate, aCorrespSign: addCorrespSign,
+                            aIsnCitizen: null, aIsCollective: null, aIsAnonim: null, aSigns: null, aDuePersonExe: null, aIsnNomenc: aIsnNomenc,
+                            aNothardcopy: null, aCito: null, aIsnLinkingDoc: null, aIsnLinkingPrj: null, aIsnClLink: null,
+                            aCopyShablon: null, aVisas: null, aEDocument: eDoc, aSends: null, askipcopy_ref_file_isns: null,
+                            aIsnLinkTranparent: null, aIsnLinkTranparentPare: null, aTelNum: null, aAccessMode: null);
                     await Hatiko.CurrentProvider.ReconnectAsync();
                     TraceLogger.Instance.Write($@"Выполнена add_rc: isn: {newRcIsn}");
 
@@ -603,11 +613,10 @@ namespace SelleVex.Controller
                 {
                     int cardIsn = await Hatiko.CurrentProvider.ExecuteScalarAsync<int>($"{{getDepartment(due:\"{сartDue}\"){{isnNode}}}}");
                     newRcIsn = await Hatiko.CurrentProvider.StoredProcedures.CreateDocRcInGrafAsync(
-                               SharedVariables.Registration_DocGroup, cardIsn, regDat: DateTime.Now, actuality: classVal.Value,
-                               docConsist: pages, docFileCnt: sSpecimen,
-                               annotat: content, note: aNote, folder: SharedVariables.RegistrationDepartmentDCodes, aIsnContact, IsnOrgCorrespondent: organizModelList[0].DCode,
-                               InCorrespNum: document.RegNumber, InCorrespDate: document.Regdate, SignOrganiz: addCorrespSign, deliveryKindIsn, aIsnNomenc,
-                               eDoc, false, false);
+                            dg: SharedVariables.Registration_DocGroup, regCardIsn: cardIsn, docDate: DateTime.Now, securLevel: classVal,
+                            consist: pages, speciman: sSpecimen, annotat: content, note: aNote, dueWho: SharedVariables.RegistrationDepartmentDCodes,
+                            corrContactIsn: aIsnContact, corrOrgDue: organizModelList[0].DCode, corrNum: document.RegNumber, corrDate: document.Regdate, corrSigner: addCorrespSign,
+                            deliveryIsn: deliveryKindIsn, nomencl: aIsnNomenc, dgEdoc: eDoc, isAnonim: false, isCollective: false);
                 }
                 #endregion
 
@@ -628,7 +637,7 @@ namespace SelleVex.Controller
                 var message = ex.Message + " at " + ex.StackTrace;
                 TraceLogger.Instance.Write(message);
 
-                if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 {
                     var storProcsLastError = ex.Message;
                     if (storProcsLastError.ContainsIgnoreCase("ошибка при формировании номера РК"))
@@ -645,7 +654,7 @@ namespace SelleVex.Controller
 
             #region Сопроводительный документ
 
-            if (SharedVariables.Registration_DocGroup.RcKind == RcType.Citizen)
+            if (SharedVariables.Registration_DocGroup.RcKind == RcType.Письмо)
             {
                 try
                 {
@@ -656,7 +665,7 @@ namespace SelleVex.Controller
                     var orgDue = string.Empty;
                     var contactIsn = string.Empty;
 
-                    if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                    if (Hatiko.ApiKind == DeloApiKind.EAPI)
                     {
                         var sql = "select ORGANIZ_CL.DUE, CONTACT.ISN_CONTACT from ORGANIZ_CL join CONTACT on CONTACT.ISN_ORGANIZ = ORGANIZ_CL.ISN_NODE where lower(CONTACT.DUTY) = '" +
                                   senderSmdoId.ToLower().Replace("'", "''") + "'";
@@ -775,7 +784,7 @@ namespace SelleVex.Controller
                     catch (Exception eee)
                     {
                         var errm = $"Запись ЖПД не добавлялась: {eee.GetRootMessage()}";
-                        DialogFactory.ShowMessage(errm, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | messageFlags);
+                        DialogFactory.ShowMessage(errm, MelviliaMsgBoxFlags.Warning | messageFlags);
                         WriteMessageToLog(errm, isOais);
                     }
 
@@ -783,10 +792,10 @@ namespace SelleVex.Controller
             }
 
             //обновим сообщение в SELLEVEX
-            In_Message_Repository.Update_Status(document.Id, IncomingDocumentStatus.Registered);
+            In_Message_Repository.Update_Status(document.Id, IncomingDocumentStatus._50_Registered);
 
 
-            string strMessageFromSedToLog = $"исх: № {document.RegNumber} от {document.Regdate.Value.GetString("dd.MM.yyyy")}, msg_id: {envelop.Msg_Id}";
+            string strMessageFromSedToLog = $"исх: № {document.RegNumber} от {document.Regdate?.GetString("dd.MM.yyyy")}, msg_id: {envelop.Msg_Id}";
             string descr = $"вх: № {rc.RegNum}, isn: {newRcIsn}";
             WriteMessageToLog($"Ручная регистрация документа выполнена / {strMessageFromSedToLog} / {descr}", isOais);
             WriteMessageToLog($@"Картотека регистрации РК - {currentRc.CardName} (isn: {currentRc.CardIsn}, DUE: {currentRc.CardDue}); " +
@@ -797,7 +806,7 @@ namespace SelleVex.Controller
             #region Отчет об обработке
 
             var rs = new ReceiptSender(document.SenderIdAbonent);
-            rs.CreateReceiptStandart(LoggerType.trace_log, ReceiptType.Message, MessageStatus.SAD_RECEIVER, false, document.ReceiveDate, document.Id, 0,
+            rs.CreateReceiptStandart(LoggerType.trace_log, ReceiptType.ABOUT_REGISTER, MessageStatus._420_Registered, false, document.ReceiveDate, document.Id, 0,
                                      0, document.SenderCode, document.SenderName, document.MessageGuid, document.RegNumber, document.Regdate, null, rc.RegNum, rc.DocDate, document.PackageId);
             #endregion
 
@@ -806,7 +815,7 @@ namespace SelleVex.Controller
                 #region Включен открытие рк после обработки пакета сэд
                 if (SharedSettings.Current.OpenRcInDeloAfterSuccessRegistration)
                 {
-                    await Hatiko.CurrentProvider.ViewRcAsync(newRcIsn, ViewRcKind.ViewRcKind);
+                    await Hatiko.CurrentProvider.ViewRcAsync(newRcIsn, ViewRcKind.CardAndCabFromRc);
                 }
                 #endregion
             }
@@ -890,16 +899,16 @@ namespace SelleVex.Controller
                         catch (Exception ex)
                         {
                             NoticeInfo ni = null;
-                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
-                                ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
+                                ni = new NoticeInfo(ErrorCode.RUBRIC_NOT_ADDED, document.MessageGuid, document.RegNumber, document.Regdate, PacketKind.Inc);
                             }
-                            var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate.Value.GetString("dd.MM.yyyy")}: {ex.Message}" +
+                            var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate?.GetString("dd.MM.yyyy")}: {ex.Message}" +
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";
 
                             WriteMessageToLog(message, isOais);
-                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonCopy | messageFlags, null, ni);
-                            if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
+                            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                             {
                                 if (ex.Message.Contains("Общая ошибка сети") || ex.Message.Contains("Ошибка соединения"))
                                     throw ex;
@@ -927,7 +936,7 @@ namespace SelleVex.Controller
                     if (docGroup.Pattern.Contains("{3}"))
                     {
                         // Если в шаблоне для создания регистрационных номеров входящих документов содержится {3} то выполняем выбор номенклатуры:
-                        aIsnNomenc = await NomenclSelector.SelectNomenclature();
+                        aIsnNomenc = (await Hatiko.CurrentProvider.SelectNomenclAsync())?.ISN_LCLASSIF;
                     }
 
                     // Регистрация доп. материала, который будет новым документом
@@ -960,7 +969,7 @@ namespace SelleVex.Controller
 
                     //получим список РК документов которые можно использовать как связку.
                     int? aIsnLinkingDoc = null;
-                    var linkingDocsList = await SqlQueriesCustom.GetIsnListOfLinkedRcAsync(organizModelList[0].DCode, aCorrespNum, aCorrespDate, MessageType.Addendum);
+                    var linkingDocsList = await SqlQueriesCustom.GetIsnListOfLinkedRcAsync(organizModelList[0].DCode, aCorrespNum, aCorrespDate, MessageType.AddDocuments);
                     foreach (var rcIsn in linkingDocsList)
                     {
                         if (rcIsn == aIsn_AddDocuments)
@@ -992,20 +1001,19 @@ namespace SelleVex.Controller
                         if (!await Hatiko.CurrentProvider.CheckDeliveryKindExistanceAsync(deliveryKindIsn))
                             throw new Exception($@"Вид доставки {deliveryKindName} не найден в справочнике СЭД. Проверьте настройки.");
 
-                        if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                        if (Hatiko.ApiKind == DeloApiKind.EAPI)
                         {
                             await Hatiko.CurrentProvider.ReconnectAsync();
                             aIsn_AddDocuments = await Hatiko.CurrentProvider.StoredProcedures.CreateDocRcInEapiAsync(
-                            cDUE: cardCode, aDgrDUE: docGroup.DCode, aOrderNum: rn.aOrderNum, aRegNum: rn.aFreeNum, aRegDat: DateTime.Now, actuality: 1,
-                            docConsist: aConsists, aSpecimen: aSpecimen, aClassVal: null, aPapers: null, aCopyPages: null, aAnnotat: aAnnotat, aNote: aNote,
-                            sDepIsns: null, deliveryKind: deliveryKindIsn,
-                            aIsnOrganiz: organizModelList[0].DCode, aIsnContact: aIsnContact,
-                            aInCorrespNum: aCorrespNum, aInCorrespDate: aCorrespDate, aCorrespSign: null, docKind: null,
-                            docType: null, aIsnNomenc: aIsnNomenc,
-                            aIsnResponsible: null, aIsnCorrespondent: null, aIsnLinkingDoc: aIsnLinkingDoc,
-                            aIsnDocSig: null, aIsnClLink: aIsnClLink, aOtvetispoln: null, aHranenie: null,
-                            aEDoc: eDocAddMaterials, aIdMessage: null, aAddress: null, aBsk: null, aForcedReg: null, aIroProcess: null,
-                            aEdeVer: null);
+                                    aDueCard: cardCode, aDueDocgroup: docGroup.DCode, aOrderNum: rn.aOrderNum, aFreeNum: rn.aFreeNum, aDocDate: DateTime.Now,
+                                    aSecurlevel: 1, aConsists: aConsists, aSpecimen: aSpecimen, aPlanDate: null, aFactDate: null, aControlState: null,
+                                    aAnnotat: aAnnotat, aNote: aNote, aDuePersonWhos: null, aIsnDelivery: deliveryKindIsn,
+                                    aDueOrganiz: organizModelList[0].DCode, aIsnContact: aIsnContact,
+                                    aCorrespNum: aCorrespNum, aCorrespDate: aCorrespDate, aCorrespSign: null,
+                                    aIsnCitizen: null, aIsCollective: null, aIsAnonim: null, aSigns: null, aDuePersonExe: null, aIsnNomenc: aIsnNomenc,
+                                    aNothardcopy: null, aCito: null, aIsnLinkingDoc: aIsnLinkingDoc, aIsnLinkingPrj: null, aIsnClLink: aIsnClLink,
+                                    aCopyShablon: null, aVisas: null, aEDocument: eDocAddMaterials, aSends: null, askipcopy_ref_file_isns: null,
+                                    aIsnLinkTranparent: null, aIsnLinkTranparentPare: null, aTelNum: null, aAccessMode: null);
                             await Hatiko.CurrentProvider.ReconnectAsync();
 
                             var realIsn = await Hatiko.CurrentProvider.ExecuteScalarAsync<string>("SELECT ISN_DOC FROM DOC_RC where isn_doc=" + aIsn_AddDocuments);
@@ -1016,10 +1024,10 @@ namespace SelleVex.Controller
                         {
                             var cardIsn = await Hatiko.CurrentProvider.ExecuteScalarAsync<int>($"{{getDepartment(due:\"{cardCode}\"){{isnNode}}}}");
                             aIsn_AddDocuments = await Hatiko.CurrentProvider.StoredProcedures.CreateDocRcInGrafAsync(
-                                docGroup, cardIsn, regDat: DateTime.Now, actuality: 1, docConsist: aConsists, docFileCnt: aSpecimen,
-                                annotat: aAnnotat, note: aNote, folder: null, aIsnContact, IsnOrgCorrespondent: organizModelList[0].DCode,
-                                InCorrespNum: aCorrespNum, InCorrespDate: aCorrespDate, SignOrganiz: null, deliveryKindIsn, aIsnNomenc, 
-                                eDocAddMaterials, false, false);
+                                    dg: docGroup, regCardIsn: cardIsn, docDate: DateTime.Now, securLevel: 1,
+                                    consist: aConsists, speciman: aSpecimen, annotat: aAnnotat, note: aNote, dueWho: null,
+                                    corrContactIsn: aIsnContact, corrOrgDue: organizModelList[0].DCode, corrNum: aCorrespNum, corrDate: aCorrespDate, corrSigner: null,
+                                    deliveryIsn: deliveryKindIsn, nomencl: aIsnNomenc, dgEdoc: eDocAddMaterials, isAnonim: false, isCollective: false);
                             if ((aIsnLinkingDoc.HasValue) && (aIsnClLink.HasValue))
                                 await Hatiko.CurrentProvider.StoredProcedures.AddRefLinkAsync(aIsn_AddDocuments, aIsnLinkingDoc.Value, aIsnClLink.Value);
                         }
@@ -1036,7 +1044,7 @@ namespace SelleVex.Controller
                     }
                     catch (Exception ex)
                     {
-                        if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                        if (Hatiko.ApiKind == DeloApiKind.EAPI)
                         {
                             var storProcsLastError = ex.Message;
                             if (storProcsLastError.ContainsIgnoreCase(@"ошибка при формировании номера РК"))
@@ -1054,7 +1062,7 @@ namespace SelleVex.Controller
                     var rc = await SqlQueriesCustom.GetRcByIsnAsync(aIsn_AddDocuments);
 
                     if (envelop.Body.Document == null)
-                        In_Message_Repository.Update_Status(document.Id, IncomingDocumentStatus.Registered);
+                        In_Message_Repository.Update_Status(document.Id, IncomingDocumentStatus._50_Registered);
 
 
                     // Добавляем запись в архивную таблицу
@@ -1081,16 +1089,16 @@ namespace SelleVex.Controller
                         catch (Exception ex)
                         {
                             NoticeInfo ni = null;
-                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendReport))
+                            if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
                             {
-                                ni = new NoticeInfo(mesId: document.MessageGuid, errorCode: ErrorCode.RubricNotAdded);
+                                ni = new NoticeInfo(ErrorCode.RUBRIC_NOT_ADDED, document.MessageGuid, document.RegNumber, document.Regdate, PacketKind.Inc);
                             }
-                            var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate.Value.GetString("dd.MM.yyyy")}: {ex.Message}" +
+                            var message = $"Ошибка при регистрации документа № {document.RegNumber} от {document.Regdate?.GetString("dd.MM.yyyy")}: {ex.Message}" +
                                 $"{Environment.NewLine}{Environment.NewLine}" + "Рубрика не добавлена!";
 
                             WriteMessageToLog(message, isOais);
-                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.ButtonCopy | messageFlags, null, ni);
-                            if (Hatiko.ApiKind == DeloApiKind.DirectDB)
+                            DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null, ni);
+                            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                             {
                                 if (ex.Message.Contains("Общая ошибка сети") || ex.Message.Contains("Ошибка соединения"))
                                     throw ex;
@@ -1107,13 +1115,13 @@ namespace SelleVex.Controller
                             //добавление ссылающегося на доп материалах
                             var reffs = new List<InReferred30> { folder.Referred };
                             await ProcessReferredListAsync(document, reffs, organizModelList[0].DCode, aIsn_AddDocuments,
-                                                           SharedSettings.Current.CurrentAdditionalDocLinkIsn, MessageType.Addendum, messageFlags, isOais);
+                                                           SharedSettings.Current.CurrentAdditionalDocLinkIsn, MessageType.AddDocuments, messageFlags, isOais);
                         }
                         else if (envelop.Body.Document == null)
                         {
                             if (currentReceiver.Referreds != null)
                                 await ProcessReferredListAsync(document, currentReceiver.Referreds, organizModelList[0].DCode, aIsn_AddDocuments, 
-                                                               SharedSettings.Current.CurrentAdditionalDocLinkIsn, MessageType.Addendum, messageFlags, isOais);
+                                                               SharedSettings.Current.CurrentAdditionalDocLinkIsn, MessageType.AddDocuments, messageFlags, isOais);
                         }
 
 
@@ -1131,7 +1139,7 @@ namespace SelleVex.Controller
                     #region Включен открытие рк после обработки пакета сэд
                     if (SharedSettings.Current.OpenRcInDeloAfterSuccessRegistration)
                     {
-                            await Hatiko.CurrentProvider.ViewRcAsync(aIsn_AddDocuments, ViewRcKind.ViewRcKind);
+                            await Hatiko.CurrentProvider.ViewRcAsync(aIsn_AddDocuments, ViewRcKind.CardAndCabFromRc);
                     }
                     #endregion
 
@@ -1161,21 +1169,21 @@ namespace SelleVex.Controller
 
             //проверка на блокировку
             string errorText;
-            bool canRegister = Checkin_Repository.CheckCheckIn(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id, out errorText);
+            bool canRegister = Checkin_Repository.CheckCheckIn(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id, out errorText);
             if (!canRegister)
             {
-                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageWarning);
+                DialogFactory.ShowMessage(errorText, MelviliaMsgBoxFlags.Warning);
                 return false;
             }
-            Checkin_Repository.AddCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id); // блокировка документа
+            Checkin_Repository.AddCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id); // блокировка документа
 
 
             //отказать от регистрации ОАИС нельзя будет
             if (document.IsOais)
             {
                 //снятие блокировки документа
-                Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                DialogFactory.ShowMessage(@"Отказ в регистрации недоступен для пакетов ОАИС.", MelviliaMsgBoxFlags.ImageInformation);
+                Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id);
+                DialogFactory.ShowMessage(@"Отказ в регистрации недоступен для пакетов ОАИС.", MelviliaMsgBoxFlags.Information);
                 return false;
             }
 
@@ -1185,7 +1193,7 @@ namespace SelleVex.Controller
                 if (refusalReason == null)
                 {
                     //снятие блокировки документа
-                    Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
+                    Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id);
                     return false;
                 }
 
@@ -1193,8 +1201,8 @@ namespace SelleVex.Controller
                 if (String.IsNullOrEmpty(documentJson))
                 {
                     //снятие блокировки документа
-                    Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                    DialogFactory.ShowMessage("Не удалось получить содержимое json документа из базы данных ИПО", MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonOk);
+                    Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id);
+                    DialogFactory.ShowMessage("Не удалось получить содержимое json документа из базы данных ИПО", MelviliaMsgBoxFlags.Warning);
                     return false;
                 }
 
@@ -1204,13 +1212,13 @@ namespace SelleVex.Controller
                 if (package.Body.Envelop.Body.Document != null)
                 {
                     var rs = new ReceiptSender(idAbonent);
-                    rs.CreateReceiptStandart(LoggerType.trace_log, ReceiptType.Message, MessageStatus.NOT_REGISTERED, false, document.ReceiveDate, document.Id, 0,
+                    rs.CreateReceiptStandart(LoggerType.trace_log, ReceiptType.ABOUT_REGISTER, MessageStatus._415_Refused, false, document.ReceiveDate, document.Id, 0,
                                              refusalReason.Item1, document.SenderCode, document.SenderName, document.MessageGuid, document.RegNumber, 
                                              document.Regdate, refusalReason.Item2, null, null, sourcePackageId);
                 }
 
                 In_Message_Repository.Update_Refusal(document.Id, refusalReason.Item2);
-                document.Status = IncomingDocumentStatus.Refused;
+                document.Status = IncomingDocumentStatus._40_RefusedRegistration;
 
                 const string sMess = @"Отказ / msg_id: {0} / Sender id: {1}; исх: № {2} от {3}";
                 TraceLogger.Instance.Write(string.Format(sMess, document.MessageGuid, document.SenderCode, document.RegNumber, document.Regdate?.ToShortDateString()));
@@ -1219,14 +1227,14 @@ namespace SelleVex.Controller
             catch (Exception ex)
             {
                 //снятие блокировки документа
-                Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-                DialogFactory.ShowMessage("Ошибка при отказе в регистрации", MelviliaMsgBoxFlags.ImageWarning | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonCopy | MelviliaMsgBoxFlags.ButtonOk, ex.GetRootMessage() + "\r\n" + ex.StackTrace);
+                Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id);
+                DialogFactory.ShowMessage("Ошибка при отказе в регистрации", MelviliaMsgBoxFlags.Warning, ex.GetRootMessage() + "\r\n" + ex.StackTrace);
                 return false;
             }
             
             //снятие блокировки документа
-            Checkin_Repository.RemoveCheckin(CheckinOperationType.r_incoming_document, CheckinTargetType.Registration, id);
-            DialogFactory.ShowMessage($@"Отказ в регистрации окончен. Обработано пакетов: {1}", MelviliaMsgBoxFlags.ButtonOk | MelviliaMsgBoxFlags.ImageInformation | MelviliaMsgBoxFlags.TopMost | MelviliaMsgBoxFlags.ButtonCopy);
+            Checkin_Repository.RemoveCheckin(CheckinOperationType.работа_с_записью_в_папке_Для_регистрации, CheckinTargetType.ID_записи_в_БД_ИПО, id);
+            DialogFactory.ShowMessage($@"Отказ в регистрации окончен. Обработано пакетов: {1}", MelviliaMsgBoxFlags.Information);
             return true;
         }
         #endregion

@@ -60,12 +60,12 @@ namespace SelleVex.Controller
                                                         "СОК: " + signInfo.CertOwnerAndCompany + " [" + signInfo.CertSerial + "].\r\n\r\n" +
                                                         "Обработка документа будет продолжена.";
 
-                                var notice = new NoticeInfo(ErrorCode.UknownError, package.Id, regNum, regDat.GetDateTimeNullable(), PacketKind.Other);
+                                var notice = new NoticeInfo(ErrorCode.NOT_SPECIFIED, package.Id, regNum, regDat.GetDateTimeNullable(), PacketKind.Inc);
 
                                 dialogResult = DialogFactory.ShowDialog(
                                                             dialogErrorText,
-                                                            MelviliaMsgBoxButtonSet.OK,
-                                                            MelviliaMsgBoxFlags.WithErrorIcon,
+                                                            MelviliaMsgBoxButtonSet.OKCancel,
+                                                            MelviliaMsgBoxFlags.Error,
                                                             notice);
                             }
                             else
@@ -77,11 +77,11 @@ namespace SelleVex.Controller
                                                         "СОК: " + signInfo.CertOwnerAndCompany + " [" + signInfo.CertSerial + "].\r\n\r\n" +
                                                         "Обработка документа будет продолжена.";
 
-                                var notice = new NoticeInfo(ErrorCode.UknownError, package.Id, regNum, regDat.GetDateTimeNullable(), PacketKind.Other);
+                                var notice = new NoticeInfo(ErrorCode.NOT_SPECIFIED, package.Id, regNum, regDat.GetDateTimeNullable(), PacketKind.Inc);
 
                                 DialogFactory.ShowMessage(
                                                             dialogErrorText,
-                                                            MelviliaMsgBoxFlags.WithInformationIcon,
+                                                            MelviliaMsgBoxFlags.Information,
                                                             null,
                                                             notice);
                             }
@@ -169,7 +169,7 @@ namespace SelleVex.Controller
                     var at = attachments.FirstOrDefault(x => x.AttachName.EqualsIgnoreCase(docTransfer.Data.referenceid));
 
                     if (at == null)
-                        return null;
+                        throw new AttachmentNotFoundException("В пакете отсутствует вложение для файла '" + docTransfer.Name + "'");
 
                     if (docTransfer.Signatures == null)
                         continue;
@@ -242,11 +242,11 @@ namespace SelleVex.Controller
                 Author = DocFromAddresseProcessor.GetCorrespSign(package),
                 Confident = package.Body.Envelop.Body.Document?.Confident.Value,
                 Message_Type = DocFromAddresseProcessor.GetMessageTypeInfo(package),
-                Status = IncomingDocumentStatus.InvalidEcpSignature,
+                Status = IncomingDocumentStatus._30_RefusedDelivery,
                 Refusal_Reason = reason,
                 Refusal_Date = DateTime.Now,
                 RepeatType = repeatType,
-                Hidden = HiddenLevelKind.Show,
+                Hidden = HiddenLevelKind.Видимый,
             };
 
             var msgId = In_Message_Repository.Insert(in_Message, inFilesToSave, jsonContent);
@@ -256,16 +256,16 @@ namespace SelleVex.Controller
                 package.Body.Envelop.Header.Sender.Id,
                 0,
                 errCode,
-                MessageStatus.RejectByDb);
+                MessageStatus._400_DeliveredToAddresseeError);
 
-            if (((repeatType == RepeatTypeKind.New) || (!receiptExists)))
+            if (((repeatType == RepeatTypeKind.Поступил_впервые) || (!receiptExists)))
             {
                 var receiptSender = new ReceiptSender(package.From.IdAbonent);
 
                 receiptSender.CreateReceiptStandart(
-                     LoggerType.UiSender,
-                     ReceiptType.LocalProcessing,
-                     MessageStatus.RejectByDb,
+                     LoggerType.usrsnd_log,
+                     ReceiptType.ABOUT_DELIVERY,
+                     MessageStatus._400_DeliveredToAddresseeError,
                      true,
                      package.DateInTs,
                      msgId,

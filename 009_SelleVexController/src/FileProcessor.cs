@@ -87,6 +87,8 @@ namespace SelleVex.Controller
             Guid userRequestId;
             UserRequestRepository.Insert_In_DownloadFile(attachment.PackageId, clientResult.RequestUrl, clientResult.RequestJson, clientResult.RequestUrl, clientResult.ResponseJson, clientResult.ResponseCode, clientResult.AttachmentId, attachment.AttachName, out userRequestId);
             attachment.UserRequestServiceId = userRequestId;
+            if (!clientResult.Completed)
+                throw new Exception($"Вложение '{attachment.AttachName}' пакета {attachment.PackageId} не получено.");
             return filePath;
         }
         public static async Task<bool> ViewFileAsync(int fileId)
@@ -99,7 +101,7 @@ namespace SelleVex.Controller
             }
             catch (Exception ex)
             {
-                DialogFactory.ShowMessage("Просмотр файла:\r\n" + ex.GetRootMessage(), MelviliaMsgBoxFlags.ico_error, null);
+                DialogFactory.ShowMessage("Просмотр файла:\r\n" + ex.GetRootMessage(), MelviliaMsgBoxFlags.Error, null);
                 return false;
             }
         }

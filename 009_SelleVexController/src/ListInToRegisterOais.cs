@@ -20,7 +20,7 @@ namespace SelleVex.Controller
             var allInMsgs = await In_Message_Repository.Select_ToRegOais_ListAsync(db, TrackedDateIn);
             var outRecs = Out_Receipt_Repository.Select_List(db, TrackedDateOut);
             var viewedList = await In_Message_Viewed_Repository.SelectListAsync(db, TrackedDateIn);
-            var inMsgs = allInMsgs.Where(x => x.Status == IncomingDocumentStatus.ForOAIS && 
+            var inMsgs = allInMsgs.Where(x => x.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed && 
                 (x.SENDER_ID.StartsWithIgnoreCase("AP") || x.SENDER_ID.EqualsIgnoreCase("Orgoais")));
 
             foreach (var inMsg in inMsgs)

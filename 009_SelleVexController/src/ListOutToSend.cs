@@ -52,7 +52,7 @@ namespace SelleVex.Controller
 
                 //4.Если это исходящая, то получаем список подписантов через запрос GetSignersOutAsync,
                 //  иначе через запрос GetSignersInAsync. Результат - список ФИО подписантов.
-                List<string> signers = docKind == RcType.Outgoing
+                List<string> signers = docKind == RcType.Исходящий
                     ? await SqlQueriesCustom.GetSignersOutAsync(rc.Isn)
                     : await SqlQueriesCustom.GetSignersInAsync(rc.Isn);
 
@@ -155,15 +155,15 @@ namespace SelleVex.Controller
             switch (v)
             {
                 case 0:
-                    return RcType.Incoming;
+                    return RcType.НеОпределен;
                 case 1:
-                    return RcType.Internal;
+                    return RcType.Входящий;
                 case 7:
-                    return RcType.Resolution;
+                    return RcType.Проект;
                 case 3: //ВСД - это тоже исходящий документ
-                    return RcType.Outgoing;
+                    return RcType.Исходящий;
                 case 2:
-                    return RcType.Letter;
+                    return RcType.Письмо;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(v));
             }
@@ -191,7 +191,7 @@ namespace SelleVex.Controller
             foreach (var attachedFile in attachedFileList)
             {
                 if (attachedFileList.Count(x => x.Name.Equals(attachedFile.Name)) > 1)
-                    attachedFile.AddToErrorList(FileOutError.DuplicateFilesInRecord);
+                    attachedFile.AddToErrorList(FileOutError.NameDuplication);
             }
         }
 

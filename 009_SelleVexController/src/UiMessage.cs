@@ -25,7 +25,7 @@ namespace SelleVex.Controller
 
       else
       {
-        DialogFactory.ShowMessage(errors, msgFlags: MelviliaMsgBoxFlags.Error);
+        DialogFactory.ShowMessage(errors, messageFlags: MelviliaMsgBoxFlags.Error);
         return false;
       }
     }

@@ -85,7 +85,7 @@ namespace SelleVex.Controller
     {
         public static async Task TestConnectionAsync(SedConnectionParams cp, bool fullCheck)
         {
-            var useGrafApi = SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.GrafApi;
+            var useGrafApi = SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.graf;
             var isGraf = cp.UseIniSettings ? useGrafApi : cp.IsGraf;
             var useOffice = cp.UseIniSettings ? SharedSettings.Current.UseOfficeIni : cp.UseOfficeIni;
             var server = cp.UseIniSettings ? SharedSettings.Current.SedDatabaseServer : cp.Server;
@@ -100,7 +100,7 @@ namespace SelleVex.Controller
                 owner = parsedIni.Owner;
             }
 
-            var source = SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.Sql
+            var source = SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.eapi
                 ? server + "\\" + owner + " (" + login + ")"
                 : server + " (" + login + ")";
             var msg = "Данные для подключения к БД СЭД: " + source;

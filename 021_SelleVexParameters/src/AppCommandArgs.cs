@@ -46,6 +46,11 @@ namespace SelleVex.Parameters
         public static bool DisableBackFile { get; set; }
 
         /// <summary>
+        /// Проверять ЭЦП входящих файлов через EdAgent (иначе - библиотекой Avest напрямую).
+        /// </summary>
+        public static bool UseEdAgent { get; set; }
+
+        /// <summary>
         /// Количество на страницу
         /// </summary>
         public static int NCES_ElementsPerPage { get; set; } = 10;
