@@ -175,7 +175,7 @@ namespace SelleVex.Controller
                 else
                 {
                     var message = $"Гриф документа № {document.RegNumber} «{confident.Value}» не найден в справочнике СЭД: установлен гриф {SharedSettings.Current.CurrentSecurityName}.";
-                    WriteMessageToLog(message, envelop.Body.IsOais());
+                    WriteMessageToLog(message, document.IsOais);
                     DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null,
                         new NoticeInfo(ErrorCode.GENERAL_ACCESS_LEVEL_INSTEAD_OF_LIMITED, document.MessageGuid, document.RegNumber, document.Regdate, PacketKind.Inc));
                 }
@@ -390,12 +390,12 @@ namespace SelleVex.Controller
             try
             {
                 await Hatiko.CurrentProvider.StoredProcedures.EditArAsync(newRcIsn, ArNames.SMDO_DOCPARENT, value, DataTypeKind.Строковый);
-                WriteMessageToLog($"Заполнен реквизит SMDO_DOCPARENT (группа документов {regGroup?.Name}): {value}", envelop.Body.IsOais());
+                WriteMessageToLog($"Заполнен реквизит SMDO_DOCPARENT (группа документов {regGroup?.Name}): {value}", document.IsOais);
             }
             catch (Exception ex)
             {
                 var message = $"Документ № {document.RegNumber}: реквизит SMDO_DOCPARENT не заполнен - {ex.GetRootMessage()}";
-                WriteMessageToLog(message, envelop.Body.IsOais());
+                WriteMessageToLog(message, document.IsOais);
                 DialogFactory.ShowMessage(message, MelviliaMsgBoxFlags.Warning | messageFlags, null,
                     new NoticeInfo(ErrorCode.SMDO_DOC_PARENT_NOT_ADDED, document.MessageGuid, document.RegNumber, document.Regdate, PacketKind.Inc));
             }

@@ -1,5 +1,6 @@
 using GarbeVio;
 using SelleVex.Enumerates;
+using SelleVex.Extensions;
 using SelleVex.FormatSmdo;
 using SelleVex.GeneralViewModels;
 using SelleVex.Loggers;

@@ -1,4 +1,5 @@
 using SelleVex.Enumerates;
+using SelleVex.FormatSmdo;
 using System;
 
 namespace SelleVex.Controller
