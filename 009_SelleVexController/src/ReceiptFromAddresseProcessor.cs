@@ -109,10 +109,11 @@ namespace SelleVex.Controller
             #endregion
 
             #region Состояние адресатов в БД ИПО
-            Out_Addressee_Repository.Update_SmdoStatus(addressees.Select(x => x.Isn_Ref_Send).ToArray(), outMessage.Id, receiptType);
             if (receiptType == MessageStatus._420_Registered)
                 Out_Addressee_Repository.Update_SmdoStatusRegistration(addressees.Select(x => x.Id), receiptType,
                     string.IsNullOrEmpty(incNumber) ? "номер не указан" : incNumber, incDate.GetDateTime(creationDate));
+            else
+                Out_Addressee_Repository.Update_SmdoStatus(addressees.Select(x => x.Isn_Ref_Send).ToArray(), outMessage.Id, receiptType);
             if (receiptType == MessageStatus._405_DeliveredToAddressee || receiptType == MessageStatus._300_DeliveredToArm)
                 foreach (var addressee in addressees.Where(x => x.Delivery_Date == null))
                     Out_Addressee_Repository.Update_DeliveryDate(addressee.Id, creationDate);

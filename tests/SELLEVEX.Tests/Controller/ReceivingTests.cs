@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using SelleVex.Controller;
+using SelleVex.Enumerates;
+using SelleVex.GeneralViewModels;
+using SelleVex.MelviliaDatabase;
+using SelleVex.Parameters;
+using SELLEVEX.Tests.Router;
+using Xunit;
+
+namespace SELLEVEX.Tests.Controller
+{
+    /// <summary>
+    /// Получение входящих пакетов (PackageProcessor): документы и квитанции от абонента ORG-0002 через заменитель маршрутизатора, БД ИПО на MariaDB
+    /// </summary>
+    [Collection("SharedSettings")]
+    public class ReceivingTests
+    {
+        /// <summary>
+        /// Программа - абонент ORG-0001 (вход org1 в SYSTEM_ITEMS), рабочая папка - временная
+        /// </summary>
+        internal static void PrepareProgram()
+        {
+            TestRouter.PrepareSettings();
+            SharedVariables.ExecutableFolder = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
+            SharedSettings.FillFolders();
+            SharedSettings.Current.CurrentOrganizationId = "ORG-0001";
+            SharedSettings.Current.CurrentIdAbonent = "ORG-0001";
+            SharedSettings.Current.CurrentOrganizationName = "Тестовая организация № 1";
+            SharedSettings.Current.CheckDocInSigns = false;
+        }
+
+        private static string AckMsgId(Newtonsoft.Json.Linq.JToken package) => (string)package.SelectToken("body.envelop.body.acknowledgement.msg_id");
+
+        [Fact]
+        public async Task Document_StoredWithFile_DeliveryReceiptSent_PackageConfirmed()
+        {
+            PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var msgId = Guid.NewGuid().ToString();
+            var content = Encoding.UTF8.GetBytes("%PDF-1.4 письмо о проверке");
+            var packageId = org2.Send(org2.Document(msgId, "01-02/7", "письмо.pdf"), new Dictionary<string, byte[]> { ["attach1"] = content });
+
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            In_File file;
+            using (var db = new MelviliaDatabaseContext())
+            {
+                var message = db.In_Messages.Include("Files").Single(x => x.MessageGuid == msgId);
+                Assert.Equal(packageId, message.PackageId);
+                Assert.Equal(IncomingDocumentStatus._20_DeliveredAndConfirmed, message.Status);
+                Assert.Equal("01-02/7", message.Reg_Number);
+                file = message.Files.Single();
+                Assert.Equal("письмо.pdf", file.RealName);
+                var receipt = db.Out_Receipts.Single(x => x.Message_Id == message.Id);
+                Assert.Equal(MessageStatus._405_DeliveredToAddressee, receipt.Smdo_Status);
+                Assert.Equal(SentStatusKind.Успешно, receipt.SentStatus);
+            }
+            Assert.Equal(content, File.ReadAllBytes(await In_File_Repository.DropOnDiskAsync(file.Id)));
+
+            var ack = org2.Incoming().Single(x => AckMsgId(x) == msgId);
+            Assert.Equal(1, (int)ack.SelectToken("body.envelop.body.acknowledgement.ack_type"));
+            Assert.Equal(packageId, (string)ack["parentId"]);
+
+            // подтверждённый пакет больше не выдаётся как новый
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+            using (var db = new MelviliaDatabaseContext())
+                Assert.Equal(1, db.In_Messages.Count(x => x.MessageGuid == msgId));
+        }
+
+        [Fact]
+        public async Task Document_WithMissingAttachment_EndsInErrorFolder_WithoutReceipt()
+        {
+            PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var msgId = Guid.NewGuid().ToString();
+            var packageId = org2.Send(org2.Document(msgId, "01-02/8", "письмо.pdf", "приложение.pdf"),
+                new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4") });
+
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            using (var db = new MelviliaDatabaseContext())
+            {
+                var message = db.In_Messages.Single(x => x.PackageId == packageId);
+                Assert.Equal(IncomingDocumentStatus._02_Сб_Дост_Подтв, message.Status);
+                Assert.Contains("приложение.pdf", message.Refusal_Reason);
+                await ListInErrorDocuments.Instance.RefreshAsync(db);
+            }
+            Assert.Contains(ListInErrorDocuments.Instance.Data, x => x.PackageId == packageId);
+            Assert.DoesNotContain(org2.Incoming(), x => AckMsgId(x) == msgId);
+        }
+
+        private static int SentDocument(string msgId, string addresseeCode)
+        {
+            int id = Out_Message_Repository.Insert(new Out_Message
+            {
+                Message_Guid = msgId, PackageId = "pkg-" + msgId, Message_Type = MessageType.Document, DateSent = DateTime.Now, Regnum = "01-05/3",
+                Docdate = DateTime.Today, Contents = "Письмо", Status = OutMessageStatus.ДокумУспешнОтправл, StatusDate = DateTime.Now
+            });
+            Out_Addressee_Repository.Insert(new Out_Addressee
+            {
+                Message_Id = id, Isn_Ref_Send = 700, Smdo_Code = addresseeCode, IdAbonent = addresseeCode, Name = "Тестовая организация № 2",
+                Smdo_Status = MessageStatus._215_SentToAddressee
+            });
+            return id;
+        }
+
+        [Fact]
+        public async Task RegistrationReceipt_SetsAddresseeRegisteredWithItsNumber()
+        {
+            PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var msgId = Guid.NewGuid().ToString();
+            int id = SentDocument(msgId, org2.SmdoCode);
+            org2.Send(org2.RegistrationReceipt(msgId, "01-05/3", "вх-15"), new Dictionary<string, byte[]>(), "pkg-" + msgId);
+
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            var addressee = Out_Addressee_Repository.Select(id, null).Single();
+            Assert.Equal(MessageStatus._420_Registered, addressee.Smdo_Status);
+            Assert.Equal("вх-15", addressee.Reg_Number);
+            using (var db = new MelviliaDatabaseContext())
+                Assert.False(db.In_Receipts.Single(x => x.ADDRESSEE_ID == addressee.Id).IsFailed);
+        }
+
+        [Fact]
+        public async Task Receipt_ForUnknownDocument_KeptAsFailed_RepeatLeavesItFailed()
+        {
+            PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var packageId = org2.Send(org2.RegistrationReceipt(Guid.NewGuid().ToString(), "99/1", "вх-1"), new Dictionary<string, byte[]>());
+
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            using (var db = new MelviliaDatabaseContext())
+            {
+                var receipt = db.In_Receipts.Single(x => x.PackageId == packageId);
+                Assert.True(receipt.IsFailed);
+                Assert.Contains("Не найден исходящий документ", receipt.REASON);
+                await ListInErrorReceipts.Instance.RefreshAsync(db);
+            }
+            Assert.Contains(ListInErrorReceipts.Instance.Data, x => x.PackageId == packageId);
+
+            var json = await UserRequestRepository.Get_FolderIn_PackageResponseAsync(packageId);
+            Assert.False(await PackageProcessor.RepeatErrorReceiptAsync(packageId, json));
+            using (var db = new MelviliaDatabaseContext())
+                Assert.True(db.In_Receipts.Single(x => x.PackageId == packageId).IsFailed);
+        }
+    }
+}
