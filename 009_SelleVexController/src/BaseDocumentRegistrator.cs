@@ -140,7 +140,7 @@ namespace SelleVex.Controller
                     throw new Exception($"В справочнике организаций не найдена вершина с кодом \"{vertex}\"");
                 dynamic result = await Hatiko.CurrentProvider.ExecuteDynamicAsync("mutation{createOrganizCl(input:{clientMutationId:\"createOrganizCl\",data:{isNode:1,isnHighNode:" +
                     isnHighNode + ",classifName:\"" + name.FixForGrafSubquery() + "\",fullname:\"" + name.FixForGrafSubquery() + "\"," +
-                    "contacts:{createContact:{surname:\"СМДО\",duty:\"" + smdoId.FixForGrafSubquery() + "\",ordernum:0}}}}){success,message,data{isnNode,due}}}");
+                    "contacts:{createContact:{surname:\"СМДО\",duty:\"" + smdoId.FixForGrafSubquery() + "\",ordernum:1}}}}){success,message,data{isnNode,due}}}");
                 if (result.data.createOrganizCl.success != true)
                     throw new Exception(Convert.ToString(result.data.createOrganizCl.message));
             }
@@ -165,7 +165,8 @@ namespace SelleVex.Controller
         {
             var confident = envelop.Body.Document?.Confident;
             var hadLimitation = confident != null && confident.Flag != FlagKind.открытый;
-            int? classVal = SharedSettings.Current.CurrentSecurityIsn == 0 ? (int?)null : SharedSettings.Current.CurrentSecurityIsn;
+            // гриф по умолчанию - из настроек, если не выбран - общий (1), как у доп. материалов
+            int? classVal = SharedSettings.Current.CurrentSecurityIsn == 0 ? 1 : SharedSettings.Current.CurrentSecurityIsn;
 
             if (!string.IsNullOrEmpty(confident?.Value))
             {

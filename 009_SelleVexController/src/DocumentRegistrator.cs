@@ -27,7 +27,7 @@ namespace SelleVex.Controller
         static readonly Lazy<DocumentRegistrator> lazy = new Lazy<DocumentRegistrator>(() => new DocumentRegistrator());
         public static DocumentRegistrator Instance => lazy.Value;
 
-        List<string> _registeredRegNums;
+        List<string> _registeredRegNums = new List<string>();
 
         #region РУЧНАЯ РЕГИСТРАЦИЯ
 

@@ -16,10 +16,12 @@ namespace SELLEVEX.Tests.Controller
         private const string Receiver = "receiver/1.0.0/org/SMDO~1.0.0/package";
         private readonly HttpClient _client;
 
-        public TestAbonent(string login, string password, string smdoCode, string name)
+        /// <param name="senderId">Код отправителя в конверте (как его пишет программа-отправитель); по умолчанию - код абонента</param>
+        public TestAbonent(string login, string password, string smdoCode, string name, string senderId = null)
         {
             SmdoCode = smdoCode;
             Name = name;
+            SenderId = senderId ?? smdoCode;
             _client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") };
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
             var token = JObject.Parse(Check(_client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent(""))));
@@ -30,6 +32,7 @@ namespace SELLEVEX.Tests.Controller
 
         public string SmdoCode { get; }
         public string Name { get; }
+        public string SenderId { get; }
 
         /// <summary>
         /// Пакет программе (абонент ORG-0001): регистрация, вложения по именам, отправка; возвращает packageId
@@ -98,7 +101,7 @@ namespace SELLEVEX.Tests.Controller
                     ["header"] = new JObject
                     {
                         ["msg_type"] = msgType, ["msg_acknow"] = 2,
-                        ["sender"] = new JObject { ["id"] = SmdoCode, ["name"] = Name },
+                        ["sender"] = new JObject { ["id"] = SenderId, ["name"] = Name },
                         ["receiver"] = new JArray(new JObject { ["id"] = "ORG-0001", ["name"] = SharedSettings.Current.CurrentOrganizationName }),
                     },
                     ["body"] = body,
