@@ -50,7 +50,7 @@ namespace SelleVex.Controller
                     throw new Exception("В пакете нет документа или доп. материалов.");
 
                 if (!IsSentToUs(package, true, out string reason))
-                    throw new Exception(reason);
+                    throw new Exception(reason ?? "Не указан адресат пакета (to.idAbonent).");
 
                 var repeatType = In_Message_Repository.CheckExistance(envelop.Msg_Id, envelop.Header.Sender.Id);
 

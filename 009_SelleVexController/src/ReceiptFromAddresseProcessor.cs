@@ -64,7 +64,7 @@ namespace SelleVex.Controller
                 return package.Body?.Message ?? "В пакете нет квитанции.";
 
             if (!IsSentToUs(package, false, out string reason))
-                return reason;
+                return reason ?? "Не указан адресат квитанции (to.idAbonent).";
 
             var receiptType = GetReceiptFromOrg(package);
             if (receiptType == MessageStatus._1_Unknown)
