@@ -73,9 +73,18 @@ namespace SelleVex.Controller
                     UserRequestRepository.UpdateMelviliaDocIdByPackageId(package.Id, messageId);
 
                     var regNumber = envelop.Body.Document?.RegNumber;
-                    new ReceiptSender(package.From.IdAbonent).CreateReceiptStandart(LoggerType.receiv_log, ReceiptType.ABOUT_DELIVERY, MessageStatus._405_DeliveredToAddressee,
-                        false, package.DateInTs, messageId, 0, 0, envelop.Header.Sender.Id, envelop.Header.Sender.Name, envelop.Msg_Id,
-                        regNumber?.Value, regNumber?.RegDate.GetDateTimeNullable(), null, null, null, package.Id);
+                    try
+                    {
+                        new ReceiptSender(package.From.IdAbonent).CreateReceiptStandart(LoggerType.receiv_log, ReceiptType.ABOUT_DELIVERY, MessageStatus._405_DeliveredToAddressee,
+                            false, package.DateInTs, messageId, 0, 0, envelop.Header.Sender.Id, envelop.Header.Sender.Name, envelop.Msg_Id,
+                            regNumber?.Value, regNumber?.RegDate.GetDateTimeNullable(), null, null, null, package.Id);
+                    }
+                    catch (Exception ex) when (!(ex is OutOfMemoryException))
+                    {
+                        // документ получен и записан: без квитанции пакет всё равно подтверждается
+                        ReceiverLogger.Instance.Write($"Пакет {package.Id}: квитанция о доставке не сформирована - {ex.GetRootMessage()}", nameof(ProcessFailedAsync));
+                        PackageProcessor.RaiseErrorFounded($"Получение пакетов: квитанция о доставке документа №{regNumber?.Value} не сформирована. {ex.GetRootMessage()}");
+                    }
                 }
 
                 if (needConfirm && await PackageProcessor.ConfirmAsync(package, messageId, envelop.Msg_Id))

@@ -22,7 +22,7 @@ namespace SelleVex.FormatSmdo
         public RegNumber30(string regNumber, DateTime? regdate, bool isReceipt)
         {
             this.Value = regNumber;
-            this.Regdate = regdate.Value.ToString(@"yyyy-MM-dd");
+            this.Regdate = regdate?.ToString(@"yyyy-MM-dd");
         }
 
 

@@ -74,6 +74,26 @@ namespace SELLEVEX.Tests.Controller
         }
 
         [Fact]
+        public async Task AddDocumentsOnly_StoredInTheirFolder_DeliveryReceiptWithoutRegDate()
+        {
+            PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var msgId = Guid.NewGuid().ToString();
+            org2.Send(org2.AddDocuments(msgId, "дополнение.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4") });
+
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            using (var db = new MelviliaDatabaseContext())
+            {
+                var message = db.In_Messages.Include("Files").Single(x => x.MessageGuid == msgId);
+                Assert.Equal(IncomingDocumentStatus._20_DeliveredAndConfirmed, message.Status);
+                Assert.Equal(1, message.Files.Single().Folder_Num);
+            }
+            var ack = org2.Incoming().Single(x => AckMsgId(x) == msgId);
+            Assert.Null((string)ack.SelectToken("body.envelop.body.acknowledgement.regNumber.regdate"));
+        }
+
+        [Fact]
         public async Task Document_WithMissingAttachment_EndsInErrorFolder_WithoutReceipt()
         {
             PrepareProgram();

@@ -62,16 +62,29 @@ namespace SELLEVEX.Tests.Controller
         /// </summary>
         public JObject Document(string msgId, string regNumber, params string[] fileNames)
         {
-            var transfers = fileNames.Select((name, i) => new JObject { ["name"] = name, ["type"] = "pdf", ["ordernum"] = i + 1, ["data"] = new JObject { ["referenceid"] = "attach" + (i + 1) } });
             return Envelop(msgId, 1, new JObject
             {
                 ["document"] = new JObject
                 {
                     ["idnumber"] = msgId, ["type"] = 0, ["kind"] = "Письмо", ["pages"] = 1, ["title"] = "О проверке получения",
                     ["regNumber"] = new JObject { ["value"] = regNumber, ["regdate"] = DateTime.Today.ToString("yyyy-MM-dd") },
-                    ["docTransfer"] = new JArray(transfers),
+                    ["docTransfer"] = Transfers(fileNames),
                 }
             });
+        }
+
+        /// <summary>
+        /// Конверт доп. материалов (без основного документа): одна папка с файлами attach1..attachN
+        /// </summary>
+        public JObject AddDocuments(string msgId, params string[] fileNames)
+        {
+            var folder = new JObject { ["contents"] = "Дополнение к письму", ["add_type"] = 0, ["docTransfer"] = Transfers(fileNames) };
+            return Envelop(msgId, 2, new JObject { ["addDocuments"] = new JObject { ["folder"] = new JArray(folder) } });
+        }
+
+        private static JArray Transfers(string[] fileNames)
+        {
+            return new JArray(fileNames.Select((name, i) => new JObject { ["name"] = name, ["type"] = "pdf", ["ordernum"] = i + 1, ["data"] = new JObject { ["referenceid"] = "attach" + (i + 1) } }));
         }
 
         /// <summary>
