@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using SelleVex.Delo;
+using SelleVex.Enumerates;
 using SelleVex.Parameters;
 using Xunit;
 
@@ -55,6 +56,30 @@ namespace SELLEVEX.Tests.Delo
 
             // другой вид доставки - к отправке ничего
             Assert.Empty(await SqlQueriesCustom.GetRCsSendAsync(42));
+        }
+
+        [Fact]
+        public async Task MessageType_ByDocParentAttributeAndAddDocumentsLink()
+        {
+            await ConnectAsync();
+            SharedSettings.Current.CurrentAdditionalDocGroupDCode = "0.12.";
+            SharedSettings.Current.CurrentAdditionalDocLinkIsn = 50;
+
+            Assert.Equal(MessageType.Document, await SqlQueriesCustom.DetermineMessageTypeAsync(true, 500));
+            Assert.Equal(MessageType.DocumentAnswer, await SqlQueriesCustom.DetermineMessageTypeAsync(true, 510));
+            Assert.Equal(MessageType.AddDocuments, await SqlQueriesCustom.DetermineMessageTypeAsync(true, 520));
+            // без реквизита SMDO_DOCPARENT в БД СЭД ответ не определяется
+            Assert.Equal(MessageType.Document, await SqlQueriesCustom.DetermineMessageTypeAsync(false, 510));
+        }
+
+        [Fact]
+        public async Task AddDocumentsRubric_ByKindCode()
+        {
+            await ConnectAsync();
+
+            Assert.Equal("31", await SqlQueriesCustom.GetRubrByNameAsync(Constants.AddDocumentsRubricParentName));
+            Assert.Equal("0.31.33.", await SqlQueriesCustom.GetRubricDueAddDocumentsAsync((int)SelleVex.FormatSmdo.AddTypeKind._1_ИнформационноСправочныйХарактер));
+            Assert.Equal("0.31.32.", await SqlQueriesCustom.GetRubricDueAddDocumentsAsync(0));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Только для тестов: один запущенный в процессе тестов стенд-ин Graf API СЭД (stubs/GrafServer) над временной
 // копией его данных и подключённый к нему, как при старте программы, провайдер СЭД Hatiko (API графов).
-// В копии к файлу 503 РК 500 добавлена вторая подпись (507) - CMS, выпущенная от ГосСУОК.
+// В копии к файлу 503 РК 500 добавлена вторая подпись (507) - CMS, выпущенная от ГосСУОК; без адресатов СМДО
+// добавлены РК 510 (заполнен реквизит SMDO_DOCPARENT) и 520 (связка "Дополнение к" с РК 500).
 using System;
 using System.IO;
 using System.Net;
@@ -31,6 +32,13 @@ namespace SELLEVEX.Tests.Delo
                 ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
                 ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = OfficialSignature },
             });
+            ((JArray)json["docRc"]).Add(Rc(510, "2"));
+            ((JArray)json["docRc"]).Add(Rc(520, "3"));
+            json["arRcValue"] = new JArray(new JObject { ["isnRc"] = 510, ["smdoDocparent"] = "0|ORG-0002|7|2024-05-02|777|m1|m0" });
+            json["refLink"] = new JArray(new JObject
+            {
+                ["isnRefLink"] = 521, ["isnRefDoc"] = 520, ["isnLinkedDoc"] = 500, ["isnCllink"] = 50, ["kindLinkedDoc"] = 3,
+            });
             File.WriteAllText(docs, json.ToString());
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -43,6 +51,12 @@ namespace SELLEVEX.Tests.Delo
             Hatiko.Init(DeloApiKind.Graf);
             return server;
         });
+
+        private static JObject Rc(int isn, string number) => new JObject
+        {
+            ["isnDoc"] = isn, ["kindDoc"] = 3, ["dueDocgroup"] = "0.12.", ["isnCardReg"] = 4, ["freeNum"] = number,
+            ["docDate"] = "2024-05-06T00:00:00", ["annotat"] = "РК " + number, ["securlevel"] = 1,
+        };
 
         public static GrafServer Server => _server.Value;
 

@@ -8,13 +8,13 @@ using Xunit;
 namespace SELLEVEX.Tests.FormatSmdo
 {
     /// <summary>
-    /// Страница входящих пакетов маршрутизатора: документ и доп. материалы. Поля from/to/attachments не заданы:
-    /// их модели (Abonent30, Attachment30) наследуют модель представления 015 с полем WPF и под Mono не загружаются
+    /// Страница входящих пакетов маршрутизатора: документ и доп. материалы
     /// </summary>
     public class IncomingPackageTests
     {
         private const string Page = @"{'number':0,'size':2,'numberOfElements':2,'hasNext':true,'content':[
-{'id':'p1','headerId':'SMDO~1.0.0','Ack':false,'parentId':null,'confirmId':'c1','dateIn':'2024-05-03T08:00:00Z','dateSent':'2024-05-03T07:59:00Z',
+{'id':'p1','from':{'idAbonent':'ORG2','name':'Министерство'},'to':{'idAbonent':'ORG0'},'headerId':'SMDO~1.0.0','Ack':false,'parentId':null,'confirmId':'c1',
+ 'attachments':[{'id':'a1','size':'2048','name':'attach1','antivirus':false,'eds':true}],'dateIn':'2024-05-03T08:00:00Z','dateSent':'2024-05-03T07:59:00Z',
  'body':{'envelop':{'dtstamp':'2024-05-03T07:59:00Z','type':'SDIP-2.1.1','msg_id':'m1','subject':'Исх. № 7 от 02.05.2024',
   'header':{'msg_type':1,'msg_acknow':2,'sender':{'id':'ORG-0002','name':'Министерство'},'receiver':[{'id':'ORG-SELF','name':'Мы'}]},
   'body':{'document':{'idnumber':'777','type':0,'kind':'Письмо','pages':2,'title':'О тесте','regNumber':{'value':'7','regdate':'2024-05-02'},
@@ -38,6 +38,9 @@ namespace SELLEVEX.Tests.FormatSmdo
             var doc = page.Packages[0];
             Assert.False(doc.IsAck);
             Assert.Equal("c1", doc.ConfirmId);
+            Assert.Equal("ORG2", doc.From.IdAbonent);
+            Assert.Equal("ORG0", doc.To.IdAbonent);
+            Assert.Equal(2, doc.Attachments.Single(x => x.Name == "attach1").GetSizeInKB());
             Assert.Equal(new DateTime(2024, 5, 3, 7, 59, 0, DateTimeKind.Utc), doc.DateSentTs.ToUniversalTime());
             Assert.Equal(MessageType.Document, (MessageType)doc.Body.Envelop.Header.Msg_Type);
             Assert.Equal(MsgAckNowKind.Необходимо, doc.Body.Envelop.Header.Msg_AckNow);
