@@ -1,6 +1,6 @@
 /*
  * Stand-in of the SMDO router for tests and local runs: accounts and tokens.
- * The accounts (login, password, smdoCode of the abonent they act for) are read from
+ * The accounts (login, password, idAbonent of the abonent they act for) are read from
  * accounts.json in the data folder. A token is issued for a known login/password pair given
  * as HTTP Basic; it carries the login and its expiry and is signed with the account's
  * password (HMAC-SHA256), so any instance of the stand-in with the same accounts accepts it.
@@ -18,7 +18,7 @@ namespace SmdoRouter
     {
         [JsonProperty("login")] public string Login { get; set; }
         [JsonProperty("password")] public string Password { get; set; }
-        [JsonProperty("smdoCode")] public string SmdoCode { get; set; }
+        [JsonProperty("idAbonent")] public string IdAbonent { get; set; }
     }
 
     internal sealed class RouterAuth

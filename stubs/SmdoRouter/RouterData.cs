@@ -78,15 +78,16 @@ namespace SmdoRouter
         }
 
         /// <summary>
-        /// Имя и идентификатор организации абонента по коду СМДО: из справочника абонентов
-        /// (действующая запись "A" впереди), иначе из справочника административных процедур.
+        /// Имя и идентификатор организации абонента по idAbonent: из справочника абонентов по
+        /// идентификатору организации НЦЭУ (действующая запись "A" впереди), иначе из справочника
+        /// административных процедур по коду СМДО.
         /// </summary>
-        public void FindAbonent(string smdoCode, out string name, out string orgId)
+        public void FindAbonent(string idAbonent, out string name, out string orgId)
         {
             name = null;
             orgId = null;
             JToken subscriber = ReadArray(SubscribersFile)
-                .Where(x => Same((string)x["smdoCode"], smdoCode))
+                .Where(x => Same((string)x["organization"]?["id"], idAbonent))
                 .OrderBy(x => Same((string)x["status"], "A") ? 0 : 1)
                 .FirstOrDefault();
             if (subscriber != null)
@@ -96,7 +97,7 @@ namespace SmdoRouter
                 orgId = (string)org?["id"];
                 return;
             }
-            JToken ap = ReadArray(AdministrativeProceduresFile).FirstOrDefault(x => Same((string)x["codeSMDO"], smdoCode));
+            JToken ap = ReadArray(AdministrativeProceduresFile).FirstOrDefault(x => Same((string)x["codeSMDO"], idAbonent));
             if (ap != null)
                 name = (string)ap["name"];
         }

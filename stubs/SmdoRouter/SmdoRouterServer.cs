@@ -261,14 +261,14 @@ namespace SmdoRouter
 
             lock (sync)
             {
-                StoredPackage repeated = msgId == null ? null : store.Packages.FirstOrDefault(p => p.MsgId == msgId && RouterData.Same(p.Sender, call.Account.SmdoCode));
+                StoredPackage repeated = msgId == null ? null : store.Packages.FirstOrDefault(p => p.MsgId == msgId && RouterData.Same(p.Sender, call.Account.IdAbonent));
                 if (repeated != null)
                     return Json(201, RouterStore.OutPackageJson(repeated));
 
                 var package = new StoredPackage
                 {
                     Id = Guid.NewGuid().ToString(),
-                    Sender = call.Account.SmdoCode,
+                    Sender = call.Account.IdAbonent,
                     To = to,
                     HeaderId = (string)json["headerId"],
                     ParentId = (string)json["parentId"],
@@ -393,7 +393,7 @@ namespace SmdoRouter
 
         private StoredPackage FindOwn(Call call, string packageId)
         {
-            return store.Packages.FirstOrDefault(p => p.Id == packageId && RouterData.Same(p.Sender, call.Account.SmdoCode));
+            return store.Packages.FirstOrDefault(p => p.Id == packageId && RouterData.Same(p.Sender, call.Account.IdAbonent));
         }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace SmdoRouter
             lock (sync)
             {
                 List<Delivery> selected = store.Deliveries
-                    .Where(d => RouterData.Same(d.IdAbonent, call.Account.SmdoCode))
+                    .Where(d => RouterData.Same(d.IdAbonent, call.Account.IdAbonent))
                     .Where(d => !onlyNew || !d.Confirmed)
                     .Where(d => from == null || d.DateIn >= from.Value)
                     .OrderBy(d => d.DateIn)
@@ -464,10 +464,10 @@ namespace SmdoRouter
             }
         }
 
-        private JObject Abonent(string smdoCode, string givenName)
+        private JObject Abonent(string idAbonent, string givenName)
         {
-            data.FindAbonent(smdoCode, out string name, out string orgId);
-            var json = new JObject { ["idAbonent"] = smdoCode, ["name"] = givenName ?? name };
+            data.FindAbonent(idAbonent, out string name, out string orgId);
+            var json = new JObject { ["idAbonent"] = idAbonent, ["name"] = givenName ?? name };
             if (orgId != null)
                 json["orgId"] = orgId;
             return json;
@@ -480,7 +480,7 @@ namespace SmdoRouter
         {
             lock (sync)
             {
-                bool delivered = store.Deliveries.Any(d => d.PackageId == call.Values[0] && RouterData.Same(d.IdAbonent, call.Account.SmdoCode));
+                bool delivered = store.Deliveries.Any(d => d.PackageId == call.Values[0] && RouterData.Same(d.IdAbonent, call.Account.IdAbonent));
                 StoredAttachment attachment = !delivered ? null : store.Packages
                     .First(p => p.Id == call.Values[0]).Attachments.FirstOrDefault(a => a.Id == call.Values[1]);
                 if (attachment == null)
@@ -496,7 +496,7 @@ namespace SmdoRouter
         {
             lock (sync)
             {
-                Delivery delivery = store.Deliveries.FirstOrDefault(d => d.ConfirmId == call.Values[0] && RouterData.Same(d.IdAbonent, call.Account.SmdoCode));
+                Delivery delivery = store.Deliveries.FirstOrDefault(d => d.ConfirmId == call.Values[0] && RouterData.Same(d.IdAbonent, call.Account.IdAbonent));
                 if (delivery == null)
                     return Fault(404, "Not found", "Нет доставки с confirmId " + call.Values[0]);
                 delivery.Confirmed = true;

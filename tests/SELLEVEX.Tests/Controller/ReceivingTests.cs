@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using SelleVex.Controller;
+using SelleVex.Dictionaries;
 using SelleVex.Enumerates;
 using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
@@ -16,21 +17,24 @@ using Xunit;
 namespace SELLEVEX.Tests.Controller
 {
     /// <summary>
-    /// Получение входящих пакетов (PackageProcessor): документы и квитанции от абонента ORG-0002 через заменитель маршрутизатора, БД ИПО на MariaDB
+    /// Получение входящих пакетов (PackageProcessor): документы и квитанции от абонента ORG0002 через заменитель маршрутизатора, БД ИПО на MariaDB
     /// </summary>
     [Collection("SharedSettings")]
     public class ReceivingTests
     {
         /// <summary>
-        /// Программа - абонент ORG-0001 (вход org1 в SYSTEM_ITEMS), рабочая папка - временная
+        /// Программа - организация с кодом СМДО ORG0001 (вход org1 в SYSTEM_ITEMS), рабочая папка - временная,
+        /// справочник организаций загружен с маршрутизатора; идентификатор абонента программа находит в нём сама
         /// </summary>
-        internal static void PrepareProgram()
+        internal static async Task PrepareProgram()
         {
             TestRouter.PrepareSettings();
             SharedVariables.ExecutableFolder = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
             SharedSettings.FillFolders();
-            SharedSettings.Current.CurrentOrganizationId = "ORG-0001";
-            SharedSettings.Current.CurrentIdAbonent = "ORG-0001";
+            SettingsStorage.SetWorkDir(SharedVariables.ExecutableFolder);
+            await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource());
+            SharedSettings.Current.CurrentOrganizationId = "ORG0001";
+            SharedSettings.Current.CurrentIdAbonent = string.Empty;
             SharedSettings.Current.CurrentOrganizationName = "Тестовая организация № 1";
             SharedSettings.Current.CheckDocInSigns = false;
         }
@@ -40,7 +44,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task Document_StoredWithFile_DeliveryReceiptSent_PackageConfirmed()
         {
-            PrepareProgram();
+            await PrepareProgram();
             var org2 = TestAbonent.Org2;
             var msgId = Guid.NewGuid().ToString();
             var content = Encoding.UTF8.GetBytes("%PDF-1.4 письмо о проверке");
@@ -76,7 +80,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task AddDocumentsOnly_StoredInTheirFolder_DeliveryReceiptWithoutRegDate()
         {
-            PrepareProgram();
+            await PrepareProgram();
             var org2 = TestAbonent.Org2;
             var msgId = Guid.NewGuid().ToString();
             org2.Send(org2.AddDocuments(msgId, "дополнение.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4") });
@@ -96,7 +100,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task Document_WithMissingAttachment_EndsInErrorFolder_WithoutReceipt()
         {
-            PrepareProgram();
+            await PrepareProgram();
             var org2 = TestAbonent.Org2;
             var msgId = Guid.NewGuid().ToString();
             var packageId = org2.Send(org2.Document(msgId, "01-02/8", "письмо.pdf", "приложение.pdf"),
@@ -124,7 +128,7 @@ namespace SELLEVEX.Tests.Controller
             });
             Out_Addressee_Repository.Insert(new Out_Addressee
             {
-                Message_Id = id, Isn_Ref_Send = 700, Smdo_Code = addresseeCode, IdAbonent = addresseeCode, Name = "Тестовая организация № 2",
+                Message_Id = id, Isn_Ref_Send = 700, Smdo_Code = addresseeCode, IdAbonent = DictionaryLogic.FindIdAbonentByOrg(addresseeCode), Name = "Тестовая организация № 2",
                 Smdo_Status = MessageStatus._215_SentToAddressee
             });
             return id;
@@ -133,7 +137,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task RegistrationReceipt_SetsAddresseeRegisteredWithItsNumber()
         {
-            PrepareProgram();
+            await PrepareProgram();
             var org2 = TestAbonent.Org2;
             var msgId = Guid.NewGuid().ToString();
             int id = SentDocument(msgId, org2.SmdoCode);
@@ -151,7 +155,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task Receipt_ForUnknownDocument_KeptAsFailed_RepeatLeavesItFailed()
         {
-            PrepareProgram();
+            await PrepareProgram();
             var org2 = TestAbonent.Org2;
             var packageId = org2.Send(org2.RegistrationReceipt(Guid.NewGuid().ToString(), "99/1", "вх-1"), new Dictionary<string, byte[]>());
 

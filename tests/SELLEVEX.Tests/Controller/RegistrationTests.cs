@@ -21,7 +21,7 @@ namespace SELLEVEX.Tests.Controller
         [Fact]
         public async Task OaisDocument_AutoRegistered_CardInSed_RegistrationReceiptSent()
         {
-            ReceivingTests.PrepareProgram();
+            await ReceivingTests.PrepareProgram();
             await TestSed.ConnectAsync();
             // настройки ОАИС: вид доставки, картотека и группа документов авторегистрации (без диалога регистрации)
             using (var db = new MelviliaDatabaseContext())
@@ -36,7 +36,7 @@ namespace SELLEVEX.Tests.Controller
                 }
                 db.SaveChanges();
             }
-            var ap = new TestAbonent("ap1", "ap1-pass", "AP-0001", "Административная процедура № 1", "AP0001");
+            var ap = new TestAbonent("ap1", "ap1-pass", "AP0001", "Административная процедура № 1");
             var msgId = Guid.NewGuid().ToString();
             ap.Send(ap.Document(msgId, "15/2", "заявление.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4 заявление") });
             await PackageProcessor.GetAndProcessAsync(CancellationToken.None);

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using SelleVex.Dictionaries;
 using SelleVex.Parameters;
 using SELLEVEX.Tests.Router;
 
@@ -16,32 +17,29 @@ namespace SELLEVEX.Tests.Controller
         private const string Receiver = "receiver/1.0.0/org/SMDO~1.0.0/package";
         private readonly HttpClient _client;
 
-        /// <param name="senderId">Код отправителя в конверте (как его пишет программа-отправитель); по умолчанию - код абонента</param>
-        public TestAbonent(string login, string password, string smdoCode, string name, string senderId = null)
+        public TestAbonent(string login, string password, string smdoCode, string name)
         {
             SmdoCode = smdoCode;
             Name = name;
-            SenderId = senderId ?? smdoCode;
             _client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") };
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
             var token = JObject.Parse(Check(_client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent(""))));
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
         }
 
-        public static TestAbonent Org2 => new TestAbonent("org2", "org2-pass", "ORG-0002", "Тестовая организация № 2");
+        public static TestAbonent Org2 => new TestAbonent("org2", "org2-pass", "ORG0002", "Тестовая организация № 2");
 
         public string SmdoCode { get; }
         public string Name { get; }
-        public string SenderId { get; }
 
         /// <summary>
-        /// Пакет программе (абонент ORG-0001): регистрация, вложения по именам, отправка; возвращает packageId
+        /// Пакет программе (адресат - идентификатор её организации в справочнике НЦЭУ, как его берёт программа-отправитель): регистрация, вложения по именам, отправка; возвращает packageId
         /// </summary>
         public string Send(JObject body, IDictionary<string, byte[]> attachments, string parentId = null)
         {
             var package = new JObject
             {
-                ["to"] = new JArray(new JObject { ["idAbonent"] = "ORG-0001", ["name"] = SharedSettings.Current.CurrentOrganizationName }),
+                ["to"] = new JArray(new JObject { ["idAbonent"] = DictionaryLogic.FindIdAbonentByOrg(SharedSettings.Current.CurrentOrganizationId), ["name"] = SharedSettings.Current.CurrentOrganizationName }),
                 ["headerId"] = "SMDO~1.0.0",
                 ["parentId"] = parentId,
                 ["dateSent"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"),
@@ -114,8 +112,8 @@ namespace SELLEVEX.Tests.Controller
                     ["header"] = new JObject
                     {
                         ["msg_type"] = msgType, ["msg_acknow"] = 2,
-                        ["sender"] = new JObject { ["id"] = SenderId, ["name"] = Name },
-                        ["receiver"] = new JArray(new JObject { ["id"] = "ORG-0001", ["name"] = SharedSettings.Current.CurrentOrganizationName }),
+                        ["sender"] = new JObject { ["id"] = SmdoCode, ["name"] = Name },
+                        ["receiver"] = new JArray(new JObject { ["id"] = SharedSettings.Current.CurrentOrganizationId, ["name"] = SharedSettings.Current.CurrentOrganizationName }),
                     },
                     ["body"] = body,
                 }

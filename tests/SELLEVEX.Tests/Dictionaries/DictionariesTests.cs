@@ -47,8 +47,8 @@ namespace SELLEVEX.Tests.Dictionaries
             Assert.Equal(CountIn("ap_smdo.json"), DictionaryLogic.NcesAPList.Count); // больше одной страницы по 10
             Assert.Equal(CountIn("subscribers.json"), DictionaryLogic.NcesOrganizationsList.Count);
             Assert.True(DictionaryLogic.IsDocKindExist("Письмо"));
-            Assert.Equal("ORG1", DictionaryLogic.FindIdAbonentByOrg("org-0001"));
-            Assert.Equal("AP-0002", DictionaryIDAdminProc.Instance.GetElementBySmdoCode("ap-0002").SmdoCode);
+            Assert.Equal("5e1a0000-0000-4000-8000-000000000001", DictionaryLogic.FindIdAbonentByOrg("org0001"));
+            Assert.Equal("AP0002", DictionaryIDAdminProc.Instance.GetElementBySmdoCode("ap0002").SmdoCode);
             Assert.True(File.Exists(DictionaryHelper.GetFullPath(DictionaryTypeKind.Organizations)));
         }
     
