@@ -172,8 +172,8 @@ namespace SelleVex.GeneralViewModels
             var response = new In_Message[0];
             response = await (from msg in db.In_Messages.Include("Files")
                               where (msg.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed
-                              || msg.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed
-                              || msg.Status == IncomingDocumentStatus._50_Registered
+                              || msg.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв
+                              || msg.Status == IncomingDocumentStatus._30_RefusedDelivery
                               || msg.Status == IncomingDocumentStatus._40_RefusedRegistration)
                               && msg.Hidden != HiddenLevelKind.Скрытый
                               select msg).ToArrayAsync();
@@ -186,7 +186,7 @@ namespace SelleVex.GeneralViewModels
             response = await (from msg in db.In_Messages.Include("Files")
                 where (msg.CREATE_DATE >= trackedDate
                         || msg.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed
-                        || msg.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed)
+                        || msg.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв)
                 && msg.Hidden != HiddenLevelKind.Скрытый
                 select msg).ToArrayAsync();
             TraceLogger.Instance.Write($"Отобрано входящих документов для обновления папок (оаис): {response.Length}");
@@ -207,10 +207,10 @@ namespace SelleVex.GeneralViewModels
                 {
                     var doc = db.In_Messages.Where(x => x.PackageId.Equals(packageId, StringComparison.OrdinalIgnoreCase)
                     && x.MessageGuid == messageId 
-                    && x.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed ).OrderByDescending(x => x.Id).FirstOrDefault();
+                    && x.Status == IncomingDocumentStatus._01_Сб_Дост_НеПодтв ).OrderByDescending(x => x.Id).FirstOrDefault();
                     if (doc != null)
                     {
-                        doc.Status = IncomingDocumentStatus._10_DeliveredNotConfirmed;
+                        doc.Status = IncomingDocumentStatus._02_Сб_Дост_Подтв;
                         db.SaveChanges();
                     }
                 }
@@ -301,11 +301,11 @@ namespace SelleVex.GeneralViewModels
             {
                 var existAlready = db.In_Messages.Any(x => x.MessageGuid.Equals(msgId, StringComparison.OrdinalIgnoreCase) &&
                                                                        x.SENDER_ID.Equals(senderId,StringComparison.OrdinalIgnoreCase) &&
-                                                                       (x.Status == IncomingDocumentStatus._10_DeliveredNotConfirmed ||
+                                                                       (x.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв ||
                                                                        x.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed ||
-                                                                       x.Status == IncomingDocumentStatus._50_Registered ||
+                                                                       x.Status == IncomingDocumentStatus._30_RefusedDelivery ||
                                                                        x.Status == IncomingDocumentStatus._40_RefusedRegistration ||
-                                                                       x.Status == IncomingDocumentStatus._30_RefusedDelivery));
+                                                                       x.Status == IncomingDocumentStatus._50_Registered));
 
                 return existAlready ? RepeatTypeKind.Поступил_повторно : RepeatTypeKind.Поступил_впервые;
             }

@@ -114,8 +114,10 @@ namespace SELLEVEX.Tests.Controller
                 Assert.Equal(IncomingDocumentStatus._02_Сб_Дост_Подтв, message.Status);
                 Assert.Contains("приложение.pdf", message.Refusal_Reason);
                 await ListInErrorDocuments.Instance.RefreshAsync(db);
+                await ListInNotRegistered.Instance.RefreshAsync(db);
             }
             Assert.Contains(ListInErrorDocuments.Instance.Data, x => x.PackageId == packageId);
+            Assert.Contains(ListInNotRegistered.Instance.Data, x => x.PackageId == packageId); // отсюда его читает папка 8
             Assert.DoesNotContain(org2.Incoming(), x => AckMsgId(x) == msgId);
         }
 

@@ -70,7 +70,7 @@ namespace SELLEVEX.Tests.Repositories
         public async Task ToRegisterList_DeliveredOnes_RefusedAndHiddenLeaveIt()
         {
             TestDatabase.Prepare();
-            var delivered = NewInMessage(IncomingDocumentStatus._10_DeliveredNotConfirmed);
+            var delivered = NewInMessage(IncomingDocumentStatus._20_DeliveredAndConfirmed);
             var refused = NewInMessage(IncomingDocumentStatus._20_DeliveredAndConfirmed);
             var hidden = NewInMessage(IncomingDocumentStatus._20_DeliveredAndConfirmed);
             hidden.Hidden = HiddenLevelKind.Скрытый;
