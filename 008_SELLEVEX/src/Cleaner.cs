@@ -34,18 +34,18 @@ namespace SELLEVEX
 
         #region Разные функции
         /// <summary>
-        /// Соостав пакетов для удаления
+        /// Соостав пакетов для удаления (созданных ранее deleteUntilDate; по умолчанию - по сроку хранения из настроек)
         /// </summary>
-        public async Task<List<PackageToDeleteVM>> FindPacketsForTaskAsync()
+        public async Task<List<PackageToDeleteVM>> FindPacketsForTaskAsync(DateTime? deleteUntilDate = null)
         {
             List<PackageToDeleteVM> results = new List<PackageToDeleteVM>();
             var _last_months_for_store = SharedSettings.Current.AutoDelete_LastMonfs + 1;
-            _deleteUntilDate = DateTime.Today.AddMonths(-1 * _last_months_for_store);
+            _deleteUntilDate = deleteUntilDate ?? DateTime.Today.AddMonths(-1 * _last_months_for_store);
 
             using (var db = new MelviliaDatabaseContext())
             {
                 // Исх.
-                var res = await db.Out_Messages.Where(x => x.CREATE_DATE < _deleteUntilDate.Date && x.Status != OutgoingStatus.Undelivered)
+                var res = await db.Out_Messages.Where(x => x.CREATE_DATE < _deleteUntilDate.Date && x.Status != OutMessageStatus.ИдетОтправДокум)
                     .Select(x => new
                     {
                         Id = x.Id,
@@ -61,13 +61,13 @@ namespace SELLEVEX
                 foreach (var r in res)
                 {
                     string name = $"исх. док. №{r.Regnum} от {r.Docdate.ToShortDateString()}";
-                    PackageToDeleteVM toDelNode = new PackageToDeleteVM(TableKind.out_message, r.Id, r.CREATE_DATE.Value, name, r.PackageId, r.Regnum, r.Docdate, r.Message_Guid, null, r.Hidden ? HiddenLevelKind.Document : HiddenLevelKind.Actual);
+                    PackageToDeleteVM toDelNode = new PackageToDeleteVM(TableKind.out_message, r.Id, r.CREATE_DATE.Value, name, r.PackageId, r.Regnum, r.Docdate, r.Message_Guid, null, r.Hidden ? HiddenLevelKind.Удалён : HiddenLevelKind.Видимый);
                     results.Add(toDelNode);
                 }
 
                 // Вх.
-                var in_q = await db.In_Messages.Where(x => x.CREATE_DATE < _deleteUntilDate && x.Status != IncomingStatus.NBNotInspected ||
-                                                           x.CREATE_DATE < _deleteUntilDate && x.Status == IncomingStatus.NBNotInspected && (x.Hidden == HiddenLevelKind.Document || x.Hidden == HiddenLevelKind.Message))
+                var in_q = await db.In_Messages.Where(x => x.CREATE_DATE < _deleteUntilDate && x.Status != IncomingDocumentStatus._20_DeliveredAndConfirmed ||
+                                                           x.CREATE_DATE < _deleteUntilDate && x.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed && (x.Hidden == HiddenLevelKind.Удалён || x.Hidden == HiddenLevelKind.Скрытый))
                               .Select(x => new
                               {
                                   Id = x.Id,
@@ -102,12 +102,12 @@ namespace SELLEVEX
                 foreach (var r in in_receipt_q)
                 {
                     string name = $"вх. сб. квит. {r.PackageId}";
-                    PackageToDeleteVM toDelNode = new PackageToDeleteVM(TableKind.in_receipt_failed, r.Id, r.CREATE_DATE.Value, name, r.PackageId, String.Empty, null, string.Empty, r.SENDER_ID, HiddenLevelKind.Actual);
+                    PackageToDeleteVM toDelNode = new PackageToDeleteVM(TableKind.in_receipt_failed, r.Id, r.CREATE_DATE.Value, name, r.PackageId, String.Empty, null, string.Empty, r.SENDER_ID, HiddenLevelKind.Видимый);
                     results.Add(toDelNode);
                 }
             } //db
 
-            DataCleaningLogger.Instance.Write($"{_cm}: Найдено пакетов для удаления: {results.Count} [чистка до {_deleteUntilDate.Date}]", _logger_source: "FindPacketsForTaskAsync");
+            DataCleaningLogger.Instance.Write($"{_cm}: Найдено пакетов для удаления: {results.Count} [чистка до {_deleteUntilDate.Date}]", callerMemberName: "FindPacketsForTaskAsync");
 
             return results;
         }
@@ -119,7 +119,7 @@ namespace SELLEVEX
         {
             using (var db = new MelviliaDatabaseContext())
             {
-                var checkin = await db.Checkins.Where(x => (int)x.OperationType == (int)CheckinOperationType.DeleteData && x.UserId == SharedSettings.Current.UserId).FirstOrDefaultAsync();
+                var checkin = await db.Checkins.Where(x => (int)x.OperationType == (int)CheckinOperationType._50_чистка_БД && x.UserId == SharedSettings.Current.UserId).FirstOrDefaultAsync();
                 if (checkin != null)
                 {
                     db.Checkins.Remove(checkin);
@@ -136,7 +136,7 @@ namespace SELLEVEX
             using (var db = new MelviliaDatabaseContext())
             {
                 //был тот же кто делает задачу, или нет?
-                bool isExists = await db.Checkins.Where(x => (int)x.OperationType == (int)CheckinOperationType.DeleteData && x.UserId != SharedSettings.Current.UserId).AnyAsync();
+                bool isExists = await db.Checkins.Where(x => (int)x.OperationType == (int)CheckinOperationType._50_чистка_БД && x.UserId != SharedSettings.Current.UserId).AnyAsync();
                 if (isExists)
                 {
                     //уже кем-то выполняется, это нормально
@@ -156,8 +156,8 @@ namespace SELLEVEX
                 Checkin checkin = new Checkin
                 {
                     OperationDate = DateTime.Now,
-                    OperationType = CheckinOperationType.DeleteData,
-                    TargetType = CheckinTargetType.Undefined,
+                    OperationType = CheckinOperationType._50_чистка_БД,
+                    TargetType = CheckinTargetType.A_NULL,
                     TargetTypeID = 0,
                     UserId = SharedSettings.Current.UserId
                 };
@@ -204,7 +204,7 @@ namespace SELLEVEX
             bool isCheckExists = await IsCheckExistsAsync();
             if (isCheckExists)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Удаление уже выполняется другим пользователем.", _logger_source: nameof(ClearDataByTaskAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Удаление уже выполняется другим пользователем.", callerMemberName: nameof(ClearDataByTaskAsync));
                 return;
             }
 
@@ -213,18 +213,18 @@ namespace SELLEVEX
             if (!checkinAdded) return;
             var startDate = items.OrderBy(x => x.CreateDate).FirstOrDefault()?.CreateDate;
 
-            DataCleaningLogger.Instance.Write("===========================================================", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: ИПО [режим: Автомат] [{Constants.SOFTWARE_VERSION_FULL}]", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: БД СЭД: {SharedSettings.Current.SedDatabaseServer}/{SharedSettings.Current.SedDatabaseOwner} (логин {SharedSettings.Current.SedDatabaseLogin})", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: БД ИПО: {SharedSettings.Current.MelviliaDatabaseServer}/{SharedSettings.Current.MelviliaDatabaseName}", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Пользователь ИПО: порядковый номер {SharedSettings.Current.UserId}, {System.Environment.MachineName}", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Параметры удаления:", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Начальная дата: {startDate?.ToShortDateString()}", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Конечная дата: {_deleteUntilDate.ToShortDateString()}", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{ClearMode.User}: Тип удаления: Удалить все данные за выбранный период", _logger_source: nameof(ClearDataByTaskAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Пакетов для удаления: {items.Count}", _logger_source: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write("===========================================================", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: ИПО [режим: Автомат] [{Constants.SOFTWARE_VERSION_FULL}]", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: БД СЭД: {SharedSettings.Current.SedDatabaseServer}/{SharedSettings.Current.SedDatabaseOwner} (логин {SharedSettings.Current.SedDatabaseLogin})", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: БД ИПО: {SharedSettings.Current.MelviliaDatabaseServer}/{SharedSettings.Current.MelviliaDatabaseName}", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Пользователь ИПО: порядковый номер {SharedSettings.Current.UserId}, {System.Environment.MachineName}", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Параметры удаления:", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Начальная дата: {startDate?.ToShortDateString()}", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Конечная дата: {_deleteUntilDate.ToShortDateString()}", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Тип удаления: Удалить все данные за выбранный период", callerMemberName: nameof(ClearDataByTaskAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Пакетов для удаления: {items.Count}", callerMemberName: nameof(ClearDataByTaskAsync));
 
-            int dataCleaningItemId = await AddDataCleanItemAsync(_deleteUntilDate, _deleteUntilDate, DBCleaningType.DeleteAll);
+            int dataCleaningItemId = await AddDataCleanItemAsync(_deleteUntilDate, _deleteUntilDate, DBCleaningType.AllData);
 
             var sucs = 0;
             var errors = 0;
@@ -238,8 +238,8 @@ namespace SELLEVEX
                         break;
                     }
                     var packToDel = items[i];
-                    DataCleaningLogger.Instance.Write($"{_cm}: Удаление документа {i + 1} из {cnt}...", _logger_source: nameof(ClearDataByTaskAsync));
-                    var success = await RemoveItemAsync(packToDel, DBCleaningType.DeleteAll, false);
+                    DataCleaningLogger.Instance.Write($"{_cm}: Удаление документа {i + 1} из {cnt}...", callerMemberName: nameof(ClearDataByTaskAsync));
+                    var success = await RemoveItemAsync(packToDel, DBCleaningType.AllData, false);
                     if (!success)
                     {
                         errors++;
@@ -249,8 +249,8 @@ namespace SELLEVEX
                 }
                 catch (Exception ex)
                 {
-                    string msg = $"{ClearMode.User}: Ошибка при очистке: {ex.Message}.\r\n\r\nУспешно удалось очистить до возникновения ошибки: {sucs}.";
-                    DataCleaningLogger.Instance.Write(msg, _logger_source: nameof(ClearDataByTaskAsync));
+                    string msg = $"{_cm}: Ошибка при очистке: {ex.Message}.\r\n\r\nУспешно удалось очистить до возникновения ошибки: {sucs}.";
+                    DataCleaningLogger.Instance.Write(msg, callerMemberName: nameof(ClearDataByTaskAsync));
                     break;
                 }
             }  //for
@@ -259,7 +259,7 @@ namespace SELLEVEX
 
             if (errors == 0)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных в БД ИПО завершена успешно. Всего пакетов для удаления {cnt}. Удалено пакетов {sucs}.", _logger_source: nameof(ClearDataByTaskAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных в БД ИПО завершена успешно. Всего пакетов для удаления {cnt}. Удалено пакетов {sucs}.", callerMemberName: nameof(ClearDataByTaskAsync));
             }
 
             //снимем с задачи отметку
@@ -306,14 +306,14 @@ namespace SELLEVEX
                 {
                     try
                     {
-                        if (delMode == DBCleaningType.DeleteFile)
+                        if (delMode == DBCleaningType.OnlyFiles)
                         {
                             //тут только файлы, иначе бы БД сильно распухла ...
                             if (packToDel.Table == TableKind.in_message)
                             {
                                 DateTime? dt = null;
                                 if (packToDel.RegDate != null) dt = packToDel.RegDate.Value;
-                                DataCleaningLogger.Instance.Write($"{_cm}: Вх. документ № {packToDel.RegNumber} от {dt?.ToShortDateString()}, packageId: {packToDel.PackageId}, отправитель {packToDel.SenderOrg}", _logger_source: nameof(RemoveItemAsync));
+                                DataCleaningLogger.Instance.Write($"{_cm}: Вх. документ № {packToDel.RegNumber} от {dt?.ToShortDateString()}, packageId: {packToDel.PackageId}, отправитель {packToDel.SenderOrg}", callerMemberName: nameof(RemoveItemAsync));
                                 await DeleteFilesOnlyAsync(db, packToDel);
                             }
                         }
@@ -341,7 +341,7 @@ namespace SELLEVEX
                         tr.Rollback();
 
                         if (manual) DialogFactory.ShowMessage("Очистка данных завершена с ошибкой:\r\n" + ex.GetRootMessage());
-                        DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных завершена с ошибкой:\r\n{ex.GetRootMessage()}", _logger_source: nameof(RemoveItemAsync));
+                        DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных завершена с ошибкой:\r\n{ex.GetRootMessage()}", callerMemberName: nameof(RemoveItemAsync));
                     }
                 }
             }
@@ -363,7 +363,7 @@ namespace SELLEVEX
             }
             catch (Exception ex)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Очистка запросов завершена с ошибкой:\r\n{ex.GetRootMessage()}", _logger_source: nameof(DeleteRequestsV3Async));
+                DataCleaningLogger.Instance.Write($"{_cm}: Очистка запросов завершена с ошибкой:\r\n{ex.GetRootMessage()}", callerMemberName: nameof(DeleteRequestsV3Async));
             }
         }
 
@@ -378,7 +378,7 @@ namespace SELLEVEX
             {
                 db.SaveChanges();
             }
-            DataCleaningLogger.Instance.Write($"{_cm}: Удаление содержимого файлов завершено", _logger_source: nameof(DeleteFilesOnlyAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Удаление содержимого файлов завершено", callerMemberName: nameof(DeleteFilesOnlyAsync));
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace SELLEVEX
         /// <param name="item">исх. документ</param>
         public async Task DeleteOutsAsync(MelviliaDatabaseContext db, PackageToDeleteVM item)
         {
-            DataCleaningLogger.Instance.Write($"{_cm}: Исх. документ № {item.RegNumber} от {item.RegDate?.Date}, packageId: {item.PackageId}", _logger_source: nameof(DeleteOutsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Исх. документ № {item.RegNumber} от {item.RegDate?.Date}, packageId: {item.PackageId}", callerMemberName: nameof(DeleteOutsAsync));
 
             //Удаляем сообщение вместе с ссылками
             db.Out_Messages.RemoveById(item.Id);
@@ -409,7 +409,7 @@ namespace SELLEVEX
             await db.SaveChangesAsync();
 
             //Удаляем запись о запросе
-            var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && x.RequestTYPE < RequestTypes.RT_200_CreateMessage).ToArrayAsync();
+            var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && x.RequestTYPE < RequestKind._200_создание_пакета_с_квитанцией).ToArrayAsync();
             reqs1.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
             ClearUR(db, reqs1);
             await db.SaveChangesAsync();
@@ -417,7 +417,7 @@ namespace SELLEVEX
             var inRecs = await db.In_Receipts.Where(x => x.MESSAGE_ID == item.Id).ToArrayAsync();
             foreach (var inRec in inRecs)
             {
-                var reqs2 = await db.UserRequests.Where(x => x.MelviliaDocumentId == inRec.Id && x.PackageId == inRec.PackageId && (x.RequestTYPE == RequestTypes.RT_400_TransportData || x.RequestTYPE == RequestTypes.RT_430_Cancel)).ToArrayAsync();
+                var reqs2 = await db.UserRequests.Where(x => x.MelviliaDocumentId == inRec.Id && x.PackageId == inRec.PackageId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)).ToArrayAsync();
                 reqs2.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
                 ClearUR(db, reqs2);
                 await db.SaveChangesAsync();
@@ -425,7 +425,7 @@ namespace SELLEVEX
 
             db.In_Receipts.RemoveRange(inRecs);
             await db.SaveChangesAsync();
-            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных документа завершено успешно.", _logger_source: nameof(DeleteOutsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных документа завершено успешно.", callerMemberName: nameof(DeleteOutsAsync));
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace SELLEVEX
         {
             DateTime? dt = null;
             if (item.RegDate != null) dt = item.RegDate.Value;
-            DataCleaningLogger.Instance.Write($"{_cm}: Вх. документ № {item.RegNumber} от {dt?.ToShortDateString()}, packageId: {item.PackageId}, отправитель {item.SenderOrg}", _logger_source: nameof(DeleteInsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Вх. документ № {item.RegNumber} от {dt?.ToShortDateString()}, packageId: {item.PackageId}, отправитель {item.SenderOrg}", callerMemberName: nameof(DeleteInsAsync));
 
             //Удаляем файлы
             await DeleteFilesForAsync(db, item, true);
@@ -464,7 +464,7 @@ namespace SELLEVEX
             await db.SaveChangesAsync();
 
             //Удаляем запись о запросе
-            var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && (x.RequestTYPE == RequestTypes.RT_400_TransportData || x.RequestTYPE == RequestTypes.RT_410_Download || x.RequestTYPE == RequestTypes.RT_430_Cancel)).ToArrayAsync();
+            var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу || x.RequestTYPE == RequestKind._410_Получение_Вложения || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)).ToArrayAsync();
             reqs1.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
             ClearUR(db, reqs1);
             await db.SaveChangesAsync();
@@ -472,12 +472,12 @@ namespace SELLEVEX
             var outRecs = await db.Out_Receipts.Where(x => x.Message_Id == item.Id).ToArrayAsync();
             foreach (var outRec in outRecs)
             {
-                var reqs2 = await db.UserRequests.Where(x => x.MelviliaDocumentId == outRec.Id && x.PackageId == outRec.PackageId && (x.RequestTYPE == RequestTypes.RT_200_CreateMessage || x.RequestTYPE == RequestTypes.RT_220_Uploaded)).ToArrayAsync();
+                var reqs2 = await db.UserRequests.Where(x => x.MelviliaDocumentId == outRec.Id && x.PackageId == outRec.PackageId && (x.RequestTYPE == RequestKind._200_создание_пакета_с_квитанцией || x.RequestTYPE == RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор)).ToArrayAsync();
                 reqs2.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
                 ClearUR(db, reqs2);
                 await db.SaveChangesAsync();
 
-                var reqs3 = await db.UserRequests.Where(x => x.SenderId.Equals("ROUTER", StringComparison.OrdinalIgnoreCase) && x.ParentId == outRec.PackageId && (x.RequestTYPE == RequestTypes.RT_400_TransportData || x.RequestTYPE == RequestTypes.RT_430_Cancel)).ToArrayAsync();
+                var reqs3 = await db.UserRequests.Where(x => x.SenderId.Equals("ROUTER", StringComparison.OrdinalIgnoreCase) && x.ParentId == outRec.PackageId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)).ToArrayAsync();
                 reqs3.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
                 ClearUR(db, reqs3);
                 await db.SaveChangesAsync();
@@ -486,7 +486,7 @@ namespace SELLEVEX
             db.Out_Receipts.RemoveRange(outRecs);
             await db.SaveChangesAsync();
 
-            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных документа завершено.", _logger_source: nameof(DeleteInsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных документа завершено.", callerMemberName: nameof(DeleteInsAsync));
         }
 
         /// <summary>
@@ -496,35 +496,35 @@ namespace SELLEVEX
         /// <param name="item"></param>
         public async Task DeleteInFailedReceiptsAsync(MelviliaDatabaseContext db, PackageToDeleteVM item)
         {
-            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций.", _logger_source: nameof(DeleteInFailedReceiptsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций.", callerMemberName: nameof(DeleteInFailedReceiptsAsync));
             try
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: вх. сб. квит {item.PackageId}", _logger_source: nameof(DeleteInFailedReceiptsAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: вх. сб. квит {item.PackageId}", callerMemberName: nameof(DeleteInFailedReceiptsAsync));
 
                 db.In_Receipts.RemoveById(item.Id);
                 //Удаляем запись о запросе
-                var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && (x.RequestTYPE == RequestTypes.RT_400_TransportData || x.RequestTYPE == RequestTypes.RT_430_Cancel)).ToArrayAsync();
+                var reqs1 = await db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу || x.RequestTYPE == RequestKind._430_подтверждение_получения_одного_пакета)).ToArrayAsync();
                 reqs1.ForEach(x => db.UserRequestsElements.RemoveRange(x.Elements));
                 ClearUR(db, reqs1);
                 await db.SaveChangesAsync();
-                DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций завершено успешно.", _logger_source: nameof(DeleteInFailedReceiptsAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций завершено успешно.", callerMemberName: nameof(DeleteInFailedReceiptsAsync));
             }
             catch (Exception ex)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций завершено с ошибкой: {ex.GetRootMessage()}", _logger_source: nameof(DeleteInFailedReceiptsAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Удаление данных сбойных квитанций завершено с ошибкой: {ex.GetRootMessage()}", callerMemberName: nameof(DeleteInFailedReceiptsAsync));
                 throw ex;
             }
         }
 
         public async Task DeletePackListsAsync(MelviliaDatabaseContext db)
         {
-            DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов созданных ранее самого первого пакета (хвосты)...", _logger_source: nameof(DeletePackListsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов созданных ранее самого первого пакета (хвосты)...", callerMemberName: nameof(DeletePackListsAsync));
 
             DateTime? _dt_IN = db.In_Messages.Min(x => x.CREATE_DATE);
             DateTime? _dt_OUT = db.Out_Messages.Min(x => x.CREATE_DATE);
 
-            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата по входящим: {_dt_IN}", _logger_source: nameof(DeletePackListsAsync));
-            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата по исходящим: {_dt_OUT}", _logger_source: nameof(DeletePackListsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата по входящим: {_dt_IN}", callerMemberName: nameof(DeletePackListsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата по исходящим: {_dt_OUT}", callerMemberName: nameof(DeletePackListsAsync));
 
             List<DateTime> dats = new List<DateTime>();
             if (_dt_IN != null) dats.Add(_dt_IN.Value);
@@ -532,23 +532,23 @@ namespace SELLEVEX
             if (dats.Count == 0) return;
             var df0 = dats.Min();
             var ddt = (new DateTime(df0.Year, df0.Month, df0.Day, 23, 59, 59)).AddDays(-1);
-            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата: {df0} -> {ddt}", _logger_source: nameof(DeletePackListsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Ранняя дата: {df0} -> {ddt}", callerMemberName: nameof(DeletePackListsAsync));
 
             int _ff1 = await db.UserRequests.CountAsync(x => x.CREATE_DATE <= ddt);
             int _ff2 = await db.UserRequestsElements.CountAsync(x => x.CREATE_DATE <= ddt);
             int _ff3 = await db.UserRequestsData.CountAsync(x => x.CREATE_DATE <= ddt);
-            DataCleaningLogger.Instance.Write($"{_cm}: Найдено записей для удаления - UR:{_ff1} URE:{_ff2} URD:{_ff3}", _logger_source: nameof(DeletePackListsAsync));
+            DataCleaningLogger.Instance.Write($"{_cm}: Найдено записей для удаления - UR:{_ff1} URE:{_ff2} URD:{_ff3}", callerMemberName: nameof(DeletePackListsAsync));
 
             try
             {
                 var _FF11 = await db.Database.ExecuteSqlCommandAsync("delete from USERS_REQUESTS where CREATE_DATE <= @p0", ddt);
                 await db.Database.ExecuteSqlCommandAsync("delete from USERS_REQUESTS_ELEMENTS where CREATE_DATE <= @p0", ddt);
                 var _FF33 = await db.Database.ExecuteSqlCommandAsync("delete from USERS_REQUESTS_DATA where CREATE_DATE <= @p0", ddt);
-                DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов по входящим созданных ранее самого первого пакета (хвосты): ОК (UR:{_FF11} URE:{_ff2} URD:{_FF33})", _logger_source: nameof(DeletePackListsAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов по входящим созданных ранее самого первого пакета (хвосты): ОК (UR:{_FF11} URE:{_ff2} URD:{_FF33})", callerMemberName: nameof(DeletePackListsAsync));
             }
             catch (Exception ex)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов созданных ранее самого первого пакета (хвосты): завершено с ошибкой: {ex.GetRootMessage()}", _logger_source: nameof(DeletePackListsAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Удаление запросов созданных ранее самого первого пакета (хвосты): завершено с ошибкой: {ex.GetRootMessage()}", callerMemberName: nameof(DeletePackListsAsync));
                 throw ex;
             }
         }
@@ -591,13 +591,13 @@ namespace SELLEVEX
                         int fbi = inFile.FileData.Id;
                         db.In_Files_Data.Remove(inFile.FileData);
                         inFile.FileData = null;
-                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', удалено содержимое файла", _logger_source: nameof(DeleteFilesForAsync));
+                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', удалено содержимое файла", callerMemberName: nameof(DeleteFilesForAsync));
                         var blocks = db.In_Files_Data.Where(x => x.FirstBlockId == fbi);
                         db.In_Files_Data.RemoveRange(blocks);
                     }
                     else
                     {
-                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', ошибка при удалении содержимого файла: содержимое файла не найдено в базе данных ИПО, удаление не выполнено", _logger_source: nameof(DeleteFilesForAsync));
+                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', ошибка при удалении содержимого файла: содержимое файла не найдено в базе данных ИПО, удаление не выполнено", callerMemberName: nameof(DeleteFilesForAsync));
                         success = false;
                     }
 
@@ -607,7 +607,7 @@ namespace SELLEVEX
                         int fbi = inFile.FileDataPdfA.Id;
                         db.In_Files_Data.Remove(inFile.FileDataPdfA);
                         inFile.FileDataPdfA = null;
-                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', удалено содержимое файла pdfa", _logger_source: nameof(DeleteFilesForAsync));
+                        DataCleaningLogger.Instance.Write($"{_cm}: Файл '{inFile.RealName}', удалено содержимое файла pdfa", callerMemberName: nameof(DeleteFilesForAsync));
                         var blocks = db.In_Files_Data.Where(x => x.FirstBlockId == fbi);
                         db.In_Files_Data.RemoveRange(blocks);
                     }

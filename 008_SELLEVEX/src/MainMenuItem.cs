@@ -120,17 +120,17 @@ namespace SELLEVEX
 
         /// <summary>
         /// The visibility check makes the command do nothing for menu items that have no refresh
-        /// button. The outgoing zone reloads LogicFolderKind.Out, and every other zone reloads
-        /// LogicFolderKind.In.
+        /// button. The outgoing zone reloads LogicFolderKind.Out_ToSend, and every other zone reloads
+        /// LogicFolderKind.In_ToRegister.
         /// </summary>
         private async System.Threading.Tasks.Task RefreshDataByImgAsync()
         {
             if (UpdateButtonVisibility == Visibility.Visible)
             {
                 if (ZoneKind == ZoneKinds._0_Исходящие)
-                    await View.Windows.MainWindow.Instance.ForceUpdateAsync(LogicFolderKind.Out);
+                    await View.Windows.MainWindow.Instance.ForceUpdateAsync(LogicFolderKind.Out_ToSend);
                 else
-                    await View.Windows.MainWindow.Instance.ForceUpdateAsync(LogicFolderKind.In);
+                    await View.Windows.MainWindow.Instance.ForceUpdateAsync(LogicFolderKind.In_ToRegister);
             }
         }
 

@@ -52,7 +52,7 @@ namespace SELLEVEX
                     {
                         // Only responses of the received-message type for this incoming message
                         // are read, and each one holds the package as JSON.
-                        var urs = UserRequestRepository.GetPocoByMessageId(db, SourceFolder.In, id).Where(x => x.RequestTYPE == (int)UserRequestTypeKind.AnsRecvMessage).ToArray();
+                        var urs = UserRequestRepository.GetPocoByMessageId(db, SourceFolder.Входящие, id).Where(x => x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу).ToArray();
                         if (urs.Length > 0)
                         {
                             foreach (var ur in urs)
@@ -187,7 +187,7 @@ namespace SELLEVEX
 
                         // The PDF copy is written only when it is stored and the setting asks for
                         // both forms, whether or not the original's content exists.
-                        if (row.FileDataPdfAId != null && OpsInDb.Main.AttachFilesConvertation == AttachFilesType.both)
+                        if (row.FileDataPdfAId != null && OpsInDb.Main.AttachFilesConvertation == AttachFilesType.Attach)
                         {
                             // The same name check and counter apply as for the original, so a PDF
                             // copy named like an already written file gets a suffix.

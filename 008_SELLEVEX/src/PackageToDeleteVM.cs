@@ -37,11 +37,11 @@ namespace SELLEVEX
             RegDate = regDate;
             MessageGuid = messageGuid;
             SenderOrg = senderOrg;
-            // HiddenLevel is get-only, so this is the only place it is set: 1 for Message, 2 for
-            // Registration, and it keeps the default 0 for any other kind.
-            if(hlk == HiddenLevelKind.Message)
+            // HiddenLevel is get-only, so this is the only place it is set: 1 for Скрытый, 2 for
+            // Удалён, and it keeps the default 0 for any other kind.
+            if(hlk == HiddenLevelKind.Скрытый)
                 HiddenLevel = 1;
-            if(hlk == HiddenLevelKind.Registration)
+            if(hlk == HiddenLevelKind.Удалён)
                 HiddenLevel = 2;
         }
 

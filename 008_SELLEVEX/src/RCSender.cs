@@ -40,7 +40,7 @@ namespace SELLEVEX
             UserSenderLogger.Instance.Write($"Выделено документов для отправки: {documentsForSend.Count()}");
 
             needUpdate = true;
-            if (string.IsNullOrEmpty(SharedVariables.CurrentServiceId))
+            if (string.IsNullOrEmpty(SharedSettings.Current.CurrentIdAbonent))
             {
                 DialogFactory.ShowMessage($"В настройках ИПО отсутствует служебный идентификатор СЭД.");
                 return;
@@ -1172,7 +1172,7 @@ namespace SELLEVEX
             return result.ToArray();
         }
 
-        private static async Task<string[]> SaveInfoToSedAsync(int docIsn, string noteMessage, DateTime? dateSend, Out_Message message)
+        internal static async Task<string[]> SaveInfoToSedAsync(int docIsn, string noteMessage, DateTime? dateSend, Out_Message message)
         {
             var result = new List<string>();
             Out_Addressee[] addressees = Out_Addressee_Repository.Select(message.Id, null);
@@ -1208,7 +1208,7 @@ namespace SELLEVEX
             return result.ToArray();
         }
 
-        private static async Task<string> GetFileAttachmentIdAsync(Out_File file, string packageId, EdRcOut rc, StoredSettings ss)
+        internal static async Task<string> GetFileAttachmentIdAsync(Out_File file, string packageId, EdRcOut rc, StoredSettings ss)
         {
             string result;
             if (file.SentStatus != SentStatusKind.Completed)
@@ -1311,7 +1311,7 @@ namespace SELLEVEX
             return result;
         }
 
-        private static async Task<string> GetSignInJsonAsync(EdRcOut rc, List<Out_Eds> edsToSend, int fileIsn)
+        internal static async Task<string> GetSignInJsonAsync(EdRcOut rc, List<Out_Eds> edsToSend, int fileIsn)
         {
             var signatures = new List<SignatureToSend>();
 
@@ -1339,7 +1339,7 @@ namespace SELLEVEX
             return JsonConvert.SerializeObject(signatures);
         }
 
-        private static bool SendEds(string signInJson, string packageId, string attachId, StoredSettings ss,
+        internal static bool SendEds(string signInJson, string packageId, string attachId, StoredSettings ss,
             out string responseString, out string responseCode, out string url, out string errorText)
         {
             responseCode = errorText = url = responseString = string.Empty;
@@ -1361,7 +1361,7 @@ namespace SELLEVEX
             }
             catch (Exception ex)
             {
-                if (!string.IsNullOrEmpty(responseCode))
+                if (string.IsNullOrEmpty(responseCode))
                     responseCode = "601";
                 var ex1 = ex.SearchExceptionByType(typeof(JsonSerializationException));
                 if (ex1 != null)
@@ -1372,7 +1372,7 @@ namespace SELLEVEX
             }
         }
 
-        private static bool ConfirmPackageSend(string packageId, out string responseCode, out string answer)
+        internal static bool ConfirmPackageSend(string packageId, out string responseCode, out string answer)
         {
             var parameters = new Dictionary<RequestBuilderParameterType, string>
             {
@@ -1393,7 +1393,7 @@ namespace SELLEVEX
             }
         }
 
-        private static void HandleError(Exception ex, Out_Message message, bool isOais,
+        internal static void HandleError(Exception ex, Out_Message message, bool isOais,
            out string outMessageMessage, out string noteMessage, out string logMessage, out string dialogMessage, out string errorCode, out OutMessageStatus status)
         {
             outMessageMessage = noteMessage = logMessage = dialogMessage = errorCode = string.Empty;
@@ -1525,14 +1525,14 @@ namespace SELLEVEX
                  EdConvert.ToInt_N(isnDelivery), note, Convert.ToString(regNumber), EdConvert.ToDateTime_N(regDate), 0);
         }
 
-        private static void RestoreTempSendOaisFolder()
+        internal static void RestoreTempSendOaisFolder()
         {
             var tempDirPath = Path.Combine(SharedSettings.FolderTemp, "SEND_OAIS");
             if (!Directory.Exists(tempDirPath))
                 Directory.CreateDirectory(tempDirPath);
         }
 
-        private static void ClearTempSendOaisFolder()
+        internal static void ClearTempSendOaisFolder()
         {
             var tempDirPath = Path.Combine(SharedSettings.FolderTemp, "SEND_OAIS");
 

@@ -48,7 +48,7 @@ namespace SELLEVEX
             if (dlgResult == true)
             {
                 // Подготовить базовую основу к будущей директории и создать её
-                string dirMainFoldName = sf == SourceFolder.Out ? "Документ № " + regNum + " от " + docDate
+                string dirMainFoldName = sf == SourceFolder.Исходящие ? "Документ № " + regNum + " от " + docDate
                                                                 : "Документ № (исх.) " + regNum + " от " + docDate;
                 dirMainFoldName = dirMainFoldName.Replace('/', '_');
                 string unloadMainFolder = Path.Combine(vbd.SelectedPath, dirMainFoldName);
@@ -61,16 +61,16 @@ namespace SELLEVEX
 
                     // Выгрузить запросы
                     List<UserRequest> requests = new List<UserRequest>();
-                    if (sf == SourceFolder.Out)
+                    if (sf == SourceFolder.Исходящие)
                         requests = UserRequestRepository.GetByRecieptIdExOut(rec.Id, rec.PackageId, rec.MsgId);
-                    if (sf == SourceFolder.In)
+                    if (sf == SourceFolder.Входящие)
                         requests = UserRequestRepository.GetByPackageIdEx(rec.PackageId, rec.MsgId);
                     for (int i = 0; i < requests.Count; i++)
                     {
                         UserRequest req = requests[i];
                         string confirmCheckCommon = string.Empty;
                         string statusCheckResult = string.Empty;
-                        if (((RequestKind)req.RequestTYPE) == RequestKind.SmdoMelvilia400_StatusReq)
+                        if (((RequestKind)req.RequestTYPE) == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу)
                             statusCheckResult = req.ConfirmId;
                         else
                             confirmCheckCommon = req.ConfirmId;
@@ -79,7 +79,7 @@ namespace SELLEVEX
                                                                             req.RequestDATE, req.ErrorCode,
                                                                             req.ErrorText, confirmCheckCommon,
                                                                             statusCheckResult, req.UserIdMELVILIA,
-                                                                            login: "", req.SenderId);
+                                                                            parentId: "", senderId: req.SenderId);
                         UnloadRequest(sf, i, requestOS, mainFolderPath);
                     }
                 }
@@ -99,38 +99,38 @@ namespace SELLEVEX
             string unloadPath = string.Empty;
             switch (request.RequestType)
             {
-                case RequestKind.SmdoMelvilia10_PingReq:         // 10
-                case RequestKind.SmdoMelvilia100_Auth:           // 100
-                case RequestKind.SmdoMelvilia200_2_Report_Req:   // 200
-                case RequestKind.SmdoMelvilia220_Hello:          // 220
-                case RequestKind.SmdoMelvilia400_StatusReq:      // 400
+                case RequestKind._010_создание_заявки_на_отправку_документа:         // 10
+                case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:           // 100
+                case RequestKind._200_создание_пакета_с_квитанцией:   // 200
+                case RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор:          // 220
+                case RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу:      // 400
                     {
                         unloadPath = PrepareDirectory(mainFolderPath, dirName);
                         break;
                     }
 
-                case RequestKind.SmdoMelvilia20_DeliveryResult:  // 20
+                case RequestKind._020_добавление_файла_к_документу:  // 20
                     {
                         unloadPath = PrepareDirectory(mainFolderPath, dirName + " " + request.FileAttachName);
                         break;
                     }
 
-                case RequestKind.SmdoMelvilia30_BeFile:          // 30
+                case RequestKind._030_добавление_ЭЦП_к_документу:          // 30
                     {
                         unloadPath = PrepareDirectory(mainFolderPath, dirName + " " + request.FileAttachName);
                         break;
                     }
 
-                case RequestKind.SmdoMelvilia410_BeFile_Ack:     // 410
+                case RequestKind._410_Получение_Вложения:     // 410
                     {
                         unloadPath = PrepareDirectory(mainFolderPath, dirName + " " + request.FileAttachName);
                         break;
                     }
 
-                case RequestKind.SmdoMelvilia430_AisFiles_Get:   // 430
+                case RequestKind._430_подтверждение_получения_одного_пакета:   // 430
                     {
                         string idFromAis = request.IdFromAisAnswer == "---" ? "" : request.IdFromAisAnswer;
-                        unloadPath = sourceFolder == SourceFolder.Out ? PrepareDirectory(mainFolderPath, dirName + " " + idFromAis)
+                        unloadPath = sourceFolder == SourceFolder.Исходящие ? PrepareDirectory(mainFolderPath, dirName + " " + idFromAis)
                                                                       : PrepareDirectory(mainFolderPath, dirName);
                         break;
                     }
@@ -152,8 +152,8 @@ namespace SELLEVEX
 
                 switch (req.RequestTYPE)
                 {
-                    case RequestKind.SmdoMelvilia220_Hello:
-                    case RequestKind.SmdoMelvilia430_AisFiles_Get:
+                    case RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор:
+                    case RequestKind._430_подтверждение_получения_одного_пакета:
                         {
                             File.WriteAllText(unloadReqPath, req.Request?.Url);
                             File.WriteAllText(unloadAnsPath, req.ErrorCode);

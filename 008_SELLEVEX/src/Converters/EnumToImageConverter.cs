@@ -20,9 +20,9 @@ namespace SELLEVEX.Converters
                 case RequestStatus requestStatus:
                     switch (requestStatus)
                     {
-                        case RequestStatus.Approved:
+                        case RequestStatus.Положительный_ответ:
                             return "/Images/3_success_16.png";
-                        case RequestStatus.Denied:
+                        case RequestStatus.Отрицательный_ответ:
                             return "/Images/deny16.png";
                         default:
                             return null;

@@ -20,11 +20,11 @@ namespace SELLEVEX.Converters
                 case PackageTypeKind packageTypeKind:
                     switch (packageTypeKind)
                     {
-                        case PackageTypeKind.out_message_receipt:
+                        case PackageTypeKind.КвитанцияАдресата:
                             return "/Images/Ack_16.png";
-                        case PackageTypeKind.out_message:
+                        case PackageTypeKind.Документ:
                             return "/Images/Document_16.png";
-                        case PackageTypeKind.out_deliv_receipt:
+                        case PackageTypeKind.КвитанцияМаршрутизатора:
                             return "/Images/RouterAck_16.png";
                     }
                     break;

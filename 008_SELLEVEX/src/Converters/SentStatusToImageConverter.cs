@@ -21,17 +21,17 @@ namespace SELLEVEX.Converters
 
                     switch (sentStatusKind)
                     {
-                        case SentStatusKind.out_created:
+                        case SentStatusKind.Создана:
                             return "/Images/0_created_16.png";
-                        case SentStatusKind.out_not_sent:
+                        case SentStatusKind.НеОтправлена:
                             return "/Images/1_notsent_16.png";
-                        case SentStatusKind.out_waiting:
+                        case SentStatusKind.Ожидаем:
                             return "/Images/2_waiting_16.png";
-                        case SentStatusKind.out_success:
+                        case SentStatusKind.Успешно:
                             return "/Images/3_success_16.png";
-                        case SentStatusKind.out_with_error:
+                        case SentStatusKind.Ошибочно:
                             return "/Images/4_witherr_16.png";
-                        case SentStatusKind.out_warning:
+                        case SentStatusKind.Внимание:
                             return "/Images/5_warning_16.png";
                     }
                     break;

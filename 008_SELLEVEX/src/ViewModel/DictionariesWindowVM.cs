@@ -25,7 +25,7 @@ namespace SELLEVEX.ViewModel
 		{
 			var delo = Hatiko.CurrentProvider;
 
-		  if( Hatiko.ApiKind == DeloApiKind.SoapRepl )
+		  if( Hatiko.ApiKind == DeloApiKind.EAPI )
     	{
 			  var recordsetDT = await delo.ExecuteDynamicAsync( @"
 SELECT

@@ -275,7 +275,7 @@ namespace SELLEVEX.View.Windows
             if (AppCommandArgs.SuppressTasks)
                 return;
 
-            if (SharedSettings.Current.IntegrationType == IntegrationKind.OaisCircuit)
+            if (SharedSettings.Current.IntegrationType == IntegrationKind.Автомат)
             {
                 ActivityUpdater_Thread.Instance.Initialize();
 

@@ -581,6 +581,13 @@ namespace SELLEVEX.View.Windows {
 		}
 
 		/// <summary>
+		/// Значок в трее заново (набор значков мог смениться в настройках)
+		/// </summary>
+		public void UpdateIcon() {
+			MainWindow.Instance.MyNotifyIcon.Icon = TempStatic.GetStateIcon(AppIconKind.Normal_1);
+		}
+
+		/// <summary>
 		/// Показать окно с информацией о программе
 		/// </summary>
 		private void ShowAboutDialog() {

@@ -61,14 +61,14 @@ namespace SELLEVEX.View.Windows
 
 		private void TextBlock_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			if (this.vm.SelectedPoc.Kind == PackageTypeKind.Request)
+			if (this.vm.SelectedPoc.Kind == PackageTypeKind.Документ)
 			{
-				DocRequests_Window w1 = new DocRequests_Window(SourceFolder.PA, this.vm.SelectedPoc.Id, this.vm.SelectedPoc.PackageId, this.vm.SelectedPoc.OutRegNum, this.vm.SelectedPoc.OutRegDat?.ToShortDateString());
+				DocRequests_Window w1 = new DocRequests_Window(SourceFolder.Входящие, this.vm.SelectedPoc.Id, this.vm.SelectedPoc.PackageId, this.vm.SelectedPoc.OutRegNum, this.vm.SelectedPoc.OutRegDat?.ToShortDateString());
 				w1.ShowDialog();
 			}
 			else
 			{
-				AckRequests_Window w = new AckRequests_Window(SourceFolder.SA, this.vm.SelectedPoc.Id, this.vm.SelectedPoc.OutRegNum, this.vm.SelectedPoc.OutRegDat?.ToShortDateString(), MessageStatus.NoStatus, this.vm.SelectedPoc.PackageId, this.vm.SelectedPoc.MsgId);
+				AckRequests_Window w = new AckRequests_Window(SourceFolder.ВходящиеСбКвит, this.vm.SelectedPoc.Id, this.vm.SelectedPoc.OutRegNum, this.vm.SelectedPoc.OutRegDat?.ToShortDateString(), MessageStatus._1_Unknown, this.vm.SelectedPoc.PackageId, this.vm.SelectedPoc.MsgId);
 				w.ShowDialog();
 			}
 		}
@@ -89,7 +89,7 @@ namespace SELLEVEX.View.Windows
 		{
 			var selectedItem = restSdpLV.SelectedValue;
 			if (selectedItem is DocParRestItem rc)
-				await Hatiko.CurrentProvider.ViewRcAsync(rc.Isn, SylaVia.ViewRcKind.RestExplr);
+				await Hatiko.CurrentProvider.ViewRcAsync(rc.Isn, SylaVia.ViewRcKind.CardAndCabFromRc);
 		}
 
 		private async void manageSpaceTabItem_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -92,7 +92,7 @@ namespace SELLEVEX.View.UserControls.Folders
 
         private void PackageIdDocument_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var f = new DocRequests_Window(SourceFolder.Out,
+            var f = new DocRequests_Window(SourceFolder.Исходящие,
                 viewModel.SelectedDocOut.Id,
                 viewModel.SelectedDocOut.PackageId,
                 viewModel.SelectedDocOut.RegNum,
@@ -102,7 +102,7 @@ namespace SELLEVEX.View.UserControls.Folders
 
         private void PackageIdReciept_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var f = new AckRequests_Window(SourceFolder.Out,
+            var f = new AckRequests_Window(SourceFolder.Исходящие,
                 viewModel.SelectedReceipt.Id,
                 viewModel.SelectedDocOut.RegNum,
                 viewModel.SelectedDocOut.DocDate.ToShortDateString(),

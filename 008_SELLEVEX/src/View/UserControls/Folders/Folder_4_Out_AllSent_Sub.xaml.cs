@@ -134,7 +134,7 @@ namespace SELLEVEX.View.UserControls.Folders
 
         private void PackageIdDocument_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var f = new DocRequests_Window(SourceFolder.Out,
+            var f = new DocRequests_Window(SourceFolder.Исходящие,
                 viewModel.SelectedDocument.Id,
                 viewModel.SelectedDocument.PackageId,
                 viewModel.SelectedDocument.RegNum,
@@ -144,7 +144,7 @@ namespace SELLEVEX.View.UserControls.Folders
 
         private void PackageIdReciept_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            var f = new AckRequests_Window(SourceFolder.Out,
+            var f = new AckRequests_Window(SourceFolder.Исходящие,
                 viewModel.SelectedReceipt.Id,
                 viewModel.SelectedDocument?.RegNum,
                 viewModel.SelectedDocument?.DocDate.ToShortDateString(),

@@ -46,7 +46,7 @@ public partial class Folder_5_In_ToRegister : ILogicFolder
 
 	private void Doc_PackageId_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
 		DocRequests_Window req = new(
-		  selectedFolder: SourceFolder.Input,
+		  selectedFolder: SourceFolder.Входящие,
 		  selectedDocId: viewModel.SelectedDocument.Id,
 		  docPackageId: viewModel.SelectedDocument.PackageId,
 		  docRegNumber: viewModel.SelectedDocument.RegNumber,

@@ -71,7 +71,7 @@ namespace SELLEVEX.View.UserControls.Folders
         private async void DocListView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (viewModel.SelectedDocument != null)
-                await Hatiko.CurrentProvider.ViewRcAsync(viewModel.SelectedDocument.Isn, ViewRcKind.Document);
+                await Hatiko.CurrentProvider.ViewRcAsync(viewModel.SelectedDocument.Isn, ViewRcKind.CardAndCabFromRc);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace SELLEVEX.View.UserControls.Folders
         private void Doc_PackageId_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             var docRequestsWindow = new DocRequests_Window(
-                SourceFolder.Folder_7_InRefused,
+                SourceFolder.Входящие,
                 viewModel.SelectedDocument.Id,
                 viewModel.SelectedDocument.PackageId,
                 viewModel.SelectedDocument.RegNumber,

@@ -59,7 +59,7 @@ namespace SELLEVEX.View.UserControls.Folders
         private void Doc_PackageId_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             var docRequestsWindow = new DocRequests_Window(
-                SourceFolder.Folder_7_InRefused,
+                SourceFolder.Входящие,
                 viewModel.SelectedDocument.Id,
                 viewModel.SelectedDocument.PackageId,
                 viewModel.SelectedDocument.RegNumber,

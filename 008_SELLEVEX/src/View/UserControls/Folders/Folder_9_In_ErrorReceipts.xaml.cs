@@ -60,11 +60,11 @@ namespace SELLEVEX.View.UserControls.Folders
         private void Doc_PackageId_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             var ackRequestsWindow = new AckRequests_Window(
-               SourceFolder.Folder_9_InErrorReceipts,
+               SourceFolder.ВходящиеСбКвит,
                viewModel.SelectedErrorRecept.Id,
                viewModel.SelectedErrorRecept.RegNumber,
                viewModel.SelectedErrorRecept.Regdate?.ToShortDateString(),
-               MessageStatus.Error,        //<------- Статус.
+               MessageStatus._1_Unknown,        //<------- Статус.
                viewModel.SelectedErrorRecept.PackageId,
                null);
             ackRequestsWindow.ShowDialog();

@@ -40,6 +40,19 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         /// </summary>
         public ICommand VerifySigCommand { get; protected set; }
 
+        /// <summary>
+        /// Проверка ЭЦП выбранного файла
+        /// </summary>
+        public virtual Task VerifySigAsync()
+        {
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Обновление списка документов папки из кэша
+        /// </summary>
+        public abstract void RefreshDocuments(FolderKinds folderKind);
+
         #endregion
 
         #region Binding TopDocsTitle

@@ -22,7 +22,6 @@ using SelleVex.Loggers;
 using SelleVex.Parameters;
 using SelleVex.UI.MessageBox;
 using SELLEVEX.View.UserControls.FoldersViewModels;
-using SELLEVEX.View.UserControls.UserControlsViewModels;
 using SELLEVEX.View.Windows;
 using LinqKit;
 using System;
@@ -442,7 +441,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         }
         private async Task OpenDocInSedAsync()
         {
-            await Hatiko.CurrentProvider.ViewRcAsync(SelectedDocOut.Isn, ViewRcKind.View);
+            await Hatiko.CurrentProvider.ViewRcAsync(SelectedDocOut.Isn, ViewRcKind.CardAndCabFromRc);
         }
         public async Task CreateSigAsync()
         {

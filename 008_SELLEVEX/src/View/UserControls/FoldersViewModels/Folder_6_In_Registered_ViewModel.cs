@@ -61,8 +61,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
 
             int countHidden = TempUpdater.ShowOnlyCurrentUserRecords ?
-                BaseDataList<ListInRegistered, DocIn>.Instance.Data.Count(x => x.HiddenLevel == HiddenLevelKind.OnlyAssistant && x.UserIdMelvilia == SharedSettings.Current.UserId) :
-                BaseDataList<ListInRegistered, DocIn>.Instance.Data.Count(x => x.HiddenLevel == HiddenLevelKind.OnlyAssistant);
+                BaseDataList<ListInRegistered, DocIn>.Instance.Data.Count(x => x.HiddenLevel == HiddenLevelKind.Скрытый && x.UserIdMelvilia == SharedSettings.Current.UserId) :
+                BaseDataList<ListInRegistered, DocIn>.Instance.Data.Count(x => x.HiddenLevel == HiddenLevelKind.Скрытый);
 
             TopDocsTitle = string.Format(_topDocsTitleFormat, DocumentList.Count, countHidden);
 

@@ -141,7 +141,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     infos.Add($"Подробности выполнения повторной обработки смотрите в файле TraceLog.txt");
                     DialogFactory.ShowMessage($"Отправка на повторную обработку:\r\n{string.Join("\r\n", infos)}.");
                 }
-                Updater.StartAsync(LogicFolderKind.LogicFolder_9_ErrorReceipts_In);
+                await Updater.StartAsync(LogicFolderKind.In_ErrorReceipts);
             }
         }
 
@@ -155,7 +155,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
             try
             {
-                using (var checkiner = new Checkiner(CheckinOperationType.RepeatReceiptProcessing, CheckinTargetType.Receipt, rec.Id))
+                using (var checkiner = new Checkiner(CheckinOperationType._90_повтор_сб_квит, CheckinTargetType.ID_записи_в_БД_ИПО, rec.Id))
                 {
                     using (var ctx = new MelviliaDatabaseContext(null))
                     {
