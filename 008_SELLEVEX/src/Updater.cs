@@ -14,7 +14,7 @@ namespace SELLEVEX
 {
     internal sealed class Updater
     {
-        public static async Task StartAsync(LogicFolderKind fldKind = LogicFolderKind.AllDocumentsToday)
+        public static async Task StartAsync(LogicFolderKind fldKind = LogicFolderKind.All)
         {
             if (UiMessage.DoSomething())
             {
@@ -36,21 +36,21 @@ namespace SELLEVEX
                 {
                     db.Faster();
 
-                    if (fldKind == LogicFolderKind.AllDocumentsToday || fldKind == LogicFolderKind.OutNotSentDocsToday) await ListOutToSend.Instance.RefreshAsync(null);
-                    if (fldKind == LogicFolderKind.AllDocumentsToday || fldKind == LogicFolderKind.OutProcessingDocsToday) await ListOutSending.Instance.RefreshAsync(db);
-                    if (fldKind == LogicFolderKind.AllDocumentsToday) await ListOutAllSent.Instance.RefreshAsync(db);
+                    if (fldKind == LogicFolderKind.All || fldKind == LogicFolderKind.Out_ToSend) await ListOutToSend.Instance.RefreshAsync(null);
+                    if (fldKind == LogicFolderKind.All || fldKind == LogicFolderKind.Out_Sending) await ListOutSending.Instance.RefreshAsync(db);
+                    if (fldKind == LogicFolderKind.All) await ListOutAllSent.Instance.RefreshAsync(db);
 
                     MainWindow.Instance.SetSendedAisDocs(string.Format("Сегодня отправлено документов ОАИС: {0}", ListOutAllSent.SendedOaisDocsCount));
 
-                    if (fldKind == LogicFolderKind.AllDocumentsToday || fldKind == LogicFolderKind.InNotRegisteredDocsToday) await ListInNotRegistered.Instance.RefreshAsync(db);
-                    if (fldKind == LogicFolderKind.AllDocumentsToday)
+                    if (fldKind == LogicFolderKind.All || fldKind == LogicFolderKind.In_ToRegister) await ListInNotRegistered.Instance.RefreshAsync(db);
+                    if (fldKind == LogicFolderKind.All)
                     {
                         await ListInRegistered.Instance.RefreshAsync(db);
                         await ListInErrorDocuments.Instance.RefreshAsync(db);
                         await ListInErrorReceipts.Instance.RefreshAsync(db);
                     }
 
-                    if (fldKind == LogicFolderKind.ErrorReceiptsListIn)
+                    if (fldKind == LogicFolderKind.In_ErrorReceipts)
                     {
                         await ListInErrorReceipts.Instance.RefreshAsync(db);
                     }

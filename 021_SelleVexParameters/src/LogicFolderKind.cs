@@ -24,7 +24,10 @@ namespace SelleVex.Parameters
         In_ErrorDocuments,
         In_ErrorReceipts,
 
-        Out_Sending
+        Out_Sending,
+
+        /// <summary>Обновление папок после смены флажков "только мои" / "АП"</summary>
+        InProcessing
     }
     #endregion
 

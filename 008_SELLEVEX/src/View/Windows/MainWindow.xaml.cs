@@ -152,7 +152,7 @@ namespace SELLEVEX.View.Windows
 
         private async void ViewModel_OnRefreshRequired(object sender, EventArgs e)
         {
-            await ForceUpdateAsync(LogicFolderKind.AllFolders);
+            await ForceUpdateAsync(LogicFolderKind.All);
         }
 
         private void ViewModel_OnSettignsApplied(object sender, EventArgs e)
@@ -162,7 +162,7 @@ namespace SELLEVEX.View.Windows
                 ProcessExit(false, "Приложение будет закрыто");
             }
             else if (SharedVariables.UpdateLists)
-                RefreshFolderContent(LogicFolderKind.AllFolders, false);
+                RefreshFolderContent(LogicFolderKind.All, false);
 
             this.viewModel.UpdateIcon();
         }
@@ -387,13 +387,13 @@ namespace SELLEVEX.View.Windows
             ProgressBarView.UserStateLabel.Content = userState;
         }
 
-        public async Task ForceUpdateAsync(LogicFolderKind scaleOfUpdate = LogicFolderKind.AllFolders)
+        public async Task ForceUpdateAsync(LogicFolderKind scaleOfUpdate = LogicFolderKind.All)
         {
             if (viewModel.CanRefresh)
             {
                 viewModel.CanRefresh = false;
                 _lastInputElement = FocusManager.GetFocusedElement(this);
-                if (scaleOfUpdate == LogicFolderKind.AllFolders || scaleOfUpdate == LogicFolderKind.InToRegister)
+                if (scaleOfUpdate == LogicFolderKind.All || scaleOfUpdate == LogicFolderKind.In_ToRegister)
                 {
                     SharedVariables.NewDocumentCount = 0;
                     viewModel.StatusText = "Получены документы, но не отображены в папке \"Для регистрации\": 0";
@@ -410,9 +410,9 @@ namespace SELLEVEX.View.Windows
                 catch { }
                 finally { viewModel.CanRefresh = true; }
 
-                if (scaleOfUpdate == LogicFolderKind.OutOutbox)
+                if (scaleOfUpdate == LogicFolderKind.Out_ToSend)
                     viewModel.SelectFolder(FolderKinds._010_OutToSend);
-                else if (scaleOfUpdate == LogicFolderKind.InToRegister)
+                else if (scaleOfUpdate == LogicFolderKind.In_ToRegister)
                     viewModel.SelectFolder(FolderKinds._110_InToRegister);
             }
         }
@@ -598,7 +598,7 @@ namespace SELLEVEX.View.Windows
 
         private void CheckBox_ShowHiddenDocuments_Click(object sender, RoutedEventArgs e)
         {
-            RefreshFolderContent(LogicFolderKind.OutAllFolders, false);
+            RefreshFolderContent(LogicFolderKind.Hidden, false);
         }
 
         /// <summary>
@@ -615,7 +615,7 @@ namespace SELLEVEX.View.Windows
             {
                 switch (folder)
                 {
-                    case LogicFolderKind.AllFolders:
+                    case LogicFolderKind.All:
                         fromFolder = "Обновление всех логических папок";
                         foreach (KeyValuePair<FolderKinds, ILogicFolder> af in activatedFolders)
                         {
@@ -642,7 +642,7 @@ namespace SELLEVEX.View.Windows
                         activatedFolders[FolderKinds._160_InErrorReceipts].RefreshFromCache(FolderKinds._160_InErrorReceipts);
                         break;
 
-                    case LogicFolderKind.OutAllFolders:
+                    case LogicFolderKind.Hidden:
                         activatedFolders[FolderKinds._020_OutSending].RefreshFromCache(FolderKinds._020_OutSending);
                         activatedFolders[FolderKinds._030_OutAllSent].RefreshFromCache(FolderKinds._030_OutAllSent);
                         activatedFolders[FolderKinds._040_OutAllSentNotDeliv].RefreshFromCache(FolderKinds._040_OutAllSentNotDeliv);
@@ -655,12 +655,12 @@ namespace SELLEVEX.View.Windows
                         activatedFolders[FolderKinds._110_InToRegister].RefreshFromCache(FolderKinds._110_InToRegister);
                         break;
 
-                    case LogicFolderKind.OutOutbox:
+                    case LogicFolderKind.Out_ToSend:
                         fromFolder = "Обновление папки Для отправки";
                         activatedFolders[FolderKinds._010_OutToSend].RefreshFromCache(FolderKinds._010_OutToSend);
                         break;
 
-                    case LogicFolderKind.OutSendedAll:
+                    case LogicFolderKind.Out_AllSent:
                         activatedFolders[FolderKinds._030_OutAllSent].RefreshFromCache(FolderKinds._030_OutAllSent);
                         activatedFolders[FolderKinds._040_OutAllSentNotDeliv].RefreshFromCache(FolderKinds._040_OutAllSentNotDeliv);
                         activatedFolders[FolderKinds._050_OutAllSentDelivDisp].RefreshFromCache(FolderKinds._050_OutAllSentDelivDisp);
@@ -672,12 +672,12 @@ namespace SELLEVEX.View.Windows
 
                         break;
 
-                    case LogicFolderKind.InToRegister:
+                    case LogicFolderKind.In_ToRegister:
                         fromFolder = "Обновление папки Для регистрации";
                         activatedFolders[FolderKinds._110_InToRegister].RefreshFromCache(FolderKinds._110_InToRegister);
                         break;
 
-                    case LogicFolderKind.InErrReceipts:
+                    case LogicFolderKind.In_ErrorReceipts:
                         activatedFolders[FolderKinds._160_InErrorReceipts].RefreshFromCache(FolderKinds._160_InErrorReceipts);
                         break;
                 }
