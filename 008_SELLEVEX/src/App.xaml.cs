@@ -92,12 +92,12 @@ namespace SELLEVEX
             ProcessArgs(e.Args);
             ReadDictionaries();
 
-            try { OnStartChecker.TryReadSettings(log: null); }
+            try { OnStartChecker.TryReadSettings(null); }
             catch (AppKillRequestException) { Current.Shutdown(); return; }
             catch (Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Чтение настроек"); }
             TraceLogger.Instance.Write($"Размер буфера записи файлов: {SharedSettings.Current.FileBlockLen} МБ", nameof(App_Startup));
 
-            if (SharedSettings.Current.SedIsGrafApi == DbApi.Kayterek) Hatiko.Init(DeloApiKind.Kayterek); else Hatiko.Init(DeloApiKind.Hatiko);
+            if (SharedSettings.Current.SedIsGrafApi == DbApi.graf) Hatiko.Init(DeloApiKind.Graf); else Hatiko.Init(DeloApiKind.EAPI);
             if (TempStatic.ForceExit) { Current.Shutdown(); return; }
 
             bool allComponentOnline = IsAllComponentsOnline();
@@ -132,7 +132,7 @@ namespace SELLEVEX
 
             AliasFileHelper.CheckAndReadAlias(AliasFileHelper.GetAliasFilePath());
             StoredSettings ss = OpsInDb.Main.GetSS();
-            AliasFileHelper.ShouldSendAlias = ss.SendAlias == SendAliasType.Auto;
+            AliasFileHelper.ShouldSendAlias = ss.SendAlias == SelleVex.Enumerates.SendAliasType.Send;
             AliasFileHelper.FillOrgsSet(ss.SendAliasToOrg);
         }
 

@@ -39,10 +39,10 @@ namespace SELLEVEX
                                     MessageBoxImage.Warning);
                     SharedSettings.ApplyNew();
                     SharedSettings.AskToGraf(false, false);
-                    if (SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.Rest)
-                        SelleVex.Delo.Hatiko.Init(SylaVia.DeloApiKind.Rest);
+                    if (SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.graf)
+                        SelleVex.Delo.Hatiko.Init(SylaVia.DeloApiKind.Graf);
                     else
-                        SelleVex.Delo.Hatiko.Init(SylaVia.DeloApiKind.Odata);
+                        SelleVex.Delo.Hatiko.Init(SylaVia.DeloApiKind.EAPI);
 
                     SettingsWindow st = new SettingsWindow(owner, 0);
                     st.ShowDialog();

@@ -9,7 +9,7 @@ namespace SELLEVEX
     public static class Toaster
 	{
 
-        public static void Show(string message, bool writeLog, NotificationType ntype, bool showDialog = false)
+        public static void Show(string message, bool writeLog = false, NotificationType ntype = NotificationType.Info, bool showDialog = false)
 		{
             ShowNotify(message, ntype);
             if (writeLog) TraceLogger.Instance.Write(message?.Replace("\r\n\r\n", " ")?.Replace("\r\n", " "), "Show");

@@ -26,7 +26,7 @@ namespace SELLEVEX.Logic
 
         public static void CheckAndReadAlias(string aliasFilePath)
         {
-            var visibility = OpsInDb.Main.ShouldSendAlias == SendAliasType.CheckHandbook;
+            var visibility = OpsInDb.Main.ShouldSendAlias == SendAliasType.Send;
             if (visibility)
             {
                 if (!File.Exists(aliasFilePath))

@@ -553,7 +553,7 @@ namespace SELLEVEX.View.Windows {
 		/// </summary>
 		private void ShowDictionariesWindow() {
 			try {
-				DictionariesWindow dw = new DictionariesWindow(_ownerWindow, isOutgoing: false);
+				DictionariesWindow dw = new DictionariesWindow(_ownerWindow, isInitializationMode: false);
 				dw.ShowDialog();
 			}
 			catch(Exception exc) {

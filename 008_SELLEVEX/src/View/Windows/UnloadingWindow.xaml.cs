@@ -91,7 +91,7 @@ namespace SELLEVEX.View.Windows
             {
                 MelviliaFolderUtils.Restore_Dictionaries_Folders();
                 DataUnloader.UnloadData(folderList, oneFile, adminProc, dateOutFrom, dateOutTo, dateInFrom, dateInTo);
-                Toaster.Show("Выгрузка данных в Excel завершена.", showMarker: false, notificationType: NotificationType.Info);
+                Toaster.Show("Выгрузка данных в Excel завершена.", false, NotificationType.Info);
             }
             catch (Exception e)
             {

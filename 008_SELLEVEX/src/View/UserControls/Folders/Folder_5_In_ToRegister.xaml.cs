@@ -46,11 +46,11 @@ public partial class Folder_5_In_ToRegister : ILogicFolder
 
 	private void Doc_PackageId_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
 		DocRequests_Window req = new(
-		  selectedFolder: SourceFolder.Входящие,
-		  selectedDocId: viewModel.SelectedDocument.Id,
-		  docPackageId: viewModel.SelectedDocument.PackageId,
-		  docRegNumber: viewModel.SelectedDocument.RegNumber,
-		  docRegDate: viewModel.SelectedDocument.Regdate?.ToShortDateString());
+		  sourceFolder: SourceFolder.Входящие,
+		  messageId: viewModel.SelectedDocument.Id,
+		  pid: viewModel.SelectedDocument.PackageId,
+		  regNum: viewModel.SelectedDocument.RegNumber,
+		  docDate: viewModel.SelectedDocument.Regdate?.ToShortDateString());
 		req.ShowDialog();
 	}
 

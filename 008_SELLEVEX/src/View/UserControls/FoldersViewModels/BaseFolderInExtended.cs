@@ -103,13 +103,13 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 
 	public void ViewRequestsForReceipts() {
 		AckRequests_Window req = new(
-		  selectedFolder: SourceFolder.Input,
-		  selectedReceiptIdInDatabase: SelectedReceipt.Id,
-		  docRegNumber: SelectedDocument.RegNumber,
-		  docRegDate: SelectedDocument.Regdate?.ToShortDateString(),
-		  statusCode: SelectedReceipt.StatusCode,
+		  sourceFolder: SourceFolder.Входящие,
+		  recieptId: SelectedReceipt.Id,
+		  regNum: SelectedDocument.RegNumber,
+		  docDate: SelectedDocument.Regdate?.ToShortDateString(),
+		  recieptType: SelectedReceipt.StatusCode,
 		  receiptPackageId: SelectedReceipt.PackageId,
-		  receiptMsgId: SelectedReceipt.MsgId);
+		  msgId: SelectedReceipt.MsgId);
 		req.ShowDialog();
 	}
 
@@ -144,7 +144,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 	private void UnloadRequests(object selectedItems) {
 		if (selectedItems is IEnumerable<object> objList) {
 			IEnumerable<Receipt_ViewModel> list = objList.Cast<Receipt_ViewModel>();
-			RequestUnloader.UnloadReceiptsCustom(SourceFolder.Input, SelectedDocument.RegNumber, SelectedDocument.Regdate?.ToShortDateString(), list);
+			RequestUnloader.UnloadReceiptsCustom(SourceFolder.Входящие, SelectedDocument.RegNumber, SelectedDocument.Regdate?.ToShortDateString(), list);
 		}
 	}
 
@@ -187,7 +187,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 				return;
 			}
 
-			string fPath = await In_File_Repository.DropOnDiskAsync(SelectedFile.Id, closeFile: false);
+			string fPath = await In_File_Repository.DropOnDiskAsync(SelectedFile.Id, false);
 			string documentJson = await UserRequestRepository.Get_FolderIn_PackageResponseAsync(SelectedDocument.PackageId);
 			var package = await Task.Run(() => JsonConvert.DeserializeObject<IncomePackage>(documentJson));
 			var sigs = new List<string>();
@@ -206,7 +206,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 			WindowHelper.ShowPkcsMessageInfo(MainWindow.Instance, fPath, db_in_file.RealName, sigs.ToArray());
 		}
 		catch (Exception ex) {
-			EdMessa.ShowError(GetRootMessage(ex), "Ошибка");
+			EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
 		}
 		finally {
 			MainWindow.Instance.ChangeUiForUpdateData(false);
