@@ -1,13 +1,9 @@
 using DravoLio;
-using SelleVex.Delo.OzD;
 using SelleVex.Dictionaries;
 using SelleVex.Enumerates;
-using SelleVex.MelviliaDatabase.Entities.Documents;
 using SelleVex.Parameters;
 
 
-using SelleVex.Mail.Access;
-using SelleVex.Mail.Exceptions;
 
 namespace SELLEVEX.View.Windows
 {
