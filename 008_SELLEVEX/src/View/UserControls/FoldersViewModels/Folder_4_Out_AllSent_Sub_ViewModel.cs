@@ -17,6 +17,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace SELLEVEX.View.UserControls.FoldersViewModels
@@ -34,7 +36,6 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         private FileOut _selectedFile;
         private Receipt_ViewModel _selectedReceipt;
         private bool _showOnlySoDocs;
-        private int _hiddenDocsCount;
 
         public Folder_4_Out_AllSent_Sub_ViewModel()
         {
@@ -42,6 +43,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             AddresseeList = new ObservableCollection<Addressee>();
             FilesList = new ObservableCollection<FileOut>();
             ReceiptList = new ObservableCollection<Receipt_ViewModel>();
+            _DocumentListICollView = CollectionViewSource.GetDefaultView(DocumentList);
+            _DocumentListICollView.Filter = x => string.IsNullOrEmpty(DocumentListFilter) ||
+                                                 ((DocOut)x).RegNum.ContainsIgnoreCase(DocumentListFilter) ||
+                                                 ((DocOut)x).Contents.ContainsIgnoreCase(DocumentListFilter) ||
+                                                 ((DocOut)x).PackageId.ContainsIgnoreCase(DocumentListFilter);
 
             HidePacketCommand = new EdRelayCommand(x => HidePackets(), x => SelectedDocument != null);
             UpdateDocDetailsCommand = new EdRelayCommand(x => UpdateDocDetails(), x => SelectedDocument != null);
@@ -113,11 +119,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         }
 
         /// <summary>
-        /// Флажок ShowOnlySoDocs доступен только в папке "Адресаты / Доставленные" при лицензии СОБР
+        /// Флажок ShowOnlySoDocs есть только в папке "Адресаты / Доставленные" при лицензии СОБР
         /// </summary>
-        public bool ShowOnlySoDocsEnabled => _folderKind == FolderKinds._070_OutAllSentDelivAddr && LicenseChecker.Contains_SOBR;
+        public Visibility ShowOnlySoDocsVisibility => IsSoFilterFolder ? Visibility.Visible : Visibility.Collapsed;
 
-        public string DocumentsTitle => $"ДОКУМЕНТЫ[{DocumentList.Count}] СКРЫТЫЕ[{_hiddenDocsCount}]";
+        private bool IsSoFilterFolder => _folderKind == FolderKinds._070_OutAllSentDelivAddr && LicenseChecker.Contains_SOBR;
 
         public string AddressesTitle => $"АДРЕСАТЫ [{AddresseeList.Count}]";
 
@@ -169,7 +175,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     docs.Add(doc);
             }
 
-            if (ShowOnlySoDocsEnabled && ShowOnlySoDocs)
+            if (IsSoFilterFolder && ShowOnlySoDocs)
                 docs = docs.Where(x => x.AddresseeList.Any(y => y.FlagAdrIsSystemObr())).ToList();
 
             if (LicenseChecker.Contains_OAIS_ANY)
@@ -180,7 +186,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             if (TempUpdater.ShowOnlyCurrentUserRecords)
                 docs = docs.Where(x => x.UserIdMelvilia == SharedSettings.Current.UserId).ToList();
             docs = docs.Where(x => x.IsOais == TempUpdater.ShowAP).ToList();
-            _hiddenDocsCount = docs.Count(x => x.Hidden);
+            int hiddenDocsCount = docs.Count(x => x.Hidden);
             if (!TempUpdater.ShowHD)
                 docs = docs.Where(x => !x.Hidden).ToList();
 
@@ -194,8 +200,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
             SelectedDocument = id == null ? DocumentList.LastOrDefault() : DocumentList.FirstOrDefault(x => x.Id == id.Value);
 
-            OnPropertyChanged(nameof(DocumentsTitle));
-            OnPropertyChanged(nameof(ShowOnlySoDocsEnabled));
+            TopDocsTitle = string.Format(_topDocsTitleFormatS, DocumentList.Count, hiddenDocsCount);
+            OnPropertyChanged(nameof(ShowOnlySoDocsVisibility));
             RepeatDocSort?.Invoke();
         }
 

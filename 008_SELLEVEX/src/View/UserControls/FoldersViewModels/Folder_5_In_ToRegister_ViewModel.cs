@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -70,8 +71,17 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         public Uri PreviewSource
         {
             get => _previewSource;
-            set => SetPropertyCustom(ref _previewSource, value);
+            set
+            {
+                SetPropertyCustom(ref _previewSource, value);
+                OnPropertyChanged(nameof(PreviewVisibility));
+            }
         }
+
+        /// <summary>
+        /// Панель предпросмотра видна, когда есть что показать
+        /// </summary>
+        public Visibility PreviewVisibility => _previewSource == null ? Visibility.Collapsed : Visibility.Visible;
 
         public override void RefreshDocuments(FolderKinds folderKind)
         {
