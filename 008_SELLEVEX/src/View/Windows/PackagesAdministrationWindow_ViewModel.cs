@@ -2,8 +2,9 @@
  * View model of the packages administration window. Three jobs:
  * - the incoming packages kept in the IPO database (documents and receipts) of a period or with a
  *   text in their identifiers; the selected one (SelectedPoc) opens its requests and can be sent to be
- *   received again from the router (PackageProcessor.AddForReprocessing), which only the workstation
- *   that receives packages may do (CheckCanReprocess);
+ *   received again: its stored package is processed anew at the next receiving
+ *   (PackageProcessor.AddForReprocessing), which only the workstation that receives packages may do
+ *   (CheckCanReprocess);
  * - manual cleanup of the database: the packages created before a date (Cleaner in user mode), deleted
  *   on request and stoppable;
  * - the history of cleanups (DATA_CLEANING).
@@ -59,7 +60,7 @@ namespace SELLEVEX.View.Windows
             DelReportItems = new ObservableCollection<DelReportItem>();
 
             FindPackagesCommand = new EdRelayCommand(async x => await FindPackagesAsync(), x => !IsBusy);
-            ReprocessCommand = new EdRelayCommand(x => Reprocess(), x => SelectedPoc != null && !IsBusy);
+            ReprocessCommand = new EdRelayCommand(async x => await ReprocessAsync(), x => SelectedPoc != null && !IsBusy);
             FindPackagesToDeleteCommand = new EdRelayCommand(async x => await FindPackagesToDeleteAsync(), x => !IsBusy);
             DeletePackagesCommand = new EdRelayCommand(async x => await DeletePackagesAsync(), x => _cleaner != null && PackagesToDelete.Count > 0 && !IsBusy);
             StopDeleteCommand = new EdRelayCommand(x => _deleteTokenSource?.Cancel(), x => _deleteTokenSource != null);
@@ -261,13 +262,27 @@ namespace SELLEVEX.View.Windows
             }
         }
 
-        private void Reprocess()
+        private async Task ReprocessAsync()
         {
             if (!CheckCanReprocess())
                 return;
 
+            // Повторно разбирается исходный пакет, полученный от маршрутизатора (ответ на запрос получения пакета)
             string packageId = SelectedPoc.PackageId;
-            if (PackageProcessor.reprocessingPackages.Contains(packageId))
+            string packageJson;
+            using (var db = new MelviliaDatabaseContext())
+                packageJson = await db.UserRequests.AsNoTracking()
+                    .Where(x => x.PackageId == packageId && x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу && x.Response != null)
+                    .Select(x => x.Response.Data)
+                    .FirstOrDefaultAsync();
+
+            if (string.IsNullOrEmpty(packageJson))
+            {
+                DialogFactory.ShowMessage($"В БД ИПО не найден исходный пакет {packageId}. Повторное получение не выполнено.", MelviliaMsgBoxFlags.Warning);
+                return;
+            }
+
+            if (PackageProcessor.reprocessingPackages.Contains(packageJson))
             {
                 DialogFactory.ShowMessage("Пакет уже отправлен на повторное получение.", MelviliaMsgBoxFlags.Warning);
                 return;
@@ -276,8 +291,8 @@ namespace SELLEVEX.View.Windows
             if (!DialogFactory.ShowDialog($"Отправить пакет с идентификатором {packageId} на повторное получение?", MelviliaMsgBoxButtonSet.YesNo, MelviliaMsgBoxFlags.Warning))
                 return;
 
-            PackageProcessor.AddForReprocessing(packageId);
-            TraceLogger.Instance.Write($"Пользователь #{SharedSettings.Current.UserId} отправил пакет {packageId} на повторное получение", nameof(Reprocess));
+            PackageProcessor.AddForReprocessing(packageJson);
+            TraceLogger.Instance.Write($"Пользователь #{SharedSettings.Current.UserId} отправил пакет {packageId} на повторное получение", nameof(ReprocessAsync));
             DialogFactory.ShowMessage("Пакет отправлен на повторное получение. Оно будет выполнено при следующем получении входящих пакетов.", MelviliaMsgBoxFlags.Information);
         }
 
