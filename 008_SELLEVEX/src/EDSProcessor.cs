@@ -37,7 +37,7 @@ namespace SELLEVEX
                     {
                         TraceLogger.Instance.Write($@"Проверка ЭЦП исх. файла '{datFilePath}'...");
 
-                        AvCmResultModel verifyResult = CryptAPI.Avest.AvVerifier.AvVerifyEdsAsBase64(datFilePath, signature.Value, AvCmVerifySignFlag.DEFAULT);
+                        AvCmResultModel verifyResult = VellaDor.CryptAPI.Avest.AvVerifier.AvVerifyEdsAsBase64(datFilePath, signature.Value, AvCmVerifySignFlag.DEFAULT);
                         if (verifyResult.Code != AvCmResult.AVCMR_SUCCESS) throw new Exception(verifyResult.Text);
                     }
                     catch (Exception ex)

@@ -7,6 +7,7 @@
  * dialog waits for the current pass before the loop is cancelled.
  */
 using SylaVia;
+using SelleVex.Controller;
 using SelleVex.Delo;
 using SelleVex.Enumerates;
 using SelleVex.Extensions;

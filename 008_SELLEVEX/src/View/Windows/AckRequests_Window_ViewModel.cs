@@ -51,8 +51,8 @@ namespace SELLEVEX.View.Windows
         {
             this.sourceFolder = sourceFolder;
             // Outgoing documents show their number as it is, and every other folder adds a prefix,
-            // so "12/3" from In becomes "(исх.) 12/3".
-            regNum = sourceFolder == SourceFolder.Out ? sourceRegNum : "(исх.) " + sourceRegNum;
+            // so "12/3" from Входящие becomes "(исх.) 12/3".
+            regNum = sourceFolder == SourceFolder.Исходящие ? sourceRegNum : "(исх.) " + sourceRegNum;
             docDate = sourceDocDate;
             this.recieptType = recieptType;
 
@@ -94,17 +94,17 @@ namespace SELLEVEX.View.Windows
             {
                 List<UserRequest> userRequests = new List<UserRequest>();
 
-                // Out and In use repository queries; a folder that is none of Out, In or Arm
+                // Исходящие and Входящие use repository queries; a folder that is none of them or ВходящиеСбКвит
                 // leaves the list empty.
-                if (sourceFolder == SourceFolder.Out)
+                if (sourceFolder == SourceFolder.Исходящие)
                     userRequests = UserRequestRepository.GetByRecieptIdExOut(rcpId, receiptPackageId, msgId);
 
-                if (sourceFolder == SourceFolder.In)
+                if (sourceFolder == SourceFolder.Входящие)
                     userRequests = UserRequestRepository.GetByRecieptIdExIn(rcpId, receiptPackageId, msgId);
 
-                if (sourceFolder == SourceFolder.Arm)
+                if (sourceFolder == SourceFolder.ВходящиеСбКвит)
                 {
-                    // For Arm the query selects requests of the two result/confirmation kinds
+                    // For ВходящиеСбКвит the query selects requests of the two result/confirmation kinds
                     // whose MelviliaDocumentId equals the receipt id. A request is kept only when an
                     // In_Receipts row has that id and the same PackageId, which costs one extra
                     // query per request.
@@ -115,9 +115,9 @@ namespace SELLEVEX.View.Windows
                         // AsNoTracking returns entities that the context does not track, so they
                         // serve only as read data for the rows.
                         var shortRequests = ctx.UserRequests.AsNoTracking().Where(x =>
-                            x.MelviliaDocumentId == rcpId && (x.RequestTYPE == RequestKind.TransmitDocumentRequestResult ||
+                            x.MelviliaDocumentId == rcpId && (x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу ||
                                                          x.RequestTYPE ==
-                                                         RequestKind.TransmitMessageDeliveryConfirmation)).ToList();
+                                                         RequestKind._430_подтверждение_получения_одного_пакета)).ToList();
 
                         foreach (var request in shortRequests)
                         {
@@ -137,24 +137,24 @@ namespace SELLEVEX.View.Windows
                     String sndMsg = null, sndDoc = null, parent = null;
                     switch (userRequest.RequestTYPE)
                     {
-                        case RequestKind.TransmitDocumentRequest:
+                        case RequestKind._200_создание_пакета_с_квитанцией:
                             sndMsg = "msg_Id: " + userRequest.MESSAGE_GUID;
                             sndDoc = "packageId: " + userRequest.PackageId;
                             parent = "parentId: " + userRequest.ParentId;
                             break;
-                        case RequestKind.TransmitAcknowledgementTicket:
+                        case RequestKind._220_отправка_квитанции_на_обработку_в_маршрутизатор:
                             sndMsg = "packageId: " + userRequest.PackageId;
                             sndDoc = null;
                             parent = null;
                             break;
-                        case RequestKind.TransmitDocumentRequestResult:
+                        case RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу:
                             sndMsg = null;
                             // Puts two labelled values on separate lines of one cell, for example
                             // "packageId: A" over "confirmId: B".
                             sndDoc = "packageId: " + userRequest.PackageId + "\r\nconfirmId: " + userRequest.ConfirmId;
                             parent = "parentId: " + userRequest.ParentId;
                             break;
-                        case RequestKind.TransmitMessageDeliveryConfirmation:
+                        case RequestKind._430_подтверждение_получения_одного_пакета:
                             sndMsg = "confirmId: " + userRequest.ConfirmId;
                             sndDoc = null;
                             parent = null;

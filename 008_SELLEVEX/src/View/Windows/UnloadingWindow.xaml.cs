@@ -43,14 +43,14 @@ namespace SELLEVEX.View.Windows
             // Составляем список отмеченных для выгрузки папок
             HashSet<LogicFolderKind> folderList = new HashSet<LogicFolderKind>();
             if (CheckBox_Out_AllSent.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent);
-            if (CheckBox_Out_AllSentNotDelivered.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_NotDelivered);
-            if (CheckBox_Out_AllSentDeliveredDispatcher.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_DeliveredDispatcher);
-            if (CheckBox_Out_AllSentDeliveredDispatcherError.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_DeliveredDispatcherError);
-            if (CheckBox_Out_AllSentDeliveredAddressee.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_DeliveredAddressee);
-            if (CheckBox_Out_AllSentDeliveredAddresseeError.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_DeliveredAddresseeError);
-            if (CheckBox_Out_AllSentRegistered.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_Registered);
-            if (CheckBox_Out_AllSentRefused.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSent_Refused);
-            if (CheckBox_In_ToRegister.IsChecked.Value) folderList.Add(LogicFolderKind.In_NotRegistered);
+            if (CheckBox_Out_AllSentNotDelivered.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentNotDelivered);
+            if (CheckBox_Out_AllSentDeliveredDispatcher.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentDeliveredDispatcher);
+            if (CheckBox_Out_AllSentDeliveredDispatcherError.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentDeliveredDispatcherError);
+            if (CheckBox_Out_AllSentDeliveredAddressee.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentDeliveredAddressee);
+            if (CheckBox_Out_AllSentDeliveredAddresseeError.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentDeliveredAddresseeError);
+            if (CheckBox_Out_AllSentRegistered.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentRegistered);
+            if (CheckBox_Out_AllSentRefused.IsChecked.Value) folderList.Add(LogicFolderKind.Out_AllSentRefused);
+            if (CheckBox_In_ToRegister.IsChecked.Value) folderList.Add(LogicFolderKind.In_ToRegister);
             if (CheckBox_In_Registered.IsChecked.Value) folderList.Add(LogicFolderKind.In_Registered);
             if (CheckBox_In_RefusedDelivery.IsChecked.Value) folderList.Add(LogicFolderKind.In_RefusedDelivery);
             if (CheckBox_In_RefusedRegistration.IsChecked.Value) folderList.Add(LogicFolderKind.In_RefusedRegistration);

@@ -199,7 +199,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       {
         if (this.SelectedItem == null)
           return "ФАЙЛЫ [0]";
-        return string.Format(this._filesTitleFormat, (object) this.SelectedItem.Files.Count);
+        return string.Format(_filesTitleFormat, (object) this.SelectedItem.Files.Count);
       }
     }
 
@@ -371,8 +371,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 if (deleteResult)
                 {
                   string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); принято марш./>", (object) SharedSettings.Current.UserId, (object) DateTime.Now, (object) SharedSettings.Current.UserId, (object) message.PackageId);
-                  UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Request, false, requestText, requestText);
-                  UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Response, false, answer, requestText);
+                  UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Запрос, false, requestText, requestText);
+                  UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Ответ, false, answer, requestText);
                   UserRequest userRequest = Folder_2_Out_Sending_ViewModel.CreateRequest(message, respCode, requestUserData, responseUserData, deleteResult, "");
                   UserRequestRepository.Insert(userRequest);
                   await Folder_2_Out_Sending_ViewModel.MakeChangesToSedAddresatesAsync(message, noteMessage, true);
@@ -385,8 +385,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                   string errorText = ErrorsParser.GetError(answer);
                   string errorDescription = string.IsNullOrEmpty(errorText) ? answer : errorText;
                   string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); не принято марш. ", (object) SharedSettings.Current.UserId, (object) DateTime.Now, (object) SharedSettings.Current.UserId, (object) message.PackageId) + "(код ошибки " + respCode + "/" + errorDescription + " )/>";
-                  UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Request, false, requestText, requestText);
-                  UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Response, false, errorDescription, requestText);
+                  UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Запрос, false, requestText, requestText);
+                  UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Ответ, false, errorDescription, requestText);
                   UserRequest userRequest = Folder_2_Out_Sending_ViewModel.CreateRequest(message, respCode, requestUserData, responseUserData, deleteResult, errorDescription);
                   UserRequestRepository.Insert(userRequest);
                   await Folder_2_Out_Sending_ViewModel.MakeChangesToSedAddresatesAsync(message, noteMessage, false);
@@ -440,7 +440,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       userRequest1.MelviliaFileId = new int?();
       int? nullable1 = new int?(message.Id);
       userRequest1.MelviliaDocumentId = nullable1;
-      userRequest1.RequestTYPE = RequestKind.УдалениеПакета;
+      userRequest1.RequestTYPE = RequestKind._070_удаление_не_отправленного_на_обработку_пакета;
       userRequest1.MESSAGE_GUID = (string) null;
       userRequest1.ACK_MESSAGE_GUID = (string) null;
       userRequest1.PackageId = message.PackageId;
@@ -465,7 +465,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       userRequest1.Response = answer;
       UserRequest ret = userRequest1;
       ret.CREATE_DATE = new DateTime?(now);
-      ret.IsError = isSuccess ? RequestStatus.Success : RequestStatus.Error;
+      ret.IsError = isSuccess ? RequestStatus.Положительный_ответ : RequestStatus.Отрицательный_ответ;
       return ret;
     }
 
@@ -508,7 +508,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       else
       {
         string docRegDate = "№ (исх.) " + this.SelectedItem.Regnum + " от " + this.SelectedItem.Docdate.ToShortDateString();
-        RequestViewer_Window requestViewerWindow = new RequestViewer_Window(SelleVex.Enumerates.SourceFolder.OutSending, byIdIncludeRequestData, this.SelectedRequest, "Запрос к документу " + docRegDate, docRegDate, RequestOwner.Документ, null);
+        RequestViewer_Window requestViewerWindow = new RequestViewer_Window(SelleVex.Enumerates.SourceFolder.Исходящие, byIdIncludeRequestData, this.SelectedRequest, "Запрос к документу " + docRegDate, docRegDate, RequestOwner.Документ, null);
         requestViewerWindow.ShowDialog();
       }
     }
@@ -528,7 +528,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           return;
         string path = RequestUnloader.PrepareDirectory(folderBrowserDialog.SelectedPath, pathPrefix);
         for (int i = 0; i < list.Count; ++i)
-          RequestUnloader.UnloadRequest(SelleVex.Enumerates.SourceFolder.OutSending, i, list[i], path);
+          RequestUnloader.UnloadRequest(SelleVex.Enumerates.SourceFolder.Исходящие, i, list[i], path);
         System.Diagnostics.Process.Start(path);
       }
       catch (Exception ex)
@@ -543,9 +543,9 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       foreach (DocOutSending docOutSending in list)
       {
         if (docOutSending.Hidden)
-          Out_Message_Repository.Update_Hidden(LogicFolderKind._020_OutSending, docOutSending.Id, false);
+          Out_Message_Repository.Update_Hidden(LogicFolderKind.Out_Sending, docOutSending.Id, false);
         else
-          Out_Message_Repository.Update_Hidden(LogicFolderKind._020_OutSending, docOutSending.Id, true);
+          Out_Message_Repository.Update_Hidden(LogicFolderKind.Out_Sending, docOutSending.Id, true);
         this.DocStatusChanged(docOutSending.Id);
       }
       DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.OK, (string) null, (NoticeInfo) null);
@@ -597,7 +597,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     {
       Out_Message byId = Out_Message_Repository.SelectById(id);
       DocOutSending docOutSending = ListOutSending.Instance.Data.FirstOrDefault<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == id));
-      if (byId != null && byId.Status == OutMessageStatus.ПослВерсНеОтправлена && docOutSending != null)
+      if (byId != null && byId.Status == OutMessageStatus.ДокумУспешнОтправл && docOutSending != null)
       {
         ListOutSending.Instance.Data.Remove(docOutSending);
         this.RefreshDocuments(FolderKinds._020_OutSending);
@@ -626,7 +626,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void UpdateRequests(int id)
     {
-      IEnumerable<UserRequest_ViewModel> requestViewModelList = UserRequestRepository.GetByMessageId2(SelleVex.Enumerates.SourceFolder.OutSending, id);
+      IEnumerable<UserRequest_ViewModel> requestViewModelList = UserRequestRepository.GetByMessageId2(SelleVex.Enumerates.SourceFolder.Исходящие, id);
       DocOutSending activeDoc = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == id)).FirstOrDefault<DocOutSending>();
       if (requestViewModelList == null || activeDoc == null || requestViewModelList.Count<UserRequest_ViewModel>() == activeDoc.Requests.Count)
         return;
@@ -642,46 +642,46 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           string note = string.Empty;
           switch (requestViewModel.RequestType)
           {
-            case RequestKind.ПолучениеПакетов:
+            case RequestKind._010_создание_заявки_на_отправку_документа:
               requestViewFormat = "msg_id " + requestViewModel.MessageGuid;
               confirmViewFormat = "msg_id " + requestViewModel.MessageGuid;
               directoryViewFormat = "packageId " + requestViewModel.PackageId;
               break;
-            case RequestKind.ПолучениеВложений:
+            case RequestKind._020_добавление_файла_к_документу:
               outFile = Out_File_Repository.SelectFileById(requestViewModel.MelviliaFileId.HasValue ? requestViewModel.MelviliaFileId.Value : -1);
               requestViewFormat = "packageId " + requestViewModel.PackageId;
               confirmViewFormat = "packageId " + requestViewModel.PackageId;
               directoryViewFormat = "attachId " + requestViewModel.AttachmentId;
               break;
-            case RequestKind.ПодтверждениеДоставкиВложения:
+            case RequestKind._030_добавление_ЭЦП_к_документу:
               outFile = Out_File_Repository.SelectFileById(requestViewModel.MelviliaFileId.HasValue ? requestViewModel.MelviliaFileId.Value : -1);
               requestViewFormat = "attachId " + requestViewModel.AttachmentId;
               confirmViewFormat = "packageId: " + requestViewModel.PackageId + "\r\nattachId: " + requestViewModel.AttachmentId;
               countEds = outFile.CountEDS;
               break;
-            case RequestKind.ПодтверждениеДоставкиПакета:
+            case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
               requestViewFormat = "packageId " + requestViewModel.PackageId;
               confirmViewFormat = "packageId " + requestViewModel.PackageId;
               break;
-            case RequestKind.ПолучениеВложенияМетаданные:
+            case RequestKind._430_подтверждение_получения_одного_пакета:
               outFile = Out_File_Repository.SelectFileById(requestViewModel.MelviliaFileId.HasValue ? requestViewModel.MelviliaFileId.Value : -1);
               requestViewFormat = "attachId " + requestViewModel.AttachmentId;
               confirmViewFormat = "attachId " + requestViewModel.AttachmentId;
               break;
-            case RequestKind.ПолучениеВложенияБинарные:
+            case RequestKind._410_Получение_Вложения:
               outFile = Out_File_Repository.SelectFileById(requestViewModel.MelviliaFileId.HasValue ? requestViewModel.MelviliaFileId.Value : -1);
               requestViewFormat = "attachId " + requestViewModel.AttachmentId;
               confirmViewFormat = "attachId " + requestViewModel.AttachmentId;
               break;
-            case RequestKind.ОтправкаПакета:
+            case RequestKind._300_запрос_списка_пакетов:
               requestViewFormat = "packageId " + requestViewModel.PackageId;
               confirmViewFormat = "packageId " + requestViewModel.PackageId;
               break;
-            case RequestKind.УдалениеПакета:
+            case RequestKind._070_удаление_не_отправленного_на_обработку_пакета:
               requestViewFormat = "packageId " + requestViewModel.PackageId;
               confirmViewFormat = "packageId " + requestViewModel.PackageId;
               break;
-            case RequestKind.ПриостановкаОтправкиПакета:
+            case RequestKind._080_получение_неотправленного_на_обработку_пакета:
               requestViewFormat = "packageId " + requestViewModel.PackageId;
               confirmViewFormat = "packageId " + requestViewModel.PackageId;
               break;

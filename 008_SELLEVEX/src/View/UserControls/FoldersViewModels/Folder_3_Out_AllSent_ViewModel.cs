@@ -366,13 +366,13 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
                 if (request != null)
                 {
-                    item.SentStatus = request.IsError == RequestStatus.Sent
-                        ? SentStatusKind.Sending
-                        : SentStatusKind.NewDoc;
+                    item.SentStatus = request.IsError == RequestStatus.Положительный_ответ
+                        ? SentStatusKind.Ожидаем
+                        : SentStatusKind.Создана;
                 }
                 else
                 {
-                    item.SentStatus = SentStatusKind.NewDoc;
+                    item.SentStatus = SentStatusKind.Создана;
                 }
 
                 ReceiptList.Add(item);
@@ -392,12 +392,12 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             {
                 if (doc.Hidden)
                 {
-                    Out_Message_Repository.Update_Hidden(LogicFolderKind.Випущенные, doc.Id, false);
+                    Out_Message_Repository.Update_Hidden(LogicFolderKind.Out_AllSent, doc.Id, false);
                     doc.Hidden = false;
                 }
                 else
                 {
-                    Out_Message_Repository.Update_Hidden(LogicFolderKind.Випущенные, doc.Id, true);
+                    Out_Message_Repository.Update_Hidden(LogicFolderKind.Out_AllSent, doc.Id, true);
                     doc.Hidden = true;
                 }
 
@@ -418,7 +418,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             if (selectedItems is IEnumerable<object> items)
             {
                 var cast = items.Cast<Receipt_ViewModel>();
-                RequestUnloader.UnloadReceiptsCustom(SourceFolder.Випущенные, SelectedDocOut.RegNum,
+                RequestUnloader.UnloadReceiptsCustom(SourceFolder.Исходящие, SelectedDocOut.RegNum,
                     SelectedDocOut.DocDate.ToShortDateString(), cast);
             }
         }

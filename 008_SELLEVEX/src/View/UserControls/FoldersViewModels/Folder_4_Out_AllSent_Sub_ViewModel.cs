@@ -57,7 +57,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
         public override void Init()
         {
-            _showOnlySoDocs = LicenseChecker.Contains_SOBR && SharedSettings.Current.ShowOnlyForSo;
+            _showOnlySoDocs = LicenseChecker.Contains_SOBR && SharedSettings.Current.ShowOnlyForSo == true;
         }
 
         public ICommand HidePacketCommand { get; }

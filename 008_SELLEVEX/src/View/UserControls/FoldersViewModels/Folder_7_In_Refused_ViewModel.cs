@@ -57,11 +57,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             bool isAp = TempUpdater.ShowAP;
             try
             {
-                var status = IncomingDocumentStatus.sedLoadCompledeRefused;
+                var status = IncomingDocumentStatus._30_RefusedDelivery;
                 if (folderKind == FolderKinds._130_InRefusedDelivery)
-                    status = IncomingDocumentStatus.sedLoadCompledeRefused;
+                    status = IncomingDocumentStatus._30_RefusedDelivery;
                 if (folderKind == FolderKinds._140_InRefusedRegistration)
-                    status = IncomingDocumentStatus.sedRegisterCompleteRefused;
+                    status = IncomingDocumentStatus._40_RefusedRegistration;
 
 
                 DocumentList.Clear();
@@ -103,8 +103,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     }
 
                     int countHidden = TempUpdater.ShowOnlyCurrentUserRecords ?
-                        localFolderOaisDocs.Count(x => x.HiddenLevel == HiddenLevelKind.OnlyAssistant && x.UserIdMelvilia == SharedSettings.Current.UserId) :
-                        localFolderOaisDocs.Count(x => x.HiddenLevel == HiddenLevelKind.OnlyAssistant);
+                        localFolderOaisDocs.Count(x => x.HiddenLevel == HiddenLevelKind.Скрытый && x.UserIdMelvilia == SharedSettings.Current.UserId) :
+                        localFolderOaisDocs.Count(x => x.HiddenLevel == HiddenLevelKind.Скрытый);
                     TopDocsTitle = string.Format(_topDocsTitleFormat, DocumentList.Count, countHidden);
                 }
                 else
@@ -136,8 +136,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
                     int countHidden = TempUpdater.ShowOnlyCurrentUserRecords
                         ? localFolderOldDocs.Count(x =>
-                            x.HiddenLevel == HiddenLevelKind.OnlyAssistant && x.UserIdMelvilia == SharedSettings.Current.UserId)
-                        : localFolderOldDocs.Count(x => x.HiddenLevel == HiddenLevelKind.OnlyAssistant);
+                            x.HiddenLevel == HiddenLevelKind.Скрытый && x.UserIdMelvilia == SharedSettings.Current.UserId)
+                        : localFolderOldDocs.Count(x => x.HiddenLevel == HiddenLevelKind.Скрытый);
                     TopDocsTitle = string.Format(_topDocsTitleFormat, DocumentList.Count, countHidden);
                 }
 

@@ -149,7 +149,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                                 string log_item = $"Повторная обработка пакета {item.PackageId} со сбойным документом № {regNumber} от {regDate}, отправитель {senderName}({senderCode})";
                                 TraceLogger.Instance.Write(log_item);
 
-                                using (new Checkiner(CheckinOperationType.CO_IncomeDeleteByUser, CheckinTargetType.CT_Package, item.Id))
+                                using (new Checkiner(CheckinOperationType._70_повтор_сб_док, CheckinTargetType.ID_записи_в_БД_ИПО, item.Id))
                                 {
                                     await ReprocessItemAsync(item);
                                 }
@@ -167,7 +167,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
         private async Task ReprocessItemAsync(DocIn item)
         {
-            if (item.Status > IncomingDocumentStatus.Failed_2)
+            if (item.Status > IncomingDocumentStatus._02_Сб_Дост_Подтв)
             {
                 TraceLogger.Instance.Write($"Результат обработки: Статус документа изменился и не позволяет выполнить повторную обработку.");
                 DialogFactory.ShowMessage($"Статус документа изменился и не позволяет выполнить повторную обработку." +
@@ -175,12 +175,12 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 return;
             }
 
-            if (item.Status == IncomingDocumentStatus.Failed_2)
+            if (item.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв)
             {
                 using (var db = new MelviliaDatabaseContext())
                 {
 
-                    var ur = db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && x.RequestTYPE == RequestType.RequestInbox_InReceiverModel).ToList();
+                    var ur = db.UserRequests.Where(x => x.MelviliaDocumentId == item.Id && x.PackageId == item.PackageId && x.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу).ToList();
                     if (ur.Count == 0)
                     {
                         TraceLogger.Instance.Write($"Результат обработки: В БД ИПО не найдены сведения о пакете с документом. Повторная обработка пакета не выполнена.");
@@ -209,11 +209,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
                         try
                         {
-                            if (item.RepeatType != RepeatTypeKind.OldPackage)
+                            if (item.RepeatType != RepeatTypeKind.Повторно_обработан)
                             {
                                 await BaseInboxProcessor<DocFromAddresseProcessor>.Instance.ProcessFailedAsync(responseObj, responseJson, Guid.Empty, false, true, item.Id);
-                                In_Message_Repository.Update_RepeatStatus(item.Id, RepeatTypeKind.OldPackage);
-                                await Updater.StartAsync(LogicFolderKind.LFK_BaseFolders);
+                                In_Message_Repository.Update_RepeatStatus(item.Id, RepeatTypeKind.Повторно_обработан);
+                                await Updater.StartAsync(LogicFolderKind.All);
                                 RefreshDocuments(FolderKinds._110_InToRegister);
                                 RefreshDocuments(FolderKinds._120_InRegistered);
                                 RefreshDocuments(FolderKinds._130_InRefusedDelivery);
