@@ -159,12 +159,12 @@ namespace SELLEVEX
 
                     if (rc == null) throw new Exception("Не удалось получить rc из СЭД");
 
-                    if (message.Status != OutMessageStatus.AllFilesSigned)
-                        Out_Message_Repository.SetStatus(message, OutMessageStatus.AllFilesSigned, "", "");
+                    if (message.Status != OutMessageStatus.ИдетОтправДокум)
+                        Out_Message_Repository.SetStatus(message, OutMessageStatus.ИдетОтправДокум, "", "");
 
                     List<Out_File> files = Out_File_Repository.SelectFilesByMessageId(message.Id);
                     if (files.Count == 0)
-                        throw new NoFileInMelviliaException(ErrorCode._27);
+                        throw new NoFileInMelviliaException(ErrorCode.FILE_NOT_FOUND);
 
                     foreach (Out_File file in files)
                     {
@@ -178,14 +178,14 @@ namespace SELLEVEX
 
                         string noteMessage = $"<{SharedSettings.Current.UserId}СМДО, {DateTime.Now}, поток: запрос на добавление файла {file.Name} (ISN: [{file.Isn_Ref_File}], packageId: {message.PackageId}); принят марш. (attachId: {attachId})/>";
                         foreach (string error in await SaveInfoToSedAsync(message.Rc_Isn, noteMessage, DateTime.Now, message))
-                            ShowOaisMessages(error, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode._9);
+                            ShowOaisMessages(error, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC);
 
                         OutOaisLogger.Instance.Write($"Отправка ЭЦП к файлу {file.Name} для документа №{message.Regnum} от {message.Docdate.ToShortDateString()}");
 
                         Out_Eds[] edses = Out_Eds_Repository.SelectEdsesByFileId(file.Id);
                         if (edses.Length == 0)
-                            throw new NoEdsInMelviliaException(file.Name, ErrorCode._28);
-                        List<Out_Eds> edsToSend = edses.Where(x => x.SentStatus != SentStatusKind.Completed).ToList();
+                            throw new NoEdsInMelviliaException(file.Name, ErrorCode.EDS_NOT_FOUND);
+                        List<Out_Eds> edsToSend = edses.Where(x => x.SentStatus != SentStatusKind.Успешно).ToList();
                         if (edsToSend.Count > 0)
                         {
                             if (AppCommandArgs.IsDevModeEnabled)
@@ -196,20 +196,20 @@ namespace SELLEVEX
 
                             bool sendEdsResult = SendEds(signInJson, message.PackageId, attachId, ss, out string responseAnswer, out string httpCode, out string url, out string errorText);
 
-                            Out_Eds_Repository.SetEdsesStatus(edsToSend, sendEdsResult ? SentStatusKind.Completed : SentStatusKind.Error);
+                            Out_Eds_Repository.SetEdsesStatus(edsToSend, sendEdsResult ? SentStatusKind.Успешно : SentStatusKind.Ошибочно);
 
-                            var requestUserDataEds = new UserRequestData(RequestDataTypeKind.Send, false, signInJson, url);
-                            var responseUserDataEds = new UserRequestData(RequestDataTypeKind.Receive, false, string.IsNullOrEmpty(responseAnswer) ? errorText : responseAnswer, url);
+                            var requestUserDataEds = new UserRequestData(RequestDataTypeKind.Запрос, false, signInJson, url);
+                            var responseUserDataEds = new UserRequestData(RequestDataTypeKind.Ответ, false, string.IsNullOrEmpty(responseAnswer) ? errorText : responseAnswer, url);
 
                             UserRequestRepository.Insert(new UserRequest(message, file, string.IsNullOrEmpty(httpCode) ? "601" : httpCode, errorText, requestUserDataEds,
                                 responseUserDataEds, sendEdsResult, message.PackageId, DateTime.Now));
 
                             if (!sendEdsResult)
-                                throw new EdsSendException(string.IsNullOrEmpty(httpCode) ? "601" : httpCode, errorText, file.Name, attachId, ErrorCode._32);
+                                throw new EdsSendException(string.IsNullOrEmpty(httpCode) ? "601" : httpCode, errorText, file.Name, attachId, ErrorCode.SEND_EDS);
 
                             noteMessage = $"<{SharedSettings.Current.UserId}СМДО, {DateTime.Now}, поток: запрос на добавление ЭЦП к файлу {file.Name} (packageId: {message.PackageId}, attachId: {attachId}); принят марш./>";
                             foreach (var error in await SaveInfoToSedAsync(message.Rc_Isn, noteMessage, DateTime.Now, message))
-                                ShowOaisMessages(error, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode._9);
+                                ShowOaisMessages(error, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC);
                         }
                     }
 
@@ -219,16 +219,16 @@ namespace SELLEVEX
 
                     OutOaisLogger.Instance.Write($"Отправка заявки подтверждения пакета для документа №{message.Regnum} от {message.Docdate}");
                     bool confirmResult = ConfirmPackageSend(message.PackageId, out string responseCode, out string answer);
-                    var requestUserDataConfirm = new UserRequestData(RequestDataTypeKind.Send, false, "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send", "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send");
-                    var responseUserDataConfirm = new UserRequestData(RequestDataTypeKind.Receive, false, responseCode + answer, "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send");
+                    var requestUserDataConfirm = new UserRequestData(RequestDataTypeKind.Запрос, false, "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send", "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send");
+                    var responseUserDataConfirm = new UserRequestData(RequestDataTypeKind.Ответ, false, responseCode + answer, "GET api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId + "/send");
 
                     UserRequestRepository.Insert(new UserRequest(message, responseCode, answer, requestUserDataConfirm, responseUserDataConfirm, confirmResult, message.PackageId, DateTime.Now));
 
                     if (!confirmResult)
-                        throw new SendPacketException(string.IsNullOrEmpty(responseCode) ? "601" : responseCode, answer, ErrorCode._26);
+                        throw new SendPacketException(string.IsNullOrEmpty(responseCode) ? "601" : responseCode, answer, ErrorCode.CONFIRM_PACKET_EXCEPTION);
 
                     Out_Message_Repository.SetSendDate(message, DateTime.Now);
-                    Out_Message_Repository.SetStatus(message, OutMessageStatus.AllDataSent, "", "");
+                    Out_Message_Repository.SetStatus(message, OutMessageStatus.ДокумУспешнОтправл, "", "");
                 }
                 catch (Exception error)
                 {
@@ -244,9 +244,9 @@ namespace SELLEVEX
 
                     foreach (string error1 in await SaveInfoToSedAsync(message.Rc_Isn, noteMessage, DateTime.Now, message))
                     {
-                        ShowOaisMessages(error1, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode._9);
+                        ShowOaisMessages(error1, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC);
                     }
-                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode.Null;
+                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode.NOT_SPECIFIED;
                     ShowOaisMessages(dialogMessage, message.Regnum, message.PackageId, message.Docdate.ToShortDateString(), code);
                 }
                 finally
@@ -295,7 +295,7 @@ namespace SELLEVEX
                         DialogFactory.ShowDialog("Документ №" + document.RegNum + " - " + document.DocDate.ToShortDateString() + ":\r\nВозникла ошибка при отправке: \r\n" + error.GetAllMessagesInString(),
                             MelviliaMsgBoxButtonSet.Ok, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.OkOnly);
                     }
-                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode._34;
+                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode.SEND_PACKET;
                     ShowOaisMessages(error.GetAllMessagesInString(), document.RegNum, "", document.DocDate.ToShortDateString(), code);
                 }
             }
@@ -343,7 +343,7 @@ namespace SELLEVEX
 
                     string noteMessage = $"<{SharedSettings.Current.UserId}СМДО, {packet.PackageContent.Envelop.dtstamp.GetDateTime(default)}, заявка: отправлена на марш. (Msg_id {packet.PackageContent.Envelop.msg_id}); принята марш. ({packet.PackageId})/>";
                     foreach (var error1 in await SaveInfoToSedAsync(document.Isn, noteMessage, packet.PackageContent.Envelop.dtstamp.GetDateTime(default), addrPack))
-                        ShowOaisMessages(error1, document.RegNum, "", document.DocDate.ToShortDateString(), ErrorCode._9);
+                        ShowOaisMessages(error1, document.RegNum, "", document.DocDate.ToShortDateString(), ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC);
                 }
                 else
                 {
@@ -352,9 +352,9 @@ namespace SELLEVEX
                     string noteMessage = $"<{SharedSettings.Current.UserId}СМДО, {packet.PackageContent.Envelop.dtstamp.GetDateTime(default)}," +
                                          $"заявка: отправлена на марш. (Msg_id {packet.PackageContent.Envelop.msg_id}) не принята марш. ({responseCode}/{errorAnswer})/>";
                     foreach (var error1 in await SaveInfoToSedAsync(document.Isn, noteMessage, null, addrPack))
-                        ShowOaisMessages(error1, document.RegNum, "", document.DocDate.ToShortDateString(), ErrorCode._9);
+                        ShowOaisMessages(error1, document.RegNum, "", document.DocDate.ToShortDateString(), ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC);
 
-                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode._34;
+                    var code = (error as IErrorType)?.ErrCode ?? ErrorCode.SEND_PACKET;
                     ShowOaisMessages(errorAnswer, document.RegNum, "", document.DocDate.ToShortDateString(), code);
                 }
 
@@ -377,7 +377,7 @@ namespace SELLEVEX
             if (!code.HasValue || code.Value < 10)
                 throw new GetDocKindException(
                     $"В РК в реквизите «Рубр.» из вершины «ОАИС_Типы сообщений» не выбран тип сообщения АП с кодом 10 и более",
-                    ErrorCode._31
+                    ErrorCode.GET_OAIS_DOC_KIND
                 );
 
             var expansion = new Expansion30();
@@ -390,7 +390,7 @@ namespace SELLEVEX
         {
             var answerFormsCodes = await GetAnswerFormsCodesAsync(doc.Isn);
             if (answerFormsCodes == null)
-                throw new GetDocKindException("Не найдена рубрика формы ответа", ErrorCode._39);
+                throw new GetDocKindException("Не найдена рубрика формы ответа", ErrorCode.SED_SO_AF_NOT_FILLED);
 
             var rro = doc.AttachedFileList.FirstOrDefault(x => x.Name == "Результат рассмотрения обращения.txt");
 
@@ -491,8 +491,8 @@ namespace SELLEVEX
             string currentMsgId = string.Empty;
             string pathToPacketFolder = string.Empty;
 
-            if (!Checkin_Repository.CheckCheckIn(CheckinOperationType.Message_Formation,
-                    CheckinTargetType.Document, document.Isn, out string errorText))
+            if (!Checkin_Repository.CheckCheckIn(CheckinOperationType.отправка_документа,
+                    CheckinTargetType.ISN_документа, document.Isn, out string errorText))
             {
                 DialogFactory.ShowMessage($"Заявка на отправку документа {document} от {document.DocDate.ToShortDateString()} уже формируется другим пользователем.",
                     MelviliaMsgBoxFlags.ReportToDeveloper);
@@ -500,7 +500,7 @@ namespace SELLEVEX
                 return false;
             }
 
-            Checkin_Repository.AddCheckin(CheckinOperationType.Message_Formation, CheckinTargetType.Document,
+            Checkin_Repository.AddCheckin(CheckinOperationType.отправка_документа, CheckinTargetType.ISN_документа,
                 document.Isn);
             try
             {
@@ -519,7 +519,7 @@ namespace SELLEVEX
                 {
                     addrsPacksStd = GetAddrsPacks(document, isOais, isAddressesChanged, false);
                 }
-                catch (CustomException ce) when (ce.ErrCode == ErrorCode._19) { }
+                catch (CustomException ce) when (ce.ErrCode == ErrorCode.ADDRESSES_NOT_SELECTED) { }
                 catch { throw; }
 
                 // формирование пакетов адресатов СОБР
@@ -528,11 +528,11 @@ namespace SELLEVEX
                 {
                     addrsPacksSbr = GetAddrsPacks(document, isOais, isAddressesChanged, true);
                 }
-                catch (CustomException ce) when (ce.ErrCode == ErrorCode._19) { }
+                catch (CustomException ce) when (ce.ErrCode == ErrorCode.ADDRESSES_NOT_SELECTED) { }
                 catch { throw; }
 
                 if (addrsPacksStd.Count == 0 && addrsPacksSbr.Count == 0)
-                    throw new CustomException("Не выбрано ни одного адресата.", ErrorCode._19);
+                    throw new CustomException("Не выбрано ни одного адресата.", ErrorCode.ADDRESSES_NOT_SELECTED);
 
 
                 UserSenderLogger.Instance.Write($"Сформировано пакетов адресатов(по 100) - {addrsPacksStd.Count}");
@@ -588,7 +588,7 @@ namespace SELLEVEX
                 AddToNotSendedDocumentInfoList(notSendedDocumentInfoList, documentInfo);
 
                 NoticeInfo ni = null;
-                if (ex.ErrCode != ErrorCode._16)
+                if (ex.ErrCode != ErrorCode.NO_REACT)
                     if (messageFlags.HasFlag(MelviliaMsgBoxFlags.ReportToDeveloper))
                         ni = new NoticeInfo(ex.ErrCode, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
                 DialogFactory.ShowMessage("Документ " + documentInfo + " не отправлен по СМДО: " + ex.GetRootMessage(),
@@ -612,7 +612,7 @@ namespace SELLEVEX
             }
             finally
             {
-                Checkin_Repository.RemoveCheckin(CheckinOperationType.Message_Formation, CheckinTargetType.Document,
+                Checkin_Repository.RemoveCheckin(CheckinOperationType.отправка_документа, CheckinTargetType.ISN_документа,
                     document.Isn);
             }
         }
@@ -769,16 +769,16 @@ namespace SELLEVEX
                     if (!isOais)
                         UserSenderLogger.Instance.Write("Заявка для документа № " + document.RegNum + " от " + document.DocDate.ToShortDateString()
                             + " не сформирована: у всех адресатов уже проставлены дата и время отправки.");
-                    throw new CustomException("Всем адресатам уже выполнена отправка другим пользователем.", ErrorCode._191);
+                    throw new CustomException("Всем адресатам уже выполнена отправка другим пользователем.", ErrorCode.ADDRESSES_ALREADY_SENT);
                 }
 
                 if (!isOais)
                     UserSenderLogger.Instance.Write("Заявка для документа № " + document.RegNum + " от " + document.DocDate.ToShortDateString()
                         + " не сформирована: не выбрано ни одного адресата.");
-                throw new CustomException("Не выбрано ни одного адресата.", ErrorCode._19);
+                throw new CustomException("Не выбрано ни одного адресата.", ErrorCode.ADDRESSES_NOT_SELECTED);
             }
 
-            if (document.Type != MessageType.AnswerFromSed)
+            if (document.Type != MessageType.DocumentAnswer)
             {
                 Addressee ha = listWithoutErrors.FirstOrDefault(x =>
                     (x.SmdoCode.EqualsIgnoreCase("s_window") ||
@@ -786,7 +786,7 @@ namespace SELLEVEX
                 if (ha != null)
                     throw new CustomException(
                         "Отправка адресату \"" + ha.Name +
-                        "\" возможна только с типом сообщения \"документ-ответ\".", ErrorCode._16);
+                        "\" возможна только с типом сообщения \"документ-ответ\".", ErrorCode.NO_REACT);
 
                 Addressee org13388 =
                     listWithoutErrors.FirstOrDefault(x =>
@@ -794,7 +794,7 @@ namespace SELLEVEX
                 if (org13388 != null)
                     throw new CustomException(
                         "Отправка адресату \"" + org13388.Name +
-                        "\" возможна только с типом сообщения \"документ-ответ\".", ErrorCode._16);
+                        "\" возможна только с типом сообщения \"документ-ответ\".", ErrorCode.NO_REACT);
             }
 
             var errorList =
@@ -802,7 +802,7 @@ namespace SELLEVEX
 
             if (errorList.Count() > 0)
                 throw new CustomException("Выбраны адресаты с ошибками:" + Environment.NewLine + Environment.NewLine +
-                    string.Join(Environment.NewLine + Environment.NewLine, errorList.Select(x => x.NameWithErrors)), ErrorCode._14);
+                    string.Join(Environment.NewLine + Environment.NewLine, errorList.Select(x => x.NameWithErrors)), ErrorCode.ADDRS_WITH_ERRORS_SELECTED);
 
             var aliasOrgs = GetAliasAddreses(listWithoutErrors);
 
@@ -854,7 +854,7 @@ namespace SELLEVEX
             bool result = false;
             switch (type)
             {
-                case MessageType.AnswerFromSed:
+                case MessageType.DocumentAnswer:
                     {
                         var addPropName = ArNames.SMDO_DOCPARENT;
                         var addPropValue = await Hatiko.CurrentProvider.GetRcArValueAsync(rcIsn, addPropName);
@@ -863,16 +863,16 @@ namespace SELLEVEX
                         {
                             throw new CustomException(
                                 $"Документ не может быть отправлен с типом сообщения \"документ-ответ\" (в РК документа отсутствует или не заполнен дополнительный реквизит \"{addPropName}\").",
-                                ErrorCode._16);
+                                ErrorCode.NO_REACT);
                         }
                     }
                     break;
-                case MessageType.AdditionSed:
+                case MessageType.AddDocuments:
                     {
                         #region Проверка на принадлежность группе доп. материалов и наличие необходимой связи с прототипом
 
                         string rcDocGroupDue = null;
-                        if (Hatiko.ApiKind == DeloApiKind.Hatiko)
+                        if (Hatiko.ApiKind == DeloApiKind.EAPI)
                             rcDocGroupDue =
                                 await Hatiko.CurrentProvider.ExecuteScalarAsync<string>(
                                     "select DUE_DOCGROUP from DOC_RC where ISN_DOC=" + rcIsn.ToString());
@@ -898,7 +898,7 @@ namespace SELLEVEX
                         if (!result)
                             throw new CustomException(
                                 $"Документ не может быть отправлен с типом сообщения \"доп. материалы\" (документ не принадлежит группе \"{SharedSettings.Current.CurrentAdditionalDocGroupName}\" или в РК документа отсутствует связка \"{SharedSettings.Current.CurrentAdditionalDocLinkName} - {SharedSettings.Current.CurrentAdditionalDocPareLinkName}\").",
-                                ErrorCode._16);
+                                ErrorCode.NO_REACT);
 
                         #endregion
                     }
@@ -914,8 +914,8 @@ namespace SELLEVEX
             switch (messageType)
             {
                 case MessageType.Document:
-                case MessageType.AnswerFromSed: docTransferList = message.PackageContent.Envelop.Body.Document.DocTransfer; break;
-                case MessageType.AdditionSed: docTransferList = message.PackageContent.Envelop.Body.AddDocuments.Folder[0].DocTransfer; break;
+                case MessageType.DocumentAnswer: docTransferList = message.PackageContent.Envelop.Body.Document.DocTransfer; break;
+                case MessageType.AddDocuments: docTransferList = message.PackageContent.Envelop.Body.AddDocuments.Folder[0].DocTransfer; break;
             }
 
             RenameFiles(docTransferList, pathToPacketFolder);
@@ -961,9 +961,9 @@ namespace SELLEVEX
                 Out_File_Repository.Insert(outFile);
             }
 
-            var requestUserData = new UserRequestData(RequestDataTypeKind.Send, false,
+            var requestUserData = new UserRequestData(RequestDataTypeKind.Запрос, false,
                 requestJSONPacket, requestUrl);
-            var responseUserData = new UserRequestData(RequestDataTypeKind.Receive, false,
+            var responseUserData = new UserRequestData(RequestDataTypeKind.Ответ, false,
                 answerJSONPacket, requestUrl);
             UserRequestRepository.Insert(new UserRequest(outMessage, responseCode,
                 requestUserData, responseUserData, isSuccess, errorAnswer));
@@ -974,7 +974,7 @@ namespace SELLEVEX
             bool isSuccess, int rcIsn, string responseCode, bool isOais)
         {
             int cardRegIsn;
-            if (Hatiko.ApiKind == DeloApiKind.Hatiko)
+            if (Hatiko.ApiKind == DeloApiKind.EAPI)
                 cardRegIsn = await Hatiko.CurrentProvider.ExecuteScalarAsync<int>("select isn_card_reg from DOC_RC where ISN_DOC=" + rcIsn.ToString());
             else
                 cardRegIsn = await Hatiko.CurrentProvider.ExecuteScalarAsync<int>("{getDocRc(isnDoc:" + rcIsn.ToString() + "){isnCardReg}}");
@@ -996,7 +996,7 @@ namespace SELLEVEX
                 UserIdMELVILIA = SharedSettings.Current.UserId, // ID (логин) отправителя документа
                 Hidden = !isSuccess,
                 // Статус результат обработки ошибки для первого формирования заявки
-                Status = isSuccess ? OutMessageStatus.Registered : OutMessageStatus.ErrorRegistration,
+                Status = isSuccess ? OutMessageStatus.ЗаявкаПринятаМарш : OutMessageStatus.ЗаявкаНеПринятаМарш,
                 StatusDate = DateTime.Now,
                 // Объем передаваемых данных файлов в байтах
                 FileDataSize = message.FilesSize(),
@@ -1033,7 +1033,7 @@ namespace SELLEVEX
                 Delivery_Date = null,
                 Reg_Number = null,
                 Regdate = null,
-                Smdo_Status = MessageStatus.Formed,
+                Smdo_Status = MessageStatus._100_Created,
                 Delo_Status = 0,
                 CREATE_DATE = DateTime.Now
             };
@@ -1050,7 +1050,7 @@ namespace SELLEVEX
                 Name = file.Name,
                 Hash = file.Hash,
                 Size = file.Size,
-                SentStatus = SentStatusKind.Sent,
+                SentStatus = SentStatusKind.Создана,
                 CountEDS = file.Edses.Count,
                 AttachmentId = null,
                 AttachName = file.ReferenceId,
@@ -1070,7 +1070,7 @@ namespace SELLEVEX
                 CREATE_DATE = DateTime.Now,
                 Hash = eds.Hash,
                 OutFile = file,
-                SentStatus = SentStatusKind.Sent,
+                SentStatus = SentStatusKind.Создана,
                 SignDate = eds.SignTime
             };
 
@@ -1211,7 +1211,7 @@ namespace SELLEVEX
         internal static async Task<string> GetFileAttachmentIdAsync(Out_File file, string packageId, EdRcOut rc, StoredSettings ss)
         {
             string result;
-            if (file.SentStatus != SentStatusKind.Completed)
+            if (file.SentStatus != SentStatusKind.Успешно)
             {
                 string filePath = await UnloadFileOnDiskAsync(rc, file.Isn_Ref_File, file.AttachName);
 
@@ -1221,14 +1221,14 @@ namespace SELLEVEX
                     OutOaisLogger.Instance.Write("Ошибка сопоставления хеша для файла " + file.Name + " (" + file.AttachName + ") - хеш в БД ИПО " + file.Hash);
                     string hash = BeltCalculator.CalcBeltOfFile(filePath);
                     OutOaisLogger.Instance.Write("Хеш файла по пути " + filePath + " - " + hash);
-                    throw new HashCompairingException(file.Isn_Ref_File, file.Name, ErrorCode._29);
+                    throw new HashCompairingException(file.Isn_Ref_File, file.Name, ErrorCode.HASH_COMPARING);
                 }
 
                 ClientResult fileSend = await SendFileAsync(packageId, filePath, file.AttachName, ss);
 
-                Out_File_Repository.SetStatus(file, fileSend.Completed ? SentStatusKind.Completed : SentStatusKind.Error, fileSend.AttachmentId);
-                var requestData = new UserRequestData(RequestDataTypeKind.Send, false, fileSend.RequestJson, fileSend.RequestUrl);
-                var responseData = new UserRequestData(RequestDataTypeKind.Receive, false, fileSend.ResponseJson, fileSend.RequestUrl);
+                Out_File_Repository.SetStatus(file, fileSend.Completed ? SentStatusKind.Успешно : SentStatusKind.Ошибочно, fileSend.AttachmentId);
+                var requestData = new UserRequestData(RequestDataTypeKind.Запрос, false, fileSend.RequestJson, fileSend.RequestUrl);
+                var responseData = new UserRequestData(RequestDataTypeKind.Ответ, false, fileSend.ResponseJson, fileSend.RequestUrl);
                 UserRequestRepository.Insert(new UserRequest(file, ((int)fileSend.ResponseCode).ToString(), fileSend.Completed ? null : fileSend.ResponseJson,
                     requestData, responseData, fileSend.Completed, packageId, DateTime.Now));
 
@@ -1236,7 +1236,7 @@ namespace SELLEVEX
                     result = file.AttachmentId;
                 else
                     throw new FileSendException(string.IsNullOrEmpty(fileSend.ResponseCode.ToString()) ? "601" : fileSend.ResponseCode.ToString(),
-                        fileSend.ResponseJson, file.Isn_Ref_File, file.Name, ErrorCode._30);
+                        fileSend.ResponseJson, file.Isn_Ref_File, file.Name, ErrorCode.SEND_FILE);
             }
             else
             {
@@ -1264,7 +1264,7 @@ namespace SELLEVEX
                 {
                     attempts--;
                     await Hatiko.CurrentProvider.UnloadFileClassicAsync(rc.Isn, file.Isn, SharedSettings.FolderSendOais);
-                    fileNameOnDisk = FileExtensions.SearchFileName(Convert.ToString(file.Name), SharedSettings.FolderSendOais);
+                    fileNameOnDisk = OutPackageCreator.SearchFileName(Convert.ToString(file.Name), SharedSettings.FolderSendOais);
                     filePathOnDisk = Path.Combine(SharedSettings.FolderSendOais, fileNameOnDisk);
 
                     if (File.Exists(filePathOnDisk))
@@ -1278,7 +1278,7 @@ namespace SELLEVEX
                         if (attempts <= 0)
                         {
                             repeat = false;
-                            throw new NoFileInSedException(fileIsn, fileName, ErrorCode._27);
+                            throw new NoFileInSedException(fileIsn, fileName, ErrorCode.FILE_NOT_FOUND);
                         }
                     }
 
@@ -1291,7 +1291,7 @@ namespace SELLEVEX
             }
 
             if (file == null || result == string.Empty || !File.Exists(result))
-                throw new NoFileInSedException(fileIsn, fileName, ErrorCode._27);
+                throw new NoFileInSedException(fileIsn, fileName, ErrorCode.FILE_NOT_FOUND);
 
             return result;
         }
@@ -1317,21 +1317,21 @@ namespace SELLEVEX
 
             var file = rc.Files.FirstOrDefault(x => x.Isn == fileIsn);
             if (file == null)
-                throw new NoFileInSedException(fileIsn, "", ErrorCode._27);
+                throw new NoFileInSedException(fileIsn, "", ErrorCode.FILE_NOT_FOUND);
 
             foreach (var eds in edsToSend)
             {
                 var edsFromSed = file.EDSes.FirstOrDefault(x => x.Isn == eds.Isn);
                 if (edsFromSed == null)
-                    throw new NoEdsInSedException(eds.Isn, eds.CERTIFICATE_OWNER, file.Name, "", ErrorCode._28);
+                    throw new NoEdsInSedException(eds.Isn, eds.CERTIFICATE_OWNER, file.Name, "", ErrorCode.EDS_NOT_FOUND);
 
                 string str = await Hatiko.CurrentProvider.GetEdsContentAsync(rc.Isn, fileIsn, eds.Isn);
                 if (string.IsNullOrEmpty(str))
-                    throw new NoEdsInSedException(eds.Isn, eds.CERTIFICATE_OWNER, file.Name, "", ErrorCode._28);
+                    throw new NoEdsInSedException(eds.Isn, eds.CERTIFICATE_OWNER, file.Name, "", ErrorCode.EDS_NOT_FOUND);
 
                 bool hashChecked = BeltCalculator.CheckHashContent(str, eds.Hash);
                 if (!hashChecked)
-                    throw new EdsHashCompairingException(file.Name, eds.Isn, eds.CERTIFICATE_OWNER, "", ErrorCode._29);
+                    throw new EdsHashCompairingException(file.Name, eds.Isn, eds.CERTIFICATE_OWNER, "", ErrorCode.HASH_COMPARING);
 
                 signatures.Add(new SignatureToSend(str, null, eds.CERTIFICATE_OWNER.Split(',').FirstOrDefault(), eds.SignDate, null, null));
             }
@@ -1397,7 +1397,7 @@ namespace SELLEVEX
            out string outMessageMessage, out string noteMessage, out string logMessage, out string dialogMessage, out string errorCode, out OutMessageStatus status)
         {
             outMessageMessage = noteMessage = logMessage = dialogMessage = errorCode = string.Empty;
-            status = OutMessageStatus.FileIdSent;
+            status = OutMessageStatus.НевозмСформирЗапрос;
             if (ex is NoFileInMelviliaException)
             {
                 outMessageMessage = "Нет файлов для отправки в БД ИПО";
@@ -1442,7 +1442,7 @@ namespace SELLEVEX
 
                 errorCode = fileSendException.ErrorCode;
 
-                status = OutMessageStatus.AllFilesSent;
+                status = OutMessageStatus.ОтправДокумНеВыпол;
             }
             else if (ex is NoEdsInMelviliaException)
             {
@@ -1488,7 +1488,7 @@ namespace SELLEVEX
                              ": запрос на добавление ЭЦП к файлу " + es.FileName + " (attachId: " + es.AttachmentId + "); не принят марш. (ошибка: код ошибки " + es.ResponseCode + "/" + es.ErrorMessage + " ). Отправка документа невозможна (packageId: " + message.PackageId + ").";
                 dialogMessage = "В документе №" + message.Regnum + " от " + message.Docdate.ToShortDateString() +
                                 " запрос на добавление ЭЦП к файлу " + es.FileName + " не принят маршрутизатором (ошибка: код ошибки " + es.ResponseCode + "/" + es.ErrorMessage + " ). Отправка документа невозможна.";
-                status = OutMessageStatus.AllFilesSent;
+                status = OutMessageStatus.ОтправДокумНеВыпол;
                 errorCode = es.ResponseCode;
             }
             else if (ex is SendPacketException sendPacketException)
@@ -1501,7 +1501,7 @@ namespace SELLEVEX
                              ": отправка пакета на обработку; не принят марш. (ошибка: код ошибки " + sendPacketException.ResponseCode + "/" + sendPacketException.ErrorMessage + " ). Отправка документа невозможна (packageId: " + message.PackageId + ").";
                 dialogMessage = "Запрос на отправку пакета с документом №" + message.Regnum + " от " + message.Docdate.ToShortDateString() +
                                 " не принят маршрутизатором (ошибка: код ошибки " + sendPacketException.ResponseCode + "/" + sendPacketException.ErrorMessage + " ). Отправка документа невозможна.";
-                status = OutMessageStatus.AllFilesSent;
+                status = OutMessageStatus.ОтправДокумНеВыпол;
                 errorCode = sendPacketException.ResponseCode;
             }
             else
@@ -1548,7 +1548,7 @@ namespace SELLEVEX
             OutOaisLogger.Instance.Write("Документ №" + regnum + " от " + regDate +
                                                  " не отправлен по СМДО. Возникла ошибка при отправке: " + message);
 
-            NoticeInfo ni = new NoticeInfo(errorCode, msgId, regnum, regDate.GetDateTimeNullable(), PacketKind.Send);
+            NoticeInfo ni = new NoticeInfo(errorCode, msgId, regnum, regDate.GetDateTimeNullable(), PacketKind.Out);
             string documentInfo = "Документ №" + regnum + " от " + regDate +
                 " с видом отправки \"ОАИС\" не отправлен по СМДО: " + message;
 

@@ -140,6 +140,30 @@ namespace SelleVex.MelviliaDatabase
         public bool IsOais { get; set; }
 
         /// <summary>
+        /// Объём файлов пакета в байтах (заполняется при создании заявки, в таблице не хранится)
+        /// </summary>
+        [NotMapped]
+        public long FileDataSize { get; set; }
+
+        /// <summary>
+        /// Количество файлов пакета (в таблице не хранится)
+        /// </summary>
+        [NotMapped]
+        public int FilesCount { get; set; }
+
+        /// <summary>
+        /// Количество файлов пакета с ЭЦП (в таблице не хранится)
+        /// </summary>
+        [NotMapped]
+        public int FilesWithEdsCount { get; set; }
+
+        /// <summary>
+        /// Количество обработанных файлов (в таблице не хранится)
+        /// </summary>
+        [NotMapped]
+        public int FilesProcessed { get; set; }
+
+        /// <summary>
         /// Устанавливает состояние сообщения
         /// </summary>
         /// <param name="status"></param>
