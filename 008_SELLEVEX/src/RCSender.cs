@@ -588,7 +588,7 @@ namespace SELLEVEX
                 AddToNotSendedDocumentInfoList(notSendedDocumentInfoList, documentInfo);
 
                 NoticeInfo ni = null;
-                if (ex.ErrCode != ErrorCode.NO_REACT)
+                if (ex.ErrCode != ErrorCode._16)
                     if (messageFlags.HasFlag(MelviliaMsgBoxFlags.ReportToDeveloper))
                         ni = new NoticeInfo(ex.ErrCode, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
                 DialogFactory.ShowMessage("Документ " + documentInfo + " не отправлен по СМДО: " + ex.GetRootMessage(),
