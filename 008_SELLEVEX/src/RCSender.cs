@@ -122,7 +122,7 @@ namespace SELLEVEX
                 if (AppCommandArgs.IsDevModeEnabled)
                 {
                     bool yesOAIS = DialogFactory.ShowDialog("Включить поток отправки оаис?", MelviliaMsgBoxButtonSet.YesNo, MelviliaMsgBoxFlags.Information,
-                        new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.EnableAll);
+                        new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.EnableAll);
                     if (!yesOAIS)
                         SharedVariables.IsSendOais = false;
                 }
@@ -172,7 +172,7 @@ namespace SELLEVEX
 
                         if (AppCommandArgs.IsDevModeEnabled)
                             DialogFactory.ShowDialog("Сейчас будет осуществлена отправка файла " + file.Name + " для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                                MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                                MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
 
                         string attachId = await GetFileAttachmentIdAsync(file, message.PackageId, rc, ss);
 
@@ -190,7 +190,7 @@ namespace SELLEVEX
                         {
                             if (AppCommandArgs.IsDevModeEnabled)
                                 DialogFactory.ShowDialog("Сейчас будет осуществлена отправка эцп к файлу " + file.Name + " для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                                    MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                                    MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
 
                             string signInJson = await GetSignInJsonAsync(rc, edsToSend, file.Isn_Ref_File);
 
@@ -215,7 +215,7 @@ namespace SELLEVEX
 
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Сейчас будет осуществлена отправка запроса подтверждения отправки для документа №" + message.Regnum + " от " + message.Docdate.ToShortDateString(),
-                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
 
                     OutOaisLogger.Instance.Write($"Отправка заявки подтверждения пакета для документа №{message.Regnum} от {message.Docdate}");
                     bool confirmResult = ConfirmPackageSend(message.PackageId, out string responseCode, out string answer);
@@ -234,7 +234,7 @@ namespace SELLEVEX
                 {
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Получена ошибка типа: " + error.GetType().Name + ", текст:" + error.GetAllMessagesInString(),
-                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
 
                     HandleError(error, message, true, out string outMessageMessage, out string noteMessage, out string logMessage, out string dialogMessage,
                         out string errorCode, out OutMessageStatus status);
@@ -277,7 +277,7 @@ namespace SELLEVEX
                 {
                     if (AppCommandArgs.IsDevModeEnabled)
                         DialogFactory.ShowDialog("Сейчас будет осуществлена отправка пакета заявки для документа №" + document.RegNum + " от " + document.DocDate.ToShortDateString(),
-                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
 
                     OutOaisLogger.Instance.Write("Получение адресатов");
                     var addrsPacks = GetAddrsPacks(document, true, false, false);
@@ -293,7 +293,7 @@ namespace SELLEVEX
                     if (AppCommandArgs.IsDevModeEnabled)
                     {
                         DialogFactory.ShowDialog("Документ №" + document.RegNum + " - " + document.DocDate.ToShortDateString() + ":\r\nВозникла ошибка при отправке: \r\n" + error.GetAllMessagesInString(),
-                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.Null, "", "", null, PacketKind.Send), MelviliaMsgBoxButtonsState.DisableRight);
+                            MelviliaMsgBoxButtonSet.OKCancel, MelviliaMsgBoxFlags.Information, new NoticeInfo(ErrorCode.NOT_SPECIFIED, "", "", null, PacketKind.Out), MelviliaMsgBoxButtonsState.DisableRight);
                     }
                     var code = (error as IErrorType)?.ErrCode ?? ErrorCode.SEND_PACKET;
                     ShowOaisMessages(error.GetAllMessagesInString(), document.RegNum, "", document.DocDate.ToShortDateString(), code);
@@ -588,9 +588,9 @@ namespace SELLEVEX
                 AddToNotSendedDocumentInfoList(notSendedDocumentInfoList, documentInfo);
 
                 NoticeInfo ni = null;
-                if (ex.ErrCode != ErrorCode._16)
+                if (ex.ErrCode != ErrorCode.NO_REACT)
                     if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
-                        ni = new NoticeInfo(ex.ErrCode, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
+                        ni = new NoticeInfo(ex.ErrCode, currentMsgId, document.RegNum, document.DocDate, PacketKind.Out);
                 DialogFactory.ShowMessage("Документ " + documentInfo + " не отправлен по СМДО: " + ex.GetRootMessage(),
                     MelviliaMsgBoxFlags.Error | messageFlags, null, ni);
                 return false;
@@ -604,7 +604,7 @@ namespace SELLEVEX
 
                 NoticeInfo ni = null;
                 if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
-                    ni = new NoticeInfo(ErrorCode._11, currentMsgId, document.RegNum, document.DocDate, PacketKind.Send);
+                    ni = new NoticeInfo(ErrorCode.EXCEPTION_WHILE_SENDING, currentMsgId, document.RegNum, document.DocDate, PacketKind.Out);
                 DialogFactory.ShowMessage(
                     "Документ " + documentInfo + " не отправлен по СМДО",
                     MelviliaMsgBoxFlags.Error | messageFlags, ex.GetRootMessage() + "\r\n" + ex.StackTrace, ni);
@@ -1132,7 +1132,7 @@ namespace SELLEVEX
             {
                 NoticeInfo ni = null;
                 if (messageFlags.HasFlag(MelviliaMsgBoxFlags.SendMail))
-                    ni = new NoticeInfo(ErrorCode._9, message.PackageContent.Envelop.msg_id, docOut.RegNum, docOut.DocDate, PacketKind.Send);
+                    ni = new NoticeInfo(ErrorCode.ADDRESSEE_NOT_MARKED_ON_FORMATION_OF_DOC, message.PackageContent.Envelop.msg_id, docOut.RegNum, docOut.DocDate, PacketKind.Out);
                 DialogFactory.ShowMessage("Ошибка при проставлении отметки отправки адресату документа " + documentInfo +
                                           ": " + updateRefSendError + Environment.NewLine + Environment.NewLine + "Отметка отправки адресату документа не проставлена!",
                                     MelviliaMsgBoxFlags.Error | messageFlags, null, ni);

@@ -86,7 +86,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 	}
 
 	private void RepeatSendReceipt() {
-		if (!AppCommandArgs.IsDevModeEnabled && SelectedReceipt.SentStatus is not (SentStatusKind.Sent or SentStatusKind.Error or SentStatusKind.Canceled)) {
+		if (!AppCommandArgs.IsDevModeEnabled && SelectedReceipt.SentStatus is not (SentStatusKind.Ожидаем or SentStatusKind.Ошибочно or SentStatusKind.НеОтправлена)) {
 			ShowMessageStandart("Статус квитанции не позволяет выполнить повторную отправку. Для обновления данных в ИПО нажмите кнопку \"Обновить (F5)\".", MelviliaMsgBoxFlags.Warning, null, null);
 			return;
 		}
@@ -97,7 +97,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 			RefreshBySelectedDocIn();
 		}
 		catch (Exception ex) {
-			ShowMessage($"Не удалось повторно отправить квитанцию (115):\r\n{GetRootMessage(ex)}", MelviliaMsgBoxFlags.Error, ex.StackTrace, null);
+			ShowMessage($"Не удалось повторно отправить квитанцию (115):\r\n{ex.GetRootMessage()}", MelviliaMsgBoxFlags.Error, ex.StackTrace, null);
 		}
 	}
 
