@@ -1,0 +1,147 @@
+// Отправка исходящего документа, как её ведут папка "Для отправки" (RCSender: заявка на маршрутизаторе) и задача отправки
+// (SenderThread: файлы, ЭЦП, отправка пакета на обработку): СЭД - стенд-ин Graf (адресат документа 500 - абонент ORG-0002),
+// маршрутизатор - его заменитель, БД ИПО - MariaDB
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using SelleVex.Controller;
+using SelleVex.Delo;
+using SelleVex.Dictionaries;
+using SelleVex.Enumerates;
+using SelleVex.GeneralViewModels;
+using SelleVex.MelviliaDatabase;
+using SelleVex.Parameters;
+using SelleVex.Stubs.Graf;
+using SELLEVEX.Tests.Router;
+using SylaVia;
+using VellaDor.CryptAPI.Avest;
+using Xunit;
+
+namespace SELLEVEX.Tests.Sellevex
+{
+    [Collection("SharedSettings")]
+    public class SendingTests
+    {
+        private static readonly Lazy<GrafServer> _sed = new Lazy<GrafServer>(() =>
+        {
+            string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"), "*.json"))
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            string classifiers = Path.Combine(data, "classifiers.json");
+            var json = JObject.Parse(File.ReadAllText(classifiers));
+            json["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG-0002";
+            File.WriteAllText(classifiers, json.ToString());
+            // подпись файла, выпущенная от ГосСУОК (в пакет идут только такие), как в стенд-ине SED-тестов
+            string docs = Path.Combine(data, "documents.json");
+            var documents = JObject.Parse(File.ReadAllText(docs));
+            ((JArray)documents["refFileEds"]).Add(new JObject
+            {
+                ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
+                ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = Delo.TestSed.OfficialSignature },
+            });
+            File.WriteAllText(docs, documents.ToString());
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new GrafServer($"https://localhost:{port}/", data);
+            server.Start();
+            server.TrustCertificate();
+            return server;
+        });
+
+        private static async Task<DocOut> PrepareAsync()
+        {
+            TestRouter.PrepareSettings();
+            string work = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            SharedVariables.ExecutableFolder = work;
+            SettingsStorage.SetWorkDir(work);
+            SharedSettings.FillFolders();
+            SharedSettings.Current.UserId = 1;
+            SharedSettings.Current.CurrentOrganizationId = "ORG-0001";
+            SharedSettings.Current.DeliveryKindName = "СМДО";
+            SharedSettings.Current.DeliveryKindIsn = 40;
+            SharedSettings.Current.CheckDocOutSigns = false;
+            Assert.True(DictionaryLogic.Download_DocTypes());
+            Assert.True(DictionaryLogic.Download_FileTypes());
+            Assert.True(await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource()));
+            SharedSettings.Current.CurrentIdAbonent = DictionaryLogic.FindIdAbonentByOrg("ORG-0001");
+
+            AvConnector.Connect();
+            Hatiko.Init(DeloApiKind.Graf);
+            await Hatiko.CheckConnectionAsync(false, _sed.Value.ServerAddress, "", "smdo", "smdo");
+            await ListOutToSend.Instance.RefreshAsync(null);
+            DocOut document = ListOutToSend.Instance.Data.Single(x => x.Isn == 500);
+            document.AddresseeList.ForEach(x => x.IsChecked = true);
+            document.AttachedFileList.ForEach(x => x.IsChecked = true);
+            return document;
+        }
+
+        private static Out_Message Message(int rcIsn)
+        {
+            using (var db = new MelviliaDatabaseContext())
+                return db.Out_Messages.Where(x => x.Rc_Isn == rcIsn).OrderByDescending(x => x.Id).First();
+        }
+
+        /// <summary>
+        /// Входящие пакеты абонента на заменителе маршрутизатора (вход абонента)
+        /// </summary>
+        private static JArray Inbox(string login, string password)
+        {
+            using (var client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") })
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
+                var token = JObject.Parse(client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
+                var list = client.PostAsync("sender/1.0.0/org/SMDO~1.0.0/package", new StringContent("{\"page\":1,\"size\":100}", Encoding.UTF8, "application/json")).Result;
+                return (JArray)JObject.Parse(list.Content.ReadAsStringAsync().Result)["content"];
+            }
+        }
+
+        [Fact]
+        public async Task Document_is_registered_on_the_router_then_after_a_pause_its_file_and_signature_are_sent_and_the_addressee_gets_it()
+        {
+            DocOut document = await PrepareAsync();
+
+            Assert.True(await RCSender.SendDocumentAsync(false, document, new List<string>()));
+            Out_Message message = Message(500);
+            Assert.Equal(OutMessageStatus.ЗаявкаПринятаМарш, message.Status);
+
+            // пользователь приостановил отправку (папка "В процессе отправки"): проход задачи ничего не отправляет
+            Out_Message_Repository.SetStatus(message, OutMessageStatus.ЗапросНаОстановОтправДокум);
+            await SenderThread.Instance.SendAcceptedMessagesAsync(CancellationToken.None);
+            message = Message(500);
+            Assert.Equal(OutMessageStatus.ОтправДокумОстановПользов, message.Status);
+            Assert.Equal(SentStatusKind.Создана, Out_File_Repository.SelectFilesByMessageId(message.Id).Single().SentStatus);
+
+            // и продолжил её
+            Out_Message_Repository.SetStatus(message, OutMessageStatus.ОтправДокумПродолжПользов);
+            await SenderThread.Instance.SendAcceptedMessagesAsync(CancellationToken.None);
+
+            message = Message(500);
+            Assert.Equal(OutMessageStatus.ДокумУспешнОтправл, message.Status);
+            Assert.NotNull(message.Send_Date);
+            Out_File file = Out_File_Repository.SelectFilesByMessageId(message.Id).Single();
+            Assert.Equal(SentStatusKind.Успешно, file.SentStatus);
+            Assert.All(Out_Eds_Repository.SelectEdsesByFileId(file.Id), x => Assert.Equal(SentStatusKind.Успешно, x.SentStatus));
+            // заменитель маршрутизатора доставляет по коду абонента, а программа адресует по идентификатору организации из справочника НЦЭУ
+            string accounts = Path.Combine(TestRouter.DataFolder, "accounts.json");
+            var list = JArray.Parse(File.ReadAllText(accounts));
+            list.Add(new JObject { ["login"] = "org2-id", ["password"] = "org2-id", ["smdoCode"] = "ORG2" });
+            File.WriteAllText(accounts, list.ToString());
+            JToken received = Inbox("org2-id", "org2-id").Single(x => (string)x["id"] == message.PackageId);
+            Assert.Single(received["attachments"]);
+        }
+    }
+}
