@@ -27,7 +27,7 @@ public partial class Folder_1_Out_ToSend : ILogicFolder
 
 		viewModel.RepeatDocSort += () => RepeatDocSort();
 		viewModel.RepeatAddressesSort += () => RepeatAddressSort();
-		viewModel.RepeatDocSort += () => RepeatFileSort();
+		viewModel.RepeatFilesSort += () => RepeatFileSort();
 		viewModel.SelectFirst += () => SelectFirst();
 	}
 
