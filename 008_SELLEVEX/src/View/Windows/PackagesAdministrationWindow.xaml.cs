@@ -25,7 +25,7 @@ namespace SELLEVEX.View.Windows
 		{
 			InitializeComponent();
 			var view = (CollectionView)CollectionViewSource.GetDefaultView(safsListView.ItemsSource);
-			var groupDescription = new PropertyGroupDescription("PackageType");
+			var groupDescription = new PropertyGroupDescription("Kind");
 			view.GroupDescriptions.Add(groupDescription);
 
 			this.vm = (PackagesAdministrationWindow_ViewModel) this.DataContext;
