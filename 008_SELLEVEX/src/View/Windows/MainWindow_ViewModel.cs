@@ -553,7 +553,7 @@ namespace SELLEVEX.View.Windows {
 		/// </summary>
 		private void ShowDictionariesWindow() {
 			try {
-				DictionariesWindow dw = new DictionariesWindow(_ownerWindow, isOutgoing: false);
+				DictionariesWindow dw = new DictionariesWindow(_ownerWindow, isInitializationMode: false);
 				dw.ShowDialog();
 			}
 			catch(Exception exc) {
@@ -578,6 +578,13 @@ namespace SELLEVEX.View.Windows {
 				? $" [КЛ] [{SharedSettings.Current.UserId}]"
 				: string.Empty;
 			WorkMode = "Режим: " + SharedSettings.Current.IntegrationKindStr + userInfo;
+		}
+
+		/// <summary>
+		/// Значок в трее заново (набор значков мог смениться в настройках)
+		/// </summary>
+		public void UpdateIcon() {
+			MainWindow.Instance.MyNotifyIcon.Icon = TempStatic.GetStateIcon(AppIconKind.Normal_1);
 		}
 
 		/// <summary>

@@ -86,7 +86,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 	}
 
 	private void RepeatSendReceipt() {
-		if (!AppCommandArgs.IsDevModeEnabled && SelectedReceipt.SentStatus is not (SentStatusKind.Sent or SentStatusKind.Error or SentStatusKind.Canceled)) {
+		if (!AppCommandArgs.IsDevModeEnabled && SelectedReceipt.SentStatus is not (SentStatusKind.Ожидаем or SentStatusKind.Ошибочно or SentStatusKind.НеОтправлена)) {
 			ShowMessageStandart("Статус квитанции не позволяет выполнить повторную отправку. Для обновления данных в ИПО нажмите кнопку \"Обновить (F5)\".", MelviliaMsgBoxFlags.Warning, null, null);
 			return;
 		}
@@ -97,19 +97,19 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 			RefreshBySelectedDocIn();
 		}
 		catch (Exception ex) {
-			ShowMessage($"Не удалось повторно отправить квитанцию (115):\r\n{GetRootMessage(ex)}", MelviliaMsgBoxFlags.Error, ex.StackTrace, null);
+			ShowMessage($"Не удалось повторно отправить квитанцию (115):\r\n{ex.GetRootMessage()}", MelviliaMsgBoxFlags.Error, ex.StackTrace, null);
 		}
 	}
 
 	public void ViewRequestsForReceipts() {
 		AckRequests_Window req = new(
-		  selectedFolder: SourceFolder.Input,
-		  selectedReceiptIdInDatabase: SelectedReceipt.Id,
-		  docRegNumber: SelectedDocument.RegNumber,
-		  docRegDate: SelectedDocument.Regdate?.ToShortDateString(),
-		  statusCode: SelectedReceipt.StatusCode,
+		  sourceFolder: SourceFolder.Входящие,
+		  recieptId: SelectedReceipt.Id,
+		  regNum: SelectedDocument.RegNumber,
+		  docDate: SelectedDocument.Regdate?.ToShortDateString(),
+		  recieptType: SelectedReceipt.StatusCode,
 		  receiptPackageId: SelectedReceipt.PackageId,
-		  receiptMsgId: SelectedReceipt.MsgId);
+		  msgId: SelectedReceipt.MsgId);
 		req.ShowDialog();
 	}
 
@@ -144,7 +144,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 	private void UnloadRequests(object selectedItems) {
 		if (selectedItems is IEnumerable<object> objList) {
 			IEnumerable<Receipt_ViewModel> list = objList.Cast<Receipt_ViewModel>();
-			RequestUnloader.UnloadReceiptsCustom(SourceFolder.Input, SelectedDocument.RegNumber, SelectedDocument.Regdate?.ToShortDateString(), list);
+			RequestUnloader.UnloadReceiptsCustom(SourceFolder.Входящие, SelectedDocument.RegNumber, SelectedDocument.Regdate?.ToShortDateString(), list);
 		}
 	}
 
@@ -206,7 +206,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 			WindowHelper.ShowPkcsMessageInfo(MainWindow.Instance, fPath, db_in_file.RealName, sigs.ToArray());
 		}
 		catch (Exception ex) {
-			EdMessa.ShowError(GetRootMessage(ex), "Ошибка");
+			EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
 		}
 		finally {
 			MainWindow.Instance.ChangeUiForUpdateData(false);
