@@ -1,5 +1,5 @@
 // Отправка исходящего документа, как её ведут папка "Для отправки" (RCSender: заявка на маршрутизаторе) и задача отправки
-// (SenderThread: файлы, ЭЦП, отправка пакета на обработку): СЭД - стенд-ин Graf (адресат документа 500 - абонент ORG-0002),
+// (SenderThread: файлы, ЭЦП, отправка пакета на обработку): СЭД - стенд-ин Graf (адресат документа 500 - абонент ORG0002),
 // маршрутизатор - его заменитель, БД ИПО - MariaDB
 using System;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ namespace SELLEVEX.Tests.Sellevex
                 File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
             string classifiers = Path.Combine(data, "classifiers.json");
             var json = JObject.Parse(File.ReadAllText(classifiers));
-            json["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG-0002";
+            json["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG0002";
             File.WriteAllText(classifiers, json.ToString());
             // подпись файла, выпущенная от ГосСУОК (в пакет идут только такие), как в стенд-ине SED-тестов
             string docs = Path.Combine(data, "documents.json");
@@ -69,14 +69,14 @@ namespace SELLEVEX.Tests.Sellevex
             SettingsStorage.SetWorkDir(work);
             SharedSettings.FillFolders();
             SharedSettings.Current.UserId = 1;
-            SharedSettings.Current.CurrentOrganizationId = "ORG-0001";
+            SharedSettings.Current.CurrentOrganizationId = "ORG0001";
             SharedSettings.Current.DeliveryKindName = "СМДО";
             SharedSettings.Current.DeliveryKindIsn = 40;
             SharedSettings.Current.CheckDocOutSigns = false;
             Assert.True(DictionaryLogic.Download_DocTypes());
             Assert.True(DictionaryLogic.Download_FileTypes());
             Assert.True(await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource()));
-            SharedSettings.Current.CurrentIdAbonent = DictionaryLogic.FindIdAbonentByOrg("ORG-0001");
+            SharedSettings.Current.CurrentIdAbonent = DictionaryLogic.FindIdAbonentByOrg("ORG0001");
 
             AvConnector.Connect();
             Hatiko.Init(DeloApiKind.Graf);
@@ -135,12 +135,7 @@ namespace SELLEVEX.Tests.Sellevex
             Out_File file = Out_File_Repository.SelectFilesByMessageId(message.Id).Single();
             Assert.Equal(SentStatusKind.Успешно, file.SentStatus);
             Assert.All(Out_Eds_Repository.SelectEdsesByFileId(file.Id), x => Assert.Equal(SentStatusKind.Успешно, x.SentStatus));
-            // заменитель маршрутизатора доставляет по коду абонента, а программа адресует по идентификатору организации из справочника НЦЭУ
-            string accounts = Path.Combine(TestRouter.DataFolder, "accounts.json");
-            var list = JArray.Parse(File.ReadAllText(accounts));
-            list.Add(new JObject { ["login"] = "org2-id", ["password"] = "org2-id", ["smdoCode"] = "ORG2" });
-            File.WriteAllText(accounts, list.ToString());
-            JToken received = Inbox("org2-id", "org2-id").Single(x => (string)x["id"] == message.PackageId);
+            JToken received = Inbox("org2", "org2-pass").Single(x => (string)x["id"] == message.PackageId);
             Assert.Single(received["attachments"]);
         }
     }
