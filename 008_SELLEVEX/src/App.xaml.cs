@@ -69,6 +69,8 @@ namespace SELLEVEX
                 return;
             }
 
+            ProcessArgs(e.Args); // до -update: обновление читает LocalUpdateSource из SMDO.json рабочей папки
+
             if (e.Args.Contains("-dbmaster"))
             {
                 ProcessDbMaster();
@@ -89,7 +91,6 @@ namespace SELLEVEX
                 return;
             }
 
-            ProcessArgs(e.Args);
             ReadDictionaries();
 
             try { OnStartChecker.TryReadSettings(null); }

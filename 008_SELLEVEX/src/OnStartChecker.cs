@@ -45,7 +45,7 @@ namespace SELLEVEX
                         SelleVex.Delo.Hatiko.Init(SylaVia.DeloApiKind.EAPI);
 
                     SettingsWindow st = new SettingsWindow(owner, 0);
-                    st.ShowDialog();
+                    if (st.ShowDialog() != true) TempStatic.ForceExit = true; // настройки не заданы - App завершает запуск
                 }
 
                 SelleVex.Loggers.LogManager.SetEnableTraceLog(true);

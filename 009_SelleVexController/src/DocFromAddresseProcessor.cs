@@ -70,6 +70,7 @@ namespace SelleVex.Controller
                 else
                 {
                     messageId = In_Message_Repository.Insert(CreateInMessage(package, IncomingDocumentStatus._10_DeliveredNotConfirmed, repeatType, null), inFiles, json);
+                    SharedVariables.NewDocumentCount++; // строка состояния и предупреждение при выходе: получен, но не показан в папке "Для регистрации"
                     UserRequestRepository.UpdateMelviliaDocIdByPackageId(package.Id, messageId);
 
                     var regNumber = envelop.Body.Document?.RegNumber;

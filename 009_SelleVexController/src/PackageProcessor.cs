@@ -81,6 +81,7 @@ namespace SelleVex.Controller
                 var fresh = 0;
                 for (int i = 0; i < packages.Count; i++)
                 {
+                    SharedVariables.UpdateDownloadProgressChanged(packages.Count, i); // прогресс в строке состояния главного окна
                     var package = packages[i];
                     if (!processed.Add(package.Id + "|" + package.ConfirmId))
                         continue;
@@ -89,6 +90,7 @@ namespace SelleVex.Controller
                     await ProcessPackageAsync(package, result);
                     SharedVariables.ReceiverPackagesCount++;
                 }
+                SharedVariables.UpdateDownloadProgressChanged(packages.Count, packages.Count);
 
                 if (!container.HasNext)
                     break;

@@ -50,7 +50,16 @@ namespace SELLEVEX.Tests.Controller
             var content = Encoding.UTF8.GetBytes("%PDF-1.4 письмо о проверке");
             var packageId = org2.Send(org2.Document(msgId, "01-02/7", "письмо.pdf"), new Dictionary<string, byte[]> { ["attach1"] = content });
 
+            var progress = new List<DownloadProgressItem>();
+            EventHandler<DownloadProgressItem> onProgress = (s, e) => progress.Add(e);
+            SharedVariables.NewDocumentCount = 0;
+            SharedVariables.OnDownloadProgressChaged += onProgress;
             await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+            SharedVariables.OnDownloadProgressChaged -= onProgress;
+            // строка состояния главного окна: прогресс получения показан и снят, новый документ учтён
+            Assert.Contains(progress, x => x.Pos < x.Max);
+            Assert.Equal(progress.Last().Max, progress.Last().Pos);
+            Assert.True(SharedVariables.NewDocumentCount >= 1);
 
             In_File file;
             using (var db = new MelviliaDatabaseContext())

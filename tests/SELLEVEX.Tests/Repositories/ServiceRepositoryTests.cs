@@ -87,5 +87,42 @@ namespace SELLEVEX.Tests.Repositories
             using (var db = new MelviliaDatabaseContext())
                 Assert.False(db.Melvilia_User_Activities.Any(x => x.UserId == user));
         }
+
+        /// <summary>
+        /// Право на получение пакетов: запуск без [КЛ] берёт его себе (TakeNext), поток получения отмечается владельцем,
+        /// главное окно узнаёт об этом из события, при остановке право снимается
+        /// </summary>
+        [Fact]
+        public void StreamOwner_NextUserMarkedActual_NotifiedAndReleased()
+        {
+            string conStr = TestDatabase.Prepare();
+            int was = SharedSettings.Current.UserId;
+            LoaderItem last = null;
+            EventHandler<LoaderItem> onOwner = (s, e) => last = e;
+            SharedVariables.OnStreamOwnerChanged += onOwner;
+            try
+            {
+                SharedSettings.Current.UserId = new Random().Next(100000, 900000);
+                Melvilia_User_Activity_Repository.UpdateActivity(SharedSettings.Current.UserId);
+                StreamOwnerRepo.AddNextOwnerIfEmpty(conStr);
+                StreamOwnerRepo.TakeNext();
+
+                Assert.True(StreamOwnerRepo.IsMeNextOwner());
+                Assert.True(StreamOwnerRepo.MarkMeAsActual());
+                StreamOwnerRepo.NotifyActualSafe();
+                Assert.True(last.State);
+                Assert.Equal(SharedSettings.Current.UserId, last.UserId);
+
+                StreamOwnerRepo.DeleteMyActualStreamOwnerSafe();
+                Assert.False(last.State);
+                using (var db = new MelviliaDatabaseContext())
+                    Assert.False(db.ActualStreamOwners.Any());
+            }
+            finally
+            {
+                SharedVariables.OnStreamOwnerChanged -= onOwner;
+                SharedSettings.Current.UserId = was;
+            }
+        }
     }
 }

@@ -408,6 +408,7 @@ namespace SELLEVEX.View.Windows {
 		private void SharedVariables_OnDownloadProgressChaged(object sender, DownloadProgressItem e) {
 			TotalToDownload = e.Max;
 			DownloadedProgress = e.Pos;
+			DownloadingPackagesInProgress = e.Pos < e.Max;
 		}
 
 		/// <summary>
