@@ -1,6 +1,6 @@
 /*
  * Окно настроек ИПО. Правит копию файла настроек (SharedSettings.Current) и параметры, хранимые в БД ИПО
- * (SYSTEM_ITEMS: маршрутизатор, ОАИС, уведомления администратору); по кнопке "Сохранить" записывает их и
+ * (SYSTEM_ITEMS: маршрутизатор, ОАИС, уведомления администратору; лицензия); по кнопке "Сохранить" записывает их и
  * возвращает DialogResult = true. Изменение подключения к БД ИПО, к СЭД или режима работы требует
  * перезапуска (SharedVariables.ForceShutdown), изменение отслеживаемых периодов - обновления папок
  * (SharedVariables.UpdateLists).
@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using SylaVia;
 using SelleVex.Dictionaries;
 using SelleVex.Enumerates;
+using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 
@@ -38,6 +39,9 @@ namespace SELLEVEX.View.Windows
             sedPwd.Password = Settings.GetSedDatabasePassword();
             apkPwd.Password = Stored?.ApkPassword ?? string.Empty;
             mailPwd.Password = Stored?.AdminEmailPassword ?? string.Empty;
+            _licence = Melvilia_Licence_Repository.ReadLicence();
+            LicenceKey = _licence.Key;
+            LicenceExpiredTs = _licence.Key == null ? (DateTime?)null : _licence.ExpiredTs;
 
             DataContext = this;
         }
@@ -74,6 +78,11 @@ namespace SELLEVEX.View.Windows
         public StoredSettings Stored { get; }
 
         public bool HasStored => Stored != null;
+
+        /// <summary>Строка лицензии и срок её действия (БД ИПО); проверяет их LicenseChecker при запуске</summary>
+        public string LicenceKey { get; set; }
+        public DateTime? LicenceExpiredTs { get; set; }
+        private readonly Melvilia_Licence_VM _licence;
 
         public Array IntegrationKinds => Enum.GetValues(typeof(IntegrationKind));
         public DbApi[] SedApis { get; } = { DbApi.eapi, DbApi.graf };
@@ -161,6 +170,9 @@ namespace SELLEVEX.View.Windows
                 try
                 {
                     SaveStored();
+                    if (!string.IsNullOrWhiteSpace(LicenceKey) && LicenceExpiredTs != null
+                        && (LicenceKey.Trim() != _licence.Key || LicenceExpiredTs.Value.Date != _licence.ExpiredTs.Date))
+                        Melvilia_Licence_Repository.SaveLicence(LicenceKey.Trim(), LicenceExpiredTs.Value);
                 }
                 catch (Exception ex)
                 {
