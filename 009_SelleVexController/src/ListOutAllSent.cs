@@ -28,6 +28,7 @@ namespace SelleVex.Controller
             var ids = messages.Select(x => x.Id).ToArray();
             var addressees = Out_Addressee_Repository.SelectByMessagesIds(db, ids);
             var receipts = In_Receipt_Repository.SelectByMessagesIds(db, ids, false);
+            var files = Out_File_Repository.SelectByMessagesIds(db, ids);
 
             foreach (var message in messages)
             {
@@ -35,6 +36,7 @@ namespace SelleVex.Controller
                     message.CREATE_DATE, message.Send_Date, message.Message_Guid, message.Message_Type, message.Hidden, message.UserIdMELVILIA,
                     message.PackageId, message.IsOais);
                 doc.AddresseeList = CreateAddressees(addressees.Where(x => x.Message_Id == message.Id), receipts);
+                doc.AttachedFileList = files.Where(x => x.Message_Id == message.Id).Select(x => new FileOut(x)).ToList();
                 doc.GetAddresseeCount();
                 Data.Add(doc);
             }

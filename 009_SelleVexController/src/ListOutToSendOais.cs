@@ -50,7 +50,8 @@ namespace SelleVex.Controller
                 {
                     foreach (var file in await Hatiko.CurrentProvider.GetFileListAsync(rc.Isn, true))
                     {
-                        var fo = new FileOut(file.Isn, file.DescriptFull, file.Size, file.Sigs.Length != 0);
+                        // в ОАИС уходят все файлы РК (отметить к отправке некому): пакет берёт только отмеченные
+                        var fo = new FileOut(file.Isn, file.DescriptFull, file.Size, file.Sigs.Length != 0) { IsChecked = true };
                         foreach (var fileSig in file.Sigs)
                             fo.Edses.Add(new EdsViewModel(fileSig.Isn, fileSig.FileIsn, fileSig.SignKindIsn, Convert.FromBase64String(fileSig.Content)));
                         document.AttachedFileList.Add(fo);

@@ -1,5 +1,5 @@
 // Отправка исходящего документа, как её ведут папка "Для отправки" (RCSender: заявка на маршрутизаторе) и задача отправки
-// (SenderThread: файлы, ЭЦП, отправка пакета на обработку): СЭД - стенд-ин Graf (адресат документа 500 - абонент ORG0002),
+// (SenderThread: файлы, ЭЦП, отправка пакета на обработку), пакет документа ОАИС: СЭД - стенд-ин Graf (адресат документа 500 - абонент ORG0002),
 // маршрутизатор - его заменитель, БД ИПО - MariaDB
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,8 @@ using SelleVex.Controller;
 using SelleVex.Delo;
 using SelleVex.Dictionaries;
 using SelleVex.Enumerates;
+using SelleVex.FormatSmdo;
+using SelleVex.FormatSmdo.PackageCreator;
 using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
@@ -31,7 +33,13 @@ namespace SELLEVEX.Tests.Sellevex
     [Collection("SharedSettings")]
     public class SendingTests
     {
-        private static readonly Lazy<GrafServer> _sed = new Lazy<GrafServer>(() =>
+        private static readonly Lazy<GrafServer> _sed = new Lazy<GrafServer>(Sed);
+        private static readonly Lazy<GrafServer> _sedOais = new Lazy<GrafServer>(Sed);
+
+        /// <summary>
+        /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД)
+        /// </summary>
+        private static GrafServer Sed()
         {
             string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
@@ -58,9 +66,9 @@ namespace SELLEVEX.Tests.Sellevex
             server.Start();
             server.TrustCertificate();
             return server;
-        });
+        }
 
-        private static async Task<DocOut> PrepareAsync()
+        private static async Task<DocOut> PrepareAsync(GrafServer sed)
         {
             TestRouter.PrepareSettings();
             string work = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
@@ -80,7 +88,7 @@ namespace SELLEVEX.Tests.Sellevex
 
             AvConnector.Connect();
             Hatiko.Init(DeloApiKind.Graf);
-            await Hatiko.CheckConnectionAsync(false, _sed.Value.ServerAddress, "", "smdo", "smdo");
+            await Hatiko.CheckConnectionAsync(false, sed.ServerAddress, "", "smdo", "smdo");
             await ListOutToSend.Instance.RefreshAsync(null);
             DocOut document = ListOutToSend.Instance.Data.Single(x => x.Isn == 500);
             document.AddresseeList.ForEach(x => x.IsChecked = true);
@@ -112,7 +120,7 @@ namespace SELLEVEX.Tests.Sellevex
         [Fact]
         public async Task Document_is_registered_on_the_router_then_after_a_pause_its_file_and_signature_are_sent_and_the_addressee_gets_it()
         {
-            DocOut document = await PrepareAsync();
+            DocOut document = await PrepareAsync(_sed.Value);
 
             Assert.True(await RCSender.SendDocumentAsync(false, document, new List<string>()));
             Out_Message message = Message(500);
@@ -137,6 +145,34 @@ namespace SELLEVEX.Tests.Sellevex
             Assert.All(Out_Eds_Repository.SelectEdsesByFileId(file.Id), x => Assert.Equal(SentStatusKind.Успешно, x.SentStatus));
             JToken received = Inbox("org2", "org2-pass").Single(x => (string)x["id"] == message.PackageId);
             Assert.Single(received["attachments"]);
+
+            // в папке "Все отправленные" документ с его файлом: по нему проверяется ЭЦП отправленного
+            using (var db = new MelviliaDatabaseContext())
+                await ListOutAllSent.Instance.RefreshAsync(db);
+            Assert.Equal(file.Id, ListOutAllSent.Instance.Data.Single(x => x.Id == message.Id).AttachedFileList.Single().Id);
+        }
+
+        [Fact]
+        public async Task Oais_document_is_packaged_with_all_its_files()
+        {
+            await PrepareAsync(_sedOais.Value);
+            using (var db = new MelviliaDatabaseContext())
+            {
+                foreach (var it in db.System_Items)
+                    it.DeliveryKindOaisIsn = 40;
+                db.SaveChanges();
+            }
+
+            // как RCSender в потоке получения: документы вида доставки ОАИС и пакет заявки на всех адресатов
+            await ListOutToSendOais.Instance.RefreshAsync(null);
+            DocOut document = ListOutToSendOais.Instance.Data.Single(x => x.Isn == 500);
+            string folder = Path.Combine(SharedSettings.FolderTemp, "_" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            OutPackage package = await OutPackageCreator.CreateRegistrationPackageAsync(
+                new OutPackageCreatorParams(document.AddresseeList, Guid.NewGuid(), document, folder, false, true), false);
+
+            Assert.Equal("ORG0002", package.PackageContent.Envelop.Header.Receiver.Single().Id);
+            Assert.Equal(503, package.Files.Single().Isn);
         }
     }
 }
