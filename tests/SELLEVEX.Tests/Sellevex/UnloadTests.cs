@@ -46,6 +46,17 @@ namespace SELLEVEX.Tests.Sellevex
             Assert.Equal("{\r\n  \"name\": \"a.pdf\",\r\n  \"size\": 3\r\n}".Replace("\r\n", Environment.NewLine), File.ReadAllText(Path.Combine(first, "Запрос.txt")));
             Assert.Equal("не json", File.ReadAllText(Path.Combine(first, "Ответ.txt")));
             Assert.True(File.Exists(Path.Combine(folder, "0-ОтпрФайла attach1_1", "Запрос.txt")));
+
+            // удаление заявки на маршрутизаторе (папка "В процессе отправки") - тоже в папку своего шага
+            var delete = new UserRequest
+            {
+                RequestTYPE = RequestKind._070_удаление_не_отправленного_на_обработку_пакета, PackageId = "p-unload", RequestDATE = DateTime.Now,
+                ReplyDATE = DateTime.Now, ErrorCode = "204", IsError = RequestStatus.Положительный_ответ,
+                Request = new UserRequestData(RequestDataTypeKind.Запрос, false, "DELETE p-unload", "DELETE p-unload"),
+            };
+            UserRequestRepository.Insert(delete);
+            RequestUnloader.UnloadRequest(SourceFolder.Исходящие, 1, new RequestOutSending(delete.Id, delete.IsError, delete.RequestTYPE, delete.RequestDATE, "204", "", "p-unload", null, 1, null, null), folder);
+            Assert.Equal("DELETE p-unload", File.ReadAllText(Path.Combine(folder, "1-УдалЗаявки", "Запрос.txt")));
         }
 
         [Fact]
