@@ -36,7 +36,7 @@ namespace SelleVex.Controller
         /// пакет уже подтверждён, ошибка разбора возвращается вызывающему, новой сбойной записи не создаётся
         /// </summary>
         /// <param name="usrReqServId">Запрос получения пакета в БД ИПО</param>
-        /// <param name="needConfirm">Подтвердить получение пакета в маршрутизаторе</param>
+        /// <param name="needConfirm">Подтвердить получение пакета в маршрутизаторе (false - пакет уже подтверждён при первом получении)</param>
         /// <param name="isRepeat">Повторная обработка ранее полученного пакета</param>
         /// <param name="failedMessageId">Id сбойного документа в БД ИПО (0 - новый пакет)</param>
         public async Task ProcessFailedAsync(IncomePackage package, string json, Guid usrReqServId, bool needConfirm, bool isRepeat, int failedMessageId)
@@ -69,7 +69,7 @@ namespace SelleVex.Controller
                 }
                 else
                 {
-                    messageId = In_Message_Repository.Insert(CreateInMessage(package, IncomingDocumentStatus._10_DeliveredNotConfirmed, repeatType, null), inFiles, json);
+                    messageId = In_Message_Repository.Insert(CreateInMessage(package, needConfirm ? IncomingDocumentStatus._10_DeliveredNotConfirmed : IncomingDocumentStatus._20_DeliveredAndConfirmed, repeatType, null), inFiles, json);
                     UserRequestRepository.UpdateMelviliaDocIdByPackageId(package.Id, messageId);
 
                     var regNumber = envelop.Body.Document?.RegNumber;
@@ -101,7 +101,7 @@ namespace SelleVex.Controller
                 var reason = ex.GetRootMessage();
                 ReceiverLogger.Instance.Write($"Пакет {package.Id}: сбойный документ - {reason}", nameof(ProcessFailedAsync));
 
-                var messageId = In_Message_Repository.Insert(CreateInMessage(package, IncomingDocumentStatus._01_Сб_Дост_НеПодтв, RepeatTypeKind.Поступил_впервые, reason),
+                var messageId = In_Message_Repository.Insert(CreateInMessage(package, needConfirm ? IncomingDocumentStatus._01_Сб_Дост_НеПодтв : IncomingDocumentStatus._02_Сб_Дост_Подтв, RepeatTypeKind.Поступил_впервые, reason),
                                                              new List<In_File>(), json);
                 UserRequestRepository.UpdateMelviliaDocIdByPackageId(package.Id, messageId);
 

@@ -157,7 +157,10 @@ namespace SelleVex.Controller
                 var package = JsonConvert.DeserializeObject<IncomePackage>(json);
                 package.SourceJson = json;
                 ReceiverLogger.Instance.Write($"Повторное получение пакета {package.Id}", nameof(ProcessReprocessingPackagesAsync));
-                await DocFromAddresseProcessor.Instance.ProcessFailedAsync(package, json, Guid.Empty, false, false, 0);
+                if (IsReceipt(package))
+                    await RepeatErrorReceiptAsync(package.Id, json);
+                else
+                    await DocFromAddresseProcessor.Instance.ProcessFailedAsync(package, json, Guid.Empty, false, false, 0);
 
                 lock (_sync)
                 {

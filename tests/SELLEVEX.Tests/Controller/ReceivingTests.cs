@@ -121,6 +121,27 @@ namespace SELLEVEX.Tests.Controller
             Assert.DoesNotContain(org2.Incoming(), x => AckMsgId(x) == msgId);
         }
 
+        [Fact]
+        public async Task FailedDocument_ReceivedAgain_GoesToRegistration_WithDeliveryReceipt()
+        {
+            await PrepareProgram();
+            var org2 = TestAbonent.Org2;
+            var msgId = Guid.NewGuid().ToString();
+            var packageId = org2.Send(org2.Document(msgId, "01-02/9", "письмо.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4") });
+            SharedSettings.Current.CurrentIdAbonent = "ORG-OTHER"; // пакет не адресован программе: сбойный документ, пакет подтверждён
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+            SharedSettings.Current.CurrentIdAbonent = string.Empty;
+
+            // повторное получение (папка 7, окно администрирования пакетов): исходный пакет из БД ИПО
+            PackageProcessor.AddForReprocessing(await UserRequestRepository.Get_FolderIn_PackageResponseAsync(packageId));
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            using (var db = new MelviliaDatabaseContext())
+                await ListInNotRegistered.Instance.RefreshAsync(db);
+            Assert.Contains(ListInNotRegistered.Instance.Data, x => x.MessageGuid == msgId && x.Status == IncomingDocumentStatus._20_DeliveredAndConfirmed); // папка 5
+            Assert.Single(org2.Incoming(), x => AckMsgId(x) == msgId);
+        }
+
         private static int SentDocument(string msgId, string addresseeCode)
         {
             int id = Out_Message_Repository.Insert(new Out_Message
@@ -174,8 +195,14 @@ namespace SELLEVEX.Tests.Controller
 
             var json = await UserRequestRepository.Get_FolderIn_PackageResponseAsync(packageId);
             Assert.False(await PackageProcessor.RepeatErrorReceiptAsync(packageId, json));
+            // повторное получение из окна администрирования пакетов разбирает квитанцию как квитанцию
+            PackageProcessor.AddForReprocessing(json);
+            await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
             using (var db = new MelviliaDatabaseContext())
+            {
                 Assert.True(db.In_Receipts.Single(x => x.PackageId == packageId).IsFailed);
+                Assert.False(db.In_Messages.Any(x => x.PackageId == packageId));
+            }
         }
     }
 }
