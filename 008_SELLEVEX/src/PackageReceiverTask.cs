@@ -3,7 +3,8 @@
  * package-processing turn through StreamOwnerRepo and processes incoming packages while the
  * licence stays valid. Each cycle waits for all four database settings, claims the turn, re-checks
  * the licence and calls DoProcessIncomingMessagesAndSendOaisAsync, which processes packages,
- * records the "Semaphore" item, then sends OAIS messages and awaiting receipts. Between cycles it
+ * records the "Semaphore" item, then sends OAIS messages, registers incoming OAIS documents (when
+ * OAIS manual registration is off) and sends awaiting receipts. Between cycles it
  * waits the configured interval in one-second steps, re-claiming the turn and watching the
  * cancellation token. A licence failure, out-of-memory, or any other exception escaping the cycle
  * ends the loop, and the first two also close the main window.
@@ -315,7 +316,32 @@ namespace SELLEVEX
             }
 
             await SendOaisAsync();
+            await RegisterOaisAsync();
             SendAwaitingReceipts();
+        }
+
+        /// <summary>
+        /// Авторегистрация входящих ОАИС (TheadKind.AutoSendAndRegister): при лицензии ОАИС, если ручная регистрация
+        /// ОАИС не включена, все документы ListInToRegisterOais регистрируются по картотеке и группе из настроек ОАИС.
+        /// Ошибка пишется в журнал и не останавливает получение.
+        /// </summary>
+        static async Task RegisterOaisAsync()
+        {
+            try
+            {
+                if (!LicenseChecker.Contains_OAIS_ANY || OpsInDb.Main.OaisEnableManualRegistration) return;
+
+                using (var db = new MelviliaDatabaseContext(null))
+                {
+                    db.Faster();
+                    await ListInToRegisterOais.Instance.RefreshAsync(db);
+                }
+                await DocumentRegistrator.Instance.RegisterOaisAsync(null);
+            }
+            catch (Exception ex)
+            {
+                InOaisLogger.Instance.Write($"Авторегистрация ОАИС: {ex.GetRootMessage()}", nameof(RegisterOaisAsync));
+            }
         }
 
         /// <summary>
