@@ -71,6 +71,7 @@ namespace SelleVex.Controller
                 {
                     messageId = In_Message_Repository.Insert(CreateInMessage(package, needConfirm ? IncomingDocumentStatus._10_DeliveredNotConfirmed : IncomingDocumentStatus._20_DeliveredAndConfirmed, repeatType, null), inFiles, json);
                     UserRequestRepository.UpdateMelviliaDocIdByPackageId(package.Id, messageId);
+                    SharedVariables.NewDocumentCount++; // получен, но ещё не показан в папке "Для регистрации"
 
                     var regNumber = envelop.Body.Document?.RegNumber;
                     try

@@ -49,8 +49,11 @@ namespace SELLEVEX.Tests.Controller
             var msgId = Guid.NewGuid().ToString();
             var content = Encoding.UTF8.GetBytes("%PDF-1.4 письмо о проверке");
             var packageId = org2.Send(org2.Document(msgId, "01-02/7", "письмо.pdf"), new Dictionary<string, byte[]> { ["attach1"] = content });
+            SharedVariables.NewDocumentCount = 0;
 
             await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+            Assert.Equal(1, SharedVariables.NewDocumentCount); // строка состояния: получен, но не показан в папке "Для регистрации"
 
             In_File file;
             using (var db = new MelviliaDatabaseContext())
