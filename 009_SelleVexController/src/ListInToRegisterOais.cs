@@ -2,8 +2,6 @@ using GarbeVio;
 using SelleVex.Enumerates;
 using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
-using SelleVex.Parameters;
-using System;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -24,68 +22,7 @@ namespace SelleVex.Controller
                 (x.SENDER_ID.StartsWithIgnoreCase("AP") || x.SENDER_ID.EqualsIgnoreCase("Orgoais")));
 
             foreach (var inMsg in inMsgs)
-            {
-                var inDoc = new DocIn(inMsg.Id);
-                inDoc.FillBy
-                (
-                    inMsg.MessageGuid,
-                    inMsg.DateSend,
-                    inMsg.CREATE_DATE,
-                    inMsg.ReceiveDate,
-                    inMsg.SENDER_ID_ABONENT,
-                    inMsg.SENDER_ID,
-                    inMsg.SENDER_NAME,
-                    inMsg.Reg_Number,
-                    inMsg.Regdate,
-                    inMsg.Contents?.Trim(),
-                    inMsg.Author,
-                    inMsg.Confident,
-                    inMsg.Message_Type,
-                    inMsg.Status,
-                    inMsg.Refusal_Reason,
-                    inMsg.Refusal_Date,
-                    inMsg.RepeatType,
-                    inMsg.Hidden,
-                    viewedList.Any(x => x.MESSAGE_ID == inMsg.Id && x.UserIdMELVILIA == SharedSettings.Current.UserId),
-                    inMsg.PackageId,
-                    inMsg.UserIdMELVILIA,
-                    inMsg.IsOais
-                );
-
-                if (inMsg.Files != null)
-                {
-                    foreach (var file in inMsg.Files)
-                    {
-                        inDoc.AttachedFileList.Add
-                        (
-                            new In_File_ViewModel
-                            (
-                                inMsg.Id,
-                                file.Id,
-                                file.RealName,
-                                file.AttachName,
-                                file.Size,
-                                file.CountEDS,
-                                file.CertOwner,
-                                file.ServiceTag,
-                                (int)file.Folder_Num,
-                                file.BlocksCount,
-                                file.AttachmentId
-                            )
-                        );
-                    }
-
-                    inDoc.FileCount = inDoc.AttachedFileList.Count;
-                }
-
-                var myOutRecs = outRecs.Where(x => x.Message_Id == inMsg.Id);
-                foreach (var outRec in myOutRecs)
-                {
-                    inDoc.ReceiptList.Add(new Receipt_ViewModel(outRec));
-                }
-
-                Data.Add(inDoc);
-            }
+                Data.Add(ListInNotRegistered.CreateDocIn(inMsg, outRecs, viewedList));
         }
 
         #endregion Методы
