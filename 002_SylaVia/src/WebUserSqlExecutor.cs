@@ -50,6 +50,22 @@ namespace SylaVia
             }
             return dt;
         }
+
+        /// <summary>
+        /// Выполняет запрос select для одного значения ячейки на подключении web-пользователя текущей БД СЭД.
+        /// Значения передаются параметрами (?) в порядке их следования в запросе
+        /// </summary>
+        public async static Task<T> ExecuteScalarAsync<T>( string query, params object[] values )
+        {
+            using( var con = new OleDbConnection( HeadWrapper.ConnectionStringForWebUser ) )
+            {
+                await con.OpenAsync();
+                var cmd = new OleDbCommand( query, con );
+                foreach( var value in values )
+                    cmd.Parameters.AddWithValue( "?", value );
+                return EdConvert.TryConvertTo<T>( await cmd.ExecuteScalarAsync() );
+            }
+        }
         #endregion
 
 

@@ -15,8 +15,8 @@ namespace SelleVex.Controller
         public static async Task<string> GetCaseNumV2Async(int isn)
         {
             if (Hatiko.ApiKind == DeloApiKind.EAPI)
-                return await Hatiko.CurrentProvider.ExecuteScalarAsync<string>(
-                    "SELECT NOMENKL_CL.NOM_NUMBER FROM DOC_RC JOIN NOMENKL_CL ON DOC_RC.ISN_NOMENC = NOMENKL_CL.ISN_LCLASSIF WHERE DOC_RC.ISN_DOC = " + isn);
+                return await WebUserSqlExecutor.ExecuteScalarAsync<string>(
+                    "SELECT NOMENKL_CL.NOM_NUMBER FROM DOC_RC JOIN NOMENKL_CL ON DOC_RC.ISN_NOMENC = NOMENKL_CL.ISN_LCLASSIF WHERE DOC_RC.ISN_DOC = ?", isn);
 
             var isnNomenc = await Hatiko.CurrentProvider.ExecuteScalarAsync<string>("{getDocRc(isnDoc:" + isn + "){isnNomenc}}");
             if (string.IsNullOrEmpty(isnNomenc))
