@@ -1,6 +1,6 @@
-// Только для тестов: один запущенный в процессе тестов стенд-ин Graf API СЭД (stubs/GrafServer) над временной
-// копией его данных и подключённый к нему, как при старте программы, провайдер СЭД Hatiko (API графов).
-// В копии к файлу 503 РК 500 добавлена вторая подпись (507) - CMS, выпущенная от ГосСУОК; без адресатов СМДО
+// Только для тестов: стенд-ин Graf API СЭД (stubs/GrafServer), запущенный в процессе тестов над временной копией его данных,
+// и подключённый к нему, как при старте программы, провайдер СЭД Hatiko (API графов).
+// В копии общего сервера (Server) к файлу 503 РК 500 добавлена вторая подпись (507) - CMS, выпущенная от ГосСУОК; без адресатов СМДО
 // добавлены РК 510 (заполнен реквизит SMDO_DOCPARENT) и 520 (связка "Дополнение к" с РК 500).
 using System;
 using System.IO;
@@ -21,33 +21,17 @@ namespace SELLEVEX.Tests.Delo
 
         private static readonly Lazy<GrafServer> _server = new Lazy<GrafServer>(() =>
         {
-            string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"), "*.json"))
-                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-            string docs = Path.Combine(data, "documents.json");
-            var json = JObject.Parse(File.ReadAllText(docs));
-            ((JArray)json["refFileEds"]).Add(new JObject
+            var server = Start(documents =>
             {
-                ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
-                ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = OfficialSignature },
+                AddOfficialSignature(documents);
+                ((JArray)documents["docRc"]).Add(Rc(510, "2"));
+                ((JArray)documents["docRc"]).Add(Rc(520, "3"));
+                documents["arRcValue"] = new JArray(new JObject { ["isnRc"] = 510, ["smdoDocparent"] = "0|ORG-0002|7|2024-05-02|777|m1|m0" });
+                documents["refLink"] = new JArray(new JObject
+                {
+                    ["isnRefLink"] = 521, ["isnRefDoc"] = 520, ["isnLinkedDoc"] = 500, ["isnCllink"] = 50, ["kindLinkedDoc"] = 3,
+                });
             });
-            ((JArray)json["docRc"]).Add(Rc(510, "2"));
-            ((JArray)json["docRc"]).Add(Rc(520, "3"));
-            json["arRcValue"] = new JArray(new JObject { ["isnRc"] = 510, ["smdoDocparent"] = "0|ORG-0002|7|2024-05-02|777|m1|m0" });
-            json["refLink"] = new JArray(new JObject
-            {
-                ["isnRefLink"] = 521, ["isnRefDoc"] = 520, ["isnLinkedDoc"] = 500, ["isnCllink"] = 50, ["kindLinkedDoc"] = 3,
-            });
-            File.WriteAllText(docs, json.ToString());
-
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new GrafServer($"https://localhost:{port}/", data);
-            server.Start();
-            server.TrustCertificate();
             Hatiko.Init(DeloApiKind.Graf);
             return server;
         });
@@ -59,6 +43,49 @@ namespace SELLEVEX.Tests.Delo
         };
 
         public static GrafServer Server => _server.Value;
+
+        /// <summary>
+        /// Стенд-ин на свободном порту localhost по https над своей копией данных (правки - в её documents.json и classifiers.json);
+        /// его сертификат доверенный, как был бы сертификат настоящего сервера СЭД
+        /// </summary>
+        public static GrafServer Start(Action<JObject> editDocuments = null, Action<JObject> editClassifiers = null)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"), "*.json"))
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            Edit(Path.Combine(data, "documents.json"), editDocuments);
+            Edit(Path.Combine(data, "classifiers.json"), editClassifiers);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new GrafServer($"https://localhost:{port}/", data);
+            server.Start();
+            server.TrustCertificate();
+            return server;
+        }
+
+        private static void Edit(string file, Action<JObject> edit)
+        {
+            if (edit == null) return;
+            var json = JObject.Parse(File.ReadAllText(file));
+            edit(json);
+            File.WriteAllText(file, json.ToString());
+        }
+
+        /// <summary>
+        /// Вторая подпись (507) файла 503 РК 500 - CMS, выпущенная от ГосСУОК (в пакет идут только такие)
+        /// </summary>
+        public static void AddOfficialSignature(JObject documents)
+        {
+            ((JArray)documents["refFileEds"]).Add(new JObject
+            {
+                ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
+                ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = OfficialSignature },
+            });
+        }
 
         /// <summary>
         /// Вход в СЭД, как при проверке подключения на старте (вид доставки СМДО - из настроек)

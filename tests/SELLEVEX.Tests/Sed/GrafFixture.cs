@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using SelleVex.Delo;
 using SelleVex.Parameters;
@@ -11,9 +8,8 @@ using SylaVia;
 namespace SELLEVEX.Tests.Sed
 {
     /// <summary>
-    /// Стенд-ин Graf API СЭД (stubs/GrafServer) на свободном порту localhost по https; его сертификат
-    /// доверенный, как был бы сертификат настоящего сервера СЭД. Свой сервер, не Delo/TestSed: тесты здесь
-    /// меняют данные (отметка отправки 502 убирает РК 500 из списка к отправке)
+    /// Стенд-ин Graf API СЭД (stubs/GrafServer) с его данными, как они есть. Свой сервер, не общий TestSed.Server:
+    /// тесты здесь меняют данные (отметка отправки 502 убирает РК 500 из списка к отправке)
     /// </summary>
     public sealed class GrafFixture : IDisposable
     {
@@ -21,13 +17,7 @@ namespace SELLEVEX.Tests.Sed
 
         public GrafFixture()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Server = new GrafServer($"https://localhost:{port}/", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"));
-            Server.Start();
-            Server.TrustCertificate();
+            Server = Delo.TestSed.Start();
         }
 
         /// <summary>

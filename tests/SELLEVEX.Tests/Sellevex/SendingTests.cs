@@ -5,11 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -23,6 +18,8 @@ using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
+using SELLEVEX.Tests.Controller;
+using SELLEVEX.Tests.Delo;
 using SELLEVEX.Tests.Router;
 using SylaVia;
 using VellaDor.CryptAPI.Avest;
@@ -37,39 +34,15 @@ namespace SELLEVEX.Tests.Sellevex
         private static readonly Lazy<GrafServer> _sedOais = new Lazy<GrafServer>(Sed);
 
         /// <summary>
-        /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД)
+        /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД): контакт 90 (адресат РК 500) - абонент ORG0002,
+        /// у файла РК 500 подпись, выпущенная от ГосСУОК (в пакет идут только такие)
         /// </summary>
-        private static GrafServer Sed()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"), "*.json"))
-                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-            string classifiers = Path.Combine(data, "classifiers.json");
-            var json = JObject.Parse(File.ReadAllText(classifiers));
-            json["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG0002";
-            File.WriteAllText(classifiers, json.ToString());
-            // подпись файла, выпущенная от ГосСУОК (в пакет идут только такие), как в стенд-ине SED-тестов
-            string docs = Path.Combine(data, "documents.json");
-            var documents = JObject.Parse(File.ReadAllText(docs));
-            ((JArray)documents["refFileEds"]).Add(new JObject
-            {
-                ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
-                ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = Delo.TestSed.OfficialSignature },
-            });
-            File.WriteAllText(docs, documents.ToString());
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new GrafServer($"https://localhost:{port}/", data);
-            server.Start();
-            server.TrustCertificate();
-            return server;
-        }
+        private static GrafServer Sed() => TestSed.Start(TestSed.AddOfficialSignature,
+            classifiers => classifiers["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG0002");
 
         private static async Task<DocOut> PrepareAsync(GrafServer sed)
         {
+            SharedSettings.ApplyNew();
             TestRouter.PrepareSettings();
             string work = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
@@ -102,21 +75,6 @@ namespace SELLEVEX.Tests.Sellevex
                 return db.Out_Messages.Where(x => x.Rc_Isn == rcIsn).OrderByDescending(x => x.Id).First();
         }
 
-        /// <summary>
-        /// Входящие пакеты абонента на заменителе маршрутизатора (вход абонента)
-        /// </summary>
-        private static JArray Inbox(string login, string password)
-        {
-            using (var client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") })
-            {
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
-                var token = JObject.Parse(client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
-                var list = client.PostAsync("sender/1.0.0/org/SMDO~1.0.0/package", new StringContent("{\"page\":1,\"size\":100}", Encoding.UTF8, "application/json")).Result;
-                return (JArray)JObject.Parse(list.Content.ReadAsStringAsync().Result)["content"];
-            }
-        }
-
         [Fact]
         public async Task Document_is_registered_on_the_router_then_after_a_pause_its_file_and_signature_are_sent_and_the_addressee_gets_it()
         {
@@ -143,7 +101,7 @@ namespace SELLEVEX.Tests.Sellevex
             Out_File file = Out_File_Repository.SelectFilesByMessageId(message.Id).Single();
             Assert.Equal(SentStatusKind.Успешно, file.SentStatus);
             Assert.All(Out_Eds_Repository.SelectEdsesByFileId(file.Id), x => Assert.Equal(SentStatusKind.Успешно, x.SentStatus));
-            JToken received = Inbox("org2", "org2-pass").Single(x => (string)x["id"] == message.PackageId);
+            JToken received = TestAbonent.Org2.Incoming().Single(x => (string)x["id"] == message.PackageId);
             Assert.Single(received["attachments"]);
 
             // в папке "Все отправленные" документ с его файлом: по нему проверяется ЭЦП отправленного
