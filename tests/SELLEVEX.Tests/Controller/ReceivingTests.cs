@@ -151,19 +151,16 @@ namespace SELLEVEX.Tests.Controller
             Assert.Single(org2.Incoming(), x => AckMsgId(x) == msgId);
         }
 
-        private static int SentDocument(string msgId, string addresseeCode)
+        private static Out_Message SentDocument(string addresseeCode)
         {
-            int id = Out_Message_Repository.Insert(new Out_Message
-            {
-                Message_Guid = msgId, PackageId = "pkg-" + msgId, Message_Type = MessageType.Document, DateSent = DateTime.Now, Regnum = "01-05/3",
-                Docdate = DateTime.Today, Contents = "Письмо", Status = OutMessageStatus.ДокумУспешнОтправл, StatusDate = DateTime.Now
-            });
+            var message = Repositories.OutgoingRepositoryTests.NewOutMessage(OutMessageStatus.ДокумУспешнОтправл, false);
+            Out_Message_Repository.Insert(message);
             Out_Addressee_Repository.Insert(new Out_Addressee
             {
-                Message_Id = id, Isn_Ref_Send = 700, Smdo_Code = addresseeCode, IdAbonent = DictionaryLogic.FindIdAbonentByOrg(addresseeCode), Name = "Тестовая организация № 2",
+                Message_Id = message.Id, Isn_Ref_Send = 700, Smdo_Code = addresseeCode, IdAbonent = DictionaryLogic.FindIdAbonentByOrg(addresseeCode), Name = "Тестовая организация № 2",
                 Smdo_Status = MessageStatus._215_SentToAddressee
             });
-            return id;
+            return message;
         }
 
         [Fact]
@@ -171,13 +168,12 @@ namespace SELLEVEX.Tests.Controller
         {
             await PrepareProgram();
             var org2 = TestAbonent.Org2;
-            var msgId = Guid.NewGuid().ToString();
-            int id = SentDocument(msgId, org2.SmdoCode);
-            org2.Send(org2.RegistrationReceipt(msgId, "01-05/3", "вх-15"), new Dictionary<string, byte[]>(), "pkg-" + msgId);
+            var message = SentDocument(org2.SmdoCode);
+            org2.Send(org2.RegistrationReceipt(message.Message_Guid, message.Regnum, "вх-15"), new Dictionary<string, byte[]>(), message.PackageId);
 
             await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
 
-            var addressee = Out_Addressee_Repository.Select(id, null).Single();
+            var addressee = Out_Addressee_Repository.Select(message.Id, null).Single();
             Assert.Equal(MessageStatus._420_Registered, addressee.Smdo_Status);
             Assert.Equal("вх-15", addressee.Reg_Number);
             using (var db = new MelviliaDatabaseContext())

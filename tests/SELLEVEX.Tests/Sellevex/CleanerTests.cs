@@ -21,11 +21,8 @@ namespace SELLEVEX.Tests.Sellevex
     {
         private static int NewOutMessage(DateTime created)
         {
-            var message = new Out_Message
-            {
-                Message_Guid = Guid.NewGuid().ToString(), PackageId = "out-" + Guid.NewGuid().ToString("N"), Regnum = "1/2", Docdate = created,
-                DateSent = created, Status = OutMessageStatus.ДокумУспешнОтправл, StatusDate = created, CREATE_DATE = created
-            };
+            var message = Repositories.OutgoingRepositoryTests.NewOutMessage(OutMessageStatus.ДокумУспешнОтправл, false);
+            message.CREATE_DATE = created;
             Out_Message_Repository.Insert(message);
             var file = new Out_File { Message_Id = message.Id, Name = "a.txt", AttachName = "attach1" };
             file.Edses.Add(new Out_Eds { Isn = 1, Hash = "h", OutFile = file });
@@ -39,11 +36,7 @@ namespace SELLEVEX.Tests.Sellevex
         {
             string path = Path.Combine(dir, Guid.NewGuid().ToString("N"));
             File.WriteAllText(path, "файл");
-            var message = new In_Message
-            {
-                MessageGuid = Guid.NewGuid().ToString(), PackageId = "in-" + Guid.NewGuid().ToString("N"), SENDER_ID = "ORG-0002",
-                ReceiveDate = created, Message_Type = "Документ", Status = status
-            };
+            var message = Repositories.IncomingRepositoryTests.NewInMessage(status, "ORG-0002");
             int id = In_Message_Repository.Insert(message, new List<In_File> { new In_File { RealName = "a.txt", AttachName = "attach1", Size = 8, LocalPath = path } }, "{}");
             using (var db = new MelviliaDatabaseContext())
             {

@@ -68,11 +68,7 @@ namespace SELLEVEX.Tests.Sellevex
             SharedVariables.ExecutableFolder = dir;
             SharedSettings.FillFolders();
             File.WriteAllText(Path.Combine(dir, "att1"), "текст письма");
-            var message = new In_Message
-            {
-                MessageGuid = Guid.NewGuid().ToString(), PackageId = "pkg-" + Guid.NewGuid().ToString("N"), SENDER_ID = "ORG-0002",
-                ReceiveDate = DateTime.Now, Message_Type = "Документ", Status = IncomingDocumentStatus._50_Registered
-            };
+            var message = Repositories.IncomingRepositoryTests.NewInMessage(IncomingDocumentStatus._50_Registered, "ORG-0002");
             var file = new In_File { RealName = "Письмо.txt", AttachName = "attach1", Size = 12, LocalPath = Path.Combine(dir, "att1") };
             int id = In_Message_Repository.Insert(message, new List<In_File> { file }, "{}");
             string package = "{\"id\":\"" + message.PackageId + "\",\"body\":{\"envelop\":{\"body\":{\"document\":{\"docTransfer\":[" +
