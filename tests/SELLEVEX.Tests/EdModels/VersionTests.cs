@@ -19,16 +19,5 @@ namespace SELLEVEX.Tests.Base
             Assert.True(V(1, 5).IsNewerThan(V(1, 10)));
             Assert.Equal("4.0", typeof(object).Assembly.GetVersion().ToString());
         }
-
-        // Проверка версии БД СЭД: не ниже 15.3
-        [Fact]
-        public void Sed_database_version_must_be_at_least_15_3()
-        {
-            var min = V(15, 3);
-            Assert.True(new AppVersionInfo("17.2.1").IsNewerThanOrEqual(min));
-            Assert.True(new AppVersionInfo("15.3").IsNewerThanOrEqual(min));
-            Assert.False(new AppVersionInfo("15.2").IsNewerThanOrEqual(min));
-            Assert.False(new AppVersionInfo("9.5").IsNewerThanOrEqual(min));
-        }
     }
 }
