@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Newtonsoft.Json;
 using SelleVex.Parameters;
 using SylaVia;
 using Xunit;
@@ -20,9 +19,7 @@ namespace SELLEVEX.Tests.Parameters
             SharedSettings.Current.SedIsGrafApi = DbApi.graf;
             SharedSettings.Current.CurrentOrganizationId = "org123";
             SharedSettings.Current.SetMelviliaDatabasePassword(password);
-            // Запись - как в SharedSettings.SaveToFile (его тело держит WPF MessageBox, под Mono он не JIT-ится)
-            MyJsonConverter.ToFile(SettingsStorage.FullPathTo_WorkJson, SharedSettings.Current, true, Formatting.Indented);
-            SharedSettings.CreateBackup();
+            SharedSettings.SaveToFile(false);
             Assert.Contains("\"SedIsGrafApi\": 2", File.ReadAllText(SettingsStorage.FullPathTo_WorkJson));
 
             SharedSettings.ApplyNew();
