@@ -102,18 +102,13 @@ namespace SELLEVEX.Tests.FormatSmdo
             Assert.Equal("Иванов И.И.", (string)author["officialPersonWithSign"].Single()["name"]["value"]);
 
             // адресат получает тело пакета от маршрутизатора без изменений
-            var page = new JObject
+            var received = ReceiptTests.Delivered(new JObject
             {
-                ["number"] = 0, ["size"] = 20, ["numberOfElements"] = 1, ["hasNext"] = false,
-                ["content"] = new JArray(new JObject
-                {
-                    ["id"] = "p1", ["from"] = new JObject { ["idAbonent"] = "ORG0" }, ["to"] = sent["to"][0],
-                    ["headerId"] = sent["headerId"], ["Ack"] = false, ["confirmId"] = "c1", ["dateSent"] = sent["dateSent"],
-                    ["attachments"] = new JArray(new JObject { ["id"] = "a1", ["name"] = "attach1", ["size"] = file.Size.ToString() }),
-                    ["body"] = sent["body"],
-                }),
-            };
-            var received = JsonConvert.DeserializeObject<IncomePackagesContainer>(page.ToString()).Packages.Single();
+                ["id"] = "p1", ["from"] = new JObject { ["idAbonent"] = "ORG0" }, ["to"] = sent["to"][0],
+                ["headerId"] = sent["headerId"], ["Ack"] = false, ["confirmId"] = "c1", ["dateSent"] = sent["dateSent"],
+                ["attachments"] = new JArray(new JObject { ["id"] = "a1", ["name"] = "attach1", ["size"] = file.Size.ToString() }),
+                ["body"] = sent["body"],
+            });
             Assert.Equal("ORG0", received.From.IdAbonent);
             Assert.Equal("attach1", received.Attachments.Single().Name);
             Assert.Equal(MessageType.Document, (MessageType)received.Body.Envelop.Header.Msg_Type);

@@ -34,20 +34,19 @@ namespace SELLEVEX.Tests.FormatSmdo
             return JObject.Parse(JsonConvert.SerializeObject(package));
         }
 
-        /// <summary>Как маршрутизатор отдаёт квитанцию отправителю документа: тело пакета без изменений</summary>
-        private static IncomePackage Received(JObject sent)
+        /// <summary>Как маршрутизатор отдаёт пакет получателю: страница входящих с одним пакетом, тело - как его отправили</summary>
+        internal static IncomePackage Delivered(JObject package)
         {
-            var page = new JObject
-            {
-                ["number"] = 0, ["size"] = 20, ["numberOfElements"] = 1, ["hasNext"] = false,
-                ["content"] = new JArray(new JObject
-                {
-                    ["id"] = "receipt-package", ["headerId"] = sent["headerId"], ["Ack"] = true, ["parentId"] = sent["parentId"],
-                    ["confirmId"] = "confirm-1", ["dateSent"] = sent["dateSent"], ["body"] = sent["body"],
-                }),
-            };
+            var page = new JObject { ["number"] = 0, ["size"] = 20, ["numberOfElements"] = 1, ["hasNext"] = false, ["content"] = new JArray(package) };
             return JsonConvert.DeserializeObject<IncomePackagesContainer>(page.ToString()).Packages[0];
         }
+
+        /// <summary>Квитанция у отправителя документа</summary>
+        private static IncomePackage Received(JObject sent) => Delivered(new JObject
+        {
+            ["id"] = "receipt-package", ["headerId"] = sent["headerId"], ["Ack"] = true, ["parentId"] = sent["parentId"],
+            ["confirmId"] = "confirm-1", ["dateSent"] = sent["dateSent"], ["body"] = sent["body"],
+        });
 
         [Fact]
         public void RegistrationReceipt_AboutRegistrationWithOurIncomingNumber()
