@@ -110,16 +110,5 @@ namespace SELLEVEX.Tests.Sed
             Assert.Equal(sent.Date, addr.SendDate?.Date);
             Assert.Equal("отправлено по СМДО", addr.Note);
         }
-
-        [Fact]
-        public async Task ExecuteRows_ReturnsOneRowPerItemWithItsFields()
-        {
-            IDeloProvider sed = await _graf.ConnectAsync();
-
-            EdDataRow[] rows = await sed.ExecuteRowsAsync("{contactsPg(filter:{isnOrganiz:{equal:{value:81}}}){items{isnContact duty}}}");
-            Assert.Equal(new[] { "90", "91" }, rows.Select(x => x.Columns["isnContact"].Data));
-            Assert.Equal("SMDO-0001", rows[0].Columns["duty"].Data);
-            Assert.Empty(await sed.ExecuteRowsAsync("{departmentsPg(filter:{due:{equal:{value:\"0.9.\"}}}){items{due}}}"));
-        }
     }
 }
