@@ -32,7 +32,7 @@ namespace SELLEVEX.Tests.Controller
             SharedVariables.ExecutableFolder = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
             SharedSettings.FillFolders();
             SettingsStorage.SetWorkDir(SharedVariables.ExecutableFolder);
-            await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource());
+            Assert.True(await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource()));
             SharedSettings.Current.CurrentOrganizationId = "ORG0001";
             SharedSettings.Current.CurrentIdAbonent = string.Empty;
             SharedSettings.Current.CurrentOrganizationName = "Тестовая организация № 1";

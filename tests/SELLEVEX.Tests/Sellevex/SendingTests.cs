@@ -20,7 +20,6 @@ using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
 using SELLEVEX.Tests.Controller;
 using SELLEVEX.Tests.Delo;
-using SELLEVEX.Tests.Router;
 using SylaVia;
 using VellaDor.CryptAPI.Avest;
 using Xunit;
@@ -43,20 +42,13 @@ namespace SELLEVEX.Tests.Sellevex
         private static async Task<DocOut> PrepareAsync(GrafServer sed)
         {
             SharedSettings.ApplyNew();
-            TestRouter.PrepareSettings();
-            string work = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(work);
-            SharedVariables.ExecutableFolder = work;
-            SettingsStorage.SetWorkDir(work);
-            SharedSettings.FillFolders();
+            await ReceivingTests.PrepareProgram();
             SharedSettings.Current.UserId = 1;
-            SharedSettings.Current.CurrentOrganizationId = "ORG0001";
             SharedSettings.Current.DeliveryKindName = "СМДО";
             SharedSettings.Current.DeliveryKindIsn = 40;
             SharedSettings.Current.CheckDocOutSigns = false;
             Assert.True(DictionaryLogic.Download_DocTypes());
             Assert.True(DictionaryLogic.Download_FileTypes());
-            Assert.True(await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource()));
             SharedSettings.Current.CurrentIdAbonent = DictionaryLogic.FindIdAbonentByOrg("ORG0001");
 
             AvConnector.Connect();
