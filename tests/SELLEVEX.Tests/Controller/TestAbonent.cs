@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using SelleVex.Dictionaries;
+using SelleVex.jalneLio;
 using SelleVex.Parameters;
 using SELLEVEX.Tests.Router;
 
@@ -22,7 +23,7 @@ namespace SELLEVEX.Tests.Controller
             SmdoCode = smdoCode;
             Name = name;
             _client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") };
-            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
+            _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", PairBuilder.GetApkLoginPassPair(login, password));
             var token = JObject.Parse(Check(_client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent(""))));
             _client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
         }

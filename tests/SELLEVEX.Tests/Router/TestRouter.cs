@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using SelleVex.MelviliaDatabase;
 using SELLEVEX.Tests.Database;
 using SmdoRouter;
@@ -31,8 +30,6 @@ namespace SELLEVEX.Tests.Router
         public static SmdoRouterServer Server => _server.Value;
 
         public static string DataFolder { get; private set; }
-
-        public static string Pair(string login, string password) => Convert.ToBase64String(Encoding.UTF8.GetBytes(login + ":" + password));
 
         /// <summary>
         /// Тестовая БД ИПО, в SYSTEM_ITEMS - адрес заменителя и вход org1

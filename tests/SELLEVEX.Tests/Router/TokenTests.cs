@@ -10,9 +10,9 @@ namespace SELLEVEX.Tests.Router
         [Fact]
         public async Task ApkOnlineCheck_KnownAccountPasses_WrongPasswordRefused()
         {
-            await HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, TestRouter.Pair("org1", "org1-pass"));
+            await HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, PairBuilder.GetApkLoginPassPair("org1", "org1-pass"));
 
-            var ex = await Assert.ThrowsAsync<Exception>(() => HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, TestRouter.Pair("org1", "wrong")));
+            var ex = await Assert.ThrowsAsync<Exception>(() => HttpContext.IsApkOnlineHCAsync(TestRouter.Server.ApiUrl, PairBuilder.GetApkLoginPassPair("org1", "wrong")));
             Assert.Contains("Невозможно получить токен", ex.Message);
         }
     }
