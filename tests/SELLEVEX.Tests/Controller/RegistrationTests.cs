@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using SelleVex.Controller;
 using SelleVex.Enumerates;
 using SelleVex.MelviliaDatabase;
+using SELLEVEX.Tests.Database;
 using SELLEVEX.Tests.Delo;
 using Xunit;
 
@@ -24,18 +25,14 @@ namespace SELLEVEX.Tests.Controller
             await ReceivingTests.PrepareProgram();
             await TestSed.ConnectAsync();
             // настройки ОАИС: вид доставки, картотека и группа документов авторегистрации (без диалога регистрации)
-            using (var db = new MelviliaDatabaseContext())
+            TestDatabase.SetSystemItems(it =>
             {
-                foreach (var it in db.System_Items)
-                {
-                    it.DeliveryKindOaisIsn = 40;
-                    it.DeliveryKindOaisName = "СМДО";
-                    it.OaisAutoRegistrationCardCode = "0.1.";
-                    it.OaisAutoRegistrationDocGroupCode = "0.11.";
-                    it.OaisEnableManualRegistration = false;
-                }
-                db.SaveChanges();
-            }
+                it.DeliveryKindOaisIsn = 40;
+                it.DeliveryKindOaisName = "СМДО";
+                it.OaisAutoRegistrationCardCode = "0.1.";
+                it.OaisAutoRegistrationDocGroupCode = "0.11.";
+                it.OaisEnableManualRegistration = false;
+            });
             var ap = new TestAbonent("ap1", "ap1-pass", "AP0001", "Административная процедура № 1");
             var msgId = Guid.NewGuid().ToString();
             ap.Send(ap.Document(msgId, "15/2", "заявление.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4 заявление") });

@@ -12,15 +12,6 @@ namespace SELLEVEX.Tests.Database
     [Collection("SharedSettings")]
     public class StoredSettingsTests
     {
-        private static void SetSystemItem(Action<System_Item> change)
-        {
-            using (var db = new MelviliaDatabaseContext())
-            {
-                change(db.System_Items.Single());
-                db.SaveChanges();
-            }
-        }
-
         [Fact]
         public void RouterUrlAndLogin_StoredInSystemItems_ReadThroughOpsInDb()
         {
@@ -32,7 +23,7 @@ namespace SELLEVEX.Tests.Database
             }
             Assert.Equal("", OpsInDb.Main.GetSS().ApkUrl); // строка SYSTEM_ITEMS создаётся при первом чтении
 
-            SetSystemItem(it => { it.AisMvUrl = "http://127.0.0.1:8085/"; it.AisMvLogin = "abonent01"; it.AisMvPassword = "secret"; });
+            TestDatabase.SetSystemItems(it => { it.AisMvUrl = "http://127.0.0.1:8085/"; it.AisMvLogin = "abonent01"; it.AisMvPassword = "secret"; });
 
             var pair = Convert.ToBase64String(Encoding.UTF8.GetBytes("abonent01:secret"));
             var ss = OpsInDb.Main.GetSS();
@@ -47,12 +38,12 @@ namespace SELLEVEX.Tests.Database
         {
             TestDatabase.Prepare();
             OpsInDb.Main.GetSS();
-            SetSystemItem(it => { it.ConnectionTimeoutMin = 20; it.GetPackagesIntervalSec = 60; it.AdminEmailPassword = SettingsLogic.EncryptString("почта"); });
+            TestDatabase.SetSystemItems(it => { it.ConnectionTimeoutMin = 20; it.GetPackagesIntervalSec = 60; it.AdminEmailPassword = SettingsLogic.EncryptString("почта"); });
             Assert.Equal(50, OpsInDb.Main.ConnectionTimeoutMin);
             Assert.Equal(180, OpsInDb.Main.GetPackagesIntervalSec());
             Assert.Equal("почта", OpsInDb.Main.GetSS().AdminEmailPassword);
 
-            SetSystemItem(it => { it.ConnectionTimeoutMin = 100; it.GetPackagesIntervalSec = 600; });
+            TestDatabase.SetSystemItems(it => { it.ConnectionTimeoutMin = 100; it.GetPackagesIntervalSec = 600; });
             Assert.Equal(100, OpsInDb.Main.GetSS().ConnectionTimeoutMin);
             Assert.Equal(600, OpsInDb.Main.GetPackagesIntervalSec());
         }

@@ -1,4 +1,5 @@
 // Только для тестов: готовит БД ИПО на MariaDB (127.0.0.1, база и пользователь sellevex_test; сервер ставит и запускает .ci/run).
+using System;
 using System.Linq;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
@@ -37,6 +38,19 @@ namespace SELLEVEX.Tests.Database
                 }
                 OpsInDb.Main.SetConnectionString(conStr);
                 return conStr;
+            }
+        }
+
+        /// <summary>
+        /// Настройки программы в БД: правка строк SYSTEM_ITEMS
+        /// </summary>
+        public static void SetSystemItems(Action<System_Item> change)
+        {
+            using (var db = new MelviliaDatabaseContext())
+            {
+                foreach (var it in db.System_Items)
+                    change(it);
+                db.SaveChanges();
             }
         }
     }

@@ -38,16 +38,12 @@ namespace SELLEVEX.Tests.Router
         {
             TestDatabase.Prepare();
             OpsInDb.Main.GetSS(); // создаёт строку SYSTEM_ITEMS, если её нет
-            using (var db = new MelviliaDatabaseContext())
+            TestDatabase.SetSystemItems(it =>
             {
-                foreach (var it in db.System_Items)
-                {
-                    it.AisMvUrl = Server.ApiUrl;
-                    it.AisMvLogin = "org1";
-                    it.AisMvPassword = "org1-pass";
-                }
-                db.SaveChanges();
-            }
+                it.AisMvUrl = Server.ApiUrl;
+                it.AisMvLogin = "org1";
+                it.AisMvPassword = "org1-pass";
+            });
         }
     }
 }

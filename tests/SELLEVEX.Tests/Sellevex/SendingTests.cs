@@ -19,6 +19,7 @@ using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
 using SELLEVEX.Tests.Controller;
+using SELLEVEX.Tests.Database;
 using SELLEVEX.Tests.Delo;
 using SylaVia;
 using VellaDor.CryptAPI.Avest;
@@ -106,12 +107,7 @@ namespace SELLEVEX.Tests.Sellevex
         public async Task Oais_document_is_packaged_with_all_its_files()
         {
             await PrepareAsync(_sedOais.Value);
-            using (var db = new MelviliaDatabaseContext())
-            {
-                foreach (var it in db.System_Items)
-                    it.DeliveryKindOaisIsn = 40;
-                db.SaveChanges();
-            }
+            TestDatabase.SetSystemItems(it => it.DeliveryKindOaisIsn = 40);
 
             // как RCSender в потоке получения: документы вида доставки ОАИС и пакет заявки на всех адресатов
             await ListOutToSendOais.Instance.RefreshAsync(null);
