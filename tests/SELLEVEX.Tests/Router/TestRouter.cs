@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using SelleVex.MelviliaDatabase;
 using SELLEVEX.Tests.Database;
 using SmdoRouter;
@@ -32,8 +31,6 @@ namespace SELLEVEX.Tests.Router
 
         public static string DataFolder { get; private set; }
 
-        public static string Pair(string login, string password) => Convert.ToBase64String(Encoding.UTF8.GetBytes(login + ":" + password));
-
         /// <summary>
         /// Тестовая БД ИПО, в SYSTEM_ITEMS - адрес заменителя и вход org1
         /// </summary>
@@ -41,16 +38,12 @@ namespace SELLEVEX.Tests.Router
         {
             TestDatabase.Prepare();
             OpsInDb.Main.GetSS(); // создаёт строку SYSTEM_ITEMS, если её нет
-            using (var db = new MelviliaDatabaseContext())
+            TestDatabase.SetSystemItems(it =>
             {
-                foreach (var it in db.System_Items)
-                {
-                    it.AisMvUrl = Server.ApiUrl;
-                    it.AisMvLogin = "org1";
-                    it.AisMvPassword = "org1-pass";
-                }
-                db.SaveChanges();
-            }
+                it.AisMvUrl = Server.ApiUrl;
+                it.AisMvLogin = "org1";
+                it.AisMvPassword = "org1-pass";
+            });
         }
     }
 }

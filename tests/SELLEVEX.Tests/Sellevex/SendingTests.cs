@@ -5,11 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -23,7 +18,9 @@ using SelleVex.GeneralViewModels;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
-using SELLEVEX.Tests.Router;
+using SELLEVEX.Tests.Controller;
+using SELLEVEX.Tests.Database;
+using SELLEVEX.Tests.Delo;
 using SylaVia;
 using VellaDor.CryptAPI.Avest;
 using Xunit;
@@ -37,53 +34,22 @@ namespace SELLEVEX.Tests.Sellevex
         private static readonly Lazy<GrafServer> _sedOais = new Lazy<GrafServer>(Sed);
 
         /// <summary>
-        /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД)
+        /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД): контакт 90 (адресат РК 500) - абонент ORG0002,
+        /// у файла РК 500 подпись, выпущенная от ГосСУОК (в пакет идут только такие)
         /// </summary>
-        private static GrafServer Sed()
-        {
-            string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            foreach (var file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GrafData"), "*.json"))
-                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-            string classifiers = Path.Combine(data, "classifiers.json");
-            var json = JObject.Parse(File.ReadAllText(classifiers));
-            json["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG0002";
-            File.WriteAllText(classifiers, json.ToString());
-            // подпись файла, выпущенная от ГосСУОК (в пакет идут только такие), как в стенд-ине SED-тестов
-            string docs = Path.Combine(data, "documents.json");
-            var documents = JObject.Parse(File.ReadAllText(docs));
-            ((JArray)documents["refFileEds"]).Add(new JObject
-            {
-                ["isnRefFileEds"] = 507, ["isnRefFile"] = 503, ["isnSignKind"] = 60, ["certificateOwner"] = "Ivanov",
-                ["signingDate"] = "2027-03-01T10:20:30", ["edsData"] = new JObject { ["$text"] = Delo.TestSed.OfficialSignature },
-            });
-            File.WriteAllText(docs, documents.ToString());
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = new GrafServer($"https://localhost:{port}/", data);
-            server.Start();
-            server.TrustCertificate();
-            return server;
-        }
+        private static GrafServer Sed() => TestSed.Start(TestSed.AddOfficialSignature,
+            classifiers => classifiers["contact"].First(x => (int)x["isnContact"] == 90)["duty"] = "ORG0002");
 
         private static async Task<DocOut> PrepareAsync(GrafServer sed)
         {
-            TestRouter.PrepareSettings();
-            string work = Path.Combine(Path.GetTempPath(), "sellevex-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(work);
-            SharedVariables.ExecutableFolder = work;
-            SettingsStorage.SetWorkDir(work);
-            SharedSettings.FillFolders();
+            SharedSettings.ApplyNew();
+            await ReceivingTests.PrepareProgram();
             SharedSettings.Current.UserId = 1;
-            SharedSettings.Current.CurrentOrganizationId = "ORG0001";
             SharedSettings.Current.DeliveryKindName = "СМДО";
             SharedSettings.Current.DeliveryKindIsn = 40;
             SharedSettings.Current.CheckDocOutSigns = false;
             Assert.True(DictionaryLogic.Download_DocTypes());
             Assert.True(DictionaryLogic.Download_FileTypes());
-            Assert.True(await DictionaryLogic.Download_OrgsAsync(new CancellationTokenSource()));
             SharedSettings.Current.CurrentIdAbonent = DictionaryLogic.FindIdAbonentByOrg("ORG0001");
 
             AvConnector.Connect();
@@ -100,21 +66,6 @@ namespace SELLEVEX.Tests.Sellevex
         {
             using (var db = new MelviliaDatabaseContext())
                 return db.Out_Messages.Where(x => x.Rc_Isn == rcIsn).OrderByDescending(x => x.Id).First();
-        }
-
-        /// <summary>
-        /// Входящие пакеты абонента на заменителе маршрутизатора (вход абонента)
-        /// </summary>
-        private static JArray Inbox(string login, string password)
-        {
-            using (var client = new HttpClient { BaseAddress = new Uri(TestRouter.Server.ApiUrl + "/") })
-            {
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", TestRouter.Pair(login, password));
-                var token = JObject.Parse(client.PostAsync("token?scope=application&grant_type=client_credentials", new StringContent("")).Result.Content.ReadAsStringAsync().Result);
-                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)token["access_token"]);
-                var list = client.PostAsync("sender/1.0.0/org/SMDO~1.0.0/package", new StringContent("{\"page\":1,\"size\":100}", Encoding.UTF8, "application/json")).Result;
-                return (JArray)JObject.Parse(list.Content.ReadAsStringAsync().Result)["content"];
-            }
         }
 
         [Fact]
@@ -143,7 +94,7 @@ namespace SELLEVEX.Tests.Sellevex
             Out_File file = Out_File_Repository.SelectFilesByMessageId(message.Id).Single();
             Assert.Equal(SentStatusKind.Успешно, file.SentStatus);
             Assert.All(Out_Eds_Repository.SelectEdsesByFileId(file.Id), x => Assert.Equal(SentStatusKind.Успешно, x.SentStatus));
-            JToken received = Inbox("org2", "org2-pass").Single(x => (string)x["id"] == message.PackageId);
+            JToken received = TestAbonent.Org2.Incoming().Single(x => (string)x["id"] == message.PackageId);
             Assert.Single(received["attachments"]);
 
             // в папке "Все отправленные" документ с его файлом: по нему проверяется ЭЦП отправленного
@@ -156,12 +107,7 @@ namespace SELLEVEX.Tests.Sellevex
         public async Task Oais_document_is_packaged_with_all_its_files()
         {
             await PrepareAsync(_sedOais.Value);
-            using (var db = new MelviliaDatabaseContext())
-            {
-                foreach (var it in db.System_Items)
-                    it.DeliveryKindOaisIsn = 40;
-                db.SaveChanges();
-            }
+            TestDatabase.SetSystemItems(it => it.DeliveryKindOaisIsn = 40);
 
             // как RCSender в потоке получения: документы вида доставки ОАИС и пакет заявки на всех адресатов
             await ListOutToSendOais.Instance.RefreshAsync(null);
