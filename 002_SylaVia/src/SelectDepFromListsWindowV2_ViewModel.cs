@@ -90,7 +90,7 @@ namespace SylaVia
 
         private async Task LoadChildNodesAsync(BindableTreeNode<Department_CL> parent)
         {
-            List<Department_CL> deps = await _idp.GetDepartmentChildsAsync(parent.Tag.Isn);
+            Department_CL[] deps = await _idp.GetDepartmentChildsAsync(parent.Tag.Isn);
             foreach (Department_CL dep in deps)
             {
                 BindableTreeNode<Department_CL> ch_bn = new BindableTreeNode<Department_CL>(dep.Name);

@@ -72,7 +72,6 @@ namespace SELLEVEX {
 			if(!File.Exists(sigFilePath)) return false;
 			var sigBytes=File.ReadAllBytes(sigFilePath); var sigInBase=Convert.ToBase64String(sigBytes);
 			int sigIsn=await Hatiko.CurrentProvider.StoredProcedures.UploadSigAsync(file.IsnRefFile, sigInBase, SharedSettings.Current.SignKindIsn, cert87.HolderName, DateTime.Now);
-			file.EdsCount+=1;
 			var evm=new EdsViewModel(sigIsn, file.IsnRefFile, SharedSettings.Current.SignKindIsn, sigBytes);
 			file.Edses.Add(evm);
 			file.IsSigned=true;
