@@ -4,7 +4,8 @@
  * SED, sends them to the router package, confirms the package and marks the message sent. A pause
  * request of the user stops the document before its next file. Progress goes out through the static
  * events the "sending" folder listens to. IsWorking is true only while a pass runs, so the exit
- * dialog waits for the current pass before the loop is cancelled.
+ * dialog waits for the current pass before the loop is cancelled. The loop starts only when the
+ * licence check passes, as the receiving task's does.
  */
 using SylaVia;
 using SelleVex.Controller;
@@ -65,6 +66,11 @@ namespace SELLEVEX
         public override void Initialize()
         {
             if (IsInitialized)
+                return;
+
+            // Как и приём пакетов (PackageReceiverTask), отправка запускается только при действующей лицензии
+            Melvilia_Licence_VM lic = Melvilia_Licence_Repository.ReadLicence();
+            if (!string.IsNullOrEmpty(LicenseChecker.CheckLicense(lic?.Key, lic?.ExpiredTs, SharedSettings.Current.CurrentOrganizationId)))
                 return;
 
             TokenSource = new CancellationTokenSource();
