@@ -82,7 +82,7 @@ namespace SylaVia
 
 			var query = "mutation{updateRefSend(input:{clientMutationId:\"updateRefSend\",data:{isnRefDoc:" + rcIsn + " isnRefSend:" + refSendIsn + " " +
                 	(contactIsn == null ? "" : "isnContact:" + contactIsn + " ") +
-                    (sendDate == null ? " " : "sendDate:\"" + ((DateTime)sendDate).ToUniversalTime().ToString("MM.dd.yyyy HH:mm:ss") + "\" ") +
+                    (sendDate == null ? "sendDate:null " : "sendDate:\"" + ((DateTime)sendDate).ToUniversalTime().ToString("MM.dd.yyyy HH:mm:ss") + "\" ") +
                     "sendPerson:\"" + sendPerson.FixForGrafSubquery() + "\" " +
                     (deliveryIsn == null ? " " : "isnDelivery:" + deliveryIsn + " ") +
                     "note:\"" + note.FixForGrafSubquery() + "\" regN:\"" + regN.FixForGrafSubquery() + "\" " +
