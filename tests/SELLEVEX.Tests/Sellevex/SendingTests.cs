@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -15,12 +16,14 @@ using SelleVex.Enumerates;
 using SelleVex.FormatSmdo;
 using SelleVex.FormatSmdo.PackageCreator;
 using SelleVex.GeneralViewModels;
+using SelleVex.jalneLio;
 using SelleVex.MelviliaDatabase;
 using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
 using SELLEVEX.Tests.Controller;
 using SELLEVEX.Tests.Database;
 using SELLEVEX.Tests.Delo;
+using SELLEVEX.View.UserControls.FoldersViewModels;
 using SylaVia;
 using VellaDor.CryptAPI.Avest;
 using Xunit;
@@ -32,6 +35,7 @@ namespace SELLEVEX.Tests.Sellevex
     {
         private static readonly Lazy<GrafServer> _sed = new Lazy<GrafServer>(Sed);
         private static readonly Lazy<GrafServer> _sedOais = new Lazy<GrafServer>(Sed);
+        private static readonly Lazy<GrafServer> _sedDelete = new Lazy<GrafServer>(Sed);
 
         /// <summary>
         /// Своя копия данных стенд-ина на тест (отправка отмечает адресатов РК в СЭД): контакт 90 (адресат РК 500) - абонент ORG0002,
@@ -101,6 +105,37 @@ namespace SELLEVEX.Tests.Sellevex
             using (var db = new MelviliaDatabaseContext())
                 await ListOutAllSent.Instance.RefreshAsync(db);
             Assert.Equal(file.Id, ListOutAllSent.Instance.Data.Single(x => x.Id == message.Id).AttachedFileList.Single().Id);
+        }
+
+        [Fact]
+        public async Task Package_deleted_in_the_sending_folder_returns_the_document_to_the_folder_to_send()
+        {
+            DocOut document = await PrepareAsync(_sedDelete.Value);
+            Assert.True(await RCSender.SendDocumentAsync(false, document, new List<string>()));
+            await ListOutToSend.Instance.RefreshAsync(null);
+            Assert.DoesNotContain(ListOutToSend.Instance.Data, x => x.Isn == 500);
+
+            // как удаление заявки в папке "В процессе отправки": заявка удалена на маршрутизаторе, у адресатов в СЭД снимается дата отправки
+            Out_Message message = Message(500);
+            Assert.True(HttpContext.DeleteRequest(message.PackageId, true, out _, out _));
+            await (Task)typeof(Folder_2_Out_Sending_ViewModel).GetMethod("MakeChangesToSedAddresatesAsync", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { message, "<удаление заявки/>", true });
+
+            await ListOutToSend.Instance.RefreshAsync(null);
+            Assert.Contains(ListOutToSend.Instance.Data, x => x.Isn == 500);
+        }
+
+        [Fact]
+        public void Sending_task_does_not_start_while_the_licence_is_refused()
+        {
+            SharedSettings.ApplyNew();
+            TestDatabase.Prepare();
+            SharedSettings.Current.CurrentOrganizationId = "ORG0001";
+            Melvilia_Licence_Repository.SaveLicence("ключ, который проверка не примет", DateTime.Today.AddYears(1));
+
+            SenderThread.Instance.Initialize();
+
+            Assert.False(SenderThread.Instance.IsInitialized);
         }
 
         [Fact]
