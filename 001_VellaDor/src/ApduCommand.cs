@@ -132,11 +132,11 @@ namespace VellaDor
 
             if (this.DATA == null)
             {
-                command = new byte[minParamsCnt + ((this.LE == 0) ? 0 : 1)];
+                command = new byte[minParamsCnt + 1 + ((this.LE == 0) ? 0 : 1)];
 
                 if (this.LE != 0)
                 {
-                    command[minParamsCnt] = this.LE;
+                    command[minParamsCnt + 1] = this.LE;
                 }
             }
             else
@@ -148,7 +148,7 @@ namespace VellaDor
                     command[(minParamsCnt + 1) + i] = this.DATA[i];
                 }
 
-                command[minParamsCnt] = (byte)this.DATA.Length;
+                command[(minParamsCnt + 1) + this.DATA.Length] = this.LE;
             }
 
             command[0] = this.CLA;
