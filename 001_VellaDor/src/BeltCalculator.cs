@@ -58,14 +58,20 @@ namespace VellaDor
         public static string CalcBeltOfContent(string text)
         {
             string tempPath = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.txt");
-            File.WriteAllText(tempPath, text);
-            string hash = CalcBeltOfFile(tempPath);
-
+            string hash;
             try
             {
-                File.Delete(tempPath);
+                File.WriteAllText(tempPath, text);
+                hash = CalcBeltOfFile(tempPath);
             }
-            catch { }
+            finally
+            {
+                try
+                {
+                    File.Delete(tempPath);
+                }
+                catch { }
+            }
 
             return hash;
         }
@@ -75,13 +81,24 @@ namespace VellaDor
         /// </summary>
         public static string CalcBeltOfContent(IEnumerable<string> strings)
         {
-            string hashesPath = Path.Combine(Path.GetTempPath(), "hashes.txt");
+            string hashesPath = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.txt");
             if (File.Exists(hashesPath))
                 File.Delete(hashesPath);
 
-            File.WriteAllText(hashesPath, string.Join("", strings));
-            string resultHash = CalcBeltOfFile(hashesPath);
-            File.Delete(hashesPath);
+            string resultHash;
+            try
+            {
+                File.WriteAllText(hashesPath, string.Join("", strings));
+                resultHash = CalcBeltOfFile(hashesPath);
+            }
+            finally
+            {
+                try
+                {
+                    File.Delete(hashesPath);
+                }
+                catch { }
+            }
 
             return resultHash;
         }
@@ -115,7 +132,7 @@ namespace VellaDor
                     return hash;
                 }
 
-                using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite))
+                using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 using (var br = new BinaryReader(fs, new ASCIIEncoding()))
                 {
                     int count = 32768; // 32K буфер помогает увеличить скорость вычисления
