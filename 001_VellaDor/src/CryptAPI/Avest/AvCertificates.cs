@@ -151,10 +151,9 @@ namespace VellaDor.CryptAPI.Avest {
 					if(!string.IsNullOrEmpty(val)) {
 						atrCert.AddItem(oid,val);
 					}
-
-					FillCertVerifyData(atrCert);
 				}
 
+				FillCertVerifyData(atrCert);
 				atrCert.FillSerialAndAttributes();
 				stdCertVM._AttribCertificates.Add(atrCert);
 
