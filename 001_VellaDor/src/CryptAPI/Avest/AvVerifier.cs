@@ -28,9 +28,18 @@ namespace VellaDor.CryptAPI.Avest
             }
 
             string tempSigFilePath = Path.GetTempFileName();
-            File.WriteAllBytes(tempSigFilePath, Convert.FromBase64String(edsToVerifyAsBase64));
+            AvCmResultModel retVal;
+            try
+            {
+                File.WriteAllBytes(tempSigFilePath, Convert.FromBase64String(edsToVerifyAsBase64));
 
-            AvCmResultModel retVal = VellaDorrapper.VerifySign(fileToVerify, tempSigFilePath, flags);
+                retVal = VellaDorrapper.VerifySign(fileToVerify, tempSigFilePath, flags);
+            }
+            catch
+            {
+                File.Delete(tempSigFilePath);
+                throw;
+            }
             
             File.Delete(tempSigFilePath);
 
