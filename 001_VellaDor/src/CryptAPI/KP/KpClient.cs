@@ -86,7 +86,6 @@ namespace VellaDor.CryptAPI.KP
     {
       var json = await SendRequestAsync(new DataGroupsRequest("Njc3NzI0", "", "read", ""), KpOperationKind.data_groups);
       var res = ParseResult<Data_Groups_Response>(json);
-      MessageBox.Show(json);
       return res;
     }
 
@@ -94,7 +93,6 @@ namespace VellaDor.CryptAPI.KP
     {
       var json = await SendRequestAsync(new DataRequest("test"), KpOperationKind.cryptocard);
       var res = ParseResult<Data_Groups_Response>(json);
-      MessageBox.Show(json);
       return res;
     }
 
