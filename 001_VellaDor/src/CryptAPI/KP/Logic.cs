@@ -26,12 +26,12 @@ namespace VellaDor.CryptAPI.KP
 
       var iniFile = IniParser.Parse(Path.Combine(ntClientDir, "config", "NTClientSoftware.ini"));
 
-      var tokenDevice =
-        iniFile.Sections.First(x => x.Caption.EqualsIgnoreCase("[last_token]")).Values["name"];
+      string tokenDevice = null;
+      iniFile.Sections.FirstOrDefault(x => x.Caption.EqualsIgnoreCase("[last_token]"))?.Values.TryGetValue("name", out tokenDevice);
 
       var device = KpDeviceKind.Unknoun;
 
-      switch (tokenDevice.Trim().ToLower())
+      switch ((tokenDevice ?? string.Empty).Trim().ToLower())
       {
         case "avpass":
           device = KpDeviceKind.AvPass;
@@ -41,14 +41,19 @@ namespace VellaDor.CryptAPI.KP
           break;
       }
 
-      var readerName = iniFile.Sections.First(x => x.Caption.EqualsIgnoreCase("[idcard]")).Values["reader"];
+      string readerName = null;
+      iniFile.Sections.FirstOrDefault(x => x.Caption.EqualsIgnoreCase("[idcard]"))?.Values.TryGetValue("reader", out readerName);
 
-      return new KpDetails(true, device, readerName);
+      return new KpDetails(true, device, readerName ?? string.Empty);
     }
 
     private static string FindNtClientDirectory()
     {
-      var ntClientDir = FindInBrach(Registry.CurrentUser) ?? FindInBrach(Registry.LocalMachine);
+      var ntClientDir = FindInBrach(Registry.CurrentUser);
+      if (string.IsNullOrEmpty(ntClientDir))
+      {
+        ntClientDir = FindInBrach(Registry.LocalMachine);
+      }
 
       return !string.IsNullOrEmpty(ntClientDir) && Directory.Exists(ntClientDir)
         ? ntClientDir
@@ -63,6 +68,11 @@ namespace VellaDor.CryptAPI.KP
         var sk = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
         using (var regKey = rk.OpenSubKey(sk))
         {
+          if (regKey == null)
+          {
+            return null;
+          }
+
           foreach (var name in regKey.GetSubKeyNames())
           {
             using (var subkeyPr = regKey.OpenSubKey(name))
