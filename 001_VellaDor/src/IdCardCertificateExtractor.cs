@@ -42,6 +42,12 @@ namespace VellaDor
                     return;
                 }
 
+                if (resp.cokX509 == null)
+                {
+                    EdMessa.ShowError(resp.error.ToString(), "Ошибка");
+                    return;
+                }
+
                 if (impCertToAvest.Value)
                 {
                     AvCmResult importResult = AvCertificates.ImportToAvest(resp.cokX509.RawData);
