@@ -43,7 +43,12 @@ internal static class Winscard_dll
 	public static extern SCardResult SCardStatus(nint card, byte[] readerName, ref uint readerLen, out uint state, out uint protocol, byte[] atr, ref uint atrLen);
 
 	[DllImport("Winscard.dll", EntryPoint = "SCardGetReaderIconA")]
-	public static extern SCardResult SCardGetReaderIconA([In] nint hContext, [In] string szReaderName, [In, Out] ref byte[] pbIcon, [In, Out] ref uint pcbIcon);
+	private static extern SCardResult SCardGetReaderIconANative([In] nint hContext, [In] string szReaderName, [In, Out] byte[] pbIcon, [In, Out] ref uint pcbIcon);
+
+	public static SCardResult SCardGetReaderIconA([In] nint hContext, [In] string szReaderName, [In, Out] ref byte[] pbIcon, [In, Out] ref uint pcbIcon)
+	{
+		return SCardGetReaderIconANative(hContext, szReaderName, pbIcon, ref pcbIcon);
+	}
 
 	/// <summary>
 	/// CharSet.Unicode binds the W entry point, which matches the wide szReader strings that
