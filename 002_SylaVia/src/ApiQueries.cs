@@ -43,7 +43,7 @@ namespace SylaVia
             EApi.ResultSet resultSet = HeadWrapper.HeadLink.GetResultSet();
             resultSet.Source = HeadWrapper.HeadLink.GetCriterion("Vocabulary");
             resultSet.Source.Vocabulary = vk.ToString();
-            if (sk == default(SearchKind))
+            if (sk != default(SearchKind))
             {
                 resultSet.Source.SearchMode = sk.ToString();
                 resultSet.Source.SearchValue[svv.ToString()] = val;
