@@ -32,7 +32,7 @@ namespace SylaVia
             for (int i = 1; i < array.Length; i++)
             {
                 string tmp2 = array[i].ToLower();
-                output[i] = char.ToUpper(tmp2[0]) + tmp2.Substring(1);
+                output[i] = tmp2.Length == 0 ? tmp2 : char.ToUpper(tmp2[0]) + tmp2.Substring(1);
             }
 
             return string.Join("", output);
