@@ -42,7 +42,7 @@ namespace SylaVia
 					ra.OpenDELO();
 					while (ra.GetKeysCount() == 0)
 					{
-						Thread.Sleep(100);
+						await Task.Delay(100);
 					}
 					oped = true;
 				}
