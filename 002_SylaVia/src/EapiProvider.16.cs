@@ -57,8 +57,8 @@ namespace SylaVia
                     {
                         EApi.CBPrintInfo cbinfo = dep.CBPrintInfo[0];
                         whom.LastName = Convert.ToString(cbinfo.Surname);
-                        whom.FirstName = Convert.ToString(cbinfo.Patron);
-                        whom.MiddleName = Convert.ToString(cbinfo.Name);
+                        whom.FirstName = Convert.ToString(cbinfo.Name);
+                        whom.MiddleName = Convert.ToString(cbinfo.Patron);
                     }
                     result[i] = whom;
                 }
