@@ -18,7 +18,7 @@ namespace SylaVia
             var nf = new RcFileInfo[ttl];
             if (ttl > 0)
             {
-                for (byte i = 0; i < ttl; i++)
+                for (int i = 0; i < ttl; i++)
                 {
                     Files f = rc.Files[i];
                     if (f != null && f.ErrCode != 0)
@@ -28,9 +28,9 @@ namespace SylaVia
                     }
                     string fisn = Convert.ToString(f.Isn);
                     var file = frows.FirstOrDefault(x => x.Columns["isn_ref_file"].Data == fisn);
-                    string ext = Path.GetExtension(file.Columns["name"].Data);
+                    string ext = Path.GetExtension(file?.Columns["name"].Data);
                     long fsz = 0;
-                    if (long.TryParse(Convert.ToString(file.Columns["filesize"].Data) ?? "", out long temp))
+                    if (long.TryParse(Convert.ToString(file?.Columns["filesize"].Data) ?? "", out long temp))
                         fsz = temp;
                     bool notext = true;
                     try
@@ -46,7 +46,7 @@ namespace SylaVia
                     if (cnt > 0)
                     {
                         nf[i].Sigs = new RkFileSign[cnt];
-                        for (byte j = 0; j < cnt; j++)
+                        for (int j = 0; j < cnt; j++)
                         {
                             FileEDS d = f.EDS[j];
                             string sgnown = Convert.ToString(d.Certificate_Owner);
@@ -70,9 +70,15 @@ namespace SylaVia
                             if (fillSigContent)
                             {
                                 string tmp = Path.GetTempFileName();
-                                d.SaveToFile(tmp);
-                                nf[i].Sigs[j].Content = Base64Helper.GetSigInBase64(tmp);
-                                File.Delete(tmp);
+                                try
+                                {
+                                    d.SaveToFile(tmp);
+                                    nf[i].Sigs[j].Content = Base64Helper.GetSigInBase64(tmp);
+                                }
+                                finally
+                                {
+                                    File.Delete(tmp);
+                                }
                             }
                         }
                     }
