@@ -76,6 +76,8 @@ namespace SylaVia
                     Directory.CreateDirectory(tmp);
 
                     content.Prepare(tmp);
+                    try
+                    {
 
                     string[] resFiles = Directory.GetFiles(tmp);
 
@@ -106,9 +108,13 @@ namespace SylaVia
 
                     #endregion
 
-                    content.UnPrepare();
-                    Directory.Delete(tmp, true);
                     return filePath;
+                    }
+                    finally
+                    {
+                        content.UnPrepare();
+                        Directory.Delete(tmp, true);
+                    }
                 }
             }
 
