@@ -97,7 +97,7 @@ namespace SylaVia {
 
 		public async Task UpdateRefSendAsync(int rcIsn, int refSendIsn, int? contactIsn, DateTime? sendDate, string sendPerson, int? deliveryIsn, string note, string regN, DateTime? regDate, int answer) {
 			await Task.Delay(10);
-			StoredProcs.EDIT_OUTER_SEND(rcIsn, refSendIsn, null, null, contactIsn, sendDate, sendPerson, deliveryIsn, 0, note, regN, regDate, 0); // 0 - Обычная отправка
+			StoredProcs.EDIT_OUTER_SEND(rcIsn, refSendIsn, null, null, contactIsn, sendDate, sendPerson, deliveryIsn, 0, note, regN, regDate, answer); // 0 - Обычная отправка
 		}
 		public async Task<int> UploadFileAsync(int rcIsn, string pathToFile, string description = null) {
 			await Task.Delay(10);
