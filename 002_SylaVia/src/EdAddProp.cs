@@ -29,11 +29,11 @@ namespace SylaVia
                         case AddPropsType.Text: ValueAsStr  = Convert.ToString  (xx); break;
                     }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 ValueAsBool = null; ValueAsDate = null;
                 ValueAsDec  = null; ValueAsInt  = null;
-                ValueAsStr  = e.Message;
+                ValueAsStr  = null;
             }
         }
 
