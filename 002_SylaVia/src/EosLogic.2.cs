@@ -63,7 +63,10 @@ namespace SylaVia
                             }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    ExternalLogger.Write("Corresp: " + ex.Message, "GetEdRcOut");
+                }
                 EApi.DocGroup dg = rc.DocGroup as EApi.DocGroup;
                 if (dg != null)
                 {
