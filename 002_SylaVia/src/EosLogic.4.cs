@@ -56,6 +56,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return createModels;
         }
@@ -114,6 +115,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return createModels;
         }
@@ -132,6 +134,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return due;
         }
@@ -144,6 +147,10 @@ namespace SylaVia
             string due = null;
             try
             {
+                if (codes.Count == 0)
+                {
+                    return due;
+                }
                 var quotedCodes = codes.Select(c => "'" + c?.Replace("'", "''") + "'");
                 var dt = SqlQueries.ExecQuery("select due from rubric_cl where rubric_code in (" + string.Join(",", quotedCodes) + ")", "GetRubricsDuesByCodes");
                 if (dt.Rows.Count == 0)
@@ -159,6 +166,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return due;
         }
