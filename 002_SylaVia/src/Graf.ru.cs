@@ -64,6 +64,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return result.ToArray();
         }
@@ -89,6 +90,7 @@ namespace SylaVia
             }
             catch
             {
+                throw;
             }
             return result.ToArray();
         }
