@@ -14,7 +14,7 @@ namespace SylaVia
                 + "correspNum,correspDate,correspSign,"
                 + "organizCl{classifName,inn,zipcode,"
                 + "contactsPg(first:100){items{eMail,surname,phone,duty,eMail}}"
-                + "note,address,regionCl{isnNode,classifName,codOkato}}}}}";
+                + "note,address,regionCl{isnNode,due,classifName,codOkato}}}}}";
             var j = await ExecuteDynamicAsync(gql);
             int itemsCount = j.data.result.items.Count;
             var items = new DpCorresp[itemsCount];
