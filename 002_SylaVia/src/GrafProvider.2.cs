@@ -69,7 +69,7 @@ namespace SylaVia
 
             // Парсинг строеки funclist (28 символов - флагов). 
             // FuncList.fShowNote = (byte)2 - не является строковым.Поэтому стартовый id = 1
-            for (int i = 1; i < funclist.Length; i++)
+            for (int i = 1; i <= funclist.Length; i++)
             {
                 char temp = funclist[i - 1];
 
@@ -174,7 +174,7 @@ namespace SylaVia
         {
             // Выполнение запроса getDocRc для получения kindDoc заполн. НСИ.
             dynamic res = await ExecuteDynamicAsync("{getDocRc(isnDoc:" + isn.ToString() + "){kindDoc}}");
-            return (string)res.data.getDocRc != null ? (RcType)Int32.Parse(res.data.getDocRc.kindDoc) : RcType.None;
+            return res.data.getDocRc != null ? (RcType)Int32.Parse((string)res.data.getDocRc.kindDoc) : RcType.None;
         }
 #endif
         #endregion
