@@ -18,6 +18,8 @@ namespace SylaVia
             string query = "{departmentsPg(first:1,filter:{due:{equal:{value:\"" + (due ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}}}){items{isnNode isNode cardFlag isnHighNode due classifName weight}}}";
             dynamic json = await this.ExecuteDynamicAsync(query);
             dynamic items = json.data.departmentsPg;
+            if (items.items == null || items.items.Count == 0)
+                return null;
             dynamic jo = items.items[0];
 
             int isn = Convert.ToInt32(jo.isnNode);
