@@ -34,8 +34,8 @@ namespace SylaVia
                 if (item.person.cbPrintInfos != null && item.person.cbPrintInfos.Count > 0)
                 {
                     api.LastName = Convert.ToString(item.person.cbPrintInfos[0].surname);
-                    api.FirstName = Convert.ToString(item.person.cbPrintInfos[0].patron);
-                    api.MiddleName = Convert.ToString(item.person.cbPrintInfos[0].name);
+                    api.FirstName = Convert.ToString(item.person.cbPrintInfos[0].name);
+                    api.MiddleName = Convert.ToString(item.person.cbPrintInfos[0].patron);
                 }
 
                 result[i] = api;
