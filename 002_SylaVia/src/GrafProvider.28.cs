@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 
 namespace SylaVia
     {
-        public sealed class GrafProvider : BaseProvider, IDeloProvider
+        public sealed partial class GrafProvider : BaseProvider, IDeloProvider
         {
             public async Task<Tuple<string, string>> GetReplyFileTextAndEdsAsync(int resolIsn, int replyIsn, int fileIsn)
             {
