@@ -96,8 +96,11 @@ namespace SylaVia
                 {
                     newLink.TypeLink.Category = LinkCategory.empty;
                 }
-                newLink.BackLinkIsn = Convert.ToInt32(itemRefLink.pareLink.linkCl.isnLclassif);
-                newLink.BackLinkName = Convert.ToString(itemRefLink.pareLink.linkCl.classifName);
+                if (itemRefLink.pareLink != null)
+                {
+                    newLink.BackLinkIsn = Convert.ToInt32(itemRefLink.pareLink.linkCl.isnLclassif);
+                    newLink.BackLinkName = Convert.ToString(itemRefLink.pareLink.linkCl.classifName);
+                }
                 if (newLink.BackLinkIsn != null && dictRcLinkcls.ContainsKey((int)newLink.BackLinkIsn))
                 {
                     newLink.BackLinkCategory = (LinkCategory)dictRcLinkcls[(int)newLink.BackLinkIsn];
