@@ -30,7 +30,18 @@ namespace SylaVia
 
 			string unzipPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 			string contentFile = await CoreHost.GetFileAsync(unzipPath, response.data.getRefFile.contents, response.data.getRefFile.description, false);
-			string contents = System.IO.File.ReadAllText(contentFile);
+			string contents;
+			try
+			{
+				contents = System.IO.File.ReadAllText(contentFile);
+			}
+			finally
+			{
+				if (Directory.Exists(unzipPath))
+				{
+					Directory.Delete(unzipPath, true);
+				}
+			}
 			string sigContent = null;
 			if (response.data.getRefFile.refFileEds != null && response.data.getRefFile.refFileEds.Count > 0)
 			{
