@@ -14,7 +14,7 @@ namespace SylaVia
 		public async Task<DpCoverDoc[]> GetCoverDocsAsync(int rcIsn)
 		{
 			var resp = await this.ExecuteDynamicAsync(
-				$@"{{refCorrespsPg(first:{2000},filter:{{and:[{{isnDocInp:{{equal:{{value:{rcIsn}}}}}}}{{correspKind:{{equal:{{value:AccompanyingDocument}}}}}}]}}){{items{{isnRefCorresp,annotat,contact{{surname}},correspNum,correspDate,correspSign,consists,note}}}}}}");
+				$@"{{refCorrespsPg(first:{2000},filter:{{and:[{{isnDocInp:{{equal:{{value:{rcIsn}}}}}}}{{correspKind:{{equal:{{value:AccompanyingDocument}}}}}}]}}){{items{{isnRefCorresp,annotat,contact{{surname}},organizCl{{classifName}},correspNum,correspDate,correspSign,consists,note}}}}}}");
 			var res = new DpCoverDoc[resp.data.refCorrespsPg.items.Count];
 			for (int i = 0; i < resp.data.refCorrespsPg.items.Count; i++)
 			{
@@ -22,7 +22,7 @@ namespace SylaVia
 				res[i] = new DpCoverDoc(
 					data.isnRefCorresp,
 					data.annotat, 
-					data.contact?.organizCl?.classifName,
+					data.organizCl != null ? data.organizCl.classifName : null,
 					data.correspNum,
 					data.correspDate,
 					data.correspSign,
