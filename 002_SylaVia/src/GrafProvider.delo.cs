@@ -48,10 +48,11 @@ namespace SylaVia {
             var targetFio = targetNode.Name?.ToString();
 
             while (true) {
-                targetNode = allDeps.FirstOrDefault(x => x.Isn.Equals(targetNode.ParentIsn));
+                var parentIsn = targetNode.ParentIsn;
+                targetNode = allDeps.FirstOrDefault(x => x.Isn.Equals(parentIsn));
                 if (targetNode == null) {
                     throw new Exception("Нарушена целостность БД СЭД: в таблице [DEPARTMENT] для должностного лица " + targetFio + " " +
-                        string.Format("(ISN = {0}) не найдено подразделение с ISN = {1}.\r\nСообщите об ошибке администратору СЭД.", depIsn, depIsn));
+                        string.Format("(ISN = {0}) не найдено подразделение с ISN = {1}.\r\nСообщите об ошибке администратору СЭД.", depIsn, parentIsn));
                 }
 
                 if (targetNode.CardFlag == "1" || targetNode.DCode == "0.") {
