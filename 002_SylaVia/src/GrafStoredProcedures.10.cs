@@ -46,16 +46,19 @@ namespace SylaVia {
 
                 var sw1 = Stopwatch.StartNew(); // Создаем новый объект и запускаем
 
-                HttpResponseMessage response = await CoreHost.LastSession.PostAsync(CoreHost.QueryUrl, formDataContent); // Асинхронный запрос
-                response.EnsureSuccessStatusCode();
-                string result = await response.Content.ReadAsStringAsync();
-                sw1.Stop();
-                dynamic dataGRAF = JToken.Parse(result);
+                using (formDataContent)
+                using (HttpResponseMessage response = await CoreHost.LastSession.PostAsync(CoreHost.QueryUrl, formDataContent)) // Асинхронный запрос
+                {
+                    response.EnsureSuccessStatusCode();
+                    string result = await response.Content.ReadAsStringAsync();
+                    sw1.Stop();
+                    dynamic dataGRAF = JToken.Parse(result);
 
-                ErrorsProcessor.ProcessRequestErrors(dataGRAF);
-                ErrorsProcessor.ProcessObjErrors(dataGRAF.data.createRefFileEds);
+                    ErrorsProcessor.ProcessRequestErrors(dataGRAF);
+                    ErrorsProcessor.ProcessObjErrors(dataGRAF.data.createRefFileEds);
 
-                return Convert.ToInt32(dataGRAF.data.createRefFileEds?.data?.isnRefFileEds);
+                    return Convert.ToInt32(dataGRAF.data.createRefFileEds?.data?.isnRefFileEds);
+                }
             }
         }
         #endregion
