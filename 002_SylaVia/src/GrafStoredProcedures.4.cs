@@ -32,7 +32,7 @@ namespace SylaVia
 			}
 			var qj = "mutation{updateOrganizCl(input:{clientMutationId:\"updateOrganizCl\", data:{" +
 					"due:\"" + organization.Due?.FixForGrafSubquery() + "\"," +
-					"isnHighNode: " + (string.IsNullOrEmpty(organization.HighNode) ? organization.HighNode : int.Parse(organization.HighNode, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)) + "," +
+					"isnHighNode: " + (string.IsNullOrEmpty(organization.HighNode) ? "null" : int.Parse(organization.HighNode, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture)) + "," +
 					"classifName: \"" + organization.ClassifName + "\"," +
 					"zipcode: \"" + organization.ZipCode?.ToString().FixForGrafSubquery() + "\"," +
 					"city: \"" + organization.City.FixForGrafSubquery() + "\"," +
