@@ -63,7 +63,7 @@ namespace SylaVia
                     ",dueOrganiz:\""+ orgDue.FixForGrafSubquery() +"\""+
                     ",correspNum:\"" + outNum.FixForGrafSubquery() + "\"," +
                     (outDate.HasValue ? "correspDate:\"" + outDate.Value.ToString("MM.dd.yyyy") + "\"," : string.Empty) +
-                    "isnContact:0," +
+                    "isnContact:" + contactIsn.ToString() + "," +
                     "correspSign:\"" + sign.FixForGrafSubquery() + "\"," +
                     "annotat:\"" + annotat.FixForGrafSubquery() + "\"," +
                     "note:\"" + note.FixForGrafSubquery() + "\"," +
