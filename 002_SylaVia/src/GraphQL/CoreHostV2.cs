@@ -124,6 +124,8 @@ namespace SylaVia.GraphQL
 			}
 			catch { }
 
+			_customClient?.Dispose();
+			_customClient = null;
 			BaseUrl = null;
 			_loginUrl = null;
 			_logoutUrl = null;
@@ -401,8 +403,9 @@ namespace SylaVia.GraphQL
 				case HttpStatusCode.OK:
 					return new QueryExecutionResponse(response.StatusCode, strResponseContent, watch.ElapsedMilliseconds);
 				case HttpStatusCode.BadRequest://неверный вид query
-				case HttpStatusCode.Forbidden://не верные параметры url
 				case HttpStatusCode.InternalServerError:
+					throw new Exception(strResponseContent);
+				case HttpStatusCode.Forbidden://не верные параметры url
 				case HttpStatusCode.ServiceUnavailable:
 					throw new System.UnauthorizedAccessException(strResponseContent);
 				default:
