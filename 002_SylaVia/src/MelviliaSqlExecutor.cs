@@ -21,8 +21,8 @@ namespace SylaVia
             using (OleDbConnection con = new OleDbConnection(cs))
             {
                 await con.OpenAsync();
-                OleDbCommand cmd = new OleDbCommand(query, con);
-                return await cmd.ExecuteScalarAsync();
+                using (OleDbCommand cmd = new OleDbCommand(query, con))
+                    return await cmd.ExecuteScalarAsync();
             }
         }
 
@@ -37,10 +37,13 @@ namespace SylaVia
             using (OleDbConnection con = new OleDbConnection(cs))
             {
                 await con.OpenAsync();
-                OleDbDataAdapter adt = new OleDbDataAdapter(new OleDbCommand(query, con));
-                DataTable answer = new DataTable();
-                adt.Fill(answer);
-                return answer;
+                using (OleDbCommand cmd = new OleDbCommand(query, con))
+                using (OleDbDataAdapter adt = new OleDbDataAdapter(cmd))
+                {
+                    DataTable answer = new DataTable();
+                    adt.Fill(answer);
+                    return answer;
+                }
             }
         }
     }
