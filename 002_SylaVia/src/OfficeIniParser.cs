@@ -58,7 +58,8 @@ namespace SylaVia
         }
 
         private static String FindByRegistry() {
-            if( Registry.LocalMachine.OpenSubKey( @"SOFTWARE\EOS\Delo" )!=null ){
+            using( var key = Registry.LocalMachine.OpenSubKey( @"SOFTWARE\EOS\Delo" ) )
+            if( key!=null ){
                 string folder = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\EOS\\Delo", "INI File Path", null);
                 string name   = (string)Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\EOS\\Delo", "INI File", null);
 
