@@ -100,9 +100,11 @@ namespace SylaVia
 			var text = string.IsNullOrEmpty(queryTextBox.SelectedText) ? queryTextBox.Text : queryTextBox.SelectedText;
 			text = text?.Trim();
 			if (string.IsNullOrEmpty(text)) return;
-			// The keywords are matched against whole lowercase tokens split on whitespace, so
-			// "DELETE" is refused while a column named deleted passes.
-			string[] arr = text.ToLower().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			// The keywords are matched against whole lowercase tokens split on every character
+			// that is not a letter, digit, underscore, quote or bracket, so "DELETE" is refused
+			// while a column named deleted, a quoted 'delete' or [update] passes.
+			string[] arr = new string(text.ToLower().Select(c => char.IsLetterOrDigit(c) || c == '_' || c == '\'' || c == '"' || c == '[' || c == ']' ? c : ' ').ToArray())
+				.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
 			if (arr.Contains("dbcc") ||
 			    arr.Contains("shrinkdatabase") ||
@@ -117,6 +119,7 @@ namespace SylaVia
 			    arr.Contains("insert") ||
 			    arr.Contains("truncate") ||
 			    arr.Contains("delete") ||
+			    arr.Contains("merge") ||
 			    arr.Contains("create"))
 			{
 				EdMessa.ShowStop("Запрос не должен содержать команды изменения данных.","Стоп");
@@ -141,8 +144,9 @@ namespace SylaVia
 					// Only the open is awaited, and Fill runs synchronously on the UI thread.
 					using (var ad = new OleDbDataAdapter(text, con))
 					{
-						_lastResult = new DataTable("result");
-						ad.Fill(_lastResult);
+						var table = new DataTable("result");
+						ad.Fill(table);
+						_lastResult = table;
 						FillListViewByDataTable(lv1, _lastResult);
 						// This is reached only on success, so failed queries stay out of the
 						// history. A repeated query is added again each time.
