@@ -38,7 +38,7 @@ namespace SylaVia
             data.Source = HeadWrapper.HeadLink.GetCriterion("Table");
             data.Source.SetParameters("Rc.ISN", rcIsn);
             data.Fill();
-            if (data.Count > 0)
+            if (data.Count > 0 && Convert.ToInt32(data[0].FilesCnt) > 0)
             {              
                 result = Convert.ToInt32(data[0].Files[Convert.ToInt32(data[0].FilesCnt) - 1].Isn);
             }
@@ -555,7 +555,7 @@ namespace SylaVia
                 if (updatedContact != null)
                 {
                     if (updatedContact.Surname.ToLower() != as_surname.ToLower() ||
-                        updatedContact.Post.ToLower() != as_duty.ToLower())
+                        (updatedContact.Post ?? string.Empty).ToLower() != (as_duty ?? string.Empty).ToLower())
                     {
                         throw new Exception(
                             "При выполнении хранимой процедуры \"SAVE_CONTACT_WEB\" БД не притерпела изменений. Проверьте наличие прав в СЭД Дело для выполнения операции.");
@@ -598,7 +598,8 @@ namespace SylaVia
             HeadWrapper.HeadLink.ExecuteProc(proc);
             ProcessEx();
 
-            fileIsn = GetLastFileIsn(rcIsn);
+            var outFileIsn = proc.Parameters["aISN_REF_FILE"].Value;
+            fileIsn = outFileIsn == null || outFileIsn == DBNull.Value ? GetLastFileIsn(rcIsn) : Convert.ToInt32(outFileIsn);
 
 
         }
