@@ -126,8 +126,8 @@ namespace SylaVia
             using( var con = new OleDbConnection( HeadWrapper.ConnectionStringForWebUser ) ) {
                 await con.OpenAsync();
 
-                var sql = new OleDbCommand( "select * delo_owner", con );
-                var answ = sql.ExecuteScalarAsync();
+                var sql = new OleDbCommand( "select * from delo_owner", con );
+                var answ = await sql.ExecuteScalarAsync();
                 con.Close();
             }
         }
