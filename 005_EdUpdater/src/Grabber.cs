@@ -97,6 +97,7 @@ namespace EdUpdater
 			catch (Exception ex)
 			{
 				EdMessa.ShowError(ex.Message, "Ошибка");
+				fileName = null;
 			}
 
 			return fileName;
@@ -110,13 +111,16 @@ namespace EdUpdater
 			{
 				using (WebClient wc = WebClientHelper.GetNew())
 				{
-					result = Path.GetTempFileName() + ".json";
+					string tempFile = Path.GetTempFileName();
+					File.Delete(tempFile);
+					result = tempFile + ".json";
 					await wc.DownloadFileTaskAsync(url, result);
 				}
 			}
 			catch (Exception ex)
 			{
 				EdMessa.ShowError(ex.Message, "Ошибка");
+				result = null;
 			}
 
 			return result;
