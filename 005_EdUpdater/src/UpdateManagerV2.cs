@@ -1,6 +1,7 @@
 using GarbeVio;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -10,8 +11,6 @@ namespace EdUpdater
 	{
 		public static async Task<string> GetUpdateVersionAsync(AppForUpdate appForUpdate, Version curVersion, string localPath)
 		{
-			decimal curVerDec = decimal.Parse($"{curVersion.Major},{curVersion.Minor}");
-
 			string url;
 
 			if (string.IsNullOrEmpty(localPath))
@@ -52,6 +51,7 @@ namespace EdUpdater
 			}
 
 			decimal getVerDec = 0.00m;
+			Version getVerShort = null;
 
 			try
 			{
@@ -59,7 +59,8 @@ namespace EdUpdater
 				if (!string.IsNullOrEmpty(response))
 				{
 					Version getVersion = JsonConvert.DeserializeObject<Version>(response);
-					getVerDec = decimal.Parse($"{getVersion.Major},{getVersion.Minor}");
+					getVerDec = decimal.Parse($"{getVersion.Major}.{getVersion.Minor}", CultureInfo.InvariantCulture);
+					getVerShort = getVersion;
 				}
 			}
 			catch
@@ -67,7 +68,7 @@ namespace EdUpdater
 
 			string updateCommentForUser = null;
 
-			if (getVerDec > curVerDec)
+			if (getVerShort != null && (getVerShort.Major > curVersion.Major || (getVerShort.Major == curVersion.Major && getVerShort.Minor > curVersion.Minor)))
 				updateCommentForUser = $"Доступно обновление до версии {getVerDec.ToString("N2").Replace(',', '.')}. Закройте приложение и запустите ярлык \"Обновление\" или скачайте файлы для обновления с сайта www.update-server.example.";
 
 			return updateCommentForUser;
