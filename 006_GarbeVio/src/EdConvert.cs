@@ -24,6 +24,10 @@ namespace GarbeVio
             {
                 return default(T);
             }
+            catch (FormatException)
+            {
+                return default(T);
+            }
         }
 
         /// <summary>
