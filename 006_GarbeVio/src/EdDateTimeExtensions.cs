@@ -13,7 +13,7 @@ namespace GarbeVio
 
             if (source is DateTime dt1) return dt1;
 
-            bool saluete = DateTime.TryParse(source.ToString(), out DateTime dt2);
+            bool saluete = DateTime.TryParse(source?.ToString(), out DateTime dt2);
 
             if (saluete) return dt2;
 
@@ -29,7 +29,7 @@ namespace GarbeVio
 
             if (source is DateTime dt1) return dt1;
 
-            bool saluete = DateTime.TryParse(source.ToString(), out DateTime dt2);
+            bool saluete = DateTime.TryParse(source?.ToString(), out DateTime dt2);
 
             if (saluete) return dt2;
 
