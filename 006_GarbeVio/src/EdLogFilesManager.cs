@@ -28,7 +28,7 @@ namespace GarbeVio
             string[] filepaths = Directory.GetFiles(logsRootFolder, @"*Log.txt", SearchOption.AllDirectories);
             foreach (var filepath in filepaths)
             {
-                File.Copy(filepath, Path.Combine(logsZipFolder, Path.GetFileName(filepath)));
+                File.Copy(filepath, GetUniqueTargetPath(logsZipFolder, Path.GetFileName(filepath)));
             }
 
             // За последние два месяца
@@ -36,7 +36,7 @@ namespace GarbeVio
             filepaths = Directory.GetFiles(logsRootFolder, @"*" + year_month + ".txt", SearchOption.AllDirectories);
             foreach (var filepath in filepaths)
             {
-                File.Copy(filepath, Path.Combine(logsZipFolder, Path.GetFileName(filepath)));
+                File.Copy(filepath, GetUniqueTargetPath(logsZipFolder, Path.GetFileName(filepath)));
             }
             ZipFile.CreateFromDirectory(logsZipFolder, logsZipFolder + ".zip");
             System.Diagnostics.Process.Start(tempTargetFolder);
@@ -60,7 +60,7 @@ namespace GarbeVio
             string[] filepaths = Directory.GetFiles(logsRootFolder, @"*Log.txt", SearchOption.AllDirectories);
             foreach (var filepath in filepaths)
             {
-                File.Copy(filepath, Path.Combine(logsZipFolder, Path.GetFileName(filepath)));
+                File.Copy(filepath, GetUniqueTargetPath(logsZipFolder, Path.GetFileName(filepath)));
             }
 
             // За последние два месяца
@@ -68,7 +68,7 @@ namespace GarbeVio
             filepaths = Directory.GetFiles(logsRootFolder, @"*" + year_month + ".txt", SearchOption.AllDirectories);
             foreach (var filepath in filepaths)
             {
-                File.Copy(filepath, Path.Combine(logsZipFolder, Path.GetFileName(filepath)));
+                File.Copy(filepath, GetUniqueTargetPath(logsZipFolder, Path.GetFileName(filepath)));
             }
             zipPath = logsZipFolder + ".zip";
             ZipFile.CreateFromDirectory(logsZipFolder, logsZipFolder + ".zip");
@@ -77,6 +77,16 @@ namespace GarbeVio
             {
                 System.Diagnostics.Process.Start(tempTargetFolder);
             }
+        }
+
+        private static string GetUniqueTargetPath(string folder, string fileName)
+        {
+            string target = Path.Combine(folder, fileName);
+            for (int i = 1; File.Exists(target); i++)
+            {
+                target = Path.Combine(folder, Path.GetFileNameWithoutExtension(fileName) + "_" + i + Path.GetExtension(fileName));
+            }
+            return target;
         }
 
         /// <summary>
