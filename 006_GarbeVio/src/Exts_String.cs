@@ -84,7 +84,7 @@ namespace GarbeVio
         /// </summary>
         public static string RemovePkcs7Headers(this string source)
         {
-            return source.Replace("BEGIN", string.Empty).Replace("END", string.Empty).Replace("PKCS7", string.Empty).Replace("SIGNED", string.Empty).Replace("-----", string.Empty).Trim();
+            return Regex.Replace(source, @"-----\s*(BEGIN|END)[^-]*-----", string.Empty).Trim();
         }
 
         public static string EmptyToNull(this string source)
@@ -159,7 +159,7 @@ namespace GarbeVio
             if (string.IsNullOrEmpty(orgName))
                 return orgName;
 
-            return Regex.Replace(orgName, @"\([неактивен]*\)", "",
+            return Regex.Replace(orgName, @"\(неактивен\)", "",
               RegexOptions.IgnoreCase | RegexOptions.Singleline).Trim();
         }
 
