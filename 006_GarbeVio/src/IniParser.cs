@@ -26,7 +26,8 @@ namespace GarbeVio
                     }
                     else
                     {
-                        string[] claim = line.Split('=');
+                        if (currSection == null) currSection = new IniSection(string.Empty);
+                        string[] claim = line.Split(new[] { '=' }, 2);
                         if (claim.Length == 1)
                         {
                             if (!currSection.Values.ContainsKey(claim[0])) currSection.Values.Add(claim[0], string.Empty);
