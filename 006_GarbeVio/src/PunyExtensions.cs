@@ -23,7 +23,7 @@ namespace GarbeVio
             if (string.IsNullOrEmpty(source)) { return false;  }
             string[] parts = source.Split('.');
             if (parts.Length == 0) { return false;  }
-            return parts.All(x => x.StartsWithIgnoreCase("xn--"));
+            return parts.Any(x => x.StartsWithIgnoreCase("xn--"));
         }
 
         public static string FromPunycode(this string source)
