@@ -163,6 +163,10 @@ namespace DravoLio
             try
             {
                 DoSort(true);
+            }
+            catch { }
+            try
+            {
                 InitListView();
             }
             catch { }
@@ -251,6 +255,7 @@ namespace DravoLio
                 }
 
                 _lastClickedColumn = gvColHeader;
+                _lastSortDirection = SortDirection;
                 SortDirection = (SortDirection == ListSortDirection.Ascending) ? ListSortDirection.Descending : ListSortDirection.Ascending;
                 _emptySort = false;
                 return;
@@ -296,6 +301,9 @@ namespace DravoLio
                             }
                             catch
                             {
+                                cv.SortDescriptions.Clear();
+                                cv.SortDescriptions.Add(new SortDescription(propName, direction));
+                                cv.Refresh();
                             }
                         }
                         else
@@ -369,7 +377,8 @@ namespace DravoLio
 
             foreach (var prop in props)
             {
-                if (prop.PropertyType.Name.StartsWithIgnoreCase("List`") ||
+                if (prop.GetIndexParameters().Length > 0 ||
+                    prop.PropertyType.Name.StartsWithIgnoreCase("List`") ||
                     prop.PropertyType.Name.StartsWithIgnoreCase("Dictionary`") ||
                     prop.PropertyType.Name.StartsWithIgnoreCase("ImageSource"))
                 {
