@@ -49,7 +49,10 @@ namespace SELLEVEX.Controls
                 else
                 {
                     image.ToolTip = image.OnTitle;
-                    image.Source = ((FormatConvertedBitmap)image.Source).Source;
+                    if (image.Source is FormatConvertedBitmap convertedBitmap)
+                    {
+                        image.Source = convertedBitmap.Source;
+                    }
                     image.OpacityMask = null;
                 }
             }
