@@ -19,6 +19,7 @@ namespace SELLEVEX {
 			var cert87=await GetCertsToSignAsync(); if(cert87==null) return;
 			int c_ok=0;
 			foreach(var doc in docs) {
+				bool failed=false;
 				foreach(var file in doc.AttachedFileList) {
 					try {
 						bool cont=await SignInternalAsync(doc, file, cert87);
@@ -26,10 +27,10 @@ namespace SELLEVEX {
 					} catch(AvException ae) {
 						if((int)ae.ResultCode != NonbindDeviceCode)
 							EdMessa.ShowError(ae.ResultCode.GetDescriptionV2(), "Ошибка");
-						break;
-					} catch(Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Ошибка"); break; }
+						failed=true; break;
+					} catch(Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Ошибка"); failed=true; break; }
 				}
-				c_ok++;
+				if(!failed) c_ok++;
 			}
 			EdMessa.ShowInfo($"Операция подписания завершена. Обработано документов: {c_ok}.\r\nОбновите список для отправки.","Информация");
 		}
@@ -63,7 +64,7 @@ namespace SELLEVEX {
 		private static async Task<bool> SignInternalAsync(DocOut doc, FileOut file, Certificate_M87 cert87) {
 			//загружаем на диск файл для подписания
 			var p=Path.Combine(SharedSettings.FolderTemp, "to_sign", Guid.NewGuid().ToString());
-			Directory.CreateDirectory(p);
+			Directory.CreateDirectory(p); try {
 			await Hatiko.CurrentProvider.UnloadFileClassicAsync(doc.Isn, file.IsnRefFile, p);
 			var fp=Directory.GetFiles(p);
 			var datFilePath=fp[0]; var sigFilePath=Path.Combine(p, "data.sig");
@@ -77,6 +78,7 @@ namespace SELLEVEX {
 			file.IsSigned=true;
 			Directory.Delete(p,true);
 			return true;
+			} finally { if(Directory.Exists(p)) Directory.Delete(p,true); }
 		}
 	}
 }
