@@ -123,24 +123,23 @@ namespace SELLEVEX
                     }
                 }
 
+                // The message id is passed as a query parameter. Each row gives the stored file's
+                // name and data id and, where present, the PDF copy's name and data id.
+                var gotFilesDatas = db.Database.SqlQuery<FileIdInfo>("select real_Name, NamePdfA, filedata_id, FileDataPdfAId, ATTACH_NAME from in_file where InMessage_Id={0}", id).ToArray();
+
                 var efuf = false;
-                if (uk == UnloadKind.full &&
-                    Directory.GetFiles(saveFolder).Any())
+                if (gotFilesDatas.Any(x => x.filedata_id != null))
                 {
                     efuf = true;
                 }
 
                 string estr = !efuf ? "Выгрузка не будет осуществлена" : "Выгрузка будет осуществлена частично";
 
-                // The message id is passed as a query parameter. Each row gives the stored file's
-                // name and data id and, where present, the PDF copy's name and data id.
-                var gotFilesDatas = db.Database.SqlQuery<FileIdInfo>("select real_Name, NamePdfA, filedata_id, FileDataPdfAId, ATTACH_NAME from in_file where InMessage_Id={0}", id).ToArray();
-
                 if (gotFilesDatas.Length > 0)
                 {
-                    // When no row has stored content the user is warned, but the loop still runs
+                    // When any row lacks stored content the user is warned, but the loop still runs
                     // and may still write PDF copies.
-                    if (gotFilesDatas.All(x => x.filedata_id == null))
+                    if (gotFilesDatas.Any(x => x.filedata_id == null))
                     {
                         var msg = $"Содержимое некоторых файлов отсутствует в БД ИПО. {estr}. Возможные причины:\r\n- очистка БД ИПО;\r\n- включенный в настройках ИПО параметр \"Удалять содержимое файлов в БД ИПО после успешной регистрации РК\".";
                         UnloadTracer.Write(msg, "UnloadFilesInternalAsync");
