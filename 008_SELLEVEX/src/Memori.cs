@@ -19,8 +19,11 @@ namespace SELLEVEX
             {
                 GC.Collect(); GC.WaitForPendingFinalizers(); GC.Collect();
             }
-            var me = Process.GetCurrentProcess();
-            var memUsed = me.PrivateMemorySize64 / 1024;
+            long memUsed;
+            using (var me = Process.GetCurrentProcess())
+            {
+                memUsed = me.PrivateMemorySize64 / 1024;
+            }
             var diff = memUsed - _lastMemUsage;
             var memMessage = String.Format("Состояние памяти после '{0}': {1:n0} KB; прирост: {2:n0} KB", source, memUsed, diff);
             _lastMemUsage = memUsed;
