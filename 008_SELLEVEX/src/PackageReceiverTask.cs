@@ -78,7 +78,14 @@ namespace SELLEVEX
                     || string.IsNullOrEmpty(SharedSettings.Current.MelviliaDatabaseName)
                     || string.IsNullOrEmpty(SharedSettings.Current.MelviliaDatabaseLogin)
                     || string.IsNullOrEmpty(SharedSettings.Current.GetMelviliaDatabasePassword()))
+                {
+                    if (ct.IsCancellationRequested)
+                    {
+                        IsWorking = false;
+                        break;
+                    }
                     Thread.Sleep(5000);
+                }
                 else
                 {
                     try
