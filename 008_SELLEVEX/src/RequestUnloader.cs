@@ -213,8 +213,8 @@ namespace SELLEVEX
                 fullPath = Path.Combine(path, sb.ToString());
                 while (Directory.Exists(fullPath))
                 {
+                    sb.Remove(sb.Length - counter.ToString().Length, counter.ToString().Length);
                     counter++;
-                    sb.Remove(sb.Length - 1, 1);
                     sb.Append(counter.ToString());
                     fullPath = Path.Combine(path, sb.ToString());
                 }
