@@ -117,7 +117,14 @@ namespace SELLEVEX.View
             IsEnabled = false;
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, new Action(delegate { }));
 
-            CreateDbInternal(dbNameTextBox.Text, ownNameTextBox.Text, ownOPassTextBox.Password);
+            try
+            {
+                CreateDbInternal(dbNameTextBox.Text, ownNameTextBox.Text, ownOPassTextBox.Password);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Ошибка при создании базы данных:\r\n" + GarbeVio.Exts_General.GetRootMessage(ex), "Информация", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
             IsEnabled = true;
         }
