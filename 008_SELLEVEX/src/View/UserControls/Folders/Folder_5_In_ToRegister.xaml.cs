@@ -38,7 +38,7 @@ public partial class Folder_5_In_ToRegister : ILogicFolder
 
 	private void FilesListView_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
 		if (e.ChangedButton == MouseButton.Left) {
-			if (viewModel.SelectedFile.GotMissingData)
+			if (viewModel.SelectedFile == null || viewModel.SelectedFile.GotMissingData)
 				return;
 			viewModel.ViewSelectedFileCommand.Execute(true);
 		}
