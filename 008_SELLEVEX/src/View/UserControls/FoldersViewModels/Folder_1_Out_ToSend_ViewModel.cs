@@ -185,7 +185,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                                ((DocOut)x).Contents.ContainsIgnoreCase(DocumentListFilter)) ||
                               ((DocOut)x).Signers.ContainsIgnoreCase(DocumentListFilter));
             // Documents that are still visible are collected; every document outside this set is
-            // then unchecked, so a send never includes hidden rows. If nothing is visible, no
+            // then unchecked, so a send never includes hidden rows. If nothing is visible, every
             // selection is cleared.
             var cur = cvs.Cast<DocOut>().ToList();
             RemoveSelection(cur);
@@ -394,19 +394,20 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         /// </summary>
         public async Task VerifyDocOutAsync()
         {
-            if (SelectedDocOut == null)
+            var docOut = SelectedDocOut;
+            if (docOut == null)
             {
                 return;
             }
-            CheckResultItem verifyResult = await _verifier.VerifyDocOutAsync(SelectedDocOut);
+            CheckResultItem verifyResult = await _verifier.VerifyDocOutAsync(docOut);
 
-            SelectedDocOut.IsCanSend = verifyResult.IsCanSend;
-            SelectedDocOut.VerifyShowErrorIcon = verifyResult.ShowErrorIcon;
-            SelectedDocOut.VerifyErrorsMsg = string.IsNullOrEmpty(verifyResult.ErrText) ?
+            docOut.IsCanSend = verifyResult.IsCanSend;
+            docOut.VerifyShowErrorIcon = verifyResult.ShowErrorIcon;
+            docOut.VerifyErrorsMsg = string.IsNullOrEmpty(verifyResult.ErrText) ?
                                              string.Empty :
                                              (verifyResult.DocInfo + Environment.NewLine + "   " + verifyResult.ErrText).Trim();
-            SelectedDocOut.UpdateDocVerifyStatusIcon();
-            SelectedDocOut.VerifyAddressee();
+            docOut.UpdateDocVerifyStatusIcon();
+            docOut.VerifyAddressee();
         }
 
         private async Task SignRcsFilesAsync()
@@ -431,12 +432,17 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 // The UI is locked around the signing. Afterwards only the current document is
                 // checked again, and the FileOutList notification refreshes the file bindings.
                 MainWindow.Instance.ChangeUiForUpdateData(true);
+                try
+                {
+                    await CryptoHelper.SignFilesInDocsAsync(selectedDocs);
+                    await VerifyDocOutAsync();
 
-                await CryptoHelper.SignFilesInDocsAsync(selectedDocs);
-                await VerifyDocOutAsync();
-
-                OnPropertyChanged(nameof(FileOutList));
-                MainWindow.Instance.ChangeUiForUpdateData(false);
+                    OnPropertyChanged(nameof(FileOutList));
+                }
+                finally
+                {
+                    MainWindow.Instance.ChangeUiForUpdateData(false);
+                }
             }
         }
         private async Task OpenDocInSedAsync()
@@ -455,12 +461,17 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
 
             MainWindow.Instance.ChangeUiForUpdateData(true);
+            try
+            {
+                await CryptoHelper.SignSomeFilesAsync(SelectedDocOut, cfs);
+                await VerifyDocOutAsync();
 
-            await CryptoHelper.SignSomeFilesAsync(SelectedDocOut, cfs);
-            await VerifyDocOutAsync();
-
-            OnPropertyChanged(nameof(FileOutList));
-            MainWindow.Instance.ChangeUiForUpdateData(false);
+                OnPropertyChanged(nameof(FileOutList));
+            }
+            finally
+            {
+                MainWindow.Instance.ChangeUiForUpdateData(false);
+            }
         }
         public async override Task VerifySigAsync()
         {
@@ -558,11 +569,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
         }
 
         /// <summary>
-        /// Unchecks every document that is not in docs; a null or empty list changes nothing.
+        /// Unchecks every document that is not in docs; a null list changes nothing.
         /// </summary>
         private void RemoveSelection(List<DocOut> docs)
         {
-            if (docs != null && docs.Count > 0)
+            if (docs != null)
             {
                 var subsetA = DocumentList.Except(docs);
                 foreach (var d in subsetA) d.IsSelected = false;
