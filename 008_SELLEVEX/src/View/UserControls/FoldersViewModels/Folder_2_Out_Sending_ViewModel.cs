@@ -77,7 +77,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       else
         this.SetDocCount(docsCount);
       this._docsToSend = ListOutSending.Instance.Data;
-      this.ClearSelect(this._docsToSend);
+      this.ClearSelect(this.DocsToSend);
       this.SelectedItem = this.DocsToSend.LastOrDefault<DocOutSending>();
       this.OnPropertyChanged("DocsToSend");
       this.OnPropertyChanged("DocumentsTitle");
@@ -420,6 +420,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             new DialogWithReportWindow(stringBuilder.ToString(), report.ToString()).ShowDialog();
           }));
         }
+        catch (Exception ex)
+        {
+          this.WriteToLog(ExceptionExtensions.GetAllMessagesInString(ex), TempUpdater.ShowAP);
+          System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null)));
+        }
         finally
         {
           System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => this.IsEnabled = true));
@@ -493,7 +498,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             DialogFactory.ShowMessage("Ошибка при добавлении информации в поле Примечание адресату документа " + message.Regnum + ": " + ex.Message, MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null);
           }
         }
-        else if (addrList.Count == 0)
+        else if (addrList != null && addrList.Count == 0)
           Out_Addressee_Repository.Update_DeloStatus(addressee, (byte) 1);
       }
     }
@@ -589,7 +594,10 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void DocStatusChanged(int id)
     {
-      this.UpdateDoc(id);
+      if (System.Windows.Application.Current != null)
+        System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => this.UpdateDoc(id)));
+      else
+        this.UpdateDoc(id);
       this.UpdateRequests(id);
     }
 
@@ -657,7 +665,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
               outFile = Out_File_Repository.SelectFileById(requestViewModel.MelviliaFileId.HasValue ? requestViewModel.MelviliaFileId.Value : -1);
               requestViewFormat = "attachId " + requestViewModel.AttachmentId;
               confirmViewFormat = "packageId: " + requestViewModel.PackageId + "\r\nattachId: " + requestViewModel.AttachmentId;
-              countEds = outFile.CountEDS;
+              countEds = outFile?.CountEDS ?? 0;
               break;
             case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
               requestViewFormat = "packageId " + requestViewModel.PackageId;
