@@ -39,7 +39,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             FileList = new System.Collections.ObjectModel.ObservableCollection<In_File_ViewModel>();
             ReceiptList = new System.Collections.ObjectModel.ObservableCollection<Receipt_ViewModel>();
             _DocumentListICollView = System.Windows.Data.CollectionViewSource.GetDefaultView(DocumentList);
-            _DocumentListICollView.Filter = x => string.IsNullOrEmpty(DocumentListFilter) || ((!((DocIn)x).SenderCode.ContainsIgnoreCase(DocumentListFilter) && !((DocIn)x).SenderName.ContainsIgnoreCase(DocumentListFilter) && !((DocIn)x).RegNumber.ContainsIgnoreCase(DocumentListFilter) && !((DocIn)x).Contents.ContainsIgnoreCase(DocumentListFilter) && !((DocIn)x).Confident.ContainsIgnoreCase(DocumentListFilter) && !((DocIn)x).PackageId.ToString().ContainsIgnoreCase(DocumentListFilter)) || ((DocIn)x).MessageGuid.ToString().ContainsIgnoreCase(DocumentListFilter));
+            _DocumentListICollView.Filter = x => string.IsNullOrEmpty(DocumentListFilter) || ((((DocIn)x).SenderCode.ContainsIgnoreCase(DocumentListFilter) || ((DocIn)x).SenderName.ContainsIgnoreCase(DocumentListFilter) || ((DocIn)x).RegNumber.ContainsIgnoreCase(DocumentListFilter) || ((DocIn)x).Contents.ContainsIgnoreCase(DocumentListFilter) || ((DocIn)x).Confident.ContainsIgnoreCase(DocumentListFilter) || ((DocIn)x).PackageId.ToString().ContainsIgnoreCase(DocumentListFilter)) || ((DocIn)x).MessageGuid.ToString().ContainsIgnoreCase(DocumentListFilter));
         }
 
         public override void Init()
@@ -231,6 +231,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 catch (Exception ex)
                 {
                     TraceLogger.Instance.Write("Отправка пакета на повторное получение: " + ex.GetRootMessage(), nameof(RepeatFib));
+                    DialogFactory.ShowMessage(ex.GetRootMessage(), Error);
                 }
 
             }
