@@ -42,7 +42,7 @@ namespace SELLEVEX.View.UserControls
 
         public string FilterValue
         {
-            get { return GetValue(FilterValueProperty).ToString(); }
+            get { return (string)GetValue(FilterValueProperty); }
             set { SetValue(FilterValueProperty, value); }
         }
 
