@@ -90,6 +90,20 @@ namespace SELLEVEX.View.Windows
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (IsEnabled == false) // Крутится спиннер 
+            {
+                bool yes = DialogFactory.AskYesNo($"ВНИМАНИЕ! При закрытии окна операция {_viewModel.MessagePart} остановится. Закрыть окно?", "Остановка операции");
+                if (yes == false)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+                else
+                {
+                    _viewModel.CanselOperation();
+                }
+            }
+
             AbstractDictionary<DictionaryOrganization, Subscriber>.Instance.LocalizedNameCache.Clear();
             AbstractDictionary<DictionaryOrganization, Subscriber>.Instance.SubscriberCache.Clear();
             AbstractDictionary<DictionaryOrganization, Subscriber>.Instance.OrgExistsCache.Clear();
@@ -104,19 +118,6 @@ namespace SELLEVEX.View.Windows
             DictionaryLogic.NcesOrganizationsList.ForEach(x => x.IsSelected = false);
             // Cохраняем настройки в файл
             SharedSettings.SaveToFile(true);
-
-            if (IsEnabled == false) // Крутится спиннер 
-            {
-                bool yes = DialogFactory.AskYesNo($"ВНИМАНИЕ! При закрытии окна операция {_viewModel.MessagePart} остановится. Закрыть окно?", "Остановка операции");
-                if (yes == false)
-                {
-                    e.Cancel = true;
-                }
-                else
-                {
-                    _viewModel.CanselOperation();
-                }
-            }
         }
 
         /// <summary>
