@@ -407,7 +407,11 @@ namespace SELLEVEX.View.Windows
                     TraceLogger.Instance.Write("Конец обновления всех логических папок", nameof(this.ForceUpdateAsync));
 
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    TraceLogger.Instance.Write($"Ошибка при обновлении логических папок: {ex.GetRootMessage()}", nameof(this.ForceUpdateAsync));
+                    DialogFactory.ShowMessage($"Ошибка при обновлении информации в логических папках: {ex.GetRootMessage()}", MelviliaMsgBoxFlags.Error);
+                }
                 finally { viewModel.CanRefresh = true; }
 
                 if (scaleOfUpdate == LogicFolderKind.Out_ToSend)
@@ -696,8 +700,11 @@ namespace SELLEVEX.View.Windows
         {
             var sb = new System.Text.StringBuilder();
 
-            SharedVariables.NewDocumentCount = 0;
-            viewModel.StatusText = "Получены документы, но не отображены в папке \"Для регистрации\": 0";
+            if (folderName == "Обновление всех логических папок" || folderName == "Обновление папки Для регистрации")
+            {
+                SharedVariables.NewDocumentCount = 0;
+                viewModel.StatusText = "Получены документы, но не отображены в папке \"Для регистрации\": 0";
+            }
 
             sb.AppendLine(folderName);
 
