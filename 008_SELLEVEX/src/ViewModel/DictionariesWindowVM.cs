@@ -174,8 +174,9 @@ FULL JOIN REGION_CL ON ORGANIZ_CL.ISN_REGION = REGION_CL.ISN_NODE
 					    ErrorsProcessor.ProcessObjErrors( response2.data.updateOrganizCl );
 						  count++;
 						}
-						catch
+						catch( Exception ex )
 						{
+						  TraceLogger.Instance.Write( String.Format( "Часть 2 - ошибка изменения организации {0}: {1}", aDue, ex.Message ), "PartTwoAsync" );
 						}
 				  }
 			  }
