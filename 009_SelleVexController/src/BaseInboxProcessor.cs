@@ -122,9 +122,10 @@ namespace SelleVex.Controller
             foreach (var ack in acks)
             {
                 note += receiptType.ToString().EndsWith("Error")
-                            ? $"<{SharedSettings.Current.UserId}СМДО, {creationDate}, {receiptType.GetDescriptionV2()} ({senderOrg}) {ack.ErrorCode}, {ack.Value}/>{Environment.NewLine}{originalNote}"
-                            : $"<{SharedSettings.Current.UserId}СМДО, {creationDate}, {receiptType.GetDescriptionV2()}, ({senderOrg}) {ack.Value}/>{Environment.NewLine}{originalNote}";
+                            ? $"<{SharedSettings.Current.UserId}СМДО, {creationDate}, {receiptType.GetDescriptionV2()} ({senderOrg}) {ack.ErrorCode}, {ack.Value}/>{Environment.NewLine}"
+                            : $"<{SharedSettings.Current.UserId}СМДО, {creationDate}, {receiptType.GetDescriptionV2()}, ({senderOrg}) {ack.Value}/>{Environment.NewLine}";
             }
+            note += originalNote;
             return note;
         }
         protected string CreateNote(object originalNote, MessageStatus receiptType, DateTime creationDate, string routerAnswer)
@@ -173,7 +174,7 @@ namespace SelleVex.Controller
             if (!string.IsNullOrEmpty(reason)) {
                 try {
                     if (reason.ContainsIgnoreCase("версия ТК")) {
-                        var ind = reason.IndexOf("версия ТК");
+                        var ind = reason.IndexOf("версия ТК", StringComparison.OrdinalIgnoreCase);
                         controlledEvent.REASON = reason.Substring(0, ind)?.Replace("\r\n", "")?.Trim();
                     }
                 }
