@@ -15,7 +15,7 @@ namespace SelleVex.Controller
           break;
 
         case LogicFolderKind.OutUsrOut:
-          result = getTraceName ? "Исх: Для отправки" : "В процессе отправки";
+          result = getTraceName ? "Исх: В процессе отправки" : "В процессе отправки";
           break;
 
         case LogicFolderKind.OutSend:
