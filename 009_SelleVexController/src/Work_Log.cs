@@ -31,7 +31,7 @@ namespace SelleVex.Controller
                 if (licenses != null)
                 {
                     GeneralViewModels.Melvilia_User_Activity_Repository.KillDeadUsers(db); //запускается здесь, для того, чтобы не было конфликтов при работе
-                    TraceLogger.Instance.Write("Успешное подключение к БД ИПО: " + exactServer + "/" + SharedSettings.Current.MelviliaDatabaseName, "TestConnectionInternalAsync");
+                    TraceLogger.Instance.Write("Успешное подключение к БД ИПО: " + exactServer + "/" + exactDatabase, "TestConnectionInternalAsync");
 
                     GeneralViewModels.StreamOwnerRepo.AddNextOwnerIfEmpty(conectionString);
                 }
@@ -57,8 +57,8 @@ namespace SelleVex.Controller
                     {
                         var name = Convert.ToString(reader[0]);
                         var size = Convert.ToString(reader[1]);
-                        var sSize = size.Substring(0, size.IndexOf(" "))?.Replace('.', ',');
-                        var dSize = decimal.Parse(sSize);
+                        var sSize = size.Substring(0, size.IndexOf(" "))?.Replace(',', '.');
+                        var dSize = decimal.Parse(sSize, System.Globalization.CultureInfo.InvariantCulture);
                         TraceLogger.Instance.Write("Размер БД ИПО: " + size, "CheckSize");
                         if (SharedSettings.Current.MelviliaDbOverSizeWarning > 0)
                         {
@@ -93,14 +93,14 @@ namespace SelleVex.Controller
             var login = cp.UseIniSettings ? SharedSettings.Current.SedDatabaseLogin : cp.Login;
             var password = cp.UseIniSettings ? SharedSettings.Current.GetSedDatabasePassword() : cp.Password;
 
-            if (useOffice && !useGrafApi)
+            if (useOffice && !isGraf)
             {
                 var parsedIni = SylaVia.OfficeIniParser.Parse(null);
                 server = parsedIni.ServerName;
                 owner = parsedIni.Owner;
             }
 
-            var source = SharedSettings.Current.SedIsGrafApi == SylaVia.DbApi.eapi
+            var source = !isGraf
                 ? server + "\\" + owner + " (" + login + ")"
                 : server + " (" + login + ")";
             var msg = "Данные для подключения к БД СЭД: " + source;
