@@ -14,6 +14,7 @@ namespace SelleVex.Crypto
     public static class EdAgentHelper
     {
         static bool _doSomeStuff = false;
+        static readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         public static void CheckAgentIsRunning()
         {
@@ -43,6 +44,7 @@ namespace SelleVex.Crypto
 
         static string Send(string pipeName, CA_Request car)
         {
+            _sendLock.Wait();
             try
             {
                 _doSomeStuff = true;
@@ -62,11 +64,13 @@ namespace SelleVex.Crypto
             finally
             {
                 _doSomeStuff = false;
+                _sendLock.Release();
             }
         }
 
         static async Task<string> SendAsync(string pipeName, CA_Request car)
         {
+            await _sendLock.WaitAsync();
             try
             {
                 _doSomeStuff = true;
@@ -86,6 +90,7 @@ namespace SelleVex.Crypto
             finally
             {
                 _doSomeStuff = false;
+                _sendLock.Release();
             }
         }
 
