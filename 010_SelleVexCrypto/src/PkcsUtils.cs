@@ -166,13 +166,13 @@ namespace SelleVex.Crypto
                 var items = dcNameStr.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                 foreach (var it in items)
                 {
-                    var ite = it.Split('=');
+                    var ite = it.Split(new[] { '=' }, 2);
                     string key = ite[0];
                     string val = ite[1];
                     if (val.StartsWith("\"")) val = val.Substring(1);
                     if (val.EndsWith("\"")) val = val.Substring(0, val.Length-1);
                     val = val.Replace("\"", "'");
-                    dic.Add(key, val.Trim());
+                    if (!dic.ContainsKey(key)) dic.Add(key, val.Trim());
                 }
             }
             catch
