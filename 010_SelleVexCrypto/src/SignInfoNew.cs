@@ -24,7 +24,8 @@ namespace SelleVex.Crypto
             Dictionary<string, string> dic = new Dictionary<string, string>();
             foreach (var it in items)
             {
-                var ite = it.Split('=');
+                var ite = it.Split(new[] { '=' }, 2);
+                if (ite.Length < 2 || dic.ContainsKey(ite[0].ToLower())) continue;
                 dic.Add(ite[0].ToLower(), ite[1]);
             }
             if (dic.ContainsKey("sn")) CertOwnerAndCompany += dic["sn"];
