@@ -27,7 +27,7 @@ namespace SelleVex.Delo
         {
             get
             {
-                CreateErrorText();
+                ErrorText = CreateErrorText();
                 var res = HasErrors ? $"{Name}\r\n-{string.Join("\r\n", ErrorText)}" : Name ?? "";
                 return res;
             }
