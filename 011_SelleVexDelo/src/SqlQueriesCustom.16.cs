@@ -14,7 +14,7 @@ namespace SelleVex.Delo
         public static async Task<int[]> GetRefCorrespIsnsAsync(string senderDue, string corrNum, DateTime corrDate, MessageType messageType)
         {
             var result = new List<int>();
-            var strCorrDate = corrDate.ToString("MM/dd/yyyy");
+            var strCorrDate = corrDate.ToString("MM.dd.yyyy");
 
             if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
