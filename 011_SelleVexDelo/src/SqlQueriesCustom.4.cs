@@ -40,6 +40,7 @@ namespace SelleVex.Delo
                 }
                 catch
                 {
+                    throw;
                 }
             }
             else
@@ -132,7 +133,7 @@ namespace SelleVex.Delo
                         $@"SELECT DUE FROM RUBRIC_CL where ISN_HIGH_NODE={int.Parse(isnHighNode)} and RUBRIC_CODE like '%-{EscapeSql(rubricCode)}'";
                     result = await Hatiko.CurrentProvider.ExecuteScalarAsync<string>(query);
                 }
-                catch { }
+                catch { throw; }
             }
             else
             {
