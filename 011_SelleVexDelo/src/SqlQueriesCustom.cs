@@ -64,7 +64,7 @@ namespace SelleVex.Delo
             } else {
                 string[] isnsArr = isns.Select(x => "{value:" + x + "}").ToArray();
                 string isnsFilter = string.Join(",", isnsArr);
-                dynamic docsPg = await Hatiko.CurrentProvider.ExecuteDynamicAsync(@"{docRcsPg(first:" + isns.Length + 1 + ",filter:" +
+                dynamic docsPg = await Hatiko.CurrentProvider.ExecuteDynamicAsync(@"{docRcsPg(first:" + (isns.Length + 1) + ",filter:" +
                     "{isnDoc:{in:[" + isnsFilter + "]}}){items{isnDoc,arRcValue{smdoDocparent}}}}");
                 foreach (dynamic doc in docsPg.data.docRcsPg.items) {
                     int isn = Convert.ToInt32(doc.isnDoc);
@@ -105,6 +105,7 @@ namespace SelleVex.Delo
                     }
                 } catch (Exception ex) {
                     TraceLogger.Instance.Write("GetAddrList.Exception: " + ex.Message, nameof(GetAddrListAsync));
+                    throw;
                 }
             } else {
                 result = new List<AddrModel>();
