@@ -26,7 +26,7 @@ namespace SelleVex.FormatSmdo
             {
                 var errorMessage = JsonConvert.DeserializeObject<Fault>(answer);
                 result = errorMessage?.ErrorMessage?.Description ?? string.Empty;
-                return true;
+                return errorMessage?.ErrorMessage != null;
             }
             catch 
             {
@@ -48,7 +48,7 @@ namespace SelleVex.FormatSmdo
             {
                 var err = JsonConvert.DeserializeObject<Error>(answer);
                 result = err?.Message ?? string.Empty;
-                return true;
+                return err != null;
             }
             catch 
             {
