@@ -224,6 +224,9 @@ namespace SelleVex.FormatSmdo
                 else
                     org = DictionaryLogic.NcesOrganizationsList.Where(x => ((x.smdoCode != null) && x.smdoCode.ToLower() == address.SmdoCode.ToLower() && x.IsReal == true)).FirstOrDefault();
 
+                if (org == null)
+                    continue;
+
                 Organization30 organization = new Organization30
                 {
                     Address = null,
@@ -585,7 +588,7 @@ namespace SelleVex.FormatSmdo
 
             var fileName = Convert.ToString(rcFile.Name);
 
-            var newFileName = Convert.ToString(rcFile.Descript);
+            var newFileName = result.Name;
             var tempPath = Path.Combine(folderPath, fileName);
             var resultPath = Path.Combine(folderPath, newFileName);
 
@@ -694,7 +697,10 @@ namespace SelleVex.FormatSmdo
                     }
 
                 }
-                catch { }
+                catch (Exception e)
+                {
+                    Log($"Ошибка получения ЭЦП (ISN {rcFiEds.Isn}) файла {result.Name}, РК №{rc.RegNum}. Ошибка - {e}", isOais);
+                }
 
             }
 
@@ -874,7 +880,7 @@ namespace SelleVex.FormatSmdo
                     if(!result) throw new CancelException(ErrorCode.CANSEL);
                 }
 
-                file.Edses.RemoveRange(Constants.MAX_EDS_COUNT_IN_DOCUMENT - 1,
+                file.Edses.RemoveRange(Constants.MAX_EDS_COUNT_IN_DOCUMENT,
                     (file.Edses.Count() - Constants.MAX_EDS_COUNT_IN_DOCUMENT));
             }
         }
