@@ -393,7 +393,7 @@ namespace SelleVex.GeneralViewModels
                 }
 
                 if (!string.IsNullOrEmpty(addressee.SmdoCode))
-                    if (addresseeList.Count(x => x.SmdoCode.Equals(addressee.SmdoCode) && x.IsChecked) > 1)
+                    if (addresseeList.Count(x => string.Equals(x.SmdoCode, addressee.SmdoCode) && x.IsChecked) > 1)
                         addressee.AddToErrorList(new AddresseeError(AddresseeErrorKind.OrgDuplication, true));
             }
 
