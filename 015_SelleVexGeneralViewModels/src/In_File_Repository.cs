@@ -240,7 +240,7 @@ namespace SelleVex.GeneralViewModels
                 {
                     var dif = safeFileName.Length - maxLen + 1;
                     var pure = Path.GetFileNameWithoutExtension(safeFileName);
-                    safeFileName = pure.Substring(0, pure.Length - dif) + "_" + ext;
+                    safeFileName = pure.Substring(0, Math.Max(0, pure.Length - dif)) + "_" + ext;
                 }
             }
             return safeFileName;
