@@ -19,7 +19,7 @@ namespace SelleVex.GeneralViewModels
         String errorCodeStr = Enum.GetName(typeof(ErrorCode), noticeInfo.ErrorCode);
         if (noticeInfo.PacketKind == PacketKind.Inc)
         {
-          notice_Mail = db.Notice_Mail.FirstOrDefault(x => x.Error == errorCodeStr && x.Message_Guid == noticeInfo.MessageGuid);
+          notice_Mail = db.Notice_Mail.FirstOrDefault(x => x.Error == errorCodeStr && x.Message_Guid == noticeInfo.MessageGuid.ToUpper());
         }
         else
         {
