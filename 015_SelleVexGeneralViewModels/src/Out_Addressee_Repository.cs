@@ -95,6 +95,7 @@ namespace SelleVex.GeneralViewModels
     public static void Update_SmdoStatus(Int32[] isnRefSendList, Int32 messageOutId, MessageStatus smdoStatus)
     {
       Int32 smdoStatusCodeInt = (Int32)smdoStatus;
+      if (isnRefSendList.Length == 0) return;
       ExpressionStarter pred = LinqKit.PredicateBuilder.New<Out_Addressee>();
       foreach (Int32 isnRefSend in isnRefSendList)
       {
@@ -117,6 +118,7 @@ namespace SelleVex.GeneralViewModels
     public static void Update_SmdoStatusRegistration(IEnumerable<Int32> addresseeIdList, MessageStatus smdoStatus, String regNumber, DateTime regDate)
     {
       Int32 smdoStatusCodeInt = (Int32)smdoStatus;
+      if (!addresseeIdList.Any()) return;
       ExpressionStarter pred = LinqKit.PredicateBuilder.New<Out_Addressee>();
       foreach (Int32 addresseeId in addresseeIdList)
       {
