@@ -271,7 +271,7 @@ namespace SelleVex.GeneralViewModels
                             file = !request.MelviliaFileId.HasValue ? null : fileClients.FirstOrDefault(x => x.Id == request.MelviliaFileId.Value);
                             messageGuid = $"attachId {request.AttachmentId}";
                             attachRealId = $"packageId: {request.PackageId}\r\nattachId: {request.AttachmentId}";
-                            attachCrControlCode = file.CountEDS;
+                            attachCrControlCode = file?.CountEDS ?? 0;
                             break;
                         case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
                             messageGuid = $"packageId {request.PackageId}";
@@ -369,7 +369,7 @@ namespace SelleVex.GeneralViewModels
                                     file = Out_File_Repository.SelectFileById(db, request.MelviliaFileId.HasValue ? request.MelviliaFileId.Value : -1);
                                     messageGuid = $"attachId {request.AttachmentId}";
                                     attachRealId = $"packageId: {request.PackageId}\r\nattachId: {request.AttachmentId}";
-                                    attachCrControlCode = file.CountEDS;
+                                    attachCrControlCode = file?.CountEDS ?? 0;
                                     break;
                                 case RequestKind._100_отправка_пакета_в_маршрутизатор_на_обработку:
                                     messageGuid = $"packageId {request.PackageId}";
