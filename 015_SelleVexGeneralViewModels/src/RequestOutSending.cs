@@ -125,7 +125,7 @@ namespace SelleVex.GeneralViewModels
         /// Recomputed on every read; each CR and LF becomes a space, so "a\r\nb" turns into "a  b"
         /// with two spaces, giving a single-line cell.
         /// </summary>
-        public string   ErrorTextInWithoutWrap    => ErrorText.Replace('\r', ' ').Replace('\n', ' ');
+        public string   ErrorTextInWithoutWrap    => ErrorText?.Replace('\r', ' ').Replace('\n', ' ');
 
         // ID запроса в АИС, видимый в таблице, взятый из ответа на запрос 
         public string IdForAisRequestForTable
