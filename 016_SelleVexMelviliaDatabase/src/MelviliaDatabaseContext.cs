@@ -112,7 +112,8 @@ namespace SelleVex.MelviliaDatabase
 				
 			foreach (var entity in entities)
 			{
-				if (entity.Entity is BaseAuditableEntity anEntity)
+				if (entity.Entity is BaseAuditableEntity anEntity
+					&& (entity.State == EntityState.Added || entity.State == EntityState.Modified))
 				{
 					if (anEntity.CREATE_DATE != default(DateTime?))
 						anEntity.CHANGE_DATE = DateTime.Now; 
