@@ -341,7 +341,7 @@ namespace SelleVex.MelviliaDatabase
       get
       {
         var val = GetSysItemValue<int?>();
-        return val == null ? 25 : val.Value;
+        return val == null || val.Value == 0 ? 25 : val.Value;
       }
     }
 
@@ -359,7 +359,7 @@ namespace SelleVex.MelviliaDatabase
       get
       {
         var val = GetSysItemValue<int?>();
-        return val == null ? 110 : val.Value;
+        return val == null || val.Value == 0 ? 110 : val.Value;
       }
     }
 
@@ -400,8 +400,9 @@ namespace SelleVex.MelviliaDatabase
           }
         }
       }
-      catch
+      catch (Exception ex)
       {
+        TraceLogger.Instance.Write($"{propName}: Ошибка при получении настроек из БД: {ex.GetRootException()}", "GetSysItemValue");
       }
 
       return default(T);
