@@ -33,6 +33,7 @@ namespace SelleVex.jalneLio
                     HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "api/smdo_nsi_subscriber/1.0.0/smdo_nsi/subscriber/v1/x-actual");
                     using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
                     {
+                        response.EnsureSuccessStatusCode();
                         using (Stream sourceStream = await response.Content.ReadAsStreamAsync())
                         {
                             using (FileStream targetStream= File.Open(cacheFilePath, FileMode.Create))
@@ -209,6 +210,7 @@ namespace SelleVex.jalneLio
         {
             try
             {
+                IsIsRealFilled = true;
                 var groupedBySmdoCode = subscribers.GroupBy(x => x.smdoCode);
                 foreach (var a in groupedBySmdoCode)
                 {
