@@ -111,8 +111,8 @@ namespace SelleVex.jalneLio
             string filterName = parameters[RequestBuilderParameterType.FilterName];
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/doc_type/v1/search");
-            message.Content = new StringContent("\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]");
+            message.Content = new StringContent("{\"" + filterName + "\":"
+                    + "[{\"value\":" + JsonConvert.ToString(filterValue) + ",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
@@ -124,8 +124,8 @@ namespace SelleVex.jalneLio
             string filterName = parameters[RequestBuilderParameterType.FilterName];
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/file_type/v1/search");
-            message.Content = new StringContent("\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]");
+            message.Content = new StringContent("{\"" + filterName + "\":"
+                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
@@ -137,8 +137,8 @@ namespace SelleVex.jalneLio
             string filterName = parameters[RequestBuilderParameterType.FilterName];
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/sed_type/v1/search");
-            message.Content = new StringContent("\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]");
+            message.Content = new StringContent("{\"" + filterName + "\":"
+                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
@@ -150,8 +150,8 @@ namespace SelleVex.jalneLio
             string filterName = parameters[RequestBuilderParameterType.FilterName];
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/subscriber/v1/search");
-            message.Content = new StringContent("\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]");
+            message.Content = new StringContent("{\"" + filterName + "\":"
+                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
