@@ -1,3 +1,4 @@
+using System.Data.Common;
 using SylaVia;
 
 namespace SelleVex.Parameters
@@ -577,8 +578,13 @@ namespace SelleVex.Parameters
         /// </summary>
         public string GetMelviliaConStr()
         {
-            return string.Concat(@"Data Source=", MelviliaDatabaseServer, "; Initial Catalog=",
-                    MelviliaDatabaseName, "; User Id=", MelviliaDatabaseLogin, "; Password=", GetMelviliaDatabasePassword(), "; Provider=SqlOleDb");
+            var builder = new DbConnectionStringBuilder();
+            builder["Data Source"] = MelviliaDatabaseServer;
+            builder["Initial Catalog"] = MelviliaDatabaseName;
+            builder["User Id"] = MelviliaDatabaseLogin;
+            builder["Password"] = GetMelviliaDatabasePassword();
+            builder["Provider"] = "SqlOleDb";
+            return builder.ConnectionString;
         }
     }
 }
