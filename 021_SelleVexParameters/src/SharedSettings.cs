@@ -89,6 +89,7 @@ namespace SelleVex.Parameters
                         _Current.SedIsGrafApi = DbApi.eapi;
                         SaveToFile(false);
                     }
+                    if (notify) SettingsChanged();
                     return true;
                 }
                 else if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
@@ -99,6 +100,7 @@ namespace SelleVex.Parameters
                         _Current.SedIsGrafApi = DbApi.eapi;
                         SaveToFile(false);
                     }
+                    if (notify) SettingsChanged();
                     return true;
                 }
             }
@@ -108,6 +110,28 @@ namespace SelleVex.Parameters
             }
             catch (System.Exception)
             {
+                try
+                {
+                    if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
+                    {
+                        _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_BackJson);
+                        if (_Current.SedIsGrafApi == DbApi.undefined)
+                        {
+                            _Current.SedIsGrafApi = DbApi.eapi;
+                            SaveToFile(false);
+                        }
+                        if (notify) SettingsChanged();
+                        return true;
+                    }
+                }
+                catch (AppKillRequestException)
+                {
+                    throw;
+                }
+                catch (System.Exception)
+                {
+                    // Резервная копия тоже не прочитана - используются значения по умолчанию.
+                }
                 _Current = new SettingsInJson();
                 AskToGraf(false, false);
             }
