@@ -64,7 +64,7 @@ namespace SelleVex.Parameters
         public const string doc_ispol_2 = "доставлен в систему";
         public const string AIS_NRPA_CODE = "Org12983"; // Организация в SMDO (должна быть на подстраховку и используется только в ИПО при приеме пакетов. В некоторых МПР из других ведомств пакеты могли сбиваться на эту организацию, что приводило к путанице.)
 
-        public static readonly string[] APPEAL_ALLOW_EXTS = new[] { ".jpg", "jpeg", ".png", ".pdf", ".doc", ".docx", ".xls", ".xlsx", ".tif", ".tiff", ".rtf" };
+        public static readonly string[] APPEAL_ALLOW_EXTS = new[] { ".jpg", ".jpeg", ".png", ".pdf", ".doc", ".docx", ".xls", ".xlsx", ".tif", ".tiff", ".rtf" };
         public static string[] AIS_NRPA_EXTS = new[] { ".doc", ".docx", ".pdf" }; // Расширения выходящих файлов в OAIS для этой рассылки
 
         public const string NCES_HEADER = "SMDO~1.0.0";
