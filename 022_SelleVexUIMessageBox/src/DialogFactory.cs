@@ -19,6 +19,8 @@ namespace SelleVex.UI.MessageBox
 	{
 		public static bool DialogResult { get; internal set; }
 
+		private static readonly object DialogResultLock = new object();
+
 		/// <summary>
 		///     Диалоговое окошко, обязательно с декабря 2018 для новых диалогов
 		/// </summary>
@@ -132,10 +134,13 @@ namespace SelleVex.UI.MessageBox
 				new DialogWindow(message, button,MelviliaMsgBoxButtonsState.EnableAll).ShowDialog();
 			});
 			thrMsgBox.SetApartmentState(ApartmentState.STA);
-			thrMsgBox.Start();
-			thrMsgBox.Join();
+			lock (DialogResultLock)
+			{
+				thrMsgBox.Start();
+				thrMsgBox.Join();
 
-			return DialogResult;
+				return DialogResult;
+			}
 		}
 
 		/// <summary>
@@ -155,10 +160,13 @@ namespace SelleVex.UI.MessageBox
 				new DialogWindow(message, button,buttonState).ShowDialog();
 			});
 			thrMsgBox.SetApartmentState(ApartmentState.STA);
-			thrMsgBox.Start();
-			thrMsgBox.Join();
-			
-			return DialogResult;
+			lock (DialogResultLock)
+			{
+				thrMsgBox.Start();
+				thrMsgBox.Join();
+
+				return DialogResult;
+			}
 		}
 
 		private static void PrepareSendMail(MelviliaMsgBoxFlags messageFlags,
