@@ -120,16 +120,25 @@ namespace SelleVex.UI.MessageBox
 			if (icon != null)
 			{
 				//  Получение встроенной иконки
-				Bitmap bitmap = icon.ToBitmap();
+				using (Bitmap bitmap = icon.ToBitmap())
+				{
+					IntPtr hBitmap = bitmap.GetHbitmap();
+					try
+					{
+						//  Преобразование иконки в нужный формат
+						var bitmapSource =
+							Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+								IntPtr.Zero,
+								Int32Rect.Empty,
+								BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
 
-				//  Преобразование иконки в нужный формат
-				var bitmapSource =
-					Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),
-						IntPtr.Zero,
-						Int32Rect.Empty,
-						BitmapSizeOptions.FromWidthAndHeight(bitmap.Width, bitmap.Height));
-
-				Image_Message.Source = bitmapSource;
+						Image_Message.Source = bitmapSource;
+					}
+					finally
+					{
+						DeleteObject(hBitmap);
+					}
+				}
 			}
 		}
 
@@ -174,6 +183,10 @@ namespace SelleVex.UI.MessageBox
 
 		[DllImport("user32.dll")]
 		private static extern uint RemoveMenu(IntPtr hMenu, uint nPosition, uint wFlags);
+
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteObject(IntPtr hObject);
 
 		private void DisableCloseButton()
 		{
