@@ -12,6 +12,8 @@ namespace SelleVex.UI.MessageBox
 	public static class Notificator
 	{
 		private static Notifier _notifier;
+		private static Notifier _timeoutNotifier;
+		private static int _timeoutNotifierMinutes;
 		private static readonly string _notifyTitle;
   
 		static Notificator()
@@ -62,9 +64,10 @@ namespace SelleVex.UI.MessageBox
 		{
 			if (timeout == 0) return;
 
-			if (_notifier == null)
+			if (_timeoutNotifier == null || _timeoutNotifierMinutes != timeout)
 			{
-				_notifier = new Notifier(cfg =>
+				_timeoutNotifierMinutes = timeout;
+				_timeoutNotifier = new Notifier(cfg =>
 				{
 					cfg.PositionProvider = new PrimaryScreenPositionProvider(Corner.BottomRight, 10, 10);
 					cfg.LifetimeSupervisor = new TimeAndCountBasedLifetimeSupervisor(TimeSpan.FromMinutes(timeout), MaximumNotificationCount.FromCount(50));
@@ -76,16 +79,16 @@ namespace SelleVex.UI.MessageBox
 			switch (type)
 			{
 				case NotificationType.Error:
-					_notifier.ShowError(_notifyTitle + message + "\r\n");
+					_timeoutNotifier.ShowError(_notifyTitle + message + "\r\n");
 					break;
 				case NotificationType.Info:
-					_notifier.ShowInformation(_notifyTitle + message + "\r\n");
+					_timeoutNotifier.ShowInformation(_notifyTitle + message + "\r\n");
 					break;
 				case NotificationType.Success:
-					_notifier.ShowSuccess(_notifyTitle + message + "\r\n");
+					_timeoutNotifier.ShowSuccess(_notifyTitle + message + "\r\n");
 					break;
 				case NotificationType.Warning:
-					_notifier.ShowWarning(_notifyTitle + message + "\r\n");
+					_timeoutNotifier.ShowWarning(_notifyTitle + message + "\r\n");
      break;
 			}
 		}
