@@ -182,7 +182,7 @@ namespace SelleVex.Delo
             }
             else
             {
-                string corrDateStr = corrDate.ToString("MM/dd/yyyy");
+                string corrDateStr = corrDate.ToString("MM.dd.yyyy");
 
                 string query = @"{refCorrespsPg(filter:{and:{correspNum:{equal:{value:""" + corrNum.FixForGrafSubquery() + @"""}},"
                                   + @"correspDate:{equal:{value:""" + corrDateStr + @"""}},"
@@ -249,7 +249,7 @@ namespace SelleVex.Delo
                         else
                         {
                             results = await Hatiko.CurrentProvider.ExecuteRowsAsync(@"{docRcsPg(filter:{and:{refExts:{any:{num:{equal:{value:""" + corrNum.FixForGrafSubquery() + @"""}}"
-                                                                    + @"extdate:{equal:{value:""" + corrDate.ToString("MM/dd/yyyy") + @"""}}}}"
+                                                                    + @"extdate:{equal:{value:""" + corrDate.ToString("MM.dd.yyyy") + @"""}}}}"
                                                                     + @"docSigns:{any:{duePerson:{equal:{value:""" + senderDue?.FixForGrafSubquery() + @"""}}"
                                                                     + @"kindSign:{equal:{value:" + (int)signMessageType + @"}}}}}}){items{isnDoc}}}");
                         }
