@@ -147,9 +147,10 @@ namespace SelleVex.Parameters
             SettingsInJson result = null;
             if (System.IO.File.Exists(SettingsStorage.FullPathTo_WorkJson))
             {
-                result = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_WorkJson);
+                try { result = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_WorkJson); }
+                catch (System.Exception) { }
             }
-            else
+            if (result == null)
             {
                 if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
                 {
