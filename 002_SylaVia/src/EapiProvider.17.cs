@@ -97,6 +97,10 @@ namespace SylaVia
 									{
 										throw new Exception(string.Format("Ошибка при разборе ЭЦП файла ({0}): {1}", Convert.ToString(file.Descript), e.Message));
 									}
+									finally
+									{
+										File.Delete(tempFile);
+									}
 								}
 							}
 
