@@ -118,11 +118,12 @@ namespace SylaVia
       var name = targetNode.Name?.ToString();
       while (true)
       {
-        targetNode = departments.FirstOrDefault(x => x.Isn.Equals(targetNode.ParentIsn));
+        var parentIsn = targetNode.ParentIsn;
+        targetNode = departments.FirstOrDefault(x => x.Isn.Equals(parentIsn));
         if (targetNode == null)
         {
           throw new Exception("Нарушена целостность БД СЭД: в таблице [DEPARTMENT] для должностного лица " + name + " " +
-                              string.Format("(ISN = {0}) не найдено подразделение с ISN = {1}.\r\n", depIsn, depIsn) +
+                              string.Format("(ISN = {0}) не найдено подразделение с ISN = {1}.\r\n", depIsn, parentIsn) +
                               "Сообщите об ошибке администратору СЭД.");
         }
         if (targetNode.CardFlag == "1" || targetNode.DCode == "0.")
