@@ -45,7 +45,7 @@ namespace SelleVex.MelviliaDatabase
 				throw new Exception("ИПО:\r\n" + string.Join(";\r\n", exMessages));
 
 			string connectionString =
-					$"Data Source={SharedSettings.Current.MelviliaDatabaseServer};Initial Catalog={SharedSettings.Current.MelviliaDatabaseName};User ID={SharedSettings.Current.MelviliaDatabaseLogin};Password={SharedSettings.Current.GetMelviliaDatabasePassword()};";
+					new System.Data.Common.DbConnectionStringBuilder { { "Data Source", SharedSettings.Current.MelviliaDatabaseServer }, { "Initial Catalog", SharedSettings.Current.MelviliaDatabaseName }, { "User ID", SharedSettings.Current.MelviliaDatabaseLogin }, { "Password", SharedSettings.Current.GetMelviliaDatabasePassword() } }.ConnectionString;
 
 			_actualConnectionString = connectionString;
 
@@ -68,13 +68,13 @@ namespace SelleVex.MelviliaDatabase
 				return string.Empty;
 
 			string connectionString =
-				$"Data Source={SharedSettings.Current.MelviliaDatabaseServer};Initial Catalog={SharedSettings.Current.MelviliaDatabaseName};User ID={SharedSettings.Current.MelviliaDatabaseLogin};Password={SharedSettings.Current.GetMelviliaDatabasePassword()};";
+				new System.Data.Common.DbConnectionStringBuilder { { "Data Source", SharedSettings.Current.MelviliaDatabaseServer }, { "Initial Catalog", SharedSettings.Current.MelviliaDatabaseName }, { "User ID", SharedSettings.Current.MelviliaDatabaseLogin }, { "Password", SharedSettings.Current.GetMelviliaDatabasePassword() } }.ConnectionString;
 
 			return connectionString;
 		}
 		public static string GetConnectionString(MelviliaConnectionParams connectionParams)
 		{
-			return $"Data Source={connectionParams.Server};Initial Catalog={connectionParams.Database};User ID={connectionParams.Login};Password={connectionParams.Password};";
+			return new System.Data.Common.DbConnectionStringBuilder { { "Data Source", connectionParams.Server }, { "Initial Catalog", connectionParams.Database }, { "User ID", connectionParams.Login }, { "Password", connectionParams.Password } }.ConnectionString;
 
 		}
 
@@ -98,7 +98,7 @@ namespace SelleVex.MelviliaDatabase
 			if (exMessages.Count > 0)
 				throw new Exception(string.Join(";\r\n", exMessages));
 
-			string connectionString = $"Data Source={SharedSettings.Current.MelviliaDatabaseServer};Initial Catalog={SharedSettings.Current.MelviliaDatabaseName};User ID={SharedSettings.Current.MelviliaDatabaseLogin};Password={SharedSettings.Current.GetMelviliaDatabasePassword()};";
+			string connectionString = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", SharedSettings.Current.MelviliaDatabaseServer }, { "Initial Catalog", SharedSettings.Current.MelviliaDatabaseName }, { "User ID", SharedSettings.Current.MelviliaDatabaseLogin }, { "Password", SharedSettings.Current.GetMelviliaDatabasePassword() } }.ConnectionString;
 
 			_actualConnectionString = connectionString;
 		}

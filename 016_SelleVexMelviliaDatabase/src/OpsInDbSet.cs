@@ -30,7 +30,7 @@ namespace SelleVex.MelviliaDatabase
       => _curConStr = curConStr;
 
     public void SetConnectionString(string server, string database, string user, string pwd)
-      => _curConStr = "Data Source=" + server + ";Initial Catalog=" + database + ";User ID=" + user + ";Password=" + pwd + ";";
+      => _curConStr = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", server }, { "Initial Catalog", database }, { "User ID", user }, { "Password", pwd } }.ConnectionString;
 
     public StoredSettings GetSS([CallerMemberName]string callerMemberName = "")
     {

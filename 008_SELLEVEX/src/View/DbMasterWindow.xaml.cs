@@ -55,7 +55,7 @@ namespace SELLEVEX.View
             Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, new Action(delegate {}));
             // Uses the master catalog so the check does not depend on any application database
             // already existing.
-            string connString = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=master;User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";";
+            string connString = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", srvNameTextBox.Text }, { "Initial Catalog", "master" }, { "User ID", srvUserTextBox.Text }, { "Password", srvPassTextBox.Password } }.ConnectionString;
             try
             {
                 using (var db = new MelviliaDatabaseContext(null, null, connString))
@@ -138,7 +138,7 @@ namespace SELLEVEX.View
             string connString;
             // No Initial Catalog is given, so the system views are addressed with the master
             // prefix explicitly.
-            connString = "Data Source=" + srvNameTextBox.Text + ";User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";Provider=SQLOLEDB";
+            connString = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", srvNameTextBox.Text }, { "User ID", srvUserTextBox.Text }, { "Password", srvPassTextBox.Password }, { "Provider", "SQLOLEDB" } }.ConnectionString;
             using (var connection = new OleDbConnection(connString))
             {
                 connection.Open();
@@ -156,7 +156,7 @@ namespace SELLEVEX.View
                     return;
                 }
             }
-            connString = "Data Source=" + srvNameTextBox.Text + ";User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";Provider=SQLOLEDB";
+            connString = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", srvNameTextBox.Text }, { "User ID", srvUserTextBox.Text }, { "Password", srvPassTextBox.Password }, { "Provider", "SQLOLEDB" } }.ConnectionString;
             using (var connection = new OleDbConnection(connString))
             {
                 connection.Open();
@@ -175,7 +175,7 @@ namespace SELLEVEX.View
             string connStringConcreteDB;
             // Points the context at the new database name, so CreateIfNotExists creates that
             // database rather than touching master.
-            connStringConcreteDB = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=" + dbName + ";User ID=" + srvUserTextBox.Text + ";Password=" + srvPassTextBox.Password + ";";
+            connStringConcreteDB = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", srvNameTextBox.Text }, { "Initial Catalog", dbName }, { "User ID", srvUserTextBox.Text }, { "Password", srvPassTextBox.Password } }.ConnectionString;
             using (var db = new MelviliaDatabaseContext(null, null, connStringConcreteDB))
             {
                 try
@@ -279,8 +279,7 @@ namespace SELLEVEX.View
                 return;
             }
             string connString;
-            connString = "Data Source=" + srvNameTextBox.Text + ";Initial Catalog=" + dbNameTextBox.Text + ";User ID=" + srvUserTextBox.Text +
-                ";Password=" + srvPassTextBox.Password + ";";
+            connString = new System.Data.Common.DbConnectionStringBuilder { { "Data Source", srvNameTextBox.Text }, { "Initial Catalog", dbNameTextBox.Text }, { "User ID", srvUserTextBox.Text }, { "Password", srvPassTextBox.Password } }.ConnectionString;
             using (var db = new MelviliaDatabaseContext(null, null, connString))
             {
                 try
