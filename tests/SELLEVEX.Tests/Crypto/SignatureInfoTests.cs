@@ -42,6 +42,10 @@ namespace SELLEVEX.Tests.Crypto
                 Assert.Equal("Ivanov Ivan Ivanovich", info.CertOwnerAndCompany);
                 Assert.Equal(SigningTime.ToLocalTime(), info.SignTime);
                 Assert.True(info.CertValidFrom <= info.SignTime && info.SignTime <= info.CertValidTo);
+
+                // повторяющийся ключ имени (два OU) не теряет владельца
+                info.SetSubj(new[] { "OU=Отдел", "OU=Управление", "SN=Petrov", "G=Petr" });
+                Assert.EndsWith("Petrov Petr", info.CertOwnerAndCompany);
             }
             finally
             {

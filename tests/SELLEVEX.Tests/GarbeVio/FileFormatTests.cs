@@ -24,6 +24,8 @@ namespace SELLEVEX.Tests.Base
             Assert.Equal(b64, Base64Helper.GetSigInBase64(Temp("-----BEGIN PKCS7-----\r\n" + b64 + "\r\n-----END PKCS7-----\r\n")));
             Assert.Equal("MIIB" + "AAAA", Base64Helper.GetSigInBase64(Temp("MIIB\r\nAAAA\r\n")));
             Assert.Equal(b64, Base64Helper.GetSigInBase64(Temp(bytes: der)));
+            // "END" внутри base64 - часть подписи, а не заголовка
+            Assert.Equal("ENDA", Base64Helper.GetSigInBase64(Temp("-----BEGIN PKCS7-----\r\nENDA\r\n-----END PKCS7-----\r\n")));
         }
 
         // Так проверка КП читает NTClientSoftware.ini

@@ -27,6 +27,13 @@ namespace SELLEVEX.Tests.Parameters
             Assert.Equal(DbApi.graf, SharedSettings.Current.SedIsGrafApi);
             Assert.Equal(password, SharedSettings.Current.GetMelviliaDatabasePassword());
 
+            // испорченный рабочий файл: читается резервная копия
+            File.WriteAllText(SettingsStorage.FullPathTo_WorkJson, "{");
+            SharedSettings.ApplyNew();
+            Assert.True(SharedSettings.ReadFromFile(false));
+            Assert.Equal("org123", SharedSettings.Current.CurrentOrganizationId);
+            Assert.Equal("org123", SharedSettings.ReadSettingsDirect().CurrentOrganizationId);
+
             // без рабочего файла читается резервная копия
             File.Delete(SettingsStorage.FullPathTo_WorkJson);
             SharedSettings.ApplyNew();

@@ -50,6 +50,8 @@ namespace SELLEVEX.Tests.Repositories
             var path = await In_File_Repository.DropOnDiskAsync(file.Id);
             Assert.Equal("Письмо.pdf", Path.GetFileName(path));
             Assert.Equal(content, File.ReadAllBytes(path));
+            // длинное имя с датой: точка даты читается как начало расширения
+            Assert.EndsWith(new string('я', 60), In_File_Repository.GetSafeFileName("Письмо от 12.05 " + new string('я', 60)));
         }
 
         [Fact]

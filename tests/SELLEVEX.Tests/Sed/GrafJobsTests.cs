@@ -96,6 +96,12 @@ namespace SELLEVEX.Tests.Sed
             Assert.Equal(sigIsn, fileSig.Isn);
             Assert.Equal(sig, fileSig.Content);
             Assert.True(await SqlQueriesCustom.CheckDocumentExistanceAsync("01-02/15", corrDate, "0.81."));
+
+            // сопроводительный документ: корреспондент - организация, контакт СМДО отправителя
+            await sed.StoredProcedures.AddCoverDocAsync(rcIsn, "0.81.", "01-02/16", corrDate, 90, "Петров", "Сопроводительное письмо", "");
+            Assert.Equal("Министерство связи", Assert.Single(await sed.GetCoverDocsAsync(rcIsn)).Corresp);
+            var cover = await sed.ExecuteRowsAsync($"{{refCorrespsPg(filter:{{and:[{{isnDocInp:{{equal:{{value:{rcIsn}}}}}}}{{correspKind:{{equal:{{value:AccompanyingDocument}}}}}}]}}){{items{{isnContact}}}}}}");
+            Assert.Equal("90", Assert.Single(cover).Columns["isnContact"].Data);
         }
 
         [Fact]
