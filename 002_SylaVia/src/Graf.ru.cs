@@ -13,7 +13,7 @@ namespace SylaVia
     public sealed partial class GrafProvider : BaseProvider, IDeloProvider
     {
 
-#if false // другая версия (схема prjPg/rcRelationshipPg/rcPg): GetPrjFilesAsync собран из GrafProvider.39.cs
+#if false // другая версия (схема prjPg/rcRelationshipPg/rcPg): GetPrjFilesAsync собран из GrafProvider.PrjFiles.cs
         public async Task<RcFileInfo[]> GetPrjFilesAsync(int prjIsn)
         {
             List<RcFileInfo> result = new List<RcFileInfo>();

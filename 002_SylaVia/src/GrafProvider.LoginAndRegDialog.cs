@@ -165,7 +165,7 @@ namespace SylaVia
             return res.data.getDocRc != null;
         }
 
-#if false // повтор: GetRcTypeAsync собран из GrafProvider.31.cs
+#if false // повтор: GetRcTypeAsync собран из GrafProvider.RcType.cs
         /// <summary>
         /// Получение типа КК.
         /// </summary>
