@@ -50,12 +50,12 @@ namespace EdUpdater
 			if (string.IsNullOrEmpty(url))
 				return response;
 
-			int popytka = 0;
-			int skolko_raz_probovat = 3;
+			int attempt = 0;
+			int maxAttempts = 3;
 
 			string error = null;
 
-			while (popytka < skolko_raz_probovat)
+			while (attempt < maxAttempts)
 			{
 				try
 				{
@@ -71,7 +71,7 @@ namespace EdUpdater
 				}
 				finally
 				{
-					popytka++;
+					attempt++;
 				}
 			}
 

@@ -25,10 +25,10 @@ namespace EdUpdater
 
 			string response = null;
 
-			int popytka = 1;
-			int skolko_raz_probovat = 3;
+			int attempt = 1;
+			int maxAttempts = 3;
 
-			while (popytka <= skolko_raz_probovat)
+			while (attempt <= maxAttempts)
 			{
 				try
 				{
@@ -41,13 +41,13 @@ namespace EdUpdater
 				}
 				catch (Exception ex)
 				{
-					if (popytka == skolko_raz_probovat)
+					if (attempt == maxAttempts)
 					{
 						EdMessa.ShowError(ex.Message, "Проверка обновления");
 					}
 				}
 
-				popytka++;
+				attempt++;
 			}
 
 			decimal getVerDec = 0.00m;
