@@ -13,9 +13,9 @@ namespace GarbeVio
 
             if (source is DateTime dt1) return dt1;
 
-            bool saluete = DateTime.TryParse(source?.ToString(), out DateTime dt2);
+            bool parsed = DateTime.TryParse(source?.ToString(), out DateTime dt2);
 
-            if (saluete) return dt2;
+            if (parsed) return dt2;
 
             return noResultDate;
         }
@@ -29,9 +29,9 @@ namespace GarbeVio
 
             if (source is DateTime dt1) return dt1;
 
-            bool saluete = DateTime.TryParse(source?.ToString(), out DateTime dt2);
+            bool parsed = DateTime.TryParse(source?.ToString(), out DateTime dt2);
 
-            if (saluete) return dt2;
+            if (parsed) return dt2;
 
             return noResultDate;
         }
