@@ -13,7 +13,7 @@ namespace SelleVex.Crypto
     // ReSharper disable once InconsistentNaming
     public static class EdAgentHelper
     {
-        static bool _doSomeStuff = false;
+        static bool _pipeRequestInProgress = false;
         static readonly SemaphoreSlim _sendLock = new SemaphoreSlim(1, 1);
 
         public static void CheckAgentIsRunning()
@@ -47,7 +47,7 @@ namespace SelleVex.Crypto
             _sendLock.Wait();
             try
             {
-                _doSomeStuff = true;
+                _pipeRequestInProgress = true;
                 using (var pc = new PipeClient(pipeName))
                 {
                     var req = JsonConvert.SerializeObject(car);
@@ -63,7 +63,7 @@ namespace SelleVex.Crypto
             }
             finally
             {
-                _doSomeStuff = false;
+                _pipeRequestInProgress = false;
                 _sendLock.Release();
             }
         }
@@ -73,7 +73,7 @@ namespace SelleVex.Crypto
             await _sendLock.WaitAsync();
             try
             {
-                _doSomeStuff = true;
+                _pipeRequestInProgress = true;
                 using (var pc = new PipeClient(pipeName))
                 {
                     var req = JsonConvert.SerializeObject(car);
@@ -89,14 +89,14 @@ namespace SelleVex.Crypto
             }
             finally
             {
-                _doSomeStuff = false;
+                _pipeRequestInProgress = false;
                 _sendLock.Release();
             }
         }
 
         public static void IsAvConnected()
         {
-            while (_doSomeStuff) Thread.Sleep(100);
+            while (_pipeRequestInProgress) Thread.Sleep(100);
             var response = Send("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind._00_IsAvConnected, new string[0]));
             if (response.EqualsIgnoreCase("SUCCESS")) return;
             throw new Exception(response);
@@ -104,7 +104,7 @@ namespace SelleVex.Crypto
 
         public static async Task ReconnectAsync()
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var result = await SendAsync("MELVILIA_PIPE_MAIN", new CA_Request(CA_RequestKind._01_Reconnect, new string[0]));
             if (result.EqualsIgnoreCase("SUCCESS")) return;
             throw new Exception(result);
@@ -112,7 +112,7 @@ namespace SelleVex.Crypto
 
         public static async Task<string> CalcBeltOfStringAsync(string sourceStr)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._10_CalcBeltOfString, new string[] { sourceStr });
             var result = await SendAsync("MELVILIA_PIPE_HASH", req);
             return result;
@@ -120,7 +120,7 @@ namespace SelleVex.Crypto
         
         public static async Task<bool> CheckBeltOfStringAsync(string sourceStr, string hashToCompare)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._10_CalcBeltOfString, new string[] { sourceStr });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hashToCompare.EqualsIgnoreCase(hash);
@@ -128,7 +128,7 @@ namespace SelleVex.Crypto
         
         public static async Task<bool> CheckBeltOfFileAsync(string pathToFile, string hashToCompare)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._20_CalcBeltOfFile, new string[] { pathToFile });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hashToCompare.EqualsIgnoreCase(hash);
@@ -136,7 +136,7 @@ namespace SelleVex.Crypto
         
         public static async Task<string> CalcBeltOfFileAsync(string pathToFile)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._20_CalcBeltOfFile, new string[] { pathToFile });
             var hash = await SendAsync("MELVILIA_PIPE_HASH", req);
             return hash;
@@ -144,7 +144,7 @@ namespace SelleVex.Crypto
         
         public static async Task<AvCmResultModel> VerifyFileWithEdsAsBase64Async(string pathToFile, string sigStrAsBase64)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._30_VerifyFileEdsAsBase64, new string[] { pathToFile, sigStrAsBase64 });
             var responseStr = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
@@ -153,7 +153,7 @@ namespace SelleVex.Crypto
         
         public static async Task<AvCmResultModel> VerifyFileWithEdsAsFileAsync(string pathToFile, string pathToSig, AvCmVerifySignFlag flag = AvCmVerifySignFlag.DEFAULT)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._40_VerifyFileEdsAsFile, new string[] { pathToFile, pathToSig, flag.ToString() });
             var responseStr = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
@@ -164,7 +164,7 @@ namespace SelleVex.Crypto
 
         public static async Task<AvCmResultModel> CreateSignAsync(bool useAv, string datFilePath, string sigFilePath, string certSerial, string[] acSerials)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._50_CreateSign, new string[] { useAv ? "av" : "kp", datFilePath, sigFilePath, certSerial, string.Join("<!>", acSerials) });
             var responseStr = await SendAsync("MELVILIA_PIPE_FORM", req);
             var response = JsonConvert.DeserializeObject<AvCmResultModel>(responseStr);
@@ -173,14 +173,14 @@ namespace SelleVex.Crypto
 
         public static async Task ViewSignInfoAsync(string datFilePath, string filename, string[] sigs)
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._60_ShowSigInfo, new string[] { datFilePath, filename, string.Join("<!>", sigs) });
             await SendAsync("MELVILIA_PIPE_FORM", req);
         }
 
         public static async Task<Certificate_M87> SelectCertAsync()
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._70_SelectCert, new string[0]);
             var str = await SendAsync("MELVILIA_PIPE_FORM", req);
             if (string.IsNullOrEmpty(str)) return null;
@@ -194,7 +194,7 @@ namespace SelleVex.Crypto
 
         public static async Task<Certificate_M87[]> GetCertsAsync()
         {
-            while (_doSomeStuff) await Task.Delay(100);
+            while (_pipeRequestInProgress) await Task.Delay(100);
             var req = new CA_Request(CA_RequestKind._80_GetCerts, new string[0]);
             var str = await SendAsync("MELVILIA_PIPE_MAIN", req);
             var result = JsonConvert.DeserializeObject<Certificate_M87[]>(str);
