@@ -23,21 +23,21 @@ namespace SylaVia
                 @""",first: " + 500.ToString() +
                     @",filter:{and:[{parentNode:{matches:{isnNode:{equal:{value:" +
                     isn + @"}}}}}{deleted: {equal: {value: 0}}}]}){items {parentNode{due}isnNode isNode cardFlag isnHighNode due classifName weight}}}";
-                dynamic objDino = await ExecuteDynamicAsync(query);
+                dynamic response = await ExecuteDynamicAsync(query);
                 after += 500;
-                if (objDino.data.departmentsPg.items.Count == 0) break;
+                if (response.data.departmentsPg.items.Count == 0) break;
 
-                foreach (var item in objDino.data.departmentsPg.items)
+                foreach (var item in response.data.departmentsPg.items)
                 {
                     int iisn = Convert.ToInt32(item.isnNode);
                     int? iisnhigh = EdConvert.ToInt_N(item.isnHighNode);
-                    bool due = Convert.ToBoolean(item.isNode);
-                    string ddue = CustomConverter.ToString(item.due);
-                    string ddue1 = CustomConverter.ToString(item.classifName);
+                    bool isNode = Convert.ToBoolean(item.isNode);
+                    string due = CustomConverter.ToString(item.due);
+                    string name = CustomConverter.ToString(item.classifName);
 
                     string flagCardDep = CustomConverter.ToString(item.cardFlag);
                     int weightCardDep = Convert.ToInt32(item.weight);
-                    result.Add(new Department_CL(iisn, ddue, iisnhigh, due, flagCardDep, ddue1, weightCardDep));
+                    result.Add(new Department_CL(iisn, due, iisnhigh, isNode, flagCardDep, name, weightCardDep));
                 }
             }
             return result.ToArray();
