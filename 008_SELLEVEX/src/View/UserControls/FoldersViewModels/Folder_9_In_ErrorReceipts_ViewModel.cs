@@ -105,7 +105,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 if (objects.Count == 1)
                 {
                     In_Receipt_Error_ViewModel rec = (In_Receipt_Error_ViewModel)objects[0];
-                    await GosAsync(rec, true);
+                    await ReprocessReceiptAsync(rec, true);
                 }
                 else
                 {
@@ -115,16 +115,16 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
                     foreach (In_Receipt_Error_ViewModel rec in objects)
                     {
-                        GosKind res = await GosAsync(rec, false);
+                        ReceiptReprocessResult res = await ReprocessReceiptAsync(rec, false);
                         switch (res)
                         {
-                            case GosKind.OperationNotApplied:
+                            case ReceiptReprocessResult.OperationNotApplied:
                                 operationNotApplied++;
                                 break;
-                            case GosKind.ReceiptFailed:
+                            case ReceiptReprocessResult.ReceiptFailed:
                                 receiptFailed++;
                                 break;
-                            case GosKind.ReceiptGood:
+                            case ReceiptReprocessResult.ReceiptGood:
                                 receiptGood++;
                                 break;
                         }
@@ -145,13 +145,13 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
         }
 
-        async Task<GosKind> GosAsync(In_Receipt_Error_ViewModel rec, bool showMsg)
+        async Task<ReceiptReprocessResult> ReprocessReceiptAsync(In_Receipt_Error_ViewModel rec, bool showMsg)
         {
             var regNumber = string.IsNullOrEmpty(rec.RegNumber) ? "не определен" : rec.RegNumber;
             var regDate = !rec.Regdate.HasValue ? "дата не определена" : rec.Regdate.Value.ToShortDateString();
-            var senterName = string.IsNullOrEmpty(rec.SenderName) ? "название не определено" : rec.SenderName;
-            var senterCode = string.IsNullOrEmpty(rec.SenderCode) ? "код СМДО не определен" : rec.SenderCode;
-            LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета {rec.PackageId} со сбойной квитанцией к документу №{regNumber} от {regDate}, отправитель {senterName} {senterCode}", "GosAsync");
+            var senderName = string.IsNullOrEmpty(rec.SenderName) ? "название не определено" : rec.SenderName;
+            var senderCode = string.IsNullOrEmpty(rec.SenderCode) ? "код СМДО не определен" : rec.SenderCode;
+            LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета {rec.PackageId} со сбойной квитанцией к документу №{regNumber} от {regDate}, отправитель {senderName} {senderCode}", "ReprocessReceiptAsync");
 
             try
             {
@@ -161,9 +161,9 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                     {
                         if (ctx.In_Receipts.Any(x => x.PackageId == rec.PackageId && x.IsFailed == false))
                         {
-                            LoggerBase<TraceLogger>.Instance.Write($"Квитанция уже не является сбойной, повторная обработка невозможна.", "GosAsync");
+                            LoggerBase<TraceLogger>.Instance.Write($"Квитанция уже не является сбойной, повторная обработка невозможна.", "ReprocessReceiptAsync");
                             if (showMsg) DialogFactory.ShowMessage($"Квитанция уже не является сбойной, повторная обработка невозможна. Для обновления данных в ИПО нажмите кнопку 'Обновить (F5)'");
-                            return GosKind.OperationNotApplied;
+                            return ReceiptReprocessResult.OperationNotApplied;
                         }
 
                         var data = ctx.UserRequests.Where(x => x.PackageId == rec.PackageId && x.IsError == 0 && ((int)x.RequestTYPE) == 400 && x.Response != null && !string.IsNullOrEmpty(x.Response.Data))
@@ -173,28 +173,28 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                         if (datas.Length == 0)
                         {
                             if (showMsg) DialogFactory.ShowMessage($"Результат обработки: В БД ИПО не найдены сведения о пакете с квитанцией. Повторная обработка пакета не выполнена.");
-                            return GosKind.OperationNotApplied;
+                            return ReceiptReprocessResult.OperationNotApplied;
                         }
                         else if (datas.Length > 1)
                         {
-                            LoggerBase<TraceLogger>.Instance.Write($"В БД ИПО найдено задвоение сведений о пакете с квитанцией. Повторная обработка пакета не выполнена.", "GosAsync");
+                            LoggerBase<TraceLogger>.Instance.Write($"В БД ИПО найдено задвоение сведений о пакете с квитанцией. Повторная обработка пакета не выполнена.", "ReprocessReceiptAsync");
                             if (showMsg) DialogFactory.ShowMessage($"В БД ИПО найдено задвоение сведений о пакете с квитанцией. Повторная обработка пакета не выполнена.");
-                            return GosKind.OperationNotApplied;
+                            return ReceiptReprocessResult.OperationNotApplied;
                         }
                         else
                         {
                             var isProcessed = await PackageProcessor.RepeatErrorReceiptAsync(datas[0].PackageId, datas[0].Data);
                             if (!isProcessed)
                             {
-                                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета выполнена: квитанция отнесена к сбойным.", "GosAsync");
+                                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета выполнена: квитанция отнесена к сбойным.", "ReprocessReceiptAsync");
                                 if (showMsg) DialogFactory.ShowMessage("Повторная обработка пакета выполнена: квитанция отнесена к сбойным.");
-                                return GosKind.ReceiptFailed;
+                                return ReceiptReprocessResult.ReceiptFailed;
                             }
                             else
                             {
-                                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета выполнена: квитанция обработана без ошибок.", "GosAsync");
+                                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка пакета выполнена: квитанция обработана без ошибок.", "ReprocessReceiptAsync");
                                 if (showMsg) DialogFactory.ShowMessage("Повторная обработка пакета выполнена успешно: квитанция обработана без ошибок.");
-                                return GosKind.ReceiptGood;
+                                return ReceiptReprocessResult.ReceiptGood;
                             }
                         }
                     }
@@ -202,9 +202,9 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
             catch (Exception ex)
             {
-                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка квитанции: {ex.GetRootMessage()}", "GosAsync");
+                LoggerBase<TraceLogger>.Instance.Write($"Повторная обработка квитанции: {ex.GetRootMessage()}", "ReprocessReceiptAsync");
                 Notificator.ShowNotify(SelleVex.UI.MessageBox.NotificationType.Error, $"Повторная обработка квитанции: {ex.GetRootMessage()}");
-                return GosKind.OperationNotApplied;
+                return ReceiptReprocessResult.OperationNotApplied;
             }
         }
 

@@ -1,6 +1,6 @@
 namespace SELLEVEX.View.UserControls.FoldersViewModels
 {
-    enum GosKind
+    enum ReceiptReprocessResult
     {
         /// <summary>
         /// Операция не применена
