@@ -340,13 +340,13 @@ namespace SylaVia
         {
 			await Task.Delay(10);
 
-			dynamic olectlperms = EosLogic.GetRc(rcIsn);
-			if (olectlperms != null)
+			dynamic rc = EosLogic.GetRc(rcIsn);
+			if (rc != null)
 			{
-				EApi.Security edsec = olectlperms.Security as EApi.Security;
-				if (edsec != null)
+				EApi.Security security = rc.Security as EApi.Security;
+				if (security != null)
 				{
-					return Convert.ToString(edsec.Note);
+					return Convert.ToString(security.Note);
 				}
 			}
             return string.Empty;

@@ -101,7 +101,7 @@ namespace SylaVia
 
                 foreach (var card in cardsWithRegPermission)
                 {
-                    var hunged = new List<EdDocGroupModel>();
+                    var allowedDocGroups = new List<EdDocGroupModel>();
                     if (allDocGroups.Count > 0)
                     {
                         //выбираем кортежи по текущей карточке
@@ -112,7 +112,7 @@ namespace SylaVia
                             switch (kvp.Allowed)
                             {
                                 case 0:
-                                    hunged.RemoveAll(x => x.DCode.StartsWith(kvp.DocGroupDue));
+                                    allowedDocGroups.RemoveAll(x => x.DCode.StartsWith(kvp.DocGroupDue));
                                     continue;
                                 case 1: break;
                                 default: continue;
@@ -121,16 +121,16 @@ namespace SylaVia
                             var dgnames = allDocGroups.Where(x => x.DCode.StartsWith(kvp.DocGroupDue) && x.IsNode == 1).ToArray();
                             foreach (var d in dgnames)
                             {
-                                if (!hunged.Any(x => x.DCode == d.DCode)) hunged.Add(d);
+                                if (!allowedDocGroups.Any(x => x.DCode == d.DCode)) allowedDocGroups.Add(d);
                             }
                         }
                     }
 
                     var ccard = new CardFullModel(card.HomeCard, card);
-                    if (hunged.Any())
+                    if (allowedDocGroups.Any())
                     {
                         //у класса EdDocGroupModel почему-то нет конструктора повторения
-                        foreach (var h in hunged)
+                        foreach (var h in allowedDocGroups)
                         {
                             var hf = new EdDocGroupModel(h.Isn, h.DCode, h.Name, h.Pattern, h.IsNode, h.RcKind, h.EDocument, h.Layer);
                             ccard.DocGroups.Add(hf);

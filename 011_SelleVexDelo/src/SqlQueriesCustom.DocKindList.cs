@@ -37,13 +37,13 @@ namespace SelleVex.Delo
             List<DocKindModel> result = new List<DocKindModel>();
             if (Hatiko.ApiKind == DeloApiKind.EAPI)
             {
-                string foo1 = string.Empty;
+                string rubricCodeFilter = string.Empty;
                 if (identifier.Trim() != "")
                 {
-                    foo1 = "OR RUBRIC_CODE LIKE '%" + identifier.ToLower().Replace("'", "''") + "%'";
+                    rubricCodeFilter = "OR RUBRIC_CODE LIKE '%" + identifier.ToLower().Replace("'", "''") + "%'";
                 }
 
-                string query = "SELECT CLASSIF_NAME,RUBRIC_CODE,IS_NODE,ISN_NODE, ISN_HIGH_NODE, DELETED FROM RUBRIC_CL WHERE lower(CLASSIF_NAME) like '%СМДО_" + name.ToLower().Replace("'", "''") + "%' " + foo1;
+                string query = "SELECT CLASSIF_NAME,RUBRIC_CODE,IS_NODE,ISN_NODE, ISN_HIGH_NODE, DELETED FROM RUBRIC_CL WHERE lower(CLASSIF_NAME) like '%СМДО_" + name.ToLower().Replace("'", "''") + "%' " + rubricCodeFilter;
                 EdDataRow[] rows = await Hatiko.CurrentProvider.ExecuteRowsAsync(query); // выбираем записи по заодинанной маске
                 foreach (var row in rows)
                 {

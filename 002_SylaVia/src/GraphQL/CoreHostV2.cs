@@ -179,17 +179,17 @@ namespace SylaVia.GraphQL
 						"}" +
 					"}" +
 				"}";
-			dynamic rezObj = await ExecuteAsync(query);
-			string lCl = rezObj.data.getCurrentUserCl.isnLclassif;
-			string lName = rezObj.data.getCurrentUserCl.classifName;
-			string surnamePatron = rezObj.data.getCurrentUserCl.surnamePatron;
-			string note = rezObj.data.getCurrentUserCl.note;
+			dynamic response = await ExecuteAsync(query);
+			string lCl = response.data.getCurrentUserCl.isnLclassif;
+			string lName = response.data.getCurrentUserCl.classifName;
+			string surnamePatron = response.data.getCurrentUserCl.surnamePatron;
+			string note = response.data.getCurrentUserCl.note;
 
-			int cnt = rezObj.data.getCurrentUserCl.userCards.Count;
+			int cnt = response.data.getCurrentUserCl.userCards.Count;
 			SimpleCard homeCard = null;
 			for (int i = 0; i < cnt; i++)
 			{
-				dynamic s = rezObj.data.getCurrentUserCl.userCards[i];
+				dynamic s = response.data.getCurrentUserCl.userCards[i];
 				string due = (string)s.due;
 				SimpleCard x = await GetSimpleCardAsync(due);
 				if (s.homeCard == "1")
@@ -199,7 +199,7 @@ namespace SylaVia.GraphQL
 				}
 			}
 
-			CardModel[] avalableCards = await GetAvailableCardsAsync(rezObj);
+			CardModel[] avalableCards = await GetAvailableCardsAsync(response);
 
 			IEnumerable<string> coll = avalableCards.Where(a => a.PermissionsG.Contains(FuncList._22_Отправка_по_СДС)).Select(a => "\t" + a.Name);
 			ShowSuccessConnectionMessage(AppTag.MELVILIA_SO, "Подключение к СЭД", lName, surnamePatron, note,
@@ -242,7 +242,7 @@ namespace SylaVia.GraphQL
 		private async Task<CardModel[]> GetAvailableCardsAsync(dynamic obj)
 		{
 			int cnt = obj.data.getCurrentUserCl.userCards.Count;
-			List<CardModel> tac = new List<CardModel>();
+			List<CardModel> cards = new List<CardModel>();
 			for (int i = 0; i < cnt; i++)
 			{
 				dynamic s = obj.data.getCurrentUserCl.userCards[i];
@@ -254,8 +254,8 @@ namespace SylaVia.GraphQL
 				CardModel p = new CardModel(x.Isn, x.Due, x.CardName, s.homeCard);
 
 				string funclist = Convert.ToString(s.funclist);
-				Dictionary<FuncList, bool> qqq = GrafProvider.ParseFuncList(funclist);
-				p._permissionsG = qqq.Where(kv => kv.Value).Select(kv => kv.Key).ToArray();
+				Dictionary<FuncList, bool> funcs = GrafProvider.ParseFuncList(funclist);
+				p._permissionsG = funcs.Where(kv => kv.Value).Select(kv => kv.Key).ToArray();
 				p._permissions = new CardPermission[p._permissionsG.Length];
 				for (int j = 0; j < p._permissions.Length; j++)
 				{
@@ -265,10 +265,10 @@ namespace SylaVia.GraphQL
 					}
 				}
 
-				tac.Add(p);
+				cards.Add(p);
 			}
 
-			return tac.ToArray();
+			return cards.ToArray();
 		}
 
 		/// <summary>
@@ -279,11 +279,11 @@ namespace SylaVia.GraphQL
 		public async Task<SimpleCard> GetSimpleCardAsync(string due)
 		{
 			string query = "{getDepartment(due:" + JsonConvert.ToString(due ?? string.Empty) + "){isnNode,due,cardName}}";
-			dynamic rezObj = await ExecuteAsync(query);
+			dynamic response = await ExecuteAsync(query);
 
-			if (rezObj.data.getDepartment != null)
+			if (response.data.getDepartment != null)
 			{
-				return new SimpleCard(rezObj.data.getDepartment.isnNode, rezObj.data.getDepartment.due, rezObj.data.getDepartment.cardName);
+				return new SimpleCard(response.data.getDepartment.isnNode, response.data.getDepartment.due, response.data.getDepartment.cardName);
 			}
 			return null;
 		}
