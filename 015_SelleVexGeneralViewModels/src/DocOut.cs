@@ -52,7 +52,7 @@ namespace SelleVex.GeneralViewModels
             SendDate = sendDate;
             Guid = guid;
             Type = messageType;
-            MessageTypeName = Statico.MessageTypeDictionary[Type];
+            MessageTypeName = MessageTypeNames.MessageTypeDictionary[Type];
             Hidden = hidden;
             UserIdMelvilia = userIdMELVILIA;
 
@@ -77,7 +77,7 @@ namespace SelleVex.GeneralViewModels
             SendDate = sendDate;
             Guid = guid;
             Type = messageType;
-            MessageTypeName = Statico.MessageTypeDictionary[Type];
+            MessageTypeName = MessageTypeNames.MessageTypeDictionary[Type];
             Hidden = hidden;
 
             AddresseeList = new List<Addressee>();
@@ -293,7 +293,7 @@ namespace SelleVex.GeneralViewModels
         /// </summary>
         public bool IsOais { get; set; }
 
-        public static Dictionary<MessageType, string> MessageTypeDictionary => Statico.MessageTypeDictionary;
+        public static Dictionary<MessageType, string> MessageTypeDictionary => MessageTypeNames.MessageTypeDictionary;
         /// <summary>
         /// Описание типа документа
         /// </summary>

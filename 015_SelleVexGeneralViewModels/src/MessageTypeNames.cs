@@ -3,7 +3,7 @@ using SelleVex.Enumerates;
 
 namespace SelleVex.GeneralViewModels
 {
-    static class Statico
+    static class MessageTypeNames
     {
         private static Dictionary<MessageType, string> _MessageTypeDictionary;
         public static Dictionary<MessageType, string> MessageTypeDictionary
