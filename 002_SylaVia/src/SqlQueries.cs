@@ -541,10 +541,10 @@ conditionString + " ORDER BY ORGANIZ_CL.ISN_NODE", "GetOrganizationList").Rows)
 
 
     [Obsolete("use in provider")]
-    public static async Task<EdDocGroupModel> GetDocGroupAsync(string due, bool godDbVersion)
+    public static async Task<EdDocGroupModel> GetDocGroupAsync(string due, bool goodDbVersion)
     {
       string query;
-      if (godDbVersion)
+      if (goodDbVersion)
       {
         query = "SELECT ISN_NODE, DUE, IS_NODE, CLASSIF_NAME, layer, SHABLON, RC_TYPE, E_DOCUMENT FROM DOCGROUP_CL WHERE DUE='" + EscapeSqlLiteral(due) + "' AND DELETED=0";
       }
@@ -564,7 +564,7 @@ conditionString + " ORDER BY ORGANIZ_CL.ISN_NODE", "GetOrganizationList").Rows)
         var tempRcType = Convert.ToInt32(dataTable.Rows[0]["RC_TYPE"]);
         var docLayer = Convert.ToInt32(dataTable.Rows[0]["layer"]);
         RcType rcType = (RcType)tempRcType;
-        int e_document = (godDbVersion) ? Convert.ToInt32(dataTable.Rows[0]["E_DOCUMENT"]) : 0;
+        int e_document = (goodDbVersion) ? Convert.ToInt32(dataTable.Rows[0]["E_DOCUMENT"]) : 0;
         result = new EdDocGroupModel(isnNode, dUE, cLASSIF_NAME, shablon, isNode, rcType, e_document, docLayer);
       }
       return result;

@@ -71,7 +71,7 @@ namespace SELLEVEX
         private void DoWork(CancellationToken token)
         {
             IsWorking = true;
-            int blink = 0;
+            int secondsSinceUpdate = 0;
 
             while (true)
             {
@@ -82,9 +82,9 @@ namespace SELLEVEX
                 if (IsWorking == false)
                     return;
 
-                while (blink < 15)
+                while (secondsSinceUpdate < 15)
                 {
-                    blink += 1;
+                    secondsSinceUpdate += 1;
                     System.Threading.Thread.Sleep(1000);
 
                     if (token.IsCancellationRequested)
@@ -102,7 +102,7 @@ namespace SELLEVEX
                         return;
                     }
                 }
-                blink = 0;
+                secondsSinceUpdate = 0;
             }
 
         }

@@ -226,7 +226,7 @@ namespace SELLEVEX
 
             int dataCleaningItemId = await AddDataCleanItemAsync(_deleteUntilDate, _deleteUntilDate, DBCleaningType.AllData);
 
-            var sucs = 0;
+            var deletedCount = 0;
             var errors = 0;
             var cnt = items.Count;
             for (int i = 0; i < cnt; i++)
@@ -245,11 +245,11 @@ namespace SELLEVEX
                         errors++;
                         break;
                     }
-                    else sucs++;
+                    else deletedCount++;
                 }
                 catch (Exception ex)
                 {
-                    string msg = $"{_cm}: Ошибка при очистке: {ex.Message}.\r\n\r\nУспешно удалось очистить до возникновения ошибки: {sucs}.";
+                    string msg = $"{_cm}: Ошибка при очистке: {ex.Message}.\r\n\r\nУспешно удалось очистить до возникновения ошибки: {deletedCount}.";
                     DataCleaningLogger.Instance.Write(msg, callerMemberName: nameof(ClearDataByTaskAsync));
                     break;
                 }
@@ -259,20 +259,20 @@ namespace SELLEVEX
 
             if (errors == 0)
             {
-                DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных в БД ИПО завершена успешно. Всего пакетов для удаления {cnt}. Удалено пакетов {sucs}.", callerMemberName: nameof(ClearDataByTaskAsync));
+                DataCleaningLogger.Instance.Write($"{_cm}: Очистка данных в БД ИПО завершена успешно. Всего пакетов для удаления {cnt}. Удалено пакетов {deletedCount}.", callerMemberName: nameof(ClearDataByTaskAsync));
             }
 
             //снимем с задачи отметку
             await RemoveCheckinAsync();
 
             //обновим инф о чистке
-            await UpdateDCAsync(dataCleaningItemId, errors > 0, items, sucs, false);
+            await UpdateDCAsync(dataCleaningItemId, errors > 0, items, deletedCount, false);
         }
 
         /// <summary>
         /// Обновить запись в таблице DataCleaning для отметки об окончании чистки
         /// </summary>
-        public async Task UpdateDCAsync(int dcId, bool isError, List<PackageToDeleteVM> items, int deletedCnt, bool ustop)
+        public async Task UpdateDCAsync(int dcId, bool isError, List<PackageToDeleteVM> items, int deletedCnt, bool stoppedByUser)
         {
             using (var db = new MelviliaDatabaseContext())
             {
@@ -283,7 +283,7 @@ namespace SELLEVEX
                     dc.FinishCleaning = DateTime.Now;
                     dc.IsError = isError;
                     dc.NumberOfDelPackages = deletedCnt;
-                    dc.IsStopDelete = ustop;
+                    dc.IsStopDelete = stoppedByUser;
                     await db.SaveChangesAsync();
                 }
             }

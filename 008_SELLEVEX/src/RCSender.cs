@@ -402,10 +402,10 @@ namespace SELLEVEX
             if (rro.Edses.Any())
                 rroEds = Convert.ToBase64String(rro.Edses.First()?.Data);
 
-            var spis = await DataExtractorSO.GetCaseNumV2Async(doc.Isn);
+            var caseNumber = await DataExtractorSO.GetCaseNumV2Async(doc.Isn);
 
             OutExpansionForSobr expansion = new OutExpansionForSobr();
-            expansion.FillForSobr(answerFormsCodes, rroText, doc.RegNum, rroEds, spis);
+            expansion.FillForSobr(answerFormsCodes, rroText, doc.RegNum, rroEds, caseNumber);
             return expansion;
         }
 

@@ -103,12 +103,12 @@ namespace SelleVex.Controller
                 var inMsgs = GeneralViewModels.In_Message_Repository.Select_List_DoubleDate(db, dateFrom, dateTo);
                 var inFls = GeneralViewModels.In_File_Repository.Select_List_DoubleDate(db, dateFrom, dateTo);
                 var outRcps = GeneralViewModels.Out_Receipt_Repository.Select_List_DoubleDate(db, dateFrom, dateTo);
-                var vwds = GeneralViewModels.In_Message_Viewed_Repository.Select_List_DoubleDate(db, dateFrom, dateTo);
+                var viewedMessages = GeneralViewModels.In_Message_Viewed_Repository.Select_List_DoubleDate(db, dateFrom, dateTo);
 
                 foreach (var inMsg in inMsgs)
                 {
                     var docIn = new DocIn(inMsg.Id);
-                    docIn.FillBy(inMsg.MessageGuid, inMsg.DateSend, inMsg.CREATE_DATE, inMsg.ReceiveDate, inMsg.SENDER_ID_ABONENT, inMsg.SENDER_ID, inMsg.SENDER_NAME, inMsg.Reg_Number, inMsg.Regdate, inMsg.Contents?.Trim(), inMsg.Author, inMsg.Confident, inMsg.Message_Type, inMsg.Status, inMsg.Refusal_Reason, inMsg.Refusal_Date, inMsg.RepeatType, inMsg.Hidden, vwds.Any(x => x.MESSAGE_ID == inMsg.Id && x.UserIdMELVILIA == SharedSettings.Current.UserId), inMsg.PackageId, inMsg.UserIdMELVILIA, inMsg.IsOais);
+                    docIn.FillBy(inMsg.MessageGuid, inMsg.DateSend, inMsg.CREATE_DATE, inMsg.ReceiveDate, inMsg.SENDER_ID_ABONENT, inMsg.SENDER_ID, inMsg.SENDER_NAME, inMsg.Reg_Number, inMsg.Regdate, inMsg.Contents?.Trim(), inMsg.Author, inMsg.Confident, inMsg.Message_Type, inMsg.Status, inMsg.Refusal_Reason, inMsg.Refusal_Date, inMsg.RepeatType, inMsg.Hidden, viewedMessages.Any(x => x.MESSAGE_ID == inMsg.Id && x.UserIdMELVILIA == SharedSettings.Current.UserId), inMsg.PackageId, inMsg.UserIdMELVILIA, inMsg.IsOais);
                     foreach (var file in inFls.Where(x => x.InMessage != null && x.InMessage.Id == inMsg.Id))
                         docIn.AttachedFileList.Add(new In_File_ViewModel(inMsg.Id, file.Id, file.RealName, file.AttachName, file.Size, file.CountEDS, file.CertOwner, file.ServiceTag, (int)file.Folder_Num, file.BlocksCount, file.AttachmentId));
                     docIn.FileCount = docIn.AttachedFileList.Count;

@@ -599,12 +599,12 @@ namespace SelleVex.FormatSmdo
 
             Log(Directory.Exists(folderPath) ? $"Директория {folderPath} существует" : $"Директория {folderPath} не существует", isOais);
             int tries = 20;
-            bool tryAgane = true;
+            bool tryAgain = true;
             var expStr = "";
-            while (tryAgane)
+            while (tryAgain)
             {
                 --tries;
-                if (tries <= 0) tryAgane = false;
+                if (tries <= 0) tryAgain = false;
                 try
                 {
                     Log($"Начало выгрузки файла - {fileName} (файл {newFileName}), РК №{rc.RegNum} от {rc.DocDate.ToShortDateString()}. Попыток осталось - {tries}", isOais);
@@ -615,7 +615,7 @@ namespace SelleVex.FormatSmdo
                     var exportPath = Path.Combine(folderPath, expStr);
                     if (File.Exists(exportPath))
                     {
-                        tryAgane = false;
+                        tryAgain = false;
                         Log($"Файл выгружен по пути {exportPath}.", isOais);
                     }
                     else

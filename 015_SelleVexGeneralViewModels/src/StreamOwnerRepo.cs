@@ -64,8 +64,8 @@ namespace SelleVex.GeneralViewModels
 
                     if (actual != null)
                     {
-                        bool isoline= Melvilia_User_Activity_Repository.IsUserOnline(null, actual.UserId, out string host);
-                        if(isoline)
+                        bool isOnline= Melvilia_User_Activity_Repository.IsUserOnline(null, actual.UserId, out string host);
+                        if(isOnline)
                         {
                         	SharedVariables.UpdateStreamOwnerChaged(new LoaderItem(actual.UserId == SharedSettings.Current.UserId, actual.UserId, actual.Host));
                         	return;

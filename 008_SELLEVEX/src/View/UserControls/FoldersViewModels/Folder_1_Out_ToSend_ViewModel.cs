@@ -334,8 +334,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             // were selected, the first row is selected instead.
             if (previousIds.Length > 0)
             {
-                var docTowSelect = DocumentList.Where(x => previousIds.Contains(x.Isn)).ToArray();
-                docTowSelect.ForEach(x => x.IsSelected = true);
+                var docsToSelect = DocumentList.Where(x => previousIds.Contains(x.Isn)).ToArray();
+                docsToSelect.ForEach(x => x.IsSelected = true);
             }
             else
             {
