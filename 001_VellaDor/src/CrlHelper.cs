@@ -21,12 +21,12 @@ namespace VellaDor
                 var expired = GetExpiredCrls();
                 if (expired.Count > 0)
                 {
-                    EdMessa.ShowWarning("Истёк срок действия СОС:\r\n\r\n" + string.Join("\r\n", expired) + "\r\n\r\nОбновите списки отозванных сертификатов.", "Проверка СОС");
+                    EdMessageBox.ShowWarning("Истёк срок действия СОС:\r\n\r\n" + string.Join("\r\n", expired) + "\r\n\r\nОбновите списки отозванных сертификатов.", "Проверка СОС");
                 }
             }
             catch (Exception ex)
             {
-                EdMessa.ShowError(ex.GetRootMessage(), "Проверка СОС");
+                EdMessageBox.ShowError(ex.GetRootMessage(), "Проверка СОС");
             }
         }
 

@@ -38,13 +38,13 @@ namespace VellaDor
 
                 if (resp.error == KpErrors.PASSWORD_FIAL_25537)
                 {
-                    EdMessa.ShowWarning("Неверный пароль.", "Внимание");
+                    EdMessageBox.ShowWarning("Неверный пароль.", "Внимание");
                     return;
                 }
 
                 if (resp.cokX509 == null)
                 {
-                    EdMessa.ShowError(resp.error.ToString(), "Ошибка");
+                    EdMessageBox.ShowError(resp.error.ToString(), "Ошибка");
                     return;
                 }
 
@@ -54,15 +54,15 @@ namespace VellaDor
                     switch (importResult)
                     {
                         case 0:
-                            EdMessa.ShowInfo("Импорт сертификата в хранилище текущего пользователя завершен успешно.", "Информация");
+                            EdMessageBox.ShowInfo("Импорт сертификата в хранилище текущего пользователя завершен успешно.", "Информация");
                             break;
 
                         case AvCmResult.AVCMR_ALREADY_EXISTS:
-                            EdMessa.ShowWarning("Сертификат не добавлен, уже существует.", "Внимание");
+                            EdMessageBox.ShowWarning("Сертификат не добавлен, уже существует.", "Внимание");
                             break;
 
                         default:
-                            EdMessa.ShowError(importResult.ToString(), "Ошибка");
+                            EdMessageBox.ShowError(importResult.ToString(), "Ошибка");
                             break;
                     }
                 }
@@ -80,7 +80,7 @@ namespace VellaDor
             }
             catch (Exception ex)
             {
-                EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
+                EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка");
             }
         }
     }

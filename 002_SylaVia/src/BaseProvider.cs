@@ -80,7 +80,7 @@ namespace SylaVia
 				strCardList = String.Join(";\r\n\t", availableCardList);
 			}
 
-			EdMessa.ShowInfo("Сведения о пользователе:\r\n\r\n"
+			EdMessageBox.ShowInfo("Сведения о пользователе:\r\n\r\n"
 				+ "Логин: " + login + "\r\n"
 				+ "ФИО: " + fio + "\r\n"
 				+ "Подразделение: " + dep + "\r\n"

@@ -19,7 +19,7 @@ namespace SylaVia
 
             if (q0.data.getDocRc == null)
             {
-                EdMessa.ShowInfo("РК не найдена", "Информация");
+                EdMessageBox.ShowInfo("РК не найдена", "Информация");
                 return;
             }
 

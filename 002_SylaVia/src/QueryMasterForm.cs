@@ -122,7 +122,7 @@ namespace SylaVia
 			    arr.Contains("merge") ||
 			    arr.Contains("create"))
 			{
-				EdMessa.ShowStop("Запрос не должен содержать команды изменения данных.","Стоп");
+				EdMessageBox.ShowStop("Запрос не должен содержать команды изменения данных.","Стоп");
 				return;
 			}
 			// Disabling the form blocks a second run while this one waits. DoEvents lets the
@@ -156,7 +156,7 @@ namespace SylaVia
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.GetRootMessage(),"Ошибка");
+				EdMessageBox.ShowError(ex.GetRootMessage(),"Ошибка");
 			}
 			// This runs after both success and error, because the catch does not rethrow.
 			Enabled = true;

@@ -65,7 +65,7 @@ namespace SylaVia
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.GetRootMessage(), "Регистрация");
+				EdMessageBox.ShowError(ex.GetRootMessage(), "Регистрация");
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace SylaVia
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.GetRootMessage(), "Регистрация");
+				EdMessageBox.ShowError(ex.GetRootMessage(), "Регистрация");
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace SylaVia
 			var dg = docGroupsListBox.SelectedItem as EdDocGroupModel;
 			if (card == null || dg == null)
 			{
-				EdMessa.ShowStop("Выберите картотеку и группу документов.", "Регистрация");
+				EdMessageBox.ShowStop("Выберите картотеку и группу документов.", "Регистрация");
 				return;
 			}
 			Department_CL[] whos = (whosListBox.ItemsSource as IEnumerable<Department_CL>)?.Where(x => x.SelectedInList).ToArray() ?? new Department_CL[0];
@@ -120,13 +120,13 @@ namespace SylaVia
 				await _provider.CheckDocGroupTermExecSettingsAsync(dg.Isn);
 				if (whos.Length == 0 && await _provider.IsnDocGroupRequiredWhomAsync(dg.Isn))
 				{
-					EdMessa.ShowStop("Для выбранной группы документов реквизит «Кому» обязателен: отметьте адресатов.", "Регистрация");
+					EdMessageBox.ShowStop("Для выбранной группы документов реквизит «Кому» обязателен: отметьте адресатов.", "Регистрация");
 					return;
 				}
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.GetRootMessage(), "Регистрация");
+				EdMessageBox.ShowError(ex.GetRootMessage(), "Регистрация");
 				return;
 			}
 			Result = new RegDialogResult

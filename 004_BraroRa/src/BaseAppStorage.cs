@@ -54,7 +54,7 @@ namespace BraroRa
                 }
                 catch (Exception ex)
                 {
-                    EdMessa.ShowError(ex.Message, "Чтение настроек");
+                    EdMessageBox.ShowError(ex.Message, "Чтение настроек");
                 }
             }
             _container = new T();

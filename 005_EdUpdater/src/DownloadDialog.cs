@@ -65,7 +65,7 @@ namespace EdUpdater
 
 			if (e.Error != null)
 			{
-				EdMessa.ShowError(e.Error.GetRootMessage(), "Загрузка обновления");
+				EdMessageBox.ShowError(e.Error.GetRootMessage(), "Загрузка обновления");
 				DialogResult = DialogResult.Cancel;
 				return;
 			}

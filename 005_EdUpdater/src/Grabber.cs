@@ -76,7 +76,7 @@ namespace EdUpdater
 			}
 
 			if (!string.IsNullOrEmpty(error))
-				EdMessa.ShowError(error, "Проверка обновления");
+				EdMessageBox.ShowError(error, "Проверка обновления");
 
 			return response;
 		}
@@ -96,7 +96,7 @@ namespace EdUpdater
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.Message, "Ошибка");
+				EdMessageBox.ShowError(ex.Message, "Ошибка");
 				fileName = null;
 			}
 
@@ -119,7 +119,7 @@ namespace EdUpdater
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.Message, "Ошибка");
+				EdMessageBox.ShowError(ex.Message, "Ошибка");
 				result = null;
 			}
 

@@ -56,7 +56,7 @@ namespace EdUpdater
 		public void InformIfUpdateAvailable(bool showMsg = true)
 		{
 			if (IsUpdateAvail && showMsg)
-				EdMessa.ShowInfo($"Доступно обновление до версии {_newVersion}. " +
+				EdMessageBox.ShowInfo($"Доступно обновление до версии {_newVersion}. " +
 						 "Закройте приложение и запустите ярлык \"Обновление\" или скачайте файлы для обновления с сайта www.update-server.example", "Информация");
 		}
 

@@ -43,7 +43,7 @@ namespace EdUpdater
 				{
 					if (attempt == maxAttempts)
 					{
-						EdMessa.ShowError(ex.Message, "Проверка обновления");
+						EdMessageBox.ShowError(ex.Message, "Проверка обновления");
 					}
 				}
 

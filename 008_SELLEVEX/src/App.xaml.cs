@@ -64,7 +64,7 @@ namespace SELLEVEX
         {
             if (!CheckSingleInstanceApp())
             {
-                EdMessa.ShowWarning("ИПО СМДО уже запущено.", "Информация");
+                EdMessageBox.ShowWarning("ИПО СМДО уже запущено.", "Информация");
                 Current.Shutdown();
                 return;
             }
@@ -85,7 +85,7 @@ namespace SELLEVEX
                 }
                 catch (Exception ex)
                 {
-                    EdMessa.ShowError(ex.Message, "Ошибка");
+                    EdMessageBox.ShowError(ex.Message, "Ошибка");
                 }
                 Environment.Exit(0);
                 return;
@@ -95,7 +95,7 @@ namespace SELLEVEX
 
             try { OnStartChecker.TryReadSettings(null); }
             catch (AppKillRequestException) { Current.Shutdown(); return; }
-            catch (Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Чтение настроек"); }
+            catch (Exception ex) { EdMessageBox.ShowError(ex.GetRootMessage(), "Чтение настроек"); }
             TraceLogger.Instance.Write($"Размер буфера записи файлов: {SharedSettings.Current.FileBlockLen} МБ", nameof(App_Startup));
 
             if (SharedSettings.Current.SedIsGrafApi == DbApi.graf) Hatiko.Init(DeloApiKind.Graf); else Hatiko.Init(DeloApiKind.EAPI);
@@ -198,12 +198,12 @@ namespace SELLEVEX
             var um = new UpdateManager(AppForUpdate.SELLEVEX, Assembly.GetExecutingAssembly(), isupMaster, sjs.LocalUpdateSource);
             if (um.IsUpdateAvail == false)
             {
-                EdMessa.ShowInfo("У вас актуальная версия ИПО СМДО.", "Информация");
+                EdMessageBox.ShowInfo("У вас актуальная версия ИПО СМДО.", "Информация");
                 return;
             }
 
             if (um.DownloadUpdate())
-                EdMessa.ShowInfo("Обновление успешно завершено. Перезапустите модуль.", "Информация");
+                EdMessageBox.ShowInfo("Обновление успешно завершено. Перезапустите модуль.", "Информация");
         }
 
         private bool IsAllComponentsOnline()
@@ -217,7 +217,7 @@ namespace SELLEVEX
             if (isInstalled == false)
             {
                 lw.Close();
-                EdMessa.ShowError("Не найдены библиотеки клиента СЭД.\r\nВыполните переустановку клиента СЭД.", "Ошибка");
+                EdMessageBox.ShowError("Не найдены библиотеки клиента СЭД.\r\nВыполните переустановку клиента СЭД.", "Ошибка");
                 return false;
             }
 
@@ -230,7 +230,7 @@ namespace SELLEVEX
             catch (Exception ex)
             {
                 lw.Close();
-                EdMessa.ShowError(ex.Message, "Проверка наличия Авеста");
+                EdMessageBox.ShowError(ex.Message, "Проверка наличия Авеста");
                 TraceLogger.Instance.Write("Проверка наличия Авеста: " + ex.GetRootMessage(), nameof(IsAllComponentsOnline));
                 return false;
             }
@@ -254,7 +254,7 @@ namespace SELLEVEX
                 if (!schemaIsValid)
                 {
                     lw?.Close();
-                    EdMessa.ShowWarning(
+                    EdMessageBox.ShowWarning(
                         "Модель БД не соотвествует модели приложения",
                         "Внимание"
                     );
@@ -267,7 +267,7 @@ namespace SELLEVEX
             catch (Exception ex)
             {
                 lw?.Close();
-                EdMessa.ShowError(
+                EdMessageBox.ShowError(
                     $"Обновление БД:\r\n{ex.GetRootMessage()}",
                     "Проверка БД"
                 );
@@ -288,7 +288,7 @@ namespace SELLEVEX
                 {
                     if (!BaseRepo.CheckDBComplianceWithAppVersion(majorVer, minorVer, out string strVersionDB))
                     {
-                        EdMessa.ShowError(
+                        EdMessageBox.ShowError(
                             $"Версия БД ИПО_СМДО {strVersionDB} не соответствует версии приложения {Constants.SOFTWARE_VERSION}." +
                             $"Приложение будет закрыто. Необходимо обновить приложение.",
                             "Проверка версии БД ИПО_СМДО"
@@ -298,7 +298,7 @@ namespace SELLEVEX
                 }
                 catch (Exception ex)
                 {
-                    EdMessa.ShowError($"Проверка соответствия модели БД и версии приложения:\r\n{ex.GetRootMessage()}", "Проверка версии БД");
+                    EdMessageBox.ShowError($"Проверка соответствия модели БД и версии приложения:\r\n{ex.GetRootMessage()}", "Проверка версии БД");
                 }
                 /////////////////////////Проверка версии БД и версии приложения
             }

@@ -23,16 +23,16 @@ namespace SELLEVEX {
 				foreach(var file in doc.AttachedFileList) {
 					try {
 						bool cont=await SignInternalAsync(doc, file, cert87);
-						if(!cont) { EdMessa.ShowInfo($"Операция подписания завершена. Обработано документов: {c_ok}.\r\nОбновите список для отправки.","Информация"); return; }
+						if(!cont) { EdMessageBox.ShowInfo($"Операция подписания завершена. Обработано документов: {c_ok}.\r\nОбновите список для отправки.","Информация"); return; }
 					} catch(AvException ae) {
 						if((int)ae.ResultCode != NonbindDeviceCode)
-							EdMessa.ShowError(ae.ResultCode.GetDescriptionV2(), "Ошибка");
+							EdMessageBox.ShowError(ae.ResultCode.GetDescriptionV2(), "Ошибка");
 						failed=true; break;
-					} catch(Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Ошибка"); failed=true; break; }
+					} catch(Exception ex) { EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка"); failed=true; break; }
 				}
 				if(!failed) c_ok++;
 			}
-			EdMessa.ShowInfo($"Операция подписания завершена. Обработано документов: {c_ok}.\r\nОбновите список для отправки.","Информация");
+			EdMessageBox.ShowInfo($"Операция подписания завершена. Обработано документов: {c_ok}.\r\nОбновите список для отправки.","Информация");
 		}
 		public static async Task SignSomeFilesAsync(DocOut doc, FileOut[] files) {
 			var cert87=await GetCertsToSignAsync(); if(cert87==null) return;
@@ -41,11 +41,11 @@ namespace SELLEVEX {
 					await SignInternalAsync(doc, f, cert87);
 				} catch(AvException ae) {
 					if((int)ae.ResultCode != NonbindDeviceCode)
-						EdMessa.ShowError(ae.ResultCode.GetDescriptionV2(), "Ошибка");
+						EdMessageBox.ShowError(ae.ResultCode.GetDescriptionV2(), "Ошибка");
 					return;
-				} catch(Exception ex) { EdMessa.ShowError(ex.GetRootMessage(), "Ошибка"); return; }
+				} catch(Exception ex) { EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка"); return; }
 			}
-			EdMessa.ShowInfo("Операция подписания завершена.", "Информация");
+			EdMessageBox.ShowInfo("Операция подписания завершена.", "Информация");
 		}
 
 		private static async Task<Certificate_M87> GetCertsToSignAsync() {

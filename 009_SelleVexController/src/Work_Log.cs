@@ -67,7 +67,7 @@ namespace SelleVex.Controller
                             {
                                 var msg = $"Размер БД ИПО ({name}) превышает {SharedSettings.Current.MelviliaDbOverSizeWarning} ГБ ({size}), рекомендуется в оснастке \"Администрирование\" выполнить очистку БД ИПО.";
                                 TraceLogger.Instance.Write(msg, "CheckSize");
-                                EdMessa.ShowInfo(msg, "Информация");
+                                EdMessageBox.ShowInfo(msg, "Информация");
                                 reader.Close();
                                 connection.Close();
                                 break;

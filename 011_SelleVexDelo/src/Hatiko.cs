@@ -57,7 +57,7 @@ namespace SelleVex.Delo
                 }
             }
             if (!SelleVex.Parameters.SharedVariables.HasSmdoDocPar)
-                GarbeVio.EdMessa.ShowWarning("Проверьте наличие доп. реквизита SMDO_DOCPARENT в БД СЭД.", "Внимание");
+                GarbeVio.EdMessageBox.ShowWarning("Проверьте наличие доп. реквизита SMDO_DOCPARENT в БД СЭД.", "Внимание");
 
             Loggers.TraceLogger.Instance.Write("LoginAsync OK");
 

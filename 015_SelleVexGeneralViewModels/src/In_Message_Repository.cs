@@ -74,7 +74,7 @@ namespace SelleVex.GeneralViewModels
                         tran.Rollback();
                         TraceLogger.Instance.Write("Ошибка при сохранении файлов в БД ИПО:");
                         TraceLogger.Instance.Write(ex, "Insert");
-                        EdMessa.ShowWarning("Ошибка при сохранении файлов в БД ИПО. " + ex.Message, "Внимание");
+                        EdMessageBox.ShowWarning("Ошибка при сохранении файлов в БД ИПО. " + ex.Message, "Внимание");
                         throw;
                     }
                 }
@@ -140,7 +140,7 @@ namespace SelleVex.GeneralViewModels
                 {
                     TraceLogger.Instance.Write("`Ошибка при сохранении файлов в БД ИПО:");
                     TraceLogger.Instance.Write(mem, "Insert");
-                    EdMessa.ShowWarning("Ошибка при сохранении файлов в БД ИПО при разборе вх. документа № " + inMessage.Reg_Number +
+                    EdMessageBox.ShowWarning("Ошибка при сохранении файлов в БД ИПО при разборе вх. документа № " + inMessage.Reg_Number +
                         " от " + inMessage.Regdate?.ToShortDateString() + ": " +
                         "Выдано исключение типа \"System.OutOfMemoryException\". Приложение будет закрыто.", "Внимание");
                     out_of_mem = true;
@@ -149,7 +149,7 @@ namespace SelleVex.GeneralViewModels
                 {
                     TraceLogger.Instance.Write("Ошибка при сохранении файлов в БД ИПО:");
                     TraceLogger.Instance.Write(ex, "Insert");
-                    EdMessa.ShowWarning("Ошибка при сохранении файлов в БД ИПО. " + ex.Message, "Внимание");
+                    EdMessageBox.ShowWarning("Ошибка при сохранении файлов в БД ИПО. " + ex.Message, "Внимание");
                 }
             }
 

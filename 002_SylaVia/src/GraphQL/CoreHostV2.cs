@@ -222,7 +222,7 @@ namespace SylaVia.GraphQL
 				availableCardsString = string.Join(";\r\n\t", availableCardList);
 			}
 
-			EdMessa.ShowInfo(
+			EdMessageBox.ShowInfo(
 				"Сведения о пользователе:" + "\r\n" +
 				"\r\n" +
 				"Логин: " + login + "\r\n" +

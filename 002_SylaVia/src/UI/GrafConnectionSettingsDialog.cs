@@ -32,7 +32,7 @@ namespace SylaVia.UI
             this._denyAccept = true;
             if (string.IsNullOrEmpty(this.srvTB.Text) || string.IsNullOrEmpty(this.usrTB.Text) || string.IsNullOrEmpty(this.pwdTB.Password))
             {
-                EdMessa.ShowStop("Заполните все поля","Стоп");
+                EdMessageBox.ShowStop("Заполните все поля","Стоп");
                 return;
             }
             try
@@ -43,14 +43,14 @@ namespace SylaVia.UI
                 using (CoreHostV2 ch = new CoreHostV2(this.srvTB.Text))
                 {
                     await ch.LoginAsync(this.usrTB.Text, this.pwdTB.Password);
-                    EdMessa.ShowInfo("Проверка подключения успешно завершена, приложение будет закрыто.","Информация");
+                    EdMessageBox.ShowInfo("Проверка подключения успешно завершена, приложение будет закрыто.","Информация");
                     this._denyAccept = false; this.DialogResult = true;
                     this.Close();
                 }
             }
             catch (Exception x)
             {
-                EdMessa.ShowError(x.GetRootMessage(),"Ошибка");
+                EdMessageBox.ShowError(x.GetRootMessage(),"Ошибка");
                 this._denyAccept = true;
             }
             finally

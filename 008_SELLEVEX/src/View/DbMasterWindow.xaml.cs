@@ -251,7 +251,7 @@ namespace SELLEVEX.View
         /// </summary>
         private void createLGButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!EdMessa.IsAgree("Создать имя входа?", "Подтверждение", MessageBoxIcon.Question)) return;
+            if (!EdMessageBox.IsAgree("Создать имя входа?", "Подтверждение", MessageBoxIcon.Question)) return;
             if (string.IsNullOrEmpty(dbNameTextBox.Text) || string.IsNullOrEmpty(ownNameTextBox.Text) ||
                     string.IsNullOrEmpty(ownOPassTextBox.Password) || string.IsNullOrEmpty(ownRPassTextBox.Password))
             {

@@ -109,12 +109,12 @@ namespace VellaDor.CryptAPI.Avest
 					AvConnector.Reconnect();
 					ProcessIncomeData();
 					_vm.Init(_pms);
-					EdMessa.ShowInfo("Сертификаты актуализированы", "Информация");
+					EdMessageBox.ShowInfo("Сертификаты актуализированы", "Информация");
 				});
 			}
 			catch (Exception ex)
 			{
-				EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
+				EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка");
 			}
 			finally
 			{

@@ -120,7 +120,7 @@ namespace VellaDor.CryptAPI.Avest
 				}
 				catch (Exception ex)
 				{
-					EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
+					EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка");
 				}
 			}
 		}

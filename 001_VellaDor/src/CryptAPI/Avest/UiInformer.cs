@@ -13,7 +13,7 @@ namespace VellaDor.CryptAPI.Avest
             var res = EdCrypto.AvCmShowObjectInfo(handle, "Сведения об объекте", string.Empty, "Закрыть");
             if (res != AvCmResult.AVCMR_SUCCESS && res != AvCmResult.AVCMR_USER_CANCEL)
             {
-                EdMessa.ShowError($"{res.GetDescriptionV2()} ({res})", "Сведения об объекте");
+                EdMessageBox.ShowError($"{res.GetDescriptionV2()} ({res})", "Сведения об объекте");
             }
         }
     }

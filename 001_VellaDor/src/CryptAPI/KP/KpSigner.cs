@@ -30,14 +30,14 @@ namespace VellaDor.CryptAPI.KP
       {
         if (atrCert.BaseSerial != sok.SerialNumber)
         {
-          EdMessa.ShowError("При подписании были использованы атрибутные сертификаты не предназначенные для сертификата ID-карты","Ошибка");
+          EdMessageBox.ShowError("При подписании были использованы атрибутные сертификаты не предназначенные для сертификата ID-карты","Ошибка");
           File.Delete(sigFilePath);
           return;
         }
       }
 
       if (!sok.SerialNumber.Equals(editorInfo.Signs[0].Certs[0].SerialNumber) 
-        && !EdMessa.IsAgree("Сертификат на ID-карте:\r\n\r\n'" + editorInfo.Signs[0].Certs[0].HolderName + 
+        && !EdMessageBox.IsAgree("Сертификат на ID-карте:\r\n\r\n'" + editorInfo.Signs[0].Certs[0].HolderName + 
         "'\r\n\r\nне соответствует сертификату, выбранному для подписания:\r\n\r\n'" + sok.HolderName + 
         "'\r\n\r\nСохранить подпись, созданную с использованием сертификата с ID-карты?", "Запрос", MessageBoxIcon.Question))
       {

@@ -90,7 +90,7 @@ namespace VellaDor.CryptAPI.KP
       }
       catch (Exception ex)
       {
-        EdMessa.ShowError(ex.Message, "Поиск NTClientSoftware");
+        EdMessageBox.ShowError(ex.Message, "Поиск NTClientSoftware");
       }
 
       return path;

@@ -18,7 +18,7 @@ namespace SELLEVEX.View.Windows
 		{
 			if (string.IsNullOrEmpty(srvTB.Text) || string.IsNullOrEmpty(usrTB.Text) || string.IsNullOrEmpty(pwdTB.Password))
 			{
-				EdMessa.ShowStop("Заполните все поля", "Стоп");
+				EdMessageBox.ShowStop("Заполните все поля", "Стоп");
 				return;
 			}
 			try
@@ -26,14 +26,14 @@ namespace SELLEVEX.View.Windows
 				using (var ch = new CoreHostV2(srvTB.Text))
 				{
 					await ch.LoginAsync(usrTB.Text, pwdTB.Password);
-					EdMessa.ShowInfo("Проверка подключения успешно завершена, приложение будет закрыто.", "Информация");					
+					EdMessageBox.ShowInfo("Проверка подключения успешно завершена, приложение будет закрыто.", "Информация");					
 					DialogResult = true;
 					Close();
 				}
 			}
 			catch (System.Exception es)
 			{
-				EdMessa.ShowError(es.GetRootMessage(), "Ошибка");
+				EdMessageBox.ShowError(es.GetRootMessage(), "Ошибка");
 			}
 		}
 	}

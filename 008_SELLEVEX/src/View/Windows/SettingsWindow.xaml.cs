@@ -176,7 +176,7 @@ namespace SELLEVEX.View.Windows
                 }
                 catch (Exception ex)
                 {
-                    EdMessa.ShowError("Не удалось сохранить настройки в БД ИПО: " + ex.GetRootMessage(), "Настройки");
+                    EdMessageBox.ShowError("Не удалось сохранить настройки в БД ИПО: " + ex.GetRootMessage(), "Настройки");
                     return;
                 }
             }
@@ -270,9 +270,9 @@ namespace SELLEVEX.View.Windows
         private static void ShowCheckResult(bool online, string errors)
         {
             if (online)
-                EdMessa.ShowInfo("Подключение выполнено успешно.", "Проверка подключения");
+                EdMessageBox.ShowInfo("Подключение выполнено успешно.", "Проверка подключения");
             else
-                EdMessa.ShowError(errors, "Проверка подключения");
+                EdMessageBox.ShowError(errors, "Проверка подключения");
         }
 
         /// <summary>

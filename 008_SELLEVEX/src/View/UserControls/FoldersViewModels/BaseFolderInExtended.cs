@@ -183,7 +183,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 		try {
 			var db_in_file = await In_File_Repository.FindByIdAsync(SelectedFile.Id);
 			if (db_in_file == null) {
-				EdMessa.ShowStop("Тело входящего документа не найдено, возможно он удалён в результате чистки.", "Стоп");
+				EdMessageBox.ShowStop("Тело входящего документа не найдено, возможно он удалён в результате чистки.", "Стоп");
 				return;
 			}
 
@@ -206,7 +206,7 @@ internal abstract class BaseFolderInExtended : BaseFolderIn
 			WindowHelper.ShowPkcsMessageInfo(MainWindow.Instance, fPath, db_in_file.RealName, sigs.ToArray());
 		}
 		catch (Exception ex) {
-			EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
+			EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка");
 		}
 		finally {
 			MainWindow.Instance.ChangeUiForUpdateData(false);

@@ -425,7 +425,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             if (SharedSettings.Current.ACsForCfs?.FirstOrDefault() != null)
                 certInfo = $"{certInfo}', атрибутных сертификатов будет добавлено - {SharedSettings.Current.ACsForCfs.Length}";
 
-            if (GarbeVio.EdMessa.IsAgree($"Операция выполнит подписание всех файлов в {dc} РК {certInfo}.\r\n\r\nЖелаете продолжить?",
+            if (GarbeVio.EdMessageBox.IsAgree($"Операция выполнит подписание всех файлов в {dc} РК {certInfo}.\r\n\r\nЖелаете продолжить?",
                                            "Запрос",
                                            MessageBoxIcon.Question))
             {
@@ -456,7 +456,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             var cfs = SelectedDocOut.AttachedFileList.Where(x => x.IsChecked).ToArray();
             if (cfs.Length == 0)
             {
-                GarbeVio.EdMessa.ShowInfo("Отметьте галочкой файлы для подписания", "Информация");
+                GarbeVio.EdMessageBox.ShowInfo("Отметьте галочкой файлы для подписания", "Информация");
                 return;
             }
 
@@ -501,7 +501,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 // Any failure, including in the Base64 decoding or the file writes, is shown
                 // through its root message; the finally block always restores the UI and the
                 // progress text.
-                GarbeVio.EdMessa.ShowError(ex.GetRootMessage(), "Ошибка");
+                GarbeVio.EdMessageBox.ShowError(ex.GetRootMessage(), "Ошибка");
             }
             finally
             {

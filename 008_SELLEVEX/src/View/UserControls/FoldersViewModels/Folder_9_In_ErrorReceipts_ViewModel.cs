@@ -214,7 +214,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             BaseDataList<ListInErrorReceipts, In_Receipt_Error_ViewModel>.Instance.UpdateAddrsAndReceipts(selectedErrorRecept);
             SelectedErrorRecept = selectedErrorRecept;
             OnPropertyChanged(nameof(SelectedErrorRecept));
-            EdMessa.ShowInfo("Данные обновлены.", "Информация");
+            EdMessageBox.ShowInfo("Данные обновлены.", "Информация");
         }
     }
 }

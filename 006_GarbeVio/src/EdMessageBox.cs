@@ -5,7 +5,7 @@ namespace GarbeVio
     /// <summary>
     /// Модальные окна сообщений (WinForms)
     /// </summary>
-    public static class EdMessa
+    public static class EdMessageBox
     {
         public static void ShowInfo(string text, string caption)
         {
@@ -39,14 +39,14 @@ namespace GarbeVio
     /// <summary>
     /// Показ строки в окне сообщения
     /// </summary>
-    public static class EdMessaExtensions
+    public static class EdMessageBoxExtensions
     {
-        public static void ShowInfo(this string text, string caption) => EdMessa.ShowInfo(text, caption);
+        public static void ShowInfo(this string text, string caption) => EdMessageBox.ShowInfo(text, caption);
 
-        public static void ShowWarning(this string text, string caption) => EdMessa.ShowWarning(text, caption);
+        public static void ShowWarning(this string text, string caption) => EdMessageBox.ShowWarning(text, caption);
 
-        public static void ShowError(this string text, string caption) => EdMessa.ShowError(text, caption);
+        public static void ShowError(this string text, string caption) => EdMessageBox.ShowError(text, caption);
 
-        public static void ShowStop(this string text, string caption) => EdMessa.ShowStop(text, caption);
+        public static void ShowStop(this string text, string caption) => EdMessageBox.ShowStop(text, caption);
     }
 }
