@@ -4,7 +4,7 @@ using GarbeVio;
 
 namespace DravoLio
 {
-	public sealed class BindableTreeNode<T> : ZalvoRio
+	public sealed class BindableTreeNode<T> : BindableNodeBase
 	{
 		public ObservableCollection<BindableTreeNode<T>> Nodes { get; set; }
 		private BindableTreeNode<T> _Parent;

@@ -3,7 +3,7 @@ namespace DravoLio
     /// <summary>
     /// Базовый класс привязываемых узлов (то же, что EdBaseViewModel)
     /// </summary>
-    public abstract class ZalvoRio : EdBaseViewModel
+    public abstract class BindableNodeBase : EdBaseViewModel
     {
     }
 }
