@@ -125,7 +125,7 @@ namespace SelleVex.jalneLio
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/file_type/v1/search");
             message.Content = new StringContent("{\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
+                    + "[{\"value\":" + JsonConvert.ToString(filterValue) + ",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
@@ -138,7 +138,7 @@ namespace SelleVex.jalneLio
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/sed_type/v1/search");
             message.Content = new StringContent("{\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
+                    + "[{\"value\":" + JsonConvert.ToString(filterValue) + ",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
@@ -151,7 +151,7 @@ namespace SelleVex.jalneLio
             string filterValue = parameters[RequestBuilderParameterType.FilterValue];
             var message = new HttpRequestMessage(HttpMethod.Post, "api/smdo_nsi/subscriber/v1/search");
             message.Content = new StringContent("{\"" + filterName + "\":"
-                    + "[{\"value\":\"" + filterValue + "\",\"operation\":\"like\"}]}");
+                    + "[{\"value\":" + JsonConvert.ToString(filterValue) + ",\"operation\":\"like\"}]}");
             message.Content.Headers.ContentType = new MediaTypeHeaderValue(const_app_js);
             return message;
         }
