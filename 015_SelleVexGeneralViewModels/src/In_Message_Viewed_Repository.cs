@@ -16,7 +16,7 @@ namespace SelleVex.GeneralViewModels
             InMsgViewed[] msgViewed = new InMsgViewed[] { };
             var result = await (from viewedMsg in db.In_Messages_Viewed
                                    join inMsg in db.In_Messages on viewedMsg.MESSAGE_ID equals inMsg.Id
-                                   where inMsg.ReceiveDate >= trackedDate && (int)inMsg.Status == 20
+                                   where inMsg.ReceiveDate >= trackedDate && inMsg.Status == SelleVex.Enumerates.IncomingDocumentStatus._20_DeliveredAndConfirmed
                                    select new { viewedMsg.Id, viewedMsg.MESSAGE_ID, viewedMsg.UserIdMELVILIA }).ToArrayAsync();
             //result в любом случае будет возвращать объект, однако он может оказаться пуст
             if (result != null)

@@ -171,7 +171,7 @@ namespace SelleVex.GeneralViewModels
             
 
             db.Faster();
-            var tempMessages = await db.Out_Messages.Where(x => (int)x.Status != 200 && x.DateSent >= trackedDate)
+            var tempMessages = await db.Out_Messages.Where(x => x.Status != OutMessageStatus.ДокумУспешнОтправл && x.DateSent >= trackedDate)
                 .Select(x => new
                 {
                     x.Id,
@@ -318,7 +318,7 @@ namespace SelleVex.GeneralViewModels
             List<DocOutSending> messagesSent = new List<DocOutSending>();
             using (var db = new MelviliaDatabaseContext())
             {
-                var tempMessage = db.Out_Messages.AsNoTracking().Where(x => (int)x.Status != 200 && x.DateSent >= trackedDate).ToList();
+                var tempMessage = db.Out_Messages.AsNoTracking().Where(x => x.Status != OutMessageStatus.ДокумУспешнОтправл && x.DateSent >= trackedDate).ToList();
                 foreach (var message in tempMessage)
                 {
                     if (!messagesId.Contains(message.Id))
@@ -414,7 +414,7 @@ namespace SelleVex.GeneralViewModels
 
         public static async Task<Out_Message[]> SelectMessages_AllSentAsync(MelviliaDatabaseContext db, DateTime trackedDate)
         {
-            var result = await db.Out_Messages.AsNoTracking().Where(x => (int)x.Status == 200 && x.DateSent >= trackedDate).ToArrayAsync();
+            var result = await db.Out_Messages.AsNoTracking().Where(x => x.Status == OutMessageStatus.ДокумУспешнОтправл && x.DateSent >= trackedDate).ToArrayAsync();
             return result ?? new Out_Message[0];           
         }
     }
