@@ -308,7 +308,7 @@ namespace SELLEVEX.View.Windows
 
             if (!string.IsNullOrEmpty(SharedSettings.Current.CurrentAdditionalDocLinkName))
             {
-                string q = Hatiko.ApiKind == 0
+                string q = Hatiko.ApiKind == DeloApiKind.EAPI
                     ? $"select isn_lclassif from link_cl where isn_lclassif = {SharedSettings.Current.CurrentAdditionalDocLinkIsn}"
                     : "{linkClsPg(filter:{isnLclassif:{equal:{value:" + SharedSettings.Current.CurrentAdditionalDocLinkIsn.ToString() + "}}}){items{isnLclassif}}}";
 
@@ -330,7 +330,7 @@ namespace SELLEVEX.View.Windows
             if (!string.IsNullOrEmpty(SharedSettings.Current.CardForAddDocumentsRegistrationName))
             {
                 // Проверяем картотеку для регистрации
-                string q = Hatiko.ApiKind == 0
+                string q = Hatiko.ApiKind == DeloApiKind.EAPI
                     ? $"select due from department where due = '{SharedSettings.Current.CardForAddDocumentsRegistrationDCode?.Replace("'", "''")}'"
                     : "{departmentsPg(filter:{due:{equal:{value:\"" + SharedSettings.Current.CardForAddDocumentsRegistrationDCode + "\"}}}){items{due}}}";
 
@@ -342,7 +342,7 @@ namespace SELLEVEX.View.Windows
             if (!string.IsNullOrEmpty(SharedSettings.Current.DocGroupForAddDocumentsRegistrationName))
             {
                 // Проверяем группу документов для регистрации
-                string q = Hatiko.ApiKind == 0
+                string q = Hatiko.ApiKind == DeloApiKind.EAPI
                     ? $"select due from docgroup_cl where due = '{SharedSettings.Current.DocGroupForAddDocumentsRegistrationDCode?.Replace("'", "''")}'"
                     : "{docgroupClsPg(filter:{due:{equal:{value:\"" + SharedSettings.Current.DocGroupForAddDocumentsRegistrationDCode + "\"}}}){items{due}}}";
 

@@ -362,7 +362,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             {
                 var request = UserRequestRepository.GetByPackageId(item.PackageId)
                     .FirstOrDefault(x => x.MelviliaDocId == item.Id &&
-                                         (int)x.RequestType == 430); //ReceiptRequest
+                                         x.RequestType == RequestKind._430_подтверждение_получения_одного_пакета);
 
                 if (request != null)
                 {

@@ -77,7 +77,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 int period = -SharedSettings.Current.TrackedPeriodIn;
                 DateTime td =  DateTime.Now.Date.AddDays(period);
 
-                ExpressionStarter<DocIn> _predicate = PredicateBuilder.New<DocIn>(x => (int)x.Status == 2 && (int)x.RepeatType != 2 && x.CreateDate != null && x.CreateDate.Value >= td);
+                ExpressionStarter<DocIn> _predicate = PredicateBuilder.New<DocIn>(x => x.Status == IncomingDocumentStatus._02_Сб_Дост_Подтв && x.RepeatType != RepeatTypeKind.Повторно_обработан && x.CreateDate != null && x.CreateDate.Value >= td);
                 if (TempUpdater.ShowOnlyCurrentUserRecords)
                 {
                     _predicate = _predicate.And(x => x.UserIdMelvilia == SharedSettings.Current.UserId);
