@@ -46,8 +46,7 @@ namespace SelleVex.Crypto
                             Pkcs9SigningTime signingTime;
                             if (item.Values.Count > 0 && (signingTime = item.Values[0] as Pkcs9SigningTime) != null)
                             {
-                                DateTime ttt = signingTime.SigningTime;
-                                result.SignTime = ttt.ToLocalTime();
+                                result.SignTime = signingTime.SigningTime.ToLocalTime();
                             }
                         }
                     }
@@ -134,7 +133,7 @@ namespace SelleVex.Crypto
         /// <returns>Пустоту, если все прошло удачно, текст ошибки - если есть проблемы</returns>
         public static string VerifySig(string datFilePath, string sigFilePath)
         {
-            ((LoggerBase<ReceiverLogger>)LoggerBase<ReceiverLogger>.Instance).Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "'...", "VerifySig");
+            LoggerBase<ReceiverLogger>.Instance.Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "'...", "VerifySig");
             var result = AvVerifier.AvVerifyEdsAsFile(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
             return CheckVerifyResult(result, sigFilePath);
         }
@@ -147,7 +146,7 @@ namespace SelleVex.Crypto
         {
             if (!useEdAgent) return VerifySig(datFilePath, sigFilePath);
 
-            ((LoggerBase<ReceiverLogger>)LoggerBase<ReceiverLogger>.Instance).Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "' через EdAgent...", "VerifySigAsync");
+            LoggerBase<ReceiverLogger>.Instance.Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "' через EdAgent...", "VerifySigAsync");
             EdAgentHelper.CheckAgentIsRunning();
             var result = await EdAgentHelper.VerifyFileWithEdsAsFileAsync(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
             return CheckVerifyResult(result, sigFilePath);
@@ -166,7 +165,7 @@ namespace SelleVex.Crypto
             }
             catch (Exception e)
             {
-                ((LoggerBase<TraceLogger>)LoggerBase<TraceLogger>.Instance).Write("Verify_Incoming_Sigs2: " + e.Message, "VerifySig");
+                LoggerBase<TraceLogger>.Instance.Write("Verify_Incoming_Sigs2: " + e.Message, "VerifySig");
                 return CriptoUtils.CONST_SIG_ERROR_OUT_OF_DATE;
             }
             return null;

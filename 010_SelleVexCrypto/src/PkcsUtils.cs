@@ -36,8 +36,7 @@ namespace SelleVex.Crypto
                             Pkcs9SigningTime signingTime_rez;
                             if (item.Values.Count > 0 && (signingTime_rez = item.Values[0] as Pkcs9SigningTime) != null)
                             {
-                                DateTime ttt = signingTime_rez.SigningTime;
-                                signingTime = ttt.ToLocalTime();
+                                signingTime = signingTime_rez.SigningTime.ToLocalTime();
                                 return true;
                             }
                         }

@@ -98,13 +98,9 @@ namespace SelleVex.GeneralViewModels
 
         public static List<Out_Receipt> Select_List_DoubleDate(MelviliaDatabaseContext db, System.DateTime dateFrom, System.DateTime dateTo)
         {
-            List<Out_Receipt> results = new List<Out_Receipt>();
-            var donians = (from receipt in db.Out_Receipts
-                           join message in db.In_Messages.Where(x => x.ReceiveDate >= dateFrom && x.ReceiveDate <= dateTo) on receipt.Message_Id equals message.Id
-                           select receipt).ToList();
-
-            results = donians;
-            return results;
+            return (from receipt in db.Out_Receipts
+                    join message in db.In_Messages.Where(x => x.ReceiveDate >= dateFrom && x.ReceiveDate <= dateTo) on receipt.Message_Id equals message.Id
+                    select receipt).ToList();
         }
 
         public static Out_Receipt_ViewModel[] SelectNotSended(MelviliaDatabaseContext db)
