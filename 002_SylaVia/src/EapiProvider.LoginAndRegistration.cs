@@ -67,7 +67,7 @@ namespace SylaVia
         public async Task<bool> IsRcExistsAsync(int isn)
         {
             int count = await ExecuteScalarAsync<int>($"select count(isn_doc) from doc_rc where isn_doc = {isn}");
-            return Convert.ToInt32(count) > 0;
+            return count > 0;
         }
 
         public async Task<RcType> GetRcTypeAsync(object isn)
@@ -207,13 +207,13 @@ namespace SylaVia
         {
             if (string.IsNullOrEmpty(apiName)) throw new ArgumentNullException(nameof(apiName));
 
-            var kek =
+            var query =
                 "select count(AR_DOCGROUP.ISN_DOCGROUP) from AR_DOCGROUP join AR_DESCRIPT on " +
                 "AR_DESCRIPT.ISN_AR_DESCRIPT = AR_DOCGROUP.ISN_AR_DESCRIPT " +
                 $"where AR_DOCGROUP.ISN_DOCGROUP = {dgIsn} and " +
                 $"lower(AR_DESCRIPT.API_NAME) = '{apiName.ToLower().Replace("'", "''")}'";
 
-            var result = await SqlQueries.ExecuteScalarAsync<int>(kek, "IsDocGroupContainsArAsync");
+            var result = await SqlQueries.ExecuteScalarAsync<int>(query, "IsDocGroupContainsArAsync");
             return result > 0;
         }
 

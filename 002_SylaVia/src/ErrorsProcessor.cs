@@ -25,7 +25,7 @@ namespace SylaVia
 
             if (errs.Count > 0)
             {
-                throw new Exception(string.Join("\r\n", errs) ?? "");
+                throw new Exception(string.Join("\r\n", errs));
             }
         }
 

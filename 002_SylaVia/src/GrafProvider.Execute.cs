@@ -31,8 +31,8 @@ namespace SylaVia
 		public async Task<EdDataRow[]> ExecuteRowsAsync(string query)
 		{
 			var resp = await CoreHost.ExecuteAsync(new QueryContainer(query));
-			dynamic foo = System.Convert.ToString(resp.Obj);
-			return ToCustomRows(foo);
+			string json = System.Convert.ToString(resp.Obj);
+			return ToCustomRows(json);
 		}
 
 		EdDataRow[] ToCustomRows(string source)

@@ -70,7 +70,7 @@ namespace SELLEVEX
                         UserRequest req = requests[i];
                         string confirmCheckCommon = string.Empty;
                         string statusCheckResult = string.Empty;
-                        if (((RequestKind)req.RequestTYPE) == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу)
+                        if (req.RequestTYPE == RequestKind._400_запрос_списка_пакетов_с_ответом_по_одному_элементу)
                             statusCheckResult = req.ConfirmId;
                         else
                             confirmCheckCommon = req.ConfirmId;
