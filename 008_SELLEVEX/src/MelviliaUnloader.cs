@@ -127,13 +127,9 @@ namespace SELLEVEX
                 // name and data id and, where present, the PDF copy's name and data id.
                 var gotFilesDatas = db.Database.SqlQuery<FileIdInfo>("select real_Name, NamePdfA, filedata_id, FileDataPdfAId, ATTACH_NAME from in_file where InMessage_Id={0}", id).ToArray();
 
-                var efuf = false;
-                if (gotFilesDatas.Any(x => x.filedata_id != null))
-                {
-                    efuf = true;
-                }
+                var anyFileStored = gotFilesDatas.Any(x => x.filedata_id != null);
 
-                string estr = !efuf ? "Выгрузка не будет осуществлена" : "Выгрузка будет осуществлена частично";
+                string unloadScopeText = !anyFileStored ? "Выгрузка не будет осуществлена" : "Выгрузка будет осуществлена частично";
 
                 if (gotFilesDatas.Length > 0)
                 {
@@ -141,7 +137,7 @@ namespace SELLEVEX
                     // and may still write PDF copies.
                     if (gotFilesDatas.Any(x => x.filedata_id == null))
                     {
-                        var msg = $"Содержимое некоторых файлов отсутствует в БД ИПО. {estr}. Возможные причины:\r\n- очистка БД ИПО;\r\n- включенный в настройках ИПО параметр \"Удалять содержимое файлов в БД ИПО после успешной регистрации РК\".";
+                        var msg = $"Содержимое некоторых файлов отсутствует в БД ИПО. {unloadScopeText}. Возможные причины:\r\n- очистка БД ИПО;\r\n- включенный в настройках ИПО параметр \"Удалять содержимое файлов в БД ИПО после успешной регистрации РК\".";
                         UnloadTracer.Write(msg, "UnloadFilesInternalAsync");
                         msg.ShowInfo("Информация");
                     }
@@ -208,7 +204,7 @@ namespace SELLEVEX
                 }
                 else
                 {
-                    var msg = $"Содержимое файлов отсутствует в БД ИПО. {estr}. Возможные причины:\r\n- очистка БД ИПО;\r\n- включенный в настройках ИПО параметр \"Удалять содержимое файлов в БД ИПО после успешной регистрации РК\".";
+                    var msg = $"Содержимое файлов отсутствует в БД ИПО. {unloadScopeText}. Возможные причины:\r\n- очистка БД ИПО;\r\n- включенный в настройках ИПО параметр \"Удалять содержимое файлов в БД ИПО после успешной регистрации РК\".";
                     msg.ShowInfo("Информация");
                 }
 
