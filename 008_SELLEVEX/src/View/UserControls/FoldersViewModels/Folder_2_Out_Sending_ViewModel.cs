@@ -34,22 +34,22 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     public Folder_2_Out_Sending_ViewModel()
     {
-      this.PauseSendCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.PauseSend()), (Func<object, bool>) (x => this.SelectedItem != null && !TempUpdater.ShowAP));
-      this.ResumeSendCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.ResumeSend()), (Func<object, bool>) (x => this.SelectedItem != null));
-      this.DeletePacketCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.DeletePacket()), (Func<object, bool>) (x => this.SelectedItem != null));
-      this.ShowRequestCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.ShowRequest()), (Func<object, bool>) (x => this.SelectedRequest != null));
-      this.UnloadRequestsCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.UnloadRequests()), (Func<object, bool>) (x => this.SelectedRequest != null));
-      this.HidePacketCommand = (ICommand) new EdRelayCommand((Action<object>) (x => this.HidePackets()), (Func<object, bool>) (x => this.SelectedItem != null));
-      SenderThread.UploadDocStarted += (Action) (() => this.UploadDocStart());
-      SenderThread.UploadDocEnded += (Action) (() => this.UploadDocEnd());
-      SenderThread.UploadFileStarted += (Action) (() => this.UploadFileStart());
-      SenderThread.UploadFileEnded += (Action) (() => this.UploadFileEnd());
-      SenderThread.DocStatusChanged += (Action<int>) (id => this.DocStatusChanged(id));
-      Folder_1_Out_ToSend_ViewModel.DocSend += (Action) (() =>
+      this.PauseSendCommand = new EdRelayCommand(x => this.PauseSend(), x => this.SelectedItem != null && !TempUpdater.ShowAP);
+      this.ResumeSendCommand = new EdRelayCommand(x => this.ResumeSend(), x => this.SelectedItem != null);
+      this.DeletePacketCommand = new EdRelayCommand(x => this.DeletePacket(), x => this.SelectedItem != null);
+      this.ShowRequestCommand = new EdRelayCommand(x => this.ShowRequest(), x => this.SelectedRequest != null);
+      this.UnloadRequestsCommand = new EdRelayCommand(x => this.UnloadRequests(), x => this.SelectedRequest != null);
+      this.HidePacketCommand = new EdRelayCommand(x => this.HidePackets(), x => this.SelectedItem != null);
+      SenderThread.UploadDocStarted += () => this.UploadDocStart();
+      SenderThread.UploadDocEnded += () => this.UploadDocEnd();
+      SenderThread.UploadFileStarted += () => this.UploadFileStart();
+      SenderThread.UploadFileEnded += () => this.UploadFileEnd();
+      SenderThread.DocStatusChanged += id => this.DocStatusChanged(id);
+      Folder_1_Out_ToSend_ViewModel.DocSend += () =>
       {
         ListOutSending.Instance.Update();
         this.UpdateDoc();
-      });
+      };
     }
 
     public override void Init()
@@ -70,8 +70,8 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     public override void RefreshDocuments(FolderKinds folderKind)
     {
-      int docsCount = ListOutSending.Instance.Data.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.IsOais)).Count<DocOutSending>();
-      int oaisDocsCount = ListOutSending.Instance.Data.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsOais)).Count<DocOutSending>();
+      int docsCount = ListOutSending.Instance.Data.Where<DocOutSending>(x => !x.IsOais).Count<DocOutSending>();
+      int oaisDocsCount = ListOutSending.Instance.Data.Where<DocOutSending>(x => x.IsOais).Count<DocOutSending>();
       if (LicenseChecker.Contains_OAIS_ANY)
         this.SetDocCount(docsCount, oaisDocsCount);
       else
@@ -98,22 +98,22 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       get
       {
         if (this.SelectedItem != null)
-          return this.SelectedItem.Addresses.Where<AddressOutSending>((Func<AddressOutSending, bool>) (x => x.Org.ToLower().Contains(this.AddresseeFilter.ToLower()) || x.Name.ToLower().Contains(this.AddresseeFilter.ToLower()))).ToList<AddressOutSending>();
-        return (List<AddressOutSending>) null;
+          return this.SelectedItem.Addresses.Where<AddressOutSending>(x => x.Org.ToLower().Contains(this.AddresseeFilter.ToLower()) || x.Name.ToLower().Contains(this.AddresseeFilter.ToLower())).ToList<AddressOutSending>();
+        return null;
       }
     }
 
     private List<DocOutSending> ApplyFilter(List<DocOutSending> docs)
     {
-      List<DocOutSending> list = docs.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Regnum != null && x.Regnum.ToLower().Contains(this.DocsFilter.ToLower()) || x.Contents != null && x.Contents.ToLower().Contains(this.DocsFilter.ToLower()))).ToList<DocOutSending>();
+      List<DocOutSending> list = docs.Where<DocOutSending>(x => x.Regnum != null && x.Regnum.ToLower().Contains(this.DocsFilter.ToLower()) || x.Contents != null && x.Contents.ToLower().Contains(this.DocsFilter.ToLower())).ToList<DocOutSending>();
       if (TempUpdater.ShowOnlyCurrentUserRecords)
-        list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.UserIdMelvilia == SharedSettings.Current.UserId)).ToList<DocOutSending>();
+        list = list.Where<DocOutSending>(x => x.UserIdMelvilia == SharedSettings.Current.UserId).ToList<DocOutSending>();
       if (!TempUpdater.ShowHD)
-        list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.Hidden)).ToList<DocOutSending>();
+        list = list.Where<DocOutSending>(x => !x.Hidden).ToList<DocOutSending>();
       if (TempUpdater.ShowAP)
-        list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsOais)).ToList<DocOutSending>();
+        list = list.Where<DocOutSending>(x => x.IsOais).ToList<DocOutSending>();
       else
-        list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.IsOais)).ToList<DocOutSending>();
+        list = list.Where<DocOutSending>(x => !x.IsOais).ToList<DocOutSending>();
       return list;
     }
 
@@ -179,7 +179,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     {
       get
       {
-        return string.Format("ДОКУМЕНТЫ[{0}] СКРЫТЫЕ[{1}]", (object) this._docsCount, (object) this._hiddenDocsCount);
+        return string.Format("ДОКУМЕНТЫ[{0}] СКРЫТЫЕ[{1}]", _docsCount, _hiddenDocsCount);
       }
     }
 
@@ -189,7 +189,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       {
         if (this.SelectedItem == null)
           return "АДРЕСАТЫ [0]";
-        return string.Format("АДРЕСАТЫ [{0}]", (object) this.AddresseeList.Count);
+        return string.Format("АДРЕСАТЫ [{0}]", AddresseeList.Count);
       }
     }
 
@@ -199,7 +199,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       {
         if (this.SelectedItem == null)
           return "ФАЙЛЫ [0]";
-        return string.Format(_filesTitleFormat, (object) this.SelectedItem.Files.Count);
+        return string.Format(_filesTitleFormat, SelectedItem.Files.Count);
       }
     }
 
@@ -209,7 +209,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       {
         if (this.SelectedItem == null)
           return "ЗАПРОСЫ [0]";
-        return string.Format("ЗАПРОСЫ [{0}]", (object) this.SelectedItem.Requests.Count);
+        return string.Format("ЗАПРОСЫ [{0}]", SelectedItem.Requests.Count);
       }
     }
 
@@ -230,15 +230,15 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     {
       get
       {
-        List<DocOutSending> list = new List<DocOutSending>((IEnumerable<DocOutSending>)this._docsToSend);
+        List<DocOutSending> list = new List<DocOutSending>(_docsToSend);
         if (TempUpdater.ShowOnlyCurrentUserRecords)
-          list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.UserIdMelvilia == SharedSettings.Current.UserId)).ToList<DocOutSending>();
+          list = list.Where<DocOutSending>(x => x.UserIdMelvilia == SharedSettings.Current.UserId).ToList<DocOutSending>();
         if (!TempUpdater.ShowHD)
-          list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.Hidden)).ToList<DocOutSending>();
+          list = list.Where<DocOutSending>(x => !x.Hidden).ToList<DocOutSending>();
         if (TempUpdater.ShowAP)
-          list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsOais)).ToList<DocOutSending>();
+          list = list.Where<DocOutSending>(x => x.IsOais).ToList<DocOutSending>();
         else
-          list = list.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.IsOais)).ToList<DocOutSending>();
+          list = list.Where<DocOutSending>(x => !x.IsOais).ToList<DocOutSending>();
         return list.Count.ToString();
       }
     }
@@ -249,29 +249,29 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       {
         List<DocOutSending> list;
         if (TempUpdater.ShowAP)
-          list = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsOais)).ToList<DocOutSending>();
+          list = this._docsToSend.Where<DocOutSending>(x => x.IsOais).ToList<DocOutSending>();
         else
-          list = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => !x.IsOais)).ToList<DocOutSending>();
+          list = this._docsToSend.Where<DocOutSending>(x => !x.IsOais).ToList<DocOutSending>();
         if (TempUpdater.ShowOnlyCurrentUserRecords)
-          return list.Count<DocOutSending>((Func<DocOutSending, bool>) (x =>
+          return list.Count<DocOutSending>(x =>
           {
             if (x.Hidden)
               return x.UserIdMelvilia == SharedSettings.Current.UserId;
             return false;
-          })).ToString();
-        return list.Count<DocOutSending>((Func<DocOutSending, bool>) (x => x.Hidden)).ToString();
+          }).ToString();
+        return list.Count<DocOutSending>(x => x.Hidden).ToString();
       }
     }
 
     private void PauseSend()
     {
-      List<DocOutSending> list1 = this.DocsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsSelected)).ToList<DocOutSending>();
+      List<DocOutSending> list1 = this.DocsToSend.Where<DocOutSending>(x => x.IsSelected).ToList<DocOutSending>();
       List<string> list2 = new List<string>();
-      UserSenderLogger.Instance.Write(string.Format("Остановка отправки заявки. Выбрано документов: {0}", (object) list1.Count), nameof (PauseSend));
+      UserSenderLogger.Instance.Write(string.Format("Остановка отправки заявки. Выбрано документов: {0}", list1.Count), nameof (PauseSend));
       StringBuilder stringBuilder = new StringBuilder();
       foreach (DocOutSending docOutSending in list1)
       {
-        UserSenderLogger.Instance.Write(string.Format("Остановка отправки заявки Id док-та: {0}", (object) docOutSending.Id), nameof (PauseSend));
+        UserSenderLogger.Instance.Write(string.Format("Остановка отправки заявки Id док-та: {0}", docOutSending.Id), nameof (PauseSend));
         Out_Message forEditing = Out_Message_Repository.SelectById(docOutSending.Id);
         if (forEditing == null)
         {
@@ -287,7 +287,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           }
           else
           {
-            string message = forEditing.UserIdMELVILIA != SharedSettings.Current.UserId ? string.Format("Пользователь, выполнивший отправку заявки ({0}), не соответствует текущему пользователю ({1}).", (object) forEditing.UserIdMELVILIA, (object) SharedSettings.Current.UserId) : "Статус отправки документа(" + forEditing.Status.GetDescriptionV2() + ") отсутствует в списке допустимых.";
+            string message = forEditing.UserIdMELVILIA != SharedSettings.Current.UserId ? string.Format("Пользователь, выполнивший отправку заявки ({0}), не соответствует текущему пользователю ({1}).", forEditing.UserIdMELVILIA, SharedSettings.Current.UserId) : "Статус отправки документа(" + forEditing.Status.GetDescriptionV2() + ") отсутствует в списке допустимых.";
             stringBuilder.Append("№ " + docOutSending.Regnum + " от " + docOutSending.Docdate.ToShortDateString() + " - " + message + "\r\n");
             list2.Add("№ " + docOutSending.Regnum + " от " + docOutSending.Docdate.ToShortDateString());
             UserSenderLogger.Instance.Write(message, nameof (PauseSend));
@@ -297,18 +297,18 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       }
       if (stringBuilder.Length > 0)
         stringBuilder.Insert(0, "Статусы, допустимые для применения операции: ЗаявкаПринятаМарш, ИдетОтправДокум, ОтправДокумПродолжПользов.\r\nОперация применима только к заявкам, отправленным текущим пользователем.\r\n\r\nОперация неприменима:\r\n");
-      new DialogWithReportWindow(string.Format("Выбрано документов для приостановки отправки: {0};\r\n", (object) list1.Count) + string.Format("Принята заявка на приостановку отправки: {0};\r\n", (object) (list1.Count - list2.Count)) + string.Format("Заявка на приостановку отправки отклонена: {0};\r\n{1}", (object) list2.Count, (object) string.Join(";\r\n", (IEnumerable<string>) list2)), stringBuilder.ToString()).ShowDialog();
+      new DialogWithReportWindow(string.Format("Выбрано документов для приостановки отправки: {0};\r\n", list1.Count) + string.Format("Принята заявка на приостановку отправки: {0};\r\n", list1.Count - list2.Count) + string.Format("Заявка на приостановку отправки отклонена: {0};\r\n{1}", list2.Count, string.Join(";\r\n", list2)), stringBuilder.ToString()).ShowDialog();
     }
 
     private void ResumeSend()
     {
-      List<DocOutSending> list1 = this.DocsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsSelected)).ToList<DocOutSending>();
+      List<DocOutSending> list1 = this.DocsToSend.Where<DocOutSending>(x => x.IsSelected).ToList<DocOutSending>();
       List<string> list2 = new List<string>();
       StringBuilder stringBuilder = new StringBuilder();
-      this.WriteToLog(string.Format("Возобновление отправки заявки. Выбрано документов: {0}", (object) list1.Count), TempUpdater.ShowAP);
+      this.WriteToLog(string.Format("Возобновление отправки заявки. Выбрано документов: {0}", list1.Count), TempUpdater.ShowAP);
       foreach (DocOutSending docOutSending in list1)
       {
-        this.WriteToLog(string.Format("Возобновление отправки заявки Id док-та: {0}", (object) docOutSending.Id), TempUpdater.ShowAP);
+        this.WriteToLog(string.Format("Возобновление отправки заявки Id док-та: {0}", docOutSending.Id), TempUpdater.ShowAP);
         Out_Message forEditing = Out_Message_Repository.SelectById(docOutSending.Id);
         if (forEditing == null)
         {
@@ -332,7 +332,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           this.DocStatusChanged(docOutSending.Id);
         }
       }
-      string res = string.Format("Выбрано документов для продолжения отправки: {0};\r\n", (object) list1.Count) + string.Format("Принята заявка на продолжение отправки: {0};\r\n", (object) (list1.Count - list2.Count)) + string.Format("Заявка на продолжение отправки отклонена:  {0};\r\n{1}", (object) list2.Count, (object) string.Join(";\r\n", (IEnumerable<string>) list2));
+      string res = string.Format("Выбрано документов для продолжения отправки: {0};\r\n", list1.Count) + string.Format("Принята заявка на продолжение отправки: {0};\r\n", list1.Count - list2.Count) + string.Format("Заявка на продолжение отправки отклонена:  {0};\r\n{1}", list2.Count, string.Join(";\r\n", list2));
       if (stringBuilder.Length > 0)
         stringBuilder.Insert(0, "Статусы, допустимые для применения операции: НевозмСформирЗапрос, ОтправДокумНеВыпол, ЗапросНаОстановОтправДокум, ОтправДокумОстановПользов, ЗаявкаНеУдаленаНаМарш.\r\n\r\nОперация неприменима:\r\n");
       new DialogWithReportWindow(res, stringBuilder.ToString()).ShowDialog();
@@ -340,17 +340,17 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void DeletePacket()
     {
-      Task.Run((Func<Task>) (async () =>
+      Task.Run(async () =>
       {
         try
         {
           StoredSettings ss = OpsInDb.Main.GetSS(nameof (DeletePacket));
           System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => this.IsEnabled = false));
           StringBuilder report = new StringBuilder();
-          List<DocOutSending> selectedItems = this.DocsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsSelected)).ToList<DocOutSending>();
+              List<DocOutSending> selectedItems = this.DocsToSend.Where<DocOutSending>(x => x.IsSelected).ToList<DocOutSending>();
           List<string> notAppliedErrors = new List<string>();
           List<string> errors = new List<string>();
-          this.WriteToLog(string.Format("Удаление заявки. Выбрано документов: {0}", (object) selectedItems.Count), TempUpdater.ShowAP);
+              this.WriteToLog(string.Format("Удаление заявки. Выбрано документов: {0}", selectedItems.Count), TempUpdater.ShowAP);
           foreach (DocOutSending item in selectedItems)
           {
             this.WriteToLog("Удаление заявки для документа № " + item.Regnum + " от " + item.Docdate.ToShortDateString(), TempUpdater.ShowAP);
@@ -370,7 +370,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                 string requestText = "DELETE " + ss.ApkUrl + "/api/receiver/1.0.0/org/SMDO~1.0.0/package/" + message.PackageId;
                 if (deleteResult)
                 {
-                  string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); принято марш./>", (object) SharedSettings.Current.UserId, (object) DateTime.Now, (object) SharedSettings.Current.UserId, (object) message.PackageId);
+                              string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); принято марш./>", SharedSettings.Current.UserId, DateTime.Now, SharedSettings.Current.UserId, message.PackageId);
                   UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Запрос, false, requestText, requestText);
                   UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Ответ, false, answer, requestText);
                   UserRequest userRequest = Folder_2_Out_Sending_ViewModel.CreateRequest(message, respCode, requestUserData, responseUserData, deleteResult, "");
@@ -378,27 +378,27 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
                   await Folder_2_Out_Sending_ViewModel.MakeChangesToSedAddresatesAsync(message, noteMessage, true);
                   Out_Message_Repository.SetHidden(message.Id, true);
                   Out_Message_Repository.SetStatus(message, OutMessageStatus.ЗаявкаУдаленаНаМарш, "Запрос выполнен успешно", respCode);
-                  this.WriteToLog(string.Format("Документ {0} от {1}: удаление заявки на марш. (packageId: {2}); принят марш. Заявка удалена. Документ не отправлен.", (object) message.Regnum, (object) message.Docdate, (object) message.PackageId), TempUpdater.ShowAP);
+                              this.WriteToLog(string.Format("Документ {0} от {1}: удаление заявки на марш. (packageId: {2}); принят марш. Заявка удалена. Документ не отправлен.", message.Regnum, message.Docdate, message.PackageId), TempUpdater.ShowAP);
                 }
                 else
                 {
                   string errorText = ErrorsParser.GetError(answer);
                   string errorDescription = string.IsNullOrEmpty(errorText) ? answer : errorText;
-                  string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); не принято марш. ", (object) SharedSettings.Current.UserId, (object) DateTime.Now, (object) SharedSettings.Current.UserId, (object) message.PackageId) + "(код ошибки " + respCode + "/" + errorDescription + " )/>";
+                              string noteMessage = string.Format("<{0}СМДО, {1}, пользователь {2}: удаление заявки (packageId: {3}); не принято марш. ", SharedSettings.Current.UserId, DateTime.Now, SharedSettings.Current.UserId, message.PackageId) + "(код ошибки " + respCode + "/" + errorDescription + " )/>";
                   UserRequestData requestUserData = new UserRequestData(RequestDataTypeKind.Запрос, false, requestText, requestText);
                   UserRequestData responseUserData = new UserRequestData(RequestDataTypeKind.Ответ, false, errorDescription, requestText);
                   UserRequest userRequest = Folder_2_Out_Sending_ViewModel.CreateRequest(message, respCode, requestUserData, responseUserData, deleteResult, errorDescription);
                   UserRequestRepository.Insert(userRequest);
                   await Folder_2_Out_Sending_ViewModel.MakeChangesToSedAddresatesAsync(message, noteMessage, false);
                   Out_Message_Repository.SetStatus(message, OutMessageStatus.ЗаявкаНеУдаленаНаМарш, errorText, respCode);
-                  this.WriteToLog(string.Format("Документ {0} от {1}: удаление заявки на марш.; не принято марш. (ошибка: код ошибки {2}/{3} ", (object) message.Regnum, (object) message.Docdate, (object) respCode, (object) errorDescription) + "). Документ не отправлен (packageId: " + message.PackageId + ").", TempUpdater.ShowAP);
+                              this.WriteToLog(string.Format("Документ {0} от {1}: удаление заявки на марш.; не принято марш. (ошибка: код ошибки {2}/{3} ", message.Regnum, message.Docdate, respCode, errorDescription) + "). Документ не отправлен (packageId: " + message.PackageId + ").", TempUpdater.ShowAP);
                   errors.Add("№ " + item.Regnum + " от " + item.Docdate.ToShortDateString());
                   report.Append("№ " + item.Regnum + " от " + item.Docdate.ToShortDateString() + " - Маршрутизатор не принял заявку на удаление.\r\n");
                 }
               }
               else
               {
-                string logMessage = message.UserIdMELVILIA != SharedSettings.Current.UserId ? string.Format("Пользователь, выполнивший отправку заявки ({0}), не соответствует текущему пользователю ({1}).", (object) message.UserIdMELVILIA, (object) SharedSettings.Current.UserId) : "Статус отправки документа(" + message.Status.GetDescriptionV2() + ") отсутствует в списке допустимых.";
+                          string logMessage = message.UserIdMELVILIA != SharedSettings.Current.UserId ? string.Format("Пользователь, выполнивший отправку заявки ({0}), не соответствует текущему пользователю ({1}).", message.UserIdMELVILIA, SharedSettings.Current.UserId) : "Статус отправки документа(" + message.Status.GetDescriptionV2() + ") отсутствует в списке допустимых.";
                 report.Append("№ " + item.Regnum + " от " + item.Docdate.ToShortDateString() + " - " + logMessage + "\r\n");
                 notAppliedErrors.Add("№ " + item.Regnum + " от " + item.Docdate.ToShortDateString());
                 this.WriteToLog(logMessage, TempUpdater.ShowAP);
@@ -407,29 +407,29 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
             }
           }
           StringBuilder stringBuilder = new StringBuilder();
-          stringBuilder.Append(string.Format("Выбрано документов для удаления заявки: {0};\r\n", (object) selectedItems.Count) + string.Format("Заявка удалена: {0};\r\n", (object) (selectedItems.Count - errors.Count - notAppliedErrors.Count)) + string.Format("Заявка не удалена: ошибка от АИС МВ – {0};\r\n", (object) errors.Count) + string.Format("                   операция неприменима – {0}.\r\n", (object) notAppliedErrors.Count));
+              stringBuilder.Append(string.Format("Выбрано документов для удаления заявки: {0};\r\n", selectedItems.Count) + string.Format("Заявка удалена: {0};\r\n", selectedItems.Count - errors.Count - notAppliedErrors.Count) + string.Format("Заявка не удалена: ошибка от АИС МВ – {0};\r\n", errors.Count) + string.Format("                   операция неприменима – {0}.\r\n", notAppliedErrors.Count));
           if (errors.Count > 0)
-            stringBuilder.Append("Ошибка от АИС МВ:\r\n" + string.Join(";\r\n", (IEnumerable<string>) errors) + "\r\n");
+                  stringBuilder.Append("Ошибка от АИС МВ:\r\n" + string.Join(";\r\n", errors) + "\r\n");
           if (notAppliedErrors.Count > 0)
-            stringBuilder.Append("Операция неприменима:\r\n" + string.Join(";\r\n", (IEnumerable<string>) notAppliedErrors));
-          System.Windows.Application.Current.Dispatcher.Invoke((Action) (() =>
+                  stringBuilder.Append("Операция неприменима:\r\n" + string.Join(";\r\n", notAppliedErrors));
+              System.Windows.Application.Current.Dispatcher.Invoke(() =>
           {
             this.IsEnabled = true;
             if (report.Length > 0)
               report.Insert(0, "Статусы, допустимые для применения операции: НевозмСформирЗапрос, ОтправДокумНеВыпол, ОтправДокумОстановПользов, ЗаявкаНеУдаленаНаМарш.\r\n\r\nОперация неприменима:\r\n");
             new DialogWithReportWindow(stringBuilder.ToString(), report.ToString()).ShowDialog();
-          }));
+              });
         }
         catch (Exception ex)
         {
           this.WriteToLog(ExceptionExtensions.GetAllMessagesInString(ex), TempUpdater.ShowAP);
-          System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null)));
+              System.Windows.Application.Current.Dispatcher.Invoke(() => DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, null, null));
         }
         finally
         {
           System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => this.IsEnabled = true));
         }
-      }));
+      });
     }
 
     private static UserRequest CreateRequest(
@@ -446,13 +446,13 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       int? nullable1 = new int?(message.Id);
       userRequest1.MelviliaDocumentId = nullable1;
       userRequest1.RequestTYPE = RequestKind._070_удаление_не_отправленного_на_обработку_пакета;
-      userRequest1.MESSAGE_GUID = (string) null;
-      userRequest1.ACK_MESSAGE_GUID = (string) null;
+      userRequest1.MESSAGE_GUID = null;
+      userRequest1.ACK_MESSAGE_GUID = null;
       userRequest1.PackageId = message.PackageId;
-      userRequest1.AttachmentsId = (string) null;
-      userRequest1.ParentId = (string) null;
-      userRequest1.ConfirmId = (string) null;
-      userRequest1.MultiPartRequestID = (UserRequest) null;
+      userRequest1.AttachmentsId = null;
+      userRequest1.ParentId = null;
+      userRequest1.ConfirmId = null;
+      userRequest1.MultiPartRequestID = null;
       userRequest1.Page = new int?();
       userRequest1.Size = new long?();
       userRequest1.OnlyNew = new bool?();
@@ -479,7 +479,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       string noteMessage,
       bool clearSendDate)
     {
-      foreach (Out_Addressee addressee in Out_Addressee_Repository.Select(message.Id, (string) null))
+      foreach (Out_Addressee addressee in Out_Addressee_Repository.Select(message.Id, null))
       {
         List<AddrModel> addrList = await SqlQueriesCustom.GetAddrListAsync(new int[1]
         {
@@ -495,11 +495,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           }
           catch (Exception ex)
           {
-            DialogFactory.ShowMessage("Ошибка при добавлении информации в поле Примечание адресату документа " + message.Regnum + ": " + ex.Message, MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null);
+            DialogFactory.ShowMessage("Ошибка при добавлении информации в поле Примечание адресату документа " + message.Regnum + ": " + ex.Message, MelviliaMsgBoxFlags.Warning, null, null);
           }
         }
         else if (addrList != null && addrList.Count == 0)
-          Out_Addressee_Repository.Update_DeloStatus(addressee, (byte) 1);
+          Out_Addressee_Repository.Update_DeloStatus(addressee, 1);
       }
     }
 
@@ -508,7 +508,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       UserRequest byIdIncludeRequestData = UserRequestRepository.GetByIdIncludeRequestData(this.SelectedRequest.Id);
       if (byIdIncludeRequestData == null)
       {
-        DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.Error, (string) null, (NoticeInfo) null);
+        DialogFactory.ShowMessage("Данный запрос не найден в БД", MelviliaMsgBoxFlags.Error, null, null);
       }
       else
       {
@@ -522,7 +522,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     {
       try
       {
-        List<RequestOutSending> list = this.SelectedItem.Requests.Where<RequestOutSending>((Func<RequestOutSending, bool>) (x => x.IsSelected)).ToList<RequestOutSending>();
+        List<RequestOutSending> list = this.SelectedItem.Requests.Where<RequestOutSending>(x => x.IsSelected).ToList<RequestOutSending>();
         string pathPrefix = "Документ № " + this.SelectedItem.Regnum + " от " + this.SelectedItem.Docdate.ToShortDateString();
         if (!Directory.Exists(SharedSettings.FolderExport))
           Directory.CreateDirectory(SharedSettings.FolderExport);
@@ -538,13 +538,13 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
       }
       catch (Exception ex)
       {
-        DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, (string) null, (NoticeInfo) null);
+        DialogFactory.ShowMessage(ExceptionExtensions.GetAllMessagesInString(ex), MelviliaMsgBoxFlags.Warning, null, null);
       }
     }
 
     private void HidePackets()
     {
-      List<DocOutSending> list = this.DocsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.IsSelected)).ToList<DocOutSending>();
+      List<DocOutSending> list = this.DocsToSend.Where<DocOutSending>(x => x.IsSelected).ToList<DocOutSending>();
       foreach (DocOutSending docOutSending in list)
       {
         if (docOutSending.Hidden)
@@ -553,14 +553,14 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           Out_Message_Repository.Update_Hidden(LogicFolderKind.Out_Sending, docOutSending.Id, true);
         this.DocStatusChanged(docOutSending.Id);
       }
-      DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.None, (string) null, (NoticeInfo) null);
+      DialogFactory.ShowMessage("Готово", MelviliaMsgBoxFlags.None, null, null);
     }
 
     private void UploadFileStart()
     {
       if (!SenderThread.IsSendingFileNow)
         return;
-      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == SenderThread.DocId)).FirstOrDefault<DocOutSending>();
+      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>(x => x.Id == SenderThread.DocId).FirstOrDefault<DocOutSending>();
       if (docOutSending != null)
         docOutSending.InSendingFile = true;
       this.OnPropertyChanged("DocsToSend");
@@ -568,7 +568,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void UploadFileEnd()
     {
-      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == SenderThread.DocId)).FirstOrDefault<DocOutSending>();
+      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>(x => x.Id == SenderThread.DocId).FirstOrDefault<DocOutSending>();
       if (docOutSending != null)
         docOutSending.InSendingFile = false;
       this.OnPropertyChanged("DocsToSend");
@@ -578,7 +578,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     {
       if (!SenderThread.IsSendingDocNow)
         return;
-      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == SenderThread.DocId)).FirstOrDefault<DocOutSending>();
+      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>(x => x.Id == SenderThread.DocId).FirstOrDefault<DocOutSending>();
       if (docOutSending != null)
         docOutSending.InSending = true;
       this.OnPropertyChanged("DocsToSend");
@@ -586,7 +586,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void UploadDocEnd()
     {
-      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == SenderThread.DocId)).FirstOrDefault<DocOutSending>();
+      DocOutSending docOutSending = this._docsToSend.Where<DocOutSending>(x => x.Id == SenderThread.DocId).FirstOrDefault<DocOutSending>();
       if (docOutSending != null)
         docOutSending.InSending = false;
       this.OnPropertyChanged("DocsToSend");
@@ -595,7 +595,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     private void DocStatusChanged(int id)
     {
       if (System.Windows.Application.Current != null)
-        System.Windows.Application.Current.Dispatcher.Invoke((Action) (() => this.UpdateDoc(id)));
+        System.Windows.Application.Current.Dispatcher.Invoke(() => this.UpdateDoc(id));
       else
         this.UpdateDoc(id);
       this.UpdateRequests(id);
@@ -604,7 +604,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     private void UpdateDoc(int id)
     {
       Out_Message byId = Out_Message_Repository.SelectById(id);
-      DocOutSending docOutSending = ListOutSending.Instance.Data.FirstOrDefault<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == id));
+      DocOutSending docOutSending = ListOutSending.Instance.Data.FirstOrDefault<DocOutSending>(x => x.Id == id);
       if (byId != null && byId.Status == OutMessageStatus.ДокумУспешнОтправл && docOutSending != null)
       {
         ListOutSending.Instance.Data.Remove(docOutSending);
@@ -635,14 +635,14 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
     private void UpdateRequests(int id)
     {
       IEnumerable<UserRequest_ViewModel> requestViewModelList = UserRequestRepository.GetByMessageId2(SelleVex.Enumerates.SourceFolder.Исходящие, id);
-      DocOutSending activeDoc = this._docsToSend.Where<DocOutSending>((Func<DocOutSending, bool>) (x => x.Id == id)).FirstOrDefault<DocOutSending>();
+      DocOutSending activeDoc = this._docsToSend.Where<DocOutSending>(x => x.Id == id).FirstOrDefault<DocOutSending>();
       if (requestViewModelList == null || activeDoc == null || requestViewModelList.Count<UserRequest_ViewModel>() == activeDoc.Requests.Count)
         return;
       foreach (UserRequest_ViewModel requestViewModel in requestViewModelList)
       {
-        if (!activeDoc.Requests.Select<RequestOutSending, int>((Func<RequestOutSending, int>) (x => x.Id)).Contains<int>(requestViewModel.Id))
+        if (!activeDoc.Requests.Select<RequestOutSending, int>(x => x.Id).Contains<int>(requestViewModel.Id))
         {
-          Out_File outFile = (Out_File) null;
+          Out_File outFile = null;
           string requestViewFormat = string.Empty;
           string confirmViewFormat = string.Empty;
           string directoryViewFormat = string.Empty;
@@ -696,11 +696,11 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
           }
           RequestOutSending request = new RequestOutSending(requestViewModel.Id, requestViewModel.IsError, requestViewModel.RequestType, requestViewModel.RequestDate, outFile?.Name ?? "", outFile?.AttachName ?? "", countEds, requestViewModel.ResponseCode, requestViewModel.ErrorText != null ? requestViewModel.ErrorText : "", requestViewFormat, confirmViewFormat, directoryViewFormat, note, requestViewModel.UserIdMelvilia, requestViewModel.SenderId);
           if (System.Windows.Application.Current != null)
-            System.Windows.Application.Current.Dispatcher.Invoke((Action) (() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
               activeDoc.Requests.Add(request);
               this.OnPropertyChanged("RequestTitle");
-            }));
+            });
         }
       }
     }
@@ -713,7 +713,7 @@ namespace SELLEVEX.View.UserControls.FoldersViewModels
 
     private void ClearSelect(List<DocOutSending> docs)
     {
-      IEnumerable<DocOutSending> docOutSendings = ListOutSending.Instance.Data.Except<DocOutSending>((IEnumerable<DocOutSending>)docs);
+      IEnumerable<DocOutSending> docOutSendings = ListOutSending.Instance.Data.Except<DocOutSending>(docs);
       foreach (DocOutSending docOutSending in docOutSendings)
         docOutSending.IsSelected = false;
     }
