@@ -125,7 +125,7 @@ namespace SylaVia
                     {
                         try
                         {
-                            EdLinkCard item = new EdLinkCard(Convert.ToInt32(rc.Isn), Convert.ToInt32(((dynamic)lr.RcLink).Isn));
+                            EdLinkCard item = new EdLinkCard(Convert.ToInt32(rc.Isn), Convert.ToInt32(lr.RcLink.Isn));
                             EApi.Link link = lr.TypeLink as EApi.Link;
                             if (link != null)
                                 item.TypeLink = new EdLink(Convert.ToInt32(link.Isn));

@@ -634,7 +634,7 @@ namespace SylaVia
 			Controls.Add(queryTextBox);
 			Controls.Add(toolStrip1);
 			Controls.Add(menuStrip1);
-			Font = new Font("Verdana", 9F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(204)));
+			Font = new Font("Verdana", 9F, FontStyle.Bold, GraphicsUnit.Point, 204);
 			Icon = ((Icon)(resources.GetObject("$this.Icon")));
 			MainMenuStrip = menuStrip1;
 			Margin = new Padding(4);

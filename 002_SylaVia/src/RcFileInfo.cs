@@ -16,10 +16,10 @@ namespace SylaVia
             try {
                 this.Descript = Path.GetFileNameWithoutExtension(descrip.ReplaceInvalidFileNameChars("*"));
             } catch {
-                this.Descript = ((string) descrip).Substring(0, ((string) descrip).LastIndexOf('.'));
+                this.Descript = descrip.Substring(0, descrip.LastIndexOf('.'));
             }
 
-            this.DescriptFull = (string) descrip;
+            this.DescriptFull = descrip;
             this.InsDate = Convert.ToDateTime(insDate);
             this.Ext = ext?.ToLower();
             this.Size = size;

@@ -235,7 +235,7 @@ namespace SylaVia
                     "aCito",
                     DataTypeEnum.adInteger,
                     4,
-                    string.Compare(HeadWrapper.SystemVersion, "15.3") >= 0 ? (object)aCito : DBNull.Value));
+                    string.Compare(HeadWrapper.SystemVersion, "15.3") >= 0 ? aCito : DBNull.Value));
             proc.Parameters.Append(PG.Get<int?>(proc, "aIsnLinkingDoc", DataTypeEnum.adInteger, 4, aIsnLinkingDoc));
             proc.Parameters.Append(PG.Get<int?>(proc, "aIsnLinkingPrj", DataTypeEnum.adInteger, 4, aIsnLinkingPrj));
             proc.Parameters.Append(PG.Get<int?>(proc, "aIsnClLink", DataTypeEnum.adInteger, 4, aIsnClLink));
@@ -247,7 +247,7 @@ namespace SylaVia
                     "aEDocument",
                     DataTypeEnum.adSmallInt,
                     2,
-                    string.Compare(HeadWrapper.SystemVersion, "15.3") >= 0 ? (object)aEDocument : DBNull.Value));
+                    string.Compare(HeadWrapper.SystemVersion, "15.3") >= 0 ? aEDocument : DBNull.Value));
             proc.Parameters.Append(PG.Get<string>(proc, "aSends", DataTypeEnum.adVarChar, 8000, aSends));
 
             if (string.Compare(HeadWrapper.SystemVersion, "13.1") >= 0)

@@ -51,7 +51,6 @@ namespace SELLEVEX
                 var certs = AvCertificates.GetCertificates();
 
                 outCert =
-                    (StdCert)
                         certs.FirstOrDefault(
                                 x =>
                                     x.SerialNumber.EqualsIgnoreCase(SharedSettings.Current.CfsSerial));

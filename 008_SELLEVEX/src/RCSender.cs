@@ -1099,7 +1099,7 @@ namespace SELLEVEX
                     : $"<{SharedSettings.Current.UserId}СМДО, {createDate},заявка: отправлена на марш. (Msg_id {message.PackageContent.Envelop.msg_id}) не принята марш. ({responseCode}/{errorAnswer})/>" +
                       addrList.FirstOrDefault()?.Note;
 
-                object regNumber = (object)addrList[0].RegN;
+                object regNumber = addrList[0].RegN;
                 if (Convert.IsDBNull(addrList[0].RegDate))
                     regNumber = $"создан пакет: {createDate}";
 

@@ -110,7 +110,7 @@ namespace SelleVex.Controller
                     var docIn = new DocIn(inMsg.Id);
                     docIn.FillBy(inMsg.MessageGuid, inMsg.DateSend, inMsg.CREATE_DATE, inMsg.ReceiveDate, inMsg.SENDER_ID_ABONENT, inMsg.SENDER_ID, inMsg.SENDER_NAME, inMsg.Reg_Number, inMsg.Regdate, inMsg.Contents?.Trim(), inMsg.Author, inMsg.Confident, inMsg.Message_Type, inMsg.Status, inMsg.Refusal_Reason, inMsg.Refusal_Date, inMsg.RepeatType, inMsg.Hidden, viewedMessages.Any(x => x.MESSAGE_ID == inMsg.Id && x.UserIdMELVILIA == SharedSettings.Current.UserId), inMsg.PackageId, inMsg.UserIdMELVILIA, inMsg.IsOais);
                     foreach (var file in inFls.Where(x => x.InMessage != null && x.InMessage.Id == inMsg.Id))
-                        docIn.AttachedFileList.Add(new In_File_ViewModel(inMsg.Id, file.Id, file.RealName, file.AttachName, file.Size, file.CountEDS, file.CertOwner, file.ServiceTag, (int)file.Folder_Num, file.BlocksCount, file.AttachmentId));
+                        docIn.AttachedFileList.Add(new In_File_ViewModel(inMsg.Id, file.Id, file.RealName, file.AttachName, file.Size, file.CountEDS, file.CertOwner, file.ServiceTag, file.Folder_Num, file.BlocksCount, file.AttachmentId));
                     docIn.FileCount = docIn.AttachedFileList.Count;
 
                     foreach (var outrcp in outRcps.Where(x => x.Message_Id == inMsg.Id))

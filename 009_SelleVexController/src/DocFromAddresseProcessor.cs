@@ -209,7 +209,7 @@ namespace SelleVex.Controller
                 Message_Type = envelop?.Body == null ? MessageType.Unknown.GetDescriptionV2() : GetMessageTypeInfo(package),
                 Status = status,
                 Refusal_Reason = reason,
-                Refusal_Date = reason == null ? (DateTime?)null : DateTime.Now,
+                Refusal_Date = reason == null ? null : DateTime.Now,
                 RepeatType = repeatType,
                 Hidden = HiddenLevelKind.Видимый,
                 IsOais = package.Body?.IsOAIS() ?? false,

@@ -66,7 +66,7 @@ namespace SelleVex.Controller
             {
                 foreach (var file in inMsg.Files)
                     inDoc.AttachedFileList.Add(new In_File_ViewModel(inMsg.Id, file.Id, file.RealName, file.AttachName, file.Size, file.CountEDS,
-                        file.CertOwner, file.ServiceTag, (int)file.Folder_Num, file.BlocksCount, file.AttachmentId));
+                        file.CertOwner, file.ServiceTag, file.Folder_Num, file.BlocksCount, file.AttachmentId));
                 inDoc.FileCount = inDoc.AttachedFileList.Count;
             }
 

@@ -62,7 +62,7 @@ namespace SelleVex.Controller
                         TraceLogger.Instance.Write("Размер БД ИПО: " + size, "CheckSize");
                         if (SharedSettings.Current.MelviliaDbOverSizeWarning > 0)
                         {
-                            var maxDbSize = (decimal)SharedSettings.Current.MelviliaDbOverSizeWarning * 1024.00m;
+                            var maxDbSize = SharedSettings.Current.MelviliaDbOverSizeWarning * 1024.00m;
                             if (dSize > maxDbSize)
                             {
                                 var msg = $"Размер БД ИПО ({name}) превышает {SharedSettings.Current.MelviliaDbOverSizeWarning} ГБ ({size}), рекомендуется в оснастке \"Администрирование\" выполнить очистку БД ИПО.";

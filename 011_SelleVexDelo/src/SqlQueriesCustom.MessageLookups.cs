@@ -134,7 +134,7 @@ namespace SelleVex.Delo
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(String.Format("SELECT SECURLEVEL FROM SECURITY_CL where upper(GRIF_NAME) = '{0}'", grifName.Replace("'", "''").ToUpper()));
             else
                 result = await Hatiko.CurrentProvider.ExecuteScalarAsync<String>(@"{securityClsPg(filter:{grifName:{equal:{value:""" + grifName.FixForGrafSubquery() + @"""}}}){items{securlevel}}}");
-            return String.IsNullOrWhiteSpace(result) ? (int?) null : Convert.ToInt32(result);
+            return String.IsNullOrWhiteSpace(result) ? null : Convert.ToInt32(result);
         }
 
         /// <summary>

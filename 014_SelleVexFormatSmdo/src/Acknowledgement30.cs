@@ -30,7 +30,7 @@ namespace SelleVex.FormatSmdo
                 }
             }
             AckResult = new List<AckResult30>();
-            AckResult.Add(new AckResult30((int)errorcode, ackResult));
+            AckResult.Add(new AckResult30(errorcode, ackResult));
         }
 
         [JsonProperty("msg_id")]

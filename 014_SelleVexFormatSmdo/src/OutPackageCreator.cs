@@ -681,7 +681,7 @@ namespace SelleVex.FormatSmdo
                     string serial = signerInfo?.Split(',')?.FirstOrDefault();
 
                     if (!signDate.HasValue)
-                        signDate = (DateTime?)rcFiEds.SignDate;
+                        signDate = rcFiEds.SignDate;
 
                     edsm.Signer = serial;
                     edsm.SignTime = signDate?.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ");

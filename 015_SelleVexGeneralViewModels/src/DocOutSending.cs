@@ -145,7 +145,7 @@ namespace SelleVex.GeneralViewModels
         public ObservableCollection<RequestOutSending> Requests { get; set; }
         public double Progress
         {
-            get { return SentProgressTotal == 0 ? 0 : ((double)SentProgressValue / (double)SentProgressTotal) * 100; }
+            get { return SentProgressTotal == 0 ? 0 : (SentProgressValue / (double)SentProgressTotal) * 100; }
         }
         public bool IsOais { get; set; }
     }

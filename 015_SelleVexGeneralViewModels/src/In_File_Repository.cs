@@ -44,7 +44,7 @@ namespace SelleVex.GeneralViewModels
                 for (int i = 0; i < selected.Length; i++)
                 {
                     var f = selected[i];
-                    result.Add(new In_File_ViewModel(f.InMessage_Id, f.Id, f.REAL_NAME, f.ATTACH_NAME, f.Size, f.CountEDS, f.EDS_CERTINFO, f.ServiceTag, (int)f.FOLDER_NUM, f.BlocksCount, f.AttachmentId, f.Conversion, f.NamePdfA, f.ErrorPdfA));
+                    result.Add(new In_File_ViewModel(f.InMessage_Id, f.Id, f.REAL_NAME, f.ATTACH_NAME, f.Size, f.CountEDS, f.EDS_CERTINFO, f.ServiceTag, f.FOLDER_NUM, f.BlocksCount, f.AttachmentId, f.Conversion, f.NamePdfA, f.ErrorPdfA));
                 }
                 skip += bs;
                 if (ti.Length < bs) break;

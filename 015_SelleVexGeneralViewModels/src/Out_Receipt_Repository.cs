@@ -13,7 +13,7 @@ namespace SelleVex.GeneralViewModels
         public static int Insert(Out_Receipt receipt)
         {
             int id = -1;
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 db.Out_Receipts.Add(receipt);
                 db.SaveChanges();
@@ -138,7 +138,7 @@ namespace SelleVex.GeneralViewModels
 
         public static void UpdatePackageId(int id, string packageId)
         {
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 var item = db.Out_Receipts.FirstOrDefault(x => x.Id == id);
                 if (item != null)
@@ -151,7 +151,7 @@ namespace SelleVex.GeneralViewModels
 
         public static void UpdateSentStatus(int id, SentStatusKind status)
         {
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 var item = db.Out_Receipts.FirstOrDefault(x => x.Id == id);
                 if (item != null)
@@ -165,7 +165,7 @@ namespace SelleVex.GeneralViewModels
         public static bool CheckExistance(string messageGuid, string senderId, byte ordernum, short errorcode, MessageStatus messageStatus)
         {
             bool result;
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 var receipt = (from r in db.Out_Receipts
                                join msg in (from m in db.In_Messages
@@ -185,7 +185,7 @@ namespace SelleVex.GeneralViewModels
         public static Out_Receipt SelectByParentId(string parentId)
         {
             Out_Receipt result;
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 result = db.Out_Receipts.Where(x => x.PackageId.Equals(parentId, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
             }
@@ -196,7 +196,7 @@ namespace SelleVex.GeneralViewModels
         {
             Receipt_ViewModel result = null;
             Out_Receipt receipt;
-            using (var db = new MelviliaDatabaseContext((object)null))
+            using (var db = new MelviliaDatabaseContext(null))
             {
                 receipt = db.Out_Receipts.FirstOrDefault(x => x.Id == id);
                 if (receipt != null)

@@ -23,7 +23,7 @@ namespace SELLEVEX.Converters
                         switch (value)
                         {
                             case bool flag:
-                                return flag ? "/Images/Delete_16.png" : (string)null;
+                                return flag ? "/Images/Delete_16.png" : null;
                         }
                         break;
                 }

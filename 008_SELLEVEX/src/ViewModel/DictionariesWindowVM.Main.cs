@@ -175,7 +175,7 @@ namespace SELLEVEX.ViewModel
         private static DictionaryNcesInfoView InfoOf(string kind, DictionaryTypeKind dtk, bool isLoaded, string date)
         {
             string path = DictionaryHelper.GetFullPath(dtk);
-            long? size = File.Exists(path) ? new FileInfo(path).Length : (long?)null;
+            long? size = File.Exists(path) ? new FileInfo(path).Length : null;
             return new DictionaryNcesInfoView(kind, path, isLoaded ? "Загружен " + date : "Не загружен", size);
         }
 

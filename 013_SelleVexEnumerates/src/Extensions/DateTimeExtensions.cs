@@ -21,7 +21,7 @@ namespace SelleVex.Extensions {
         /// Дата из строки, иначе null
         /// </summary>
         public static DateTime? GetDateTimeNullable(this String source) {
-            return DateTime.TryParse(source, out DateTime result) ? result : (DateTime?)null;
+            return DateTime.TryParse(source, out DateTime result) ? result : null;
         }
 
         /// <summary>
