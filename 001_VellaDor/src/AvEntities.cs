@@ -1,6 +1,6 @@
 /*
  * AvFlags holds single-bit flags that combine with OR, so AVCMF_ALLOC | AVCMF_DETACHED gives
- * 0x03000000. Flax holds plain codes such as 38 and 270 that are not bit masks.
+ * 0x03000000. AvCmParamCodes holds plain codes such as 38 and 270 that are not bit masks.
  */
 namespace VellaDor;
 
@@ -13,7 +13,7 @@ public enum AvFlags
 	AVCMF_DETACHED = 0x02000000,
 }
 
-public enum Flax
+public enum AvCmParamCodes
 {
 	NOL = 0,
 

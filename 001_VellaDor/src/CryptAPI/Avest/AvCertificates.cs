@@ -52,13 +52,13 @@ namespace VellaDor.CryptAPI.Avest {
 			AvCmEnumGetParam[] search_params;
 			switch(certKind) {
 			case CertKind._1_Выбор_личных:
-				int par1=(int)Flax.AVCM_TYPE_MY;
-				search_params=new[] { new AvCmEnumGetParam((int)Flax.AVCM_TYPE,0,&par1) };
+				int par1=(int)AvCmParamCodes.AVCM_TYPE_MY;
+				search_params=new[] { new AvCmEnumGetParam((int)AvCmParamCodes.AVCM_TYPE,0,&par1) };
 				break;
 
 			case CertKind._2_Выбор_доверенных_УЦ:
-				int par2=(int)Flax.AVCM_TYPE_ROOT;
-				search_params=new[] { new AvCmEnumGetParam((int)Flax.AVCM_TYPE,0,&par2) };
+				int par2=(int)AvCmParamCodes.AVCM_TYPE_ROOT;
+				search_params=new[] { new AvCmEnumGetParam((int)AvCmParamCodes.AVCM_TYPE,0,&par2) };
 				break;
 
 			default:
