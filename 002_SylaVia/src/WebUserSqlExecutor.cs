@@ -26,8 +26,8 @@ namespace SylaVia
             using( var con = new OleDbConnection( tbi.ConnectionString ) ) 
             {
                 await con.OpenAsync();
-                var cmd = new OleDbCommand( query, con );
-                return EdConvert.TryConvertToUnsafe<T>( await cmd.ExecuteScalarAsync() );
+                using( var cmd = new OleDbCommand( query, con ) )
+                    return EdConvert.TryConvertToUnsafe<T>( await cmd.ExecuteScalarAsync() );
             }
         }
 
@@ -45,8 +45,8 @@ namespace SylaVia
             using( var con = new OleDbConnection( tbi.ConnectionString ) ) 
             {
                 await con.OpenAsync();
-                var da = new OleDbDataAdapter( query, con );
-                da.Fill( dt );
+                using( var da = new OleDbDataAdapter( query, con ) )
+                    da.Fill( dt );
             }
             return dt;
         }
@@ -60,10 +60,12 @@ namespace SylaVia
             using( var con = new OleDbConnection( HeadWrapper.ConnectionStringForWebUser ) )
             {
                 await con.OpenAsync();
-                var cmd = new OleDbCommand( query, con );
-                foreach( var value in values )
-                    cmd.Parameters.AddWithValue( "?", value );
-                return EdConvert.TryConvertTo<T>( await cmd.ExecuteScalarAsync() );
+                using( var cmd = new OleDbCommand( query, con ) )
+                {
+                    foreach( var value in values )
+                        cmd.Parameters.AddWithValue( "?", value );
+                    return EdConvert.TryConvertTo<T>( await cmd.ExecuteScalarAsync() );
+                }
             }
         }
         #endregion
@@ -82,10 +84,9 @@ namespace SylaVia
             {
                 await con.OpenAsync();
 
-                var cmd = new OleDbCommand( query, con );
-
-                if( await cmd.ExecuteNonQueryAsync()==0 )
-                    throw new Exception( query+"\r\n\r\nЗаписей изменено: 0, проверьте условие where");
+                using( var cmd = new OleDbCommand( query, con ) )
+                    if( await cmd.ExecuteNonQueryAsync()==0 )
+                        throw new Exception( query+"\r\n\r\nЗаписей изменено: 0, проверьте условие where");
             }
         }
         #endregion
@@ -126,8 +127,8 @@ namespace SylaVia
             using( var con = new OleDbConnection( HeadWrapper.ConnectionStringForWebUser ) ) {
                 await con.OpenAsync();
 
-                var sql = new OleDbCommand( "select * from delo_owner", con );
-                var answ = await sql.ExecuteScalarAsync();
+                using( var sql = new OleDbCommand( "select * from delo_owner", con ) )
+                    await sql.ExecuteScalarAsync();
                 con.Close();
             }
         }
