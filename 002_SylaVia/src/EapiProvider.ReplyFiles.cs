@@ -56,7 +56,8 @@ namespace SylaVia
 
 							Directory.CreateDirectory(fldUnloading);
 							file.Contents.Prepare(fldUnloading);
-
+							try
+							{
 							string fileUnloaded = Directory.GetFiles(fldUnloading).FirstOrDefault();
 
 							if (string.IsNullOrEmpty(fileUnloaded))
@@ -106,14 +107,17 @@ namespace SylaVia
 
 							#endregion  чтение эцп
 
+							return Tuple.Create(txt, byteEds);
+							}
+							finally
+							{
 							#region завершение работы с файлом
 
 							file.Contents.UnPrepare(fldUnloading);
 							Directory.Delete(fldUnloading, true);
 
 							#endregion завершение работы с файлом
-
-							return Tuple.Create(txt, byteEds);
+							}
 						}
 					}
 				}
