@@ -23,6 +23,9 @@ namespace VellaDor.CryptAPI.Avest
             AvCmResult retVal;
             string sigInBase64 = Base64Helper.GetSigInBase64(originSigFilePath);
             string tempSigFilePath = Path.GetTempFileName() + ".p7s";
+            ParsedMessage pm;
+            try
+            {
             File.WriteAllBytes(tempSigFilePath, Convert.FromBase64String(sigInBase64));
 
             IntPtr h_msgTemp = IntPtr.Zero;
@@ -40,7 +43,7 @@ namespace VellaDor.CryptAPI.Avest
                 throw new AvException(retVal, $"SetMsgContent_ED: {retVal}");
             }
 
-            ParsedMessage pm = new ParsedMessage(Path.GetFileName(tempSigFilePath), h_msgTemp);
+            pm = new ParsedMessage(Path.GetFileName(tempSigFilePath), h_msgTemp);
 
             int signCountTemp = EdCrypto.GetSignCount(h_msgTemp);
             if (signCountTemp == 0)
@@ -117,7 +120,11 @@ namespace VellaDor.CryptAPI.Avest
                 pm.Signs[j] = signInfo;
             }
 
-            File.Delete(tempSigFilePath);
+            }
+            finally
+            {
+                File.Delete(tempSigFilePath);
+            }
 
             FillVerifyStatuses(pm);
 
