@@ -12,6 +12,7 @@ namespace SelleVex.UI.MessageBox
 	public static class Notificator
 	{
 		private static Notifier _notifier;
+		private static int _notifierMinutes;
 		private static Notifier _timeoutNotifier;
 		private static int _timeoutNotifierMinutes;
 		private static readonly string _notifyTitle;
@@ -27,8 +28,9 @@ namespace SelleVex.UI.MessageBox
 			{
 				if (SharedSettings.Current.NotificationTimeout == 0) return;
 
-				if (_notifier == null)
+				if (_notifier == null || _notifierMinutes != SharedSettings.Current.NotificationTimeout)
 				{
+					_notifierMinutes = SharedSettings.Current.NotificationTimeout;
 					_notifier = new Notifier(cfg =>
 					{
 						cfg.PositionProvider = new PrimaryScreenPositionProvider(Corner.BottomRight, 10, 10);
