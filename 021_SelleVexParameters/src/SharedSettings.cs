@@ -78,31 +78,25 @@ namespace SelleVex.Parameters
         /// <returns>Если настройки прочитаны из файла</returns>
         public static bool ReadFromFile(bool notify = true)
         {
+            bool ReadFrom(string path)
+            {
+                _Current = MyJsonConverter.FromFile<SettingsInJson>(path);
+                // Подстраховка - сбой предыдущей версии ИПО при создании файла настроек.
+                if (_Current.SedIsGrafApi == DbApi.undefined)
+                {
+                    _Current.SedIsGrafApi = DbApi.eapi;
+                    SaveToFile(false);
+                }
+                if (notify) SettingsChanged();
+                return true;
+            }
+
             try
             {
                 if (System.IO.File.Exists(SettingsStorage.FullPathTo_WorkJson))
-                {
-                    _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_WorkJson);
-                    // Подстраховка - сбой предыдущей версии ИПО при создании файла настроек.
-                    if (_Current.SedIsGrafApi == DbApi.undefined)
-                    {
-                        _Current.SedIsGrafApi = DbApi.eapi;
-                        SaveToFile(false);
-                    }
-                    if (notify) SettingsChanged();
-                    return true;
-                }
+                    return ReadFrom(SettingsStorage.FullPathTo_WorkJson);
                 else if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
-                {
-                    _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_BackJson);
-                    if (_Current.SedIsGrafApi == DbApi.undefined)
-                    {
-                        _Current.SedIsGrafApi = DbApi.eapi;
-                        SaveToFile(false);
-                    }
-                    if (notify) SettingsChanged();
-                    return true;
-                }
+                    return ReadFrom(SettingsStorage.FullPathTo_BackJson);
             }
             catch (AppKillRequestException)
             {
@@ -113,16 +107,7 @@ namespace SelleVex.Parameters
                 try
                 {
                     if (System.IO.File.Exists(SettingsStorage.FullPathTo_BackJson))
-                    {
-                        _Current = MyJsonConverter.FromFile<SettingsInJson>(SettingsStorage.FullPathTo_BackJson);
-                        if (_Current.SedIsGrafApi == DbApi.undefined)
-                        {
-                            _Current.SedIsGrafApi = DbApi.eapi;
-                            SaveToFile(false);
-                        }
-                        if (notify) SettingsChanged();
-                        return true;
-                    }
+                        return ReadFrom(SettingsStorage.FullPathTo_BackJson);
                 }
                 catch (AppKillRequestException)
                 {
