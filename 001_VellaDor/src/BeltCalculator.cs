@@ -81,26 +81,7 @@ namespace VellaDor
         /// </summary>
         public static string CalcBeltOfContent(IEnumerable<string> strings)
         {
-            string hashesPath = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.txt");
-            if (File.Exists(hashesPath))
-                File.Delete(hashesPath);
-
-            string resultHash;
-            try
-            {
-                File.WriteAllText(hashesPath, string.Join("", strings));
-                resultHash = CalcBeltOfFile(hashesPath);
-            }
-            finally
-            {
-                try
-                {
-                    File.Delete(hashesPath);
-                }
-                catch { }
-            }
-
-            return resultHash;
+            return CalcBeltOfContent(string.Join("", strings));
         }
 
         /// <summary>
