@@ -134,7 +134,7 @@ namespace SelleVex.Crypto
         public static string VerifySig(string datFilePath, string sigFilePath)
         {
             LoggerBase<ReceiverLogger>.Instance.Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "'...", "VerifySig");
-            var result = AvVerifier.AvVerifyEdsAsFile(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
+            var result = AvVerifier.AvVerifyEdsAsFile(datFilePath, sigFilePath, AvCmVerifySignFlag.DEFAULT);
             return CheckVerifyResult(result, sigFilePath);
         }
 
@@ -148,7 +148,7 @@ namespace SelleVex.Crypto
 
             LoggerBase<ReceiverLogger>.Instance.Write("Проверка ЭЦП вх. файла '" + datFilePath + "' к '" + sigFilePath + "' через EdAgent...", "VerifySigAsync");
             EdAgentHelper.CheckAgentIsRunning();
-            var result = await EdAgentHelper.VerifyFileWithEdsAsFileAsync(datFilePath, sigFilePath, AvCmVerifySignFlag.AVCMF_NO_CERT_VERIFY);
+            var result = await EdAgentHelper.VerifyFileWithEdsAsFileAsync(datFilePath, sigFilePath, AvCmVerifySignFlag.DEFAULT);
             return CheckVerifyResult(result, sigFilePath);
         }
 

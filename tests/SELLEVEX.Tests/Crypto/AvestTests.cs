@@ -98,6 +98,27 @@ namespace SELLEVEX.Tests.Crypto
         }
 
         [Fact]
+        public void IncomingSignature_ByACertificateOutsideTheStore_IsRefused()
+        {
+            var dat = SignNewFile(out _);
+            var foreign = Path.GetTempFileName();
+            try
+            {
+                Assert.Null(SelleVex.Crypto.CriptoUtils.VerifySig(dat, dat + ".p7s"));
+
+                File.WriteAllText(dat, "документ");
+                File.WriteAllBytes(foreign, SignatureInfoTests.MakeCms()); // подпись верна, но сертификат не от УЦ хранилища
+                Assert.Equal(SelleVex.Crypto.CriptoUtils.CONST_SIG_ERROR_INVALID_ECP, SelleVex.Crypto.CriptoUtils.VerifySig(dat, foreign));
+            }
+            finally
+            {
+                File.Delete(dat);
+                File.Delete(dat + ".p7s");
+                File.Delete(foreign);
+            }
+        }
+
+        [Fact]
         public void BeltHash_OfAFileAndItsCheck()
         {
             var file = Path.GetTempFileName();
