@@ -108,7 +108,7 @@ namespace SylaVia
             if (dk == DatabaseKind.MSSQL)
                 ConnectionStringForWebUser = "Data Source=" + dbHost + "; Initial Catalog=" + dbName + "_DB; User Id=" + dbName + "_web_user; Password=web_user; Provider=SqlOleDb";
             else
-                ConnectionStringForWebUser = "Provider=OraOLEDB.Oracle;Data Source=" + dbHost + ";User Id=" + dbName + "_web_user;Password=web_user;DBA Privilege=SYSDBA;";
+                ConnectionStringForWebUser = "Provider=OraOLEDB.Oracle;Data Source=" + dbHost + ";User Id=" + dbName + "_web_user;Password=web_user;";
         }
     }
 	public sealed class NotConnectedException : Exception

@@ -165,7 +165,7 @@ namespace SylaVia
 		string GetConnectionString()
 		{
 			// A value of 0 builds a SQL Server string with Initial Catalog. The Oracle branch
-			// ignores q_base and connects as SYSDBA.
+			// ignores q_base.
 			if (Variables.q_dbKind == 0)
 			{
 				return "Data Source=" + Variables.q_serv + "; Initial Catalog=" +
@@ -174,7 +174,7 @@ namespace SylaVia
 			}
 			return "Provider=OraOLEDB.Oracle;Data Source=" +
 				   Variables.q_serv + ";User Id=" + Variables.q_user.ToPlainText() + ";Password=" +
-				   Variables.q_pass.ToPlainText() + ";DBA Privilege=SYSDBA;";
+				   Variables.q_pass.ToPlainText() + ";";
 		}
 
 

@@ -20,7 +20,7 @@ namespace SylaVia
             DbName = dbName;
             ConnectionString = DbKind == DatabaseKind.MSSQL
                 ? $@"Data Source={this.Host}; Initial Catalog={this.DbName}_DB; User Id={this.DbName}_web_user; Password=PLACEHOLDER_PASSWORD; Provider=SqlOleDb"
-                : $@"Provider=OraOLEDB.Oracle;Data Source={this.Host};User Id={this.DbName}_web_user;Password=PLACEHOLDER_PASSWORD;DBA Privilege=SYSDBA;";
+                : $@"Provider=OraOLEDB.Oracle;Data Source={this.Host};User Id={this.DbName}_web_user;Password=PLACEHOLDER_PASSWORD;";
         }
     }
 }
