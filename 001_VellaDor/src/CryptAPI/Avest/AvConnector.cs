@@ -77,8 +77,8 @@ namespace VellaDor.CryptAPI.Avest
 			{
 				return;
 			}
-			AvResultProcessor.ThrowExceptionIfNotSuccess(EdCrypto.AvCmInit(AvCmInitFlags.AVCMF_SHUTDOWN));
 			AvResultProcessor.ThrowExceptionIfNotSuccess(EdCrypto.AvCmLogout(ref _HC));
+			AvResultProcessor.ThrowExceptionIfNotSuccess(EdCrypto.AvCmInit(AvCmInitFlags.AVCMF_SHUTDOWN));
 			_Connected = false;
 			_HC = IntPtr.Zero;
 		}
