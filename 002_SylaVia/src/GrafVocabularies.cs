@@ -96,7 +96,7 @@ namespace SylaVia
                 case VocabularyKind.SignKind:   repo = new SignKind_CL_Graf_Repo( this.Owner ); break;
                 default: throw new NotImplementedException();
             }
-            var items = await repo.GetAsync( new ClassifSelectorOptions() );
+            var items = await repo.GetAsync( cso as ClassifSelectorOptions ?? new ClassifSelectorOptions { Deleted = cso?.Deleted, BaseUID = cso?.BaseUID, Filter = cso?.Filter } );
             return items;
         }
     }
