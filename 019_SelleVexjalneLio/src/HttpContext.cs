@@ -95,6 +95,7 @@ namespace SelleVex.jalneLio
                             string res = response.Content.ReadAsStringAsync().Result;
                             throw new GetRequestException(responseCode, res);
                         }
+                        TokenStorage.Expire();
                         return GetRequest(requestType, parameters, false, out responseCode, out answer);
                     case System.Net.HttpStatusCode.NotFound:
                         answer = response.Content.ReadAsStringAsync().Result;
@@ -165,6 +166,7 @@ namespace SelleVex.jalneLio
                         answer = response.Content.ReadAsStringAsync().Result;
                         return false;
                     }
+                    TokenStorage.Expire();
                     return DeleteRequest(packetId, false, out responseCode, out answer);
                 default:
                     answer = response.Content.ReadAsStringAsync().Result;
@@ -230,6 +232,7 @@ namespace SelleVex.jalneLio
                 case HttpStatusCode.Unauthorized:
                     if (!firstTime)
                         return response.Content.ReadAsStringAsync().Result;
+                    TokenStorage.Expire();
                     return SendRequestInternal(client, requestType, parameters, authPair, apkUrl, out statusCode, out url, false);
                 default:
                     return response.Content.ReadAsStringAsync().Result;
@@ -264,6 +267,7 @@ namespace SelleVex.jalneLio
                     case HttpStatusCode.Unauthorized:
                         if (!firstTime)
                             return response.Content.ReadAsStringAsync().Result;
+                        TokenStorage.Expire();
                         return SendRequestInternal(client, requestType, parameters, authPair, ss.ApkUrl, out statusCode, out url, false);
                     default:
                         return response.Content.ReadAsStringAsync().Result;
@@ -337,6 +341,7 @@ namespace SelleVex.jalneLio
 
                         case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
                             ReceiverLogger.Instance.Write("352");
+                            TokenStorage.Expire();
                             return await DownloadAttachmentAsync(tempFilePath, packagetId, attachmentId, fileSize, false);
 
                         case System.Net.HttpStatusCode.InternalServerError: // 500;
@@ -460,6 +465,7 @@ namespace SelleVex.jalneLio
                             break;
 
                         case HttpStatusCode.Unauthorized: // 401
+                            TokenStorage.Expire();
                             if (isFirstTime)
                                 return await AttachFileAsync(packagetId, pathToFile, attachName, false, ss);
                             throw new AtachFileException((int)response.StatusCode, result.ResponseJson, null);
@@ -559,6 +565,7 @@ namespace SelleVex.jalneLio
                             return result;
 
                         case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            TokenStorage.Expire();
                             return await ConfirmPackageReceivingAsync(pid, confirmId, fromAdmin, false);
 
                         default:
@@ -609,6 +616,7 @@ namespace SelleVex.jalneLio
                             result.Completed = true;
                             return result;
                         case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            TokenStorage.Expire();
                             return await SendReceiptToRouter(json, false);
                     }
                 }
@@ -677,6 +685,7 @@ namespace SelleVex.jalneLio
                             result.Completed = true;
                             return result;
                         case System.Net.HttpStatusCode.Unauthorized when isFirstTime: // 401
+                            TokenStorage.Expire();
                             return await SendReceiptToRouterForProcessingAsync(packageId, false);
                     }
                 }

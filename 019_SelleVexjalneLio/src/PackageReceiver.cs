@@ -40,6 +40,7 @@ namespace SelleVex.jalneLio
 							return result;
 						}
 						case HttpStatusCode.Unauthorized:
+							TokenStorage.Expire();
 							await TokenStorage.CheckTokenAsync(client, true);
 							return await GetPackagesAsync(parameters, ct);
 						case HttpStatusCode.InternalServerError: {
@@ -79,6 +80,7 @@ namespace SelleVex.jalneLio
 				string requestBodyJson = JsonConvert.SerializeObject(parameters);
 				var request = new HttpRequestMessage(HttpMethod.Post, "api/sender/1.0.0/org/SMDO~1.0.0/package");
 				request.Content = new StringContent(requestBodyJson, Encoding.UTF8, "application/json");
+				client.DefaultRequestHeaders.Authorization = TokenStorage.AuthHeaderValue;
 				var response = await client.SendAsync(request);
 				var code = response.StatusCode;
 				var responseText = await response.Content.ReadAsStringAsync();

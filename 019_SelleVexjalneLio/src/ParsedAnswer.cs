@@ -93,6 +93,14 @@ namespace SelleVex.jalneLio
         }
 
         /// <summary>
+        /// Токен отвергнут сервером (401): следующая проверка запросит новый
+        /// </summary>
+        public static void Expire()
+        {
+            ExpiresIn = DateTime.Now.AddSeconds(-1);
+        }
+
+        /// <summary>
         /// Запрашивает токен в СМДО
         /// </summary>
         private static string GetTokenString(HttpClient client)

@@ -209,5 +209,33 @@ namespace SELLEVEX.Tests.Controller
                 Assert.False(db.In_Messages.Any(x => x.PackageId == packageId));
             }
         }
+
+        [Fact]
+        public async Task TokenRefusedBeforeItsExpiry_IsRenewed_AndReceivingGoesOn()
+        {
+            await PrepareProgram(); // токен получен при загрузке справочника и хранится
+            var accounts = Path.Combine(TestRouter.DataFolder, "accounts.json");
+            var original = File.ReadAllText(accounts);
+            try
+            {
+                // код доступа сменён на маршрутизаторе и в настройках: прежний токен ещё не истёк, но отвергается (401)
+                File.WriteAllText(accounts, original.Replace("\"org1-pass\"", "\"org1-new\""));
+                Database.TestDatabase.SetSystemItems(it => it.AisMvPassword = "org1-new");
+                var org2 = TestAbonent.Org2;
+                var msgId = Guid.NewGuid().ToString();
+                org2.Send(org2.Document(msgId, "01-02/10", "письмо.pdf"), new Dictionary<string, byte[]> { ["attach1"] = Encoding.UTF8.GetBytes("%PDF-1.4") });
+
+                await PackageProcessor.GetAndProcessAsync(CancellationToken.None);
+
+                using (var db = new MelviliaDatabaseContext())
+                    Assert.Equal(IncomingDocumentStatus._20_DeliveredAndConfirmed, db.In_Messages.Single(x => x.MessageGuid == msgId).Status);
+            }
+            finally
+            {
+                File.WriteAllText(accounts, original);
+                Database.TestDatabase.SetSystemItems(it => it.AisMvPassword = "org1-pass");
+                await SelleVex.jalneLio.PackageReceiver.GetPackagesAsync(new SelleVex.jalneLio.GetPackagesParameters(1, 1, true, null), CancellationToken.None); // токен для прежнего кода
+            }
+        }
     }
 }

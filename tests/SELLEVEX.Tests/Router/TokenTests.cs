@@ -5,6 +5,7 @@ using Xunit;
 
 namespace SELLEVEX.Tests.Router
 {
+    [Collection("SharedSettings")] // ReceivingTests меняет код доступа org1
     public class TokenTests
     {
         [Fact]
