@@ -46,6 +46,7 @@ namespace SelleVex.jalneLio
                 catch (Exception ex)
                 {
                     Loggers.LoggerBase<TraceLogger>.Instance.Write(ex, nameof(Download_OrganizationsAsync));
+                    throw;
                 }
             }
         }
