@@ -407,8 +407,7 @@ namespace SelleVex.jalneLio
                     stream.Write(buffer, 0, bytes_read);
                     bytesCopied += bytes_read;
                     progress.Report(new DownloadFileProgressArgs(totalBytes, bytesCopied));
-                    if (HttpContext.DownloadAttachmentTokenSource.IsCancellationRequested)
-                        return;
+                    HttpContext.DownloadAttachmentTokenSource.Token.ThrowIfCancellationRequested();
                 }
             }
             ReceiverLogger.Instance.Write("DropAttachmentToFile OK");
