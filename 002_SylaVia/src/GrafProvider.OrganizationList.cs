@@ -61,7 +61,7 @@ namespace SylaVia
 			{
 				var query = "{organizClsPg" +
 					"(after:\"" + after + "\"," +
-					"first: " + 500 +
+					"first: " + 500 + "," +
 					"filter:{and:[{isNode:{equal:{value:1}}}" +
 					mainFilter +
 					"]})" +
