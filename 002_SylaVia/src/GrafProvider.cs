@@ -46,6 +46,10 @@ namespace SylaVia {
 
                 var sc = await GetSimpleCardAsync(due);
 
+                if (sc == null) {
+                    continue;
+                }
+
                 CardModel item = new CardModel(
                     sc.Isn,
                     sc.Due,

@@ -250,6 +250,8 @@ namespace SylaVia.GraphQL
 				string due = s.due;
 
 				SimpleCard x = await GetSimpleCardAsync(due);
+				if (x == null)
+					continue;
 
 				CardModel p = new CardModel(x.Isn, x.Due, x.CardName, s.homeCard);
 

@@ -45,10 +45,10 @@ namespace SELLEVEX.Tests.Delo
         public static GrafServer Server => _server.Value;
 
         /// <summary>
-        /// Стенд-ин на свободном порту localhost по https над своей копией данных (правки - в её documents.json и classifiers.json);
+        /// Стенд-ин на свободном порту localhost по https над своей копией данных (правки - в её documents.json, classifiers.json и users.json);
         /// его сертификат доверенный, как был бы сертификат настоящего сервера СЭД
         /// </summary>
-        public static GrafServer Start(Action<JObject> editDocuments = null, Action<JObject> editClassifiers = null)
+        public static GrafServer Start(Action<JObject> editDocuments = null, Action<JObject> editClassifiers = null, Action<JObject> editUsers = null)
         {
             string data = Path.Combine(Path.GetTempPath(), "sellevex-graf-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
@@ -56,6 +56,7 @@ namespace SELLEVEX.Tests.Delo
                 File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
             Edit(Path.Combine(data, "documents.json"), editDocuments);
             Edit(Path.Combine(data, "classifiers.json"), editClassifiers);
+            Edit(Path.Combine(data, "users.json"), editUsers);
 
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

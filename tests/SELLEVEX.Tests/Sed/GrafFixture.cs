@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using SelleVex.Delo;
 using SelleVex.Parameters;
 using SelleVex.Stubs.Graf;
@@ -8,7 +9,7 @@ using SylaVia;
 namespace SELLEVEX.Tests.Sed
 {
     /// <summary>
-    /// Стенд-ин Graf API СЭД (stubs/GrafServer) с его данными, как они есть. Свой сервер, не общий TestSed.Server:
+    /// Стенд-ин Graf API СЭД (stubs/GrafServer) с его данными и второй картотекой пользователя, подразделения которой нет в СЭД. Свой сервер, не общий TestSed.Server:
     /// тесты здесь меняют данные (отметка отправки 502 убирает РК 500 из списка к отправке)
     /// </summary>
     public sealed class GrafFixture : IDisposable
@@ -17,7 +18,10 @@ namespace SELLEVEX.Tests.Sed
 
         public GrafFixture()
         {
-            Server = Delo.TestSed.Start();
+            Server = Delo.TestSed.Start(editUsers: users => ((JArray)users["userCard"]).Add(new JObject
+            {
+                ["isnUserCard"] = 3616, ["isnLclassif"] = 3611, ["due"] = "0.9.", ["homeCard"] = 0, ["funclist"] = "1111111111111111111111111110",
+            }));
         }
 
         /// <summary>
