@@ -84,6 +84,7 @@ namespace SelleVex.Controller
                                                             MelviliaMsgBoxFlags.Information,
                                                             null,
                                                             notice);
+                                dialogResult = true;
                             }
                         }
                         else
