@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using SelleVex.Office.PDF;
@@ -71,6 +72,27 @@ namespace SELLEVEX.Tests.Office
             var text = Path.Combine(dir, "a.txt");
             File.WriteAllText(text, "not a pdf");
             Assert.False(PdfAHelper.IsPdfA1A2(text));
+        }
+
+        /// <summary>PDF с метаданными XMP: description - атрибуты и содержимое rdf:Description.</summary>
+        private string MakePdfWithXmp(string name, string description)
+        {
+            var path = Path.Combine(dir, name);
+            var document = new Document();
+            var writer = PdfWriter.GetInstance(document, new FileStream(path, FileMode.Create));
+            writer.XmpMetadata = Encoding.UTF8.GetBytes("<x:xmpmeta xmlns:x=\"adobe:ns:meta/\"><rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\">"
+                + "<rdf:Description rdf:about=\"\" xmlns:pdfaid=\"http://www.aiim.org/pdfa/ns/id/\"" + description + "</rdf:Description></rdf:RDF></x:xmpmeta>");
+            document.Open();
+            document.Add(new Paragraph("pdf/a"));
+            document.Close();
+            return path;
+        }
+
+        [Fact]
+        public void IsPdfA1A2_ReadsThePart_WhenConformanceStandsFirst()
+        {
+            Assert.True(PdfAHelper.IsPdfA1A2(MakePdfWithXmp("attributes.pdf", " pdfaid:conformance=\"B\" pdfaid:part=\"1\">")));
+            Assert.True(PdfAHelper.IsPdfA1A2(MakePdfWithXmp("elements.pdf", "><pdfaid:conformance>B</pdfaid:conformance><pdfaid:part>2</pdfaid:part>")));
         }
     }
 }

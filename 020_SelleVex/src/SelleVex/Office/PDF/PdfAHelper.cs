@@ -75,14 +75,14 @@ namespace SelleVex.Office.PDF {
 
                 if (node.Attributes != null) {
                     foreach (XmlAttribute attribute in node.Attributes)
-                        if (attribute.Name.ToLower().Contains(PART_XML_NAME) || attribute.Name.ToLower().Contains(CONFORMANCE_XML_NAME))
+                        if (attribute.Name.ToLower().Contains(PART_XML_NAME))
                             return attribute.Value;
                 }
 
 
                 if (node.NodeType == XmlNodeType.Element) {
 
-                    if (node.Name.ToLower().Contains(PART_XML_NAME) || node.Name.ToLower().Contains(CONFORMANCE_XML_NAME))
+                    if (node.Name.ToLower().Contains(PART_XML_NAME))
                         if (node.FirstChild?.NodeType == XmlNodeType.Text)
                             return node.FirstChild.Value;
                 }
