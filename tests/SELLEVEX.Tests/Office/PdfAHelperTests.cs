@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
@@ -93,6 +94,21 @@ namespace SELLEVEX.Tests.Office
         {
             Assert.True(PdfAHelper.IsPdfA1A2(MakePdfWithXmp("attributes.pdf", " pdfaid:conformance=\"B\" pdfaid:part=\"1\">")));
             Assert.True(PdfAHelper.IsPdfA1A2(MakePdfWithXmp("elements.pdf", "><pdfaid:conformance>B</pdfaid:conformance><pdfaid:part>2</pdfaid:part>")));
+        }
+
+        [Fact]
+        public void Convert_WordDocumentNotConverted_Throws()
+        {
+            // Word здесь нет: преобразование не завершается до конца ожидания (сокращено до полсекунды)
+            var timer = (System.Timers.Timer)typeof(PdfAHelper).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            timer.Interval = 500;
+            try
+            {
+                var text = Path.Combine(dir, "a.txt");
+                File.WriteAllText(text, "text");
+                Assert.Throws<Exception>(() => PdfAHelper.Convert(text, ".txt"));
+            }
+            finally { timer.Interval = 60000; }
         }
     }
 }

@@ -224,6 +224,7 @@ namespace SelleVex.Office.PDF {
                     throw new Exception("Произошла ошибка таймаута при преобразовании файла");
                 }
             } catch {
+                throw;
             }
             return resultFilePath;
         }
