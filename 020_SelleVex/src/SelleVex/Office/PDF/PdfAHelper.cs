@@ -26,7 +26,6 @@ namespace SelleVex.Office.PDF {
         }
 
         private const string PART_XML_NAME = "pdfaid:part";
-        private const string CONFORMANCE_XML_NAME = "pdfaid:conformance";
 
         public static bool IsPdfA1A2(string filePath) {
             if (string.IsNullOrWhiteSpace(filePath))
